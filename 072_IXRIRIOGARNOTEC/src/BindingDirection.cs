@@ -1,0 +1,12 @@
+namespace IXRIRIO.GARNOTEC
+{
+    public enum BindingDirection
+    {
+        /// <summary>
+        /// Which way a binding passes values.
+        /// </summary>
+        SourceToTarget,
+        TargetToSource,
+        Both
+    }
+}

@@ -1,0 +1,6 @@
+namespace IXRIRIO.GARNOTEC
+{
+    public partial class CButton
+    {
+    }
+}

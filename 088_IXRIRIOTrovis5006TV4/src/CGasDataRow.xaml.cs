@@ -1,0 +1,15 @@
+namespace IXRIRIO.Trovis5006_TV4
+{
+  /// <summary>
+  /// One row of gas data with a name and four text values.
+  /// </summary>
+  public class CGasDataRow
+  {
+    public string name {get;set;}
+    public string gas1 {get;set;}
+    public string gas2 {get;set;}
+    public string gas3 {get;set;}
+    public string gas4 {get;set;}
+  };
+
+}
