@@ -63,8 +63,10 @@ namespace IXRIRIO.GARNOTEC
                 }
                 else
                 {
-                    // Under hold fill the clock switches to Filling and stops ticking, so the last
-                    // value remains.
+                    // Under hold fill the end value is applied once more, then the clock switches
+                    // to Filling and stops ticking, so that value remains.
+                    if (currentTimeInvalidated != null)
+                        currentTimeInvalidated(this, EventArgs.Empty);
                     currentState = ClockState.Filling;
                     m_timer.tick -= tick;
                     m_timer.stop();

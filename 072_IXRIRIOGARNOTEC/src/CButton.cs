@@ -1,6 +1,6 @@
 namespace IXRIRIO.GARNOTEC
 {
-    public class CButton : CButtonBase
+    public partial class CButton : CButtonBase
     {
         /// <summary>
         /// The same frame thickness as CBorder, so the layout math below is identical.

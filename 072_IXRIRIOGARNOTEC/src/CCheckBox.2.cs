@@ -1,15 +1,5 @@
 namespace IXRIRIO.GARNOTEC
 {
-    /// <summary>
-    /// Undef is the third state between unchecked and checked.
-    /// </summary>
-    public enum CheckState
-    {
-        Unchecked,
-        Undef,
-        Checked
-    }
-
     public class CCheckBox : CButton
     {
         /// <summary>

@@ -3,6 +3,16 @@ using System;
 namespace IXRIRIO.GARNOTEC
 {
     /// <summary>
+    /// Undef is the third state between unchecked and checked.
+    /// </summary>
+    public enum CheckState
+    {
+        Unchecked,
+        Undef,
+        Checked
+    }
+
+    /// <summary>
     /// Stellt ein Steuerelement dar, mit dessen Hilfe Optionen zwischen zwei sich einander ausschließenden Zuständen umgeschaltet werden können.
     /// </summary>
     public class CCheckBox : CToggleButton

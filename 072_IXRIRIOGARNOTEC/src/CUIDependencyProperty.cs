@@ -10,7 +10,7 @@ namespace IXRIRIO.GARNOTEC
       public CUIDependencyProperty(string a_strName,
                                    string a_strCategory,
                                    T a_defaultValue,
-                                   UIDependencyPropertyFlags a_uiFlags, bool a_bInheritsValue) :
+                                   UIDependencyPropertyFlags a_uiFlags, bool a_bInheritsValue = false) :
          base(a_strName, a_defaultValue, a_bInheritsValue)
       {
          uiFlags = a_uiFlags;
