@@ -15,7 +15,7 @@ namespace IXRIRIO.Common
 
     #region Methods
 
-    protected virtual void raisePropertyChangedEvent(string a_propertyName)
+    protected virtual void raisePropertyChangedEvent([CallerMemberName]string a_propertyName = null)
     {
       // Copying the event to a local first means a handler removed on another thread between the
       // null check and the call cannot cause a null invocation.

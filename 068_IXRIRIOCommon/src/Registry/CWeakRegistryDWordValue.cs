@@ -3,7 +3,6 @@ using System.Text;
 
 using Microsoft.Win32;
 
-using Standard.Byte.BaseTools;
 
 namespace IXRIRIO.Common.Registry
 {

@@ -15,6 +15,9 @@ namespace IXRIRIO.Common.Controls.WidgetsGrid
             set;
         }
 
+        /// <summary>
+        /// Get-only: the identity cannot be changed through this interface.
+        /// </summary>
         Guid guid
         {
             get;

@@ -1,0 +1,12 @@
+namespace IXRIRIO.Common
+{
+  /// <summary>
+  /// Counts the progress of an operation in steps.
+  /// </summary>
+  public interface IProgressProvider
+  {
+    int finishedProgressStepsCount { get; }
+
+    int totalProgressStepsCount { get; }
+  }
+}

@@ -1,0 +1,12 @@
+namespace IXRIRIO.Common
+{
+	/// <summary>
+	/// Severity of a StatusInfo.
+	/// </summary>
+	public enum StatusSeverity
+	{
+		Information,
+		Warning,
+		Error
+	}
+}
