@@ -1,6 +1,5 @@
 using System;
 using IXRIRIO.BaseInterfaces;
-using IXRIRIO.StandardCommunicationUtils;
 using IXRIRIO.CommunicationUtils;
 using IXRIRIO.PureBaseTools;
 
@@ -118,7 +117,7 @@ namespace IXRIRIO.allSbcModules{
                     }
                   }
 
-                  if (m_Framer.stati[l_nStream] != CFramer.TStatus.none) { //wird überhaupt noch gewünscht oder ist es veraltet
+                  if (m_Framer.stati[l_nStream] != CFramer.TStatus.closed) { //wird überhaupt noch gewünscht oder ist es veraltet
                     m_Framer.inputBuffer[l_nStream].addCollection(l_Formatter.data);
                   }
                 }

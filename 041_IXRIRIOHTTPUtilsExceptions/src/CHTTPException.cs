@@ -168,7 +168,7 @@ namespace IXRIRIO.HTTPUtils.Exceptions
       {
         // Connection: close is set only for HTTP/1.1, which keeps connections open unless told
         // otherwise; for HTTP/1.0 no connection header is set here.
-        HTTPErrorResponseBuilder.connection = CHTTPUtils.Connection.Close;
+        HTTPErrorResponseBuilder.connection = CHTTPUtils.Connection.close;
       } // if
       // set the return type of the content
       HTTPErrorResponseBuilder.mineType = "text/html";

@@ -120,7 +120,6 @@ namespace IXRIRIO.SbcXML
                 al.Add(new CAck(sn, count));
             }
             this.ack = (CAck[])al.ToArray(typeof(CAck));
-            a_xmlReader.Read();//back to Ack
         }
 
         /// <summary>
