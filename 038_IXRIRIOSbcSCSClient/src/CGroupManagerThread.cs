@@ -91,7 +91,7 @@ namespace IXRIRIO.SbcSCSClient
               {
                 r.error = new TParameterErrorInfo()
                 {
-                  errorEnum = RWParameterErrorEnum.eOtherError,
+                  errorEnum = RWParameterErrorEnum.OTHER_ERROR,
                   errorText = exception.Message
                 };
                 r.timeStamp = CPerformanceCounter.getAbsoluteMS();
@@ -173,7 +173,7 @@ namespace IXRIRIO.SbcSCSClient
       {
         throw new ArgumentException("There is no group:" + a_strGroupName, "a_strGroupName");
       }
-      a_Error = RWParameterErrorEnum.eNoError;
+      a_Error = RWParameterErrorEnum.NO_ERROR;
       a_nProgress = 0;
       int nDone = 0;
       lock (m_groupDict)
@@ -185,13 +185,13 @@ namespace IXRIRIO.SbcSCSClient
             ++nDone;
             if (readWriteParameter.error.hasError)
             {
-              if (a_Error == RWParameterErrorEnum.eNoError)
+              if (a_Error == RWParameterErrorEnum.NO_ERROR)
               {
                 a_Error = readWriteParameter.error.errorEnum;
               }
               else if (a_Error != readWriteParameter.error.errorEnum)
               {
-                a_Error = RWParameterErrorEnum.eOtherError;
+                a_Error = RWParameterErrorEnum.OTHER_ERROR;
               }
             }
           }

@@ -709,7 +709,7 @@ namespace IXRIRIO.CoreSCS
                 {
                     // The out parameters are given values first because C# requires them to be
                     // assigned even on paths that throw.
-                    a_Error = RWParameterErrorEnum.noError;
+                    a_Error = RWParameterErrorEnum.NO_ERROR;
                     a_nProgress = 0x00;
 
                     if (!m_groupDict.ContainsKey(a_strGroupName)) throw new ArgumentException("There is no group:" + a_strGroupName, "a_strGroupName");
@@ -726,14 +726,14 @@ namespace IXRIRIO.CoreSCS
                             if (rwp.error.hasError)
                             {
                                 // The first error seen is reported as it is; two or more different
-                                // errors together are reported as anotherUnknownError.
-                                if (a_Error == RWParameterErrorEnum.noError)
+                                // errors together are reported as OTHER_ERROR.
+                                if (a_Error == RWParameterErrorEnum.NO_ERROR)
                                 {
                                     a_Error = rwp.error.errorEnum;
                                 }
                                 else if (a_Error != rwp.error.errorEnum)
                                 {
-                                    a_Error = RWParameterErrorEnum.anotherUnknownError;
+                                    a_Error = RWParameterErrorEnum.OTHER_ERROR;
                                 }
 
                             }
@@ -940,9 +940,9 @@ namespace IXRIRIO.CoreSCS
 
         private string getErrorText(CReadWriteParameter a_parameter)
         {
-            // anotherUnknownError carries its own text; every other error is logged by its enum
+            // OTHER_ERROR carries its own text; every other error is logged by its enum
             // name.
-            if (a_parameter.error.errorEnum == RWParameterErrorEnum.anotherUnknownError)
+            if (a_parameter.error.errorEnum == RWParameterErrorEnum.OTHER_ERROR)
                 return a_parameter.error.errorText;
             else
                 return a_parameter.error.errorEnum.ToString();

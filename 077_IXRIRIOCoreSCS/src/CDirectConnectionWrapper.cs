@@ -246,6 +246,16 @@ namespace IXRIRIO.CoreSCS
 			m_clientConnection.writeGroupAsync(a_strGroupName, a_Parameters);
 		}
 
+		public int requestAdditionalService(string a_strName, string[] a_strLocalParams, string[] a_strRemoteParams)
+		{
+			return m_clientConnection.requestAdditionalService(a_strName, a_strLocalParams, a_strRemoteParams);
+		}
+
+		public void releaseAdditonalService(int a_nHandle)
+		{
+			m_clientConnection.releaseAdditonalService(a_nHandle);
+		}
+
         /// <summary>
         /// Safe to call more than once; the client connection is dropped from the core only the
         /// first time.
