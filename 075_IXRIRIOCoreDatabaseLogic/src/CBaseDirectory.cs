@@ -425,7 +425,7 @@ namespace IXRIRIO.CoreDatabaseLogic {
       get {
         // Each flag getter tests one bit only, so other bits set in m_flags do not affect the
         // result.
-        return (this.m_flags & TDirectoryFlags.LOCKED) == TDirectoryFlags.LOCKED;
+        return (this.m_flags & TDirectoryFlags.Locked) == TDirectoryFlags.Locked;
       }
 
       set {
@@ -436,9 +436,9 @@ namespace IXRIRIO.CoreDatabaseLogic {
         // something, e.g. setting LOCKED when it is already set raises nothing.
         TDirectoryFlags oldFlags = this.m_flags;
         if (value) {
-          this.m_flags = this.m_flags | TDirectoryFlags.LOCKED;
+          this.m_flags = this.m_flags | TDirectoryFlags.Locked;
         } else {
-          this.m_flags = this.m_flags & ~TDirectoryFlags.LOCKED;
+          this.m_flags = this.m_flags & ~TDirectoryFlags.Locked;
         }
         if (oldFlags != this.m_flags) {
           this.onDirectoryFlagsChanged();
@@ -448,7 +448,7 @@ namespace IXRIRIO.CoreDatabaseLogic {
 
     public bool readFlag {
       get {
-        return (this.m_flags & TDirectoryFlags.READ) == TDirectoryFlags.READ;
+        return (this.m_flags & TDirectoryFlags.Read) == TDirectoryFlags.Read;
       }
 
       set {
@@ -457,9 +457,9 @@ namespace IXRIRIO.CoreDatabaseLogic {
         }
         TDirectoryFlags oldFlags = this.m_flags;
         if (value) {
-          this.m_flags = this.m_flags | TDirectoryFlags.READ;
+          this.m_flags = this.m_flags | TDirectoryFlags.Read;
         } else {
-          this.m_flags = this.m_flags & ~TDirectoryFlags.READ;
+          this.m_flags = this.m_flags & ~TDirectoryFlags.Read;
         }
         if (oldFlags != this.m_flags) {
           this.onDirectoryFlagsChanged();
@@ -469,7 +469,7 @@ namespace IXRIRIO.CoreDatabaseLogic {
 
     public bool visibleFlag {
       get {
-        return (this.m_flags & TDirectoryFlags.VISIBLE) == TDirectoryFlags.VISIBLE;
+        return (this.m_flags & TDirectoryFlags.Visible) == TDirectoryFlags.Visible;
       }
 
       set {
@@ -478,9 +478,9 @@ namespace IXRIRIO.CoreDatabaseLogic {
         }
         TDirectoryFlags oldFlags = this.m_flags;
         if (value) {
-          this.m_flags = this.m_flags | TDirectoryFlags.VISIBLE;
+          this.m_flags = this.m_flags | TDirectoryFlags.Visible;
         } else {
-          this.m_flags = this.m_flags & ~TDirectoryFlags.VISIBLE;
+          this.m_flags = this.m_flags & ~TDirectoryFlags.Visible;
         }
         if (oldFlags != this.m_flags) {
           this.onDirectoryFlagsChanged();
@@ -490,7 +490,7 @@ namespace IXRIRIO.CoreDatabaseLogic {
 
     public bool writeFlag {
       get {
-        return (this.m_flags & TDirectoryFlags.WRITE) == TDirectoryFlags.WRITE;
+        return (this.m_flags & TDirectoryFlags.Write) == TDirectoryFlags.Write;
       }
 
       set {
@@ -499,9 +499,9 @@ namespace IXRIRIO.CoreDatabaseLogic {
         }
         TDirectoryFlags oldFlags = this.m_flags;
         if (value) {
-          this.m_flags = this.m_flags | TDirectoryFlags.WRITE;
+          this.m_flags = this.m_flags | TDirectoryFlags.Write;
         } else {
-          this.m_flags = this.m_flags & ~TDirectoryFlags.WRITE;
+          this.m_flags = this.m_flags & ~TDirectoryFlags.Write;
         }
         if (oldFlags != this.m_flags) {
           this.onDirectoryFlagsChanged();
@@ -511,7 +511,7 @@ namespace IXRIRIO.CoreDatabaseLogic {
 
     public bool individualFlag {
       get {
-        return (this.m_flags & TDirectoryFlags.INDIVIDUAL) == TDirectoryFlags.INDIVIDUAL;
+        return (this.m_flags & TDirectoryFlags.Individual) == TDirectoryFlags.Individual;
       }
 
       set {
@@ -520,9 +520,9 @@ namespace IXRIRIO.CoreDatabaseLogic {
         }
         TDirectoryFlags oldFlags = this.m_flags;
         if (value) {
-          this.m_flags = this.m_flags | TDirectoryFlags.INDIVIDUAL;
+          this.m_flags = this.m_flags | TDirectoryFlags.Individual;
         } else {
-          this.m_flags = this.m_flags & ~TDirectoryFlags.INDIVIDUAL;
+          this.m_flags = this.m_flags & ~TDirectoryFlags.Individual;
         }
         if (oldFlags != this.m_flags) {
           this.onDirectoryFlagsChanged();

@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using IXRIRIO.CoreObjects;
 using System.Globalization;
 using System.ComponentModel;
-using IXRIRIO.CoreDatabaseLogic.TableLogic.ParameterTableLogic;
 using System.Linq;
 
 namespace IXRIRIO.CoreDatabaseLogic
@@ -541,13 +540,13 @@ namespace IXRIRIO.CoreDatabaseLogic
                     //build parameter flags based on tree if tree knows about values.
                     TParameterFlags all = m_flags;
                     if (this.visibleFlag)
-                        all |= TParameterFlags.TP_FLAG_VISIBLE;
+                        all |= TParameterFlags.Visible;
                     if (this.readFlag)
-                        all |= TParameterFlags.TP_FLAG_READ_LIMIT;
+                        all |= TParameterFlags.Read;
                     if (this.writeFlag)
-                        all |= TParameterFlags.TP_FLAG_WRITE_LIMIT;
+                        all |= TParameterFlags.Write;
                     if (this.lockedFlag)
-                        all |= TParameterFlags.TP_FLAG_LOCK;
+                        all |= TParameterFlags.Locked;
                     return all;
                 }
                 else
@@ -564,7 +563,7 @@ namespace IXRIRIO.CoreDatabaseLogic
                     // The invalid-count bookkeeping in the parent directories runs only when the
                     // INVALID bit actually flips. Each addInvalid must be balanced by exactly one
                     // removeInvalid, or the directories' counters drift.
-                    if ((m_flags & TParameterFlags.TP_FLAG_INVALID) != (value & TParameterFlags.TP_FLAG_INVALID))
+                    if ((m_flags & TParameterFlags.Invalid) != (value & TParameterFlags.Invalid))
                     {
                         IList<IBaseTreeNode> treeNodes = m_database.currentTreeTable.getParameterTreeNodes(this);
                         if (treeNodes != null)
@@ -572,7 +571,7 @@ namespace IXRIRIO.CoreDatabaseLogic
                             // This tests the old value of m_flags, so it has to run before m_flags
                             // is reassigned below. Moving the assignment above this block would
                             // invert the add/remove decision.
-                            if ((m_flags & TParameterFlags.TP_FLAG_INVALID) == TParameterFlags.TP_FLAG_INVALID)
+                            if ((m_flags & TParameterFlags.Invalid) == TParameterFlags.Invalid)
                             {
                                 //parameter was invalid, now it is valid
                                 foreach (IBaseTreeNode treeNode in treeNodes)
@@ -597,16 +596,16 @@ namespace IXRIRIO.CoreDatabaseLogic
                     // One assignment can raise several flag-changed events, one per bit that
                     // differs.
                     TParameterFlags oldFlags = m_flags;
-                    // TP_FLAG_ALWAYS_SET_VALUE in m_flags always follows the default flags,
+                    // Status in m_flags always follows the default flags,
                     // whatever the caller passes. For example, if the defaults lack it, assigning
                     // a value that contains it stores the value without that bit.
-                    if ((m_defaultFlags & TParameterFlags.TP_FLAG_ALWAYS_SET_VALUE) == TParameterFlags.TP_FLAG_ALWAYS_SET_VALUE)
+                    if ((m_defaultFlags & TParameterFlags.Status) == TParameterFlags.Status)
                     {
-                        m_flags = value | TParameterFlags.TP_FLAG_ALWAYS_SET_VALUE;
+                        m_flags = value | TParameterFlags.Status;
                     }
                     else
                     {
-                        m_flags = value & ~TParameterFlags.TP_FLAG_ALWAYS_SET_VALUE;
+                        m_flags = value & ~TParameterFlags.Status;
                     }
 
                     // From version 4.2 on, visibility, lock, read and write come from the tree,
@@ -614,77 +613,77 @@ namespace IXRIRIO.CoreDatabaseLogic
                     // here in that mode.
                     if (!m_database.isVersion42OrNewer)
                     {
-                        if ((m_flags & TParameterFlags.TP_FLAG_VISIBLE) != (oldFlags & TParameterFlags.TP_FLAG_VISIBLE))
+                        if ((m_flags & TParameterFlags.Visible) != (oldFlags & TParameterFlags.Visible))
                         {
-                            this.onParameterFlagChanged(TParameterFlags.TP_FLAG_VISIBLE);
+                            this.onParameterFlagChanged(TParameterFlags.Visible);
                         }
 
-                        if ((m_flags & TParameterFlags.TP_FLAG_LOCK) != (oldFlags & TParameterFlags.TP_FLAG_LOCK))
+                        if ((m_flags & TParameterFlags.Locked) != (oldFlags & TParameterFlags.Locked))
                         {
-                            this.onParameterFlagChanged(TParameterFlags.TP_FLAG_LOCK);
+                            this.onParameterFlagChanged(TParameterFlags.Locked);
                         }
 
-                        if ((m_flags & TParameterFlags.TP_FLAG_READ_LIMIT) != (oldFlags & TParameterFlags.TP_FLAG_READ_LIMIT))
+                        if ((m_flags & TParameterFlags.Read) != (oldFlags & TParameterFlags.Read))
                         {
-                            this.onParameterFlagChanged(TParameterFlags.TP_FLAG_READ_LIMIT);
+                            this.onParameterFlagChanged(TParameterFlags.Read);
                         }
 
-                        if ((m_flags & TParameterFlags.TP_FLAG_WRITE_LIMIT) != (oldFlags & TParameterFlags.TP_FLAG_WRITE_LIMIT))
+                        if ((m_flags & TParameterFlags.Write) != (oldFlags & TParameterFlags.Write))
                         {
-                            this.onParameterFlagChanged(TParameterFlags.TP_FLAG_WRITE_LIMIT);
+                            this.onParameterFlagChanged(TParameterFlags.Write);
                         }
                     }
                     // The remaining bits raise an event in every database version. The handlers
                     // receive EventArgs.Empty, so they cannot tell which flag changed and must
                     // re-read parameterFlags.
-                    if ((m_flags & TParameterFlags.TP_FLAG_INVALID) != (oldFlags & TParameterFlags.TP_FLAG_INVALID))
+                    if ((m_flags & TParameterFlags.Invalid) != (oldFlags & TParameterFlags.Invalid))
                     {
-                        this.onParameterFlagChanged(TParameterFlags.TP_FLAG_INVALID);
+                        this.onParameterFlagChanged(TParameterFlags.Invalid);
                     }
 
-                    if ((m_flags & TParameterFlags.TP_FLAG_MODIFIED) != (oldFlags & TParameterFlags.TP_FLAG_MODIFIED))
+                    if ((m_flags & TParameterFlags.Modified) != (oldFlags & TParameterFlags.Modified))
                     {
-                        this.onParameterFlagChanged(TParameterFlags.TP_FLAG_MODIFIED);
+                        this.onParameterFlagChanged(TParameterFlags.Modified);
                     }
 
-                    if ((m_flags & TParameterFlags.TP_FLAG_LOWER_LIMIT) != (oldFlags & TParameterFlags.TP_FLAG_LOWER_LIMIT))
+                    if ((m_flags & TParameterFlags.LowerLimit) != (oldFlags & TParameterFlags.LowerLimit))
                     {
-                        this.onParameterFlagChanged(TParameterFlags.TP_FLAG_LOWER_LIMIT);
+                        this.onParameterFlagChanged(TParameterFlags.LowerLimit);
                     }
 
-                    if ((m_flags & TParameterFlags.TP_FLAG_UPPER_LIMIT) != (oldFlags & TParameterFlags.TP_FLAG_UPPER_LIMIT))
+                    if ((m_flags & TParameterFlags.UpperLimit) != (oldFlags & TParameterFlags.UpperLimit))
                     {
-                        this.onParameterFlagChanged(TParameterFlags.TP_FLAG_UPPER_LIMIT);
+                        this.onParameterFlagChanged(TParameterFlags.UpperLimit);
                     }
 
-                    if ((m_flags & TParameterFlags.TP_FLAG_EXECUTE) != (oldFlags & TParameterFlags.TP_FLAG_EXECUTE))
+                    if ((m_flags & TParameterFlags.Execute) != (oldFlags & TParameterFlags.Execute))
                     {
-                        this.onParameterFlagChanged(TParameterFlags.TP_FLAG_EXECUTE);
+                        this.onParameterFlagChanged(TParameterFlags.Execute);
                     }
 
-                    if ((m_flags & TParameterFlags.TP_FLAG_COMM) != (oldFlags & TParameterFlags.TP_FLAG_COMM))
+                    if ((m_flags & TParameterFlags.Communication) != (oldFlags & TParameterFlags.Communication))
                     {
-                        this.onParameterFlagChanged(TParameterFlags.TP_FLAG_COMM);
+                        this.onParameterFlagChanged(TParameterFlags.Communication);
                     }
 
-                    if ((m_flags & TParameterFlags.TP_FLAG_DONT_SET_VALUE) != (oldFlags & TParameterFlags.TP_FLAG_DONT_SET_VALUE))
+                    if ((m_flags & TParameterFlags.KeepUnchangedByLoadingDefault) != (oldFlags & TParameterFlags.KeepUnchangedByLoadingDefault))
                     {
-                        this.onParameterFlagChanged(TParameterFlags.TP_FLAG_DONT_SET_VALUE);
+                        this.onParameterFlagChanged(TParameterFlags.KeepUnchangedByLoadingDefault);
                     }
 
-                    if ((m_flags & TParameterFlags.TP_FLAG_ACTION) != (oldFlags & TParameterFlags.TP_FLAG_ACTION))
+                    if ((m_flags & TParameterFlags.Action) != (oldFlags & TParameterFlags.Action))
                     {
-                        this.onParameterFlagChanged(TParameterFlags.TP_FLAG_ACTION);
+                        this.onParameterFlagChanged(TParameterFlags.Action);
                     }
 
-                    if ((m_flags & TParameterFlags.TP_FLAG_INFO) != (oldFlags & TParameterFlags.TP_FLAG_INFO))
+                    if ((m_flags & TParameterFlags.Info) != (oldFlags & TParameterFlags.Info))
                     {
-                        this.onParameterFlagChanged(TParameterFlags.TP_FLAG_INFO);
+                        this.onParameterFlagChanged(TParameterFlags.Info);
                     }
 
-                    if ((m_flags & TParameterFlags.TP_FLAG_DIRECT) != (oldFlags & TParameterFlags.TP_FLAG_DIRECT))
+                    if ((m_flags & TParameterFlags.Direct) != (oldFlags & TParameterFlags.Direct))
                     {
-                        this.onParameterFlagChanged(TParameterFlags.TP_FLAG_DIRECT);
+                        this.onParameterFlagChanged(TParameterFlags.Direct);
                     }
                 }
             }
@@ -1163,7 +1162,7 @@ namespace IXRIRIO.CoreDatabaseLogic
             {
                 // Reloading the default flags keeps the modified state, so unsaved edits stay
                 // marked.
-                parameterFlags = m_defaultFlags | TParameterFlags.TP_FLAG_MODIFIED;
+                parameterFlags = m_defaultFlags | TParameterFlags.Modified;
             }
             else
             {
@@ -1191,7 +1190,7 @@ namespace IXRIRIO.CoreDatabaseLogic
             {
                 // The individual flag setters below change only their own bit and raise one event.
                 // Apart from invalidFlag, they do not update the tree counters.
-                return ((m_flags & TParameterFlags.TP_FLAG_ACTION) == TParameterFlags.TP_FLAG_ACTION);
+                return ((m_flags & TParameterFlags.Action) == TParameterFlags.Action);
             }
             set
             {
@@ -1199,13 +1198,13 @@ namespace IXRIRIO.CoreDatabaseLogic
                 {
                     if (value)
                     {
-                        m_flags |= TParameterFlags.TP_FLAG_ACTION;
+                        m_flags |= TParameterFlags.Action;
                     }
                     else
                     {
-                        m_flags &= ~TParameterFlags.TP_FLAG_ACTION;               //aritm NAND for flag settings
+                        m_flags &= ~TParameterFlags.Action;               //aritm NAND for flag settings
                     }
-                    this.onParameterFlagChanged(TParameterFlags.TP_FLAG_ACTION);
+                    this.onParameterFlagChanged(TParameterFlags.Action);
                 }
                 
             }
@@ -1218,7 +1217,7 @@ namespace IXRIRIO.CoreDatabaseLogic
         {
             get
             {
-                return ((m_flags & TParameterFlags.TP_FLAG_COMM) == TParameterFlags.TP_FLAG_COMM);
+                return ((m_flags & TParameterFlags.Communication) == TParameterFlags.Communication);
             }
             set
             {
@@ -1226,13 +1225,13 @@ namespace IXRIRIO.CoreDatabaseLogic
                 {
                     if (value)
                     {
-                        m_flags |= TParameterFlags.TP_FLAG_COMM;
+                        m_flags |= TParameterFlags.Communication;
                     }
                     else
                     {
-                        m_flags &= ~TParameterFlags.TP_FLAG_COMM;               //aritm NAND for flag settings
+                        m_flags &= ~TParameterFlags.Communication;               //aritm NAND for flag settings
                     }
-                    this.onParameterFlagChanged(TParameterFlags.TP_FLAG_COMM);
+                    this.onParameterFlagChanged(TParameterFlags.Communication);
                 }
             }
         }
@@ -1244,7 +1243,7 @@ namespace IXRIRIO.CoreDatabaseLogic
         {
             get
             {
-                return ((m_flags & TParameterFlags.TP_FLAG_EXECUTE) == TParameterFlags.TP_FLAG_EXECUTE);
+                return ((m_flags & TParameterFlags.Execute) == TParameterFlags.Execute);
             }
             set
             {
@@ -1252,13 +1251,13 @@ namespace IXRIRIO.CoreDatabaseLogic
                 {
                     if (value)
                     {
-                        m_flags |= TParameterFlags.TP_FLAG_EXECUTE;
+                        m_flags |= TParameterFlags.Execute;
                     }
                     else
                     {
-                        m_flags &= ~TParameterFlags.TP_FLAG_EXECUTE;               //aritm NAND for flag settings
+                        m_flags &= ~TParameterFlags.Execute;               //aritm NAND for flag settings
                     }
-                    this.onParameterFlagChanged(TParameterFlags.TP_FLAG_EXECUTE);
+                    this.onParameterFlagChanged(TParameterFlags.Execute);
                 }
             }
         }
@@ -1270,7 +1269,7 @@ namespace IXRIRIO.CoreDatabaseLogic
         {
             get
             {
-                return ((m_flags & TParameterFlags.TP_FLAG_INVALID) == TParameterFlags.TP_FLAG_INVALID);
+                return ((m_flags & TParameterFlags.Invalid) == TParameterFlags.Invalid);
             }
             set
             {
@@ -1278,11 +1277,11 @@ namespace IXRIRIO.CoreDatabaseLogic
                 {
                     if (value)
                     {
-                        m_flags |= TParameterFlags.TP_FLAG_INVALID;
+                        m_flags |= TParameterFlags.Invalid;
                     }
                     else
                     {
-                        m_flags &= ~TParameterFlags.TP_FLAG_INVALID;               //aritm NAND for flag settings
+                        m_flags &= ~TParameterFlags.Invalid;               //aritm NAND for flag settings
                     }
                     // The tree is updated after the bit is written, so the decision is based on
                     // the new value. This block is reached only when the value really changed,
@@ -1315,7 +1314,7 @@ namespace IXRIRIO.CoreDatabaseLogic
                             }
                         }
                     }
-                    this.onParameterFlagChanged(TParameterFlags.TP_FLAG_INVALID);
+                    this.onParameterFlagChanged(TParameterFlags.Invalid);
                 }
             }
         }
@@ -1327,7 +1326,7 @@ namespace IXRIRIO.CoreDatabaseLogic
         {
             get
             {
-                return ((m_flags & TParameterFlags.TP_FLAG_DONT_SET_VALUE) == TParameterFlags.TP_FLAG_DONT_SET_VALUE);
+                return ((m_flags & TParameterFlags.KeepUnchangedByLoadingDefault) == TParameterFlags.KeepUnchangedByLoadingDefault);
             }
             set
             {
@@ -1335,13 +1334,13 @@ namespace IXRIRIO.CoreDatabaseLogic
                 {
                     if (value)
                     {
-                        m_flags |= TParameterFlags.TP_FLAG_DONT_SET_VALUE;
+                        m_flags |= TParameterFlags.KeepUnchangedByLoadingDefault;
                     }
                     else
                     {
-                        m_flags &= ~TParameterFlags.TP_FLAG_DONT_SET_VALUE;               //aritm NAND for flag settings
+                        m_flags &= ~TParameterFlags.KeepUnchangedByLoadingDefault;               //aritm NAND for flag settings
                     }
-                    this.onParameterFlagChanged(TParameterFlags.TP_FLAG_DONT_SET_VALUE);
+                    this.onParameterFlagChanged(TParameterFlags.KeepUnchangedByLoadingDefault);
                 }
             }
         }
@@ -1353,7 +1352,7 @@ namespace IXRIRIO.CoreDatabaseLogic
         {
             get
             {
-                return ((m_flags & TParameterFlags.TP_FLAG_INFO) == TParameterFlags.TP_FLAG_INFO);
+                return ((m_flags & TParameterFlags.Info) == TParameterFlags.Info);
             }
             set
             {
@@ -1361,13 +1360,13 @@ namespace IXRIRIO.CoreDatabaseLogic
                 {
                     if (value)
                     {
-                        m_flags |= TParameterFlags.TP_FLAG_INFO;
+                        m_flags |= TParameterFlags.Info;
                     }
                     else
                     {
-                        m_flags &= ~TParameterFlags.TP_FLAG_INFO;               //aritm NAND for flag settings
+                        m_flags &= ~TParameterFlags.Info;               //aritm NAND for flag settings
                     }
-                    this.onParameterFlagChanged(TParameterFlags.TP_FLAG_INFO);
+                    this.onParameterFlagChanged(TParameterFlags.Info);
                 }
             }
         }
@@ -1379,7 +1378,7 @@ namespace IXRIRIO.CoreDatabaseLogic
         {
             get
             {
-                return ((m_flags & TParameterFlags.TP_FLAG_DIRECT) == TParameterFlags.TP_FLAG_DIRECT);
+                return ((m_flags & TParameterFlags.Direct) == TParameterFlags.Direct);
             }
             set
             {
@@ -1387,13 +1386,13 @@ namespace IXRIRIO.CoreDatabaseLogic
                 {
                     if (value)
                     {
-                        m_flags |= TParameterFlags.TP_FLAG_DIRECT;
+                        m_flags |= TParameterFlags.Direct;
                     }
                     else
                     {
-                        m_flags &= ~TParameterFlags.TP_FLAG_DIRECT;               //aritm NAND for flag settings
+                        m_flags &= ~TParameterFlags.Direct;               //aritm NAND for flag settings
                     }
-                    this.onParameterFlagChanged(TParameterFlags.TP_FLAG_DIRECT);
+                    this.onParameterFlagChanged(TParameterFlags.Direct);
                 }
             }
         }
@@ -1405,7 +1404,7 @@ namespace IXRIRIO.CoreDatabaseLogic
         {
             get 
             {
-                return ((m_flags & TParameterFlags.TP_FLAG_LOCK) == TParameterFlags.TP_FLAG_LOCK);
+                return ((m_flags & TParameterFlags.Locked) == TParameterFlags.Locked);
             }
             set
             {
@@ -1421,13 +1420,13 @@ namespace IXRIRIO.CoreDatabaseLogic
                     {
                         if (value)
                         {
-                            m_flags |= TParameterFlags.TP_FLAG_LOCK;
+                            m_flags |= TParameterFlags.Locked;
                         }
                         else
                         {
-                            m_flags &= ~TParameterFlags.TP_FLAG_LOCK;               //aritm NAND for flag settings
+                            m_flags &= ~TParameterFlags.Locked;               //aritm NAND for flag settings
                         }
-                        this.onParameterFlagChanged(TParameterFlags.TP_FLAG_LOCK);
+                        this.onParameterFlagChanged(TParameterFlags.Locked);
                     }
                 }
             }
@@ -1440,7 +1439,7 @@ namespace IXRIRIO.CoreDatabaseLogic
         {
             get 
             {
-                return((m_flags & TParameterFlags.TP_FLAG_LOWER_LIMIT) == TParameterFlags.TP_FLAG_LOWER_LIMIT);
+                return((m_flags & TParameterFlags.LowerLimit) == TParameterFlags.LowerLimit);
             }
             set
             {
@@ -1448,13 +1447,13 @@ namespace IXRIRIO.CoreDatabaseLogic
                 {
                     if (value)
                     {
-                        m_flags |= TParameterFlags.TP_FLAG_LOWER_LIMIT;
+                        m_flags |= TParameterFlags.LowerLimit;
                     }
                     else
                     {
-                        m_flags &= ~TParameterFlags.TP_FLAG_LOWER_LIMIT;               //aritm NAND for flag settings
+                        m_flags &= ~TParameterFlags.LowerLimit;               //aritm NAND for flag settings
                     }
-                    this.onParameterFlagChanged(TParameterFlags.TP_FLAG_LOWER_LIMIT);
+                    this.onParameterFlagChanged(TParameterFlags.LowerLimit);
                 }
                
             }
@@ -1467,7 +1466,7 @@ namespace IXRIRIO.CoreDatabaseLogic
         {
             get 
             {
-                return ((m_flags & TParameterFlags.TP_FLAG_MODIFIED) == TParameterFlags.TP_FLAG_MODIFIED);
+                return ((m_flags & TParameterFlags.Modified) == TParameterFlags.Modified);
             }
             set
             {
@@ -1475,13 +1474,13 @@ namespace IXRIRIO.CoreDatabaseLogic
                 {
                     if (value)
                     {
-                        m_flags |= TParameterFlags.TP_FLAG_MODIFIED;
+                        m_flags |= TParameterFlags.Modified;
                     }
                     else
                     {
-                        m_flags &= ~TParameterFlags.TP_FLAG_MODIFIED;               //aritm NAND for flag settings
+                        m_flags &= ~TParameterFlags.Modified;               //aritm NAND for flag settings
                     }
-                    this.onParameterFlagChanged(TParameterFlags.TP_FLAG_MODIFIED);
+                    this.onParameterFlagChanged(TParameterFlags.Modified);
                 }
                 
             }
@@ -1509,7 +1508,7 @@ namespace IXRIRIO.CoreDatabaseLogic
                 }
                 else
                 {
-                    return ((m_flags & TParameterFlags.TP_FLAG_READ_LIMIT) == TParameterFlags.TP_FLAG_READ_LIMIT);
+                    return ((m_flags & TParameterFlags.Read) == TParameterFlags.Read);
                 }
             }
             set
@@ -1524,13 +1523,13 @@ namespace IXRIRIO.CoreDatabaseLogic
                     {
                         if (value)
                         {
-                            m_flags |= TParameterFlags.TP_FLAG_READ_LIMIT;
+                            m_flags |= TParameterFlags.Read;
                         }
                         else
                         {
-                            m_flags &= ~TParameterFlags.TP_FLAG_READ_LIMIT;               //aritm NAND for flag settings
+                            m_flags &= ~TParameterFlags.Read;               //aritm NAND for flag settings
                         }
-                        this.onParameterFlagChanged(TParameterFlags.TP_FLAG_READ_LIMIT);
+                        this.onParameterFlagChanged(TParameterFlags.Read);
                     }
                 }
             }
@@ -1545,7 +1544,7 @@ namespace IXRIRIO.CoreDatabaseLogic
             {
                 // The status flag reports the ALWAYS_SET_VALUE bit, which the parameterFlags
                 // setter keeps equal to the default flags.
-                return ((m_flags & TParameterFlags.TP_FLAG_ALWAYS_SET_VALUE) == TParameterFlags.TP_FLAG_ALWAYS_SET_VALUE);
+                return ((m_flags & TParameterFlags.Status) == TParameterFlags.Status);
             }
         }
 
@@ -1556,7 +1555,7 @@ namespace IXRIRIO.CoreDatabaseLogic
         {
             get
             {
-                return ((m_flags & TParameterFlags.TP_FLAG_UPPER_LIMIT) == TParameterFlags.TP_FLAG_UPPER_LIMIT);
+                return ((m_flags & TParameterFlags.UpperLimit) == TParameterFlags.UpperLimit);
             }
             set
             {
@@ -1564,13 +1563,13 @@ namespace IXRIRIO.CoreDatabaseLogic
                 {
                     if (value)
                     {
-                        m_flags |= TParameterFlags.TP_FLAG_UPPER_LIMIT;
+                        m_flags |= TParameterFlags.UpperLimit;
                     }
                     else
                     {
-                        m_flags &= ~TParameterFlags.TP_FLAG_UPPER_LIMIT;           //aritm NAND for flag settings
+                        m_flags &= ~TParameterFlags.UpperLimit;           //aritm NAND for flag settings
                     }
-                    this.onParameterFlagChanged(TParameterFlags.TP_FLAG_UPPER_LIMIT);
+                    this.onParameterFlagChanged(TParameterFlags.UpperLimit);
                 }
             }
         }
@@ -1597,7 +1596,7 @@ namespace IXRIRIO.CoreDatabaseLogic
                 }
                 else
                 {
-                    return ((m_flags & TParameterFlags.TP_FLAG_WRITE_LIMIT) == TParameterFlags.TP_FLAG_WRITE_LIMIT);
+                    return ((m_flags & TParameterFlags.Write) == TParameterFlags.Write);
                 }
             }
             set
@@ -1612,13 +1611,13 @@ namespace IXRIRIO.CoreDatabaseLogic
                     {
                         if (value)
                         {
-                            m_flags |= TParameterFlags.TP_FLAG_WRITE_LIMIT;
+                            m_flags |= TParameterFlags.Write;
                         }
                         else
                         {
-                            m_flags &= ~TParameterFlags.TP_FLAG_WRITE_LIMIT;               //aritm NAND for flag settings
+                            m_flags &= ~TParameterFlags.Write;               //aritm NAND for flag settings
                         }
-                        this.onParameterFlagChanged(TParameterFlags.TP_FLAG_WRITE_LIMIT);
+                        this.onParameterFlagChanged(TParameterFlags.Write);
                     }
                 }
             }
@@ -1631,7 +1630,7 @@ namespace IXRIRIO.CoreDatabaseLogic
         {
             get
             {
-                return ((m_flags & TParameterFlags.TP_FLAG_VISIBLE) == TParameterFlags.TP_FLAG_VISIBLE);
+                return ((m_flags & TParameterFlags.Visible) == TParameterFlags.Visible);
             }
             set
             {
@@ -1645,13 +1644,13 @@ namespace IXRIRIO.CoreDatabaseLogic
                     {
                         if (value)
                         {
-                            m_flags |= TParameterFlags.TP_FLAG_VISIBLE;
+                            m_flags |= TParameterFlags.Visible;
                         }
                         else
                         {
-                            m_flags &= ~TParameterFlags.TP_FLAG_VISIBLE;               //aritm NAND for flag settings
+                            m_flags &= ~TParameterFlags.Visible;               //aritm NAND for flag settings
                         }
-                        this.onParameterFlagChanged(TParameterFlags.TP_FLAG_VISIBLE);
+                        this.onParameterFlagChanged(TParameterFlags.Visible);
                     }
                 }
             }

@@ -16,7 +16,7 @@ namespace IXRIRIO.CoreDatabaseLogic
         /// New separators default to visible, but m_flags stays empty until loadDefaultFlags is
         /// called.
         /// </summary>
-        protected TSeparatorFlags m_defaultFlags = TSeparatorFlags.SeparatorVisible;
+        protected TSeparatorFlags m_defaultFlags = TSeparatorFlags.Visible;
 
         #region IBaseSeparator Members
 
@@ -226,7 +226,7 @@ namespace IXRIRIO.CoreDatabaseLogic
         {
             get
             {
-                return (m_flags & TSeparatorFlags.SeparatorVisible) == TSeparatorFlags.SeparatorVisible;
+                return (m_flags & TSeparatorFlags.Visible) == TSeparatorFlags.Visible;
             }
             set
             {
@@ -235,11 +235,11 @@ namespace IXRIRIO.CoreDatabaseLogic
                 TSeparatorFlags oldFlags = m_flags;
                 if (value)
                 {
-                    m_flags |= TSeparatorFlags.SeparatorVisible;
+                    m_flags |= TSeparatorFlags.Visible;
                 }
                 else
                 {
-                    m_flags = m_flags & ~TSeparatorFlags.SeparatorVisible;
+                    m_flags = m_flags & ~TSeparatorFlags.Visible;
                 }
                 if (oldFlags != m_flags)
                     onSeparatorFlagsChanged();

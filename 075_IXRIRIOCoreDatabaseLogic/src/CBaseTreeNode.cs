@@ -1,7 +1,7 @@
 using System;
 using System.Collections.Generic;
 using IXRIRIO.CoreObjects;
-using PureBaseTools;
+using IXRIRIO.PureBaseTools;
 using System.ComponentModel;
 using IXRIRIO.CoreDatabaseLogic;
 using IXRIRIO.CoreDatabaseLogic.LinkResolver;
@@ -639,7 +639,7 @@ namespace IXRIRIO.CoreDatabaseLogic
 		{
 			get
 			{
-				return (treeItemFlags & TTreeItemFlags.ReadAccess) == TTreeItemFlags.ReadAccess;
+				return (treeItemFlags & TTreeItemFlags.Read) == TTreeItemFlags.Read;
 			}
 			set
 			{
@@ -647,9 +647,9 @@ namespace IXRIRIO.CoreDatabaseLogic
 					throw new InvalidOperationException();
 
 				if (value)
-					treeItemFlags |= TTreeItemFlags.ReadAccess;
+					treeItemFlags |= TTreeItemFlags.Read;
 				else
-					treeItemFlags &= ~TTreeItemFlags.ReadAccess;
+					treeItemFlags &= ~TTreeItemFlags.Read;
 			}
 		}
 
@@ -681,7 +681,7 @@ namespace IXRIRIO.CoreDatabaseLogic
 		{
 			get
 			{
-				return (treeItemFlags & TTreeItemFlags.WriteAccess) == TTreeItemFlags.WriteAccess;
+				return (treeItemFlags & TTreeItemFlags.Write) == TTreeItemFlags.Write;
 			}
 			set
 			{
@@ -689,9 +689,9 @@ namespace IXRIRIO.CoreDatabaseLogic
 					throw new InvalidOperationException();
 
 				if (value)
-					treeItemFlags |= TTreeItemFlags.WriteAccess;
+					treeItemFlags |= TTreeItemFlags.Write;
 				else
-					treeItemFlags &= ~TTreeItemFlags.WriteAccess;
+					treeItemFlags &= ~TTreeItemFlags.Write;
 			}
 		}
 
@@ -748,9 +748,9 @@ namespace IXRIRIO.CoreDatabaseLogic
 					flags |= TTreeItemFlags.Locked;
 			}
 			if (isInIntRange(m_database.userLevel, m_strRead))
-				flags |= TTreeItemFlags.ReadAccess;
+				flags |= TTreeItemFlags.Read;
 			if (isInIntRange(m_database.userLevel, m_strWrite))
-				flags |= TTreeItemFlags.WriteAccess;
+				flags |= TTreeItemFlags.Write;
 			if (isInIntRange(m_database.userLevel, m_strVisible))
 				flags |= TTreeItemFlags.Visible;
 

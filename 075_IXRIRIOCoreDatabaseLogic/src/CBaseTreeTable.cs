@@ -1,7 +1,7 @@
 using System;
 using System.Collections.Generic;
 using IXRIRIO.CoreObjects;
-using PureBaseTools;
+using IXRIRIO.PureBaseTools;
 using System.ComponentModel;
 
 namespace IXRIRIO.CoreDatabaseLogic

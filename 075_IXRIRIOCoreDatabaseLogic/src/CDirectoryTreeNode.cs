@@ -29,7 +29,7 @@ namespace IXRIRIO.CoreDatabaseLogic
       this.m_nDirectoryID = a_nDirectoryID;
     }
 
-    public override TTreeItemTypes treeItemType { get { return TTreeItemTypes.DIRECTORY; } }
+    public override TTreeItemTypes treeItemType { get { return TTreeItemTypes.Directory; } }
     public override IBaseParameter treeItemParameter { get { return null; } }
     public override IBaseDirectory treeItemDirectory { get { return this.m_database.directoryTable.directories[this.m_nDirectoryID]; } }
     public override IBaseSeparator treeItemSeparator { get { return null; } }
@@ -152,12 +152,12 @@ namespace IXRIRIO.CoreDatabaseLogic
       m_nInvalidCount = 0;
       foreach (var node in this.childNodes)
       {
-        if (node.treeItemType == TTreeItemTypes.DIRECTORY)
+        if (node.treeItemType == TTreeItemTypes.Directory)
         {
           ((CDirectoryTreeNode)node).rebuildInvalidCounter();
           m_nInvalidCount = m_nInvalidCount + ((CDirectoryTreeNode)node).m_nInvalidCount;
         }
-        if (node.treeItemType == TTreeItemTypes.PARAMETER && node.treeItemParameter.invalidFlag)
+        if (node.treeItemType == TTreeItemTypes.Parameter && node.treeItemParameter.invalidFlag)
           m_nInvalidCount++;
       }
     }
@@ -167,13 +167,13 @@ namespace IXRIRIO.CoreDatabaseLogic
       m_nErrorCount = 0;
       foreach (var node in this.childNodes)
       {
-        if (node.treeItemType == TTreeItemTypes.DIRECTORY)
+        if (node.treeItemType == TTreeItemTypes.Directory)
         {
           ((CDirectoryTreeNode)node).rebuildErrorMessageCounter();
           m_nErrorCount = m_nErrorCount + ((CDirectoryTreeNode)node).m_nErrorCount;
         }
         // Null and empty both mean no message.
-        if (node.treeItemType == TTreeItemTypes.PARAMETER && node.treeItemParameter.errorMessage != null && node.treeItemParameter.errorMessage != "")
+        if (node.treeItemType == TTreeItemTypes.Parameter && node.treeItemParameter.errorMessage != null && node.treeItemParameter.errorMessage != "")
           m_nErrorCount++;
       }
     }
@@ -187,7 +187,7 @@ namespace IXRIRIO.CoreDatabaseLogic
       List<IBaseTreeNode> allNodes = new List<IBaseTreeNode>(childNodes.Count);
       foreach (IBaseTreeNode child in childNodes)
       {
-        if (!a_bRekursivOnDirectories && child.treeItemType != TTreeItemTypes.PARAMETER)
+        if (!a_bRekursivOnDirectories && child.treeItemType != TTreeItemTypes.Parameter)
           allNodes.Add(child);
         else
           addNodeAndChildNodes(allNodes, child, a_bRekursivOnDirectories);
@@ -200,7 +200,7 @@ namespace IXRIRIO.CoreDatabaseLogic
       a_allNodes.Add(a_node);
       foreach (IBaseTreeNode child in a_node.childNodes)
       {
-        if (a_bRekursivOnDirectories || child.treeItemType == TTreeItemTypes.PARAMETER)
+        if (a_bRekursivOnDirectories || child.treeItemType == TTreeItemTypes.Parameter)
           addNodeAndChildNodes(a_allNodes, child, a_bRekursivOnDirectories);
       }
     }

@@ -32,10 +32,10 @@ namespace IXRIRIO.CoreDatabaseLogic
         if (directDependencies != null)
           nCount += directDependencies.Count();
         if (functionCallParameters != null)
-          foreach (var parameters in functionCallParameters)
-            if (parameters != null)
+          foreach (var parameterList in functionCallParameters)
+            if (parameterList != null)
             {
-              nCount += parameters.Length;
+              nCount += parameterList.Length;
               // Example: 4 direct dependencies plus call lists of 3 and 5 reach 12, so the cache
               // is built. A total of 9 uses the linear scan.
               if (nCount >= 10)

@@ -25,7 +25,7 @@ namespace IXRIRIO.CoreDatabaseLogic
       this.m_nParameterID = a_nParameterID;
     }
 
-    public override TTreeItemTypes treeItemType { get { return TTreeItemTypes.PARAMETER; } }
+    public override TTreeItemTypes treeItemType { get { return TTreeItemTypes.Parameter; } }
     /// <summary>
     /// Looked up on every access, so it follows whatever currentParameterTable holds at the time.
     /// </summary>

@@ -25,7 +25,7 @@ namespace IXRIRIO.CoreDatabaseLogic
       this.m_nSeparatorID = a_nSeparatorID;
     }
 
-    public override TTreeItemTypes treeItemType { get { return TTreeItemTypes.SEPARATOR; } }
+    public override TTreeItemTypes treeItemType { get { return TTreeItemTypes.Separator; } }
     public override IBaseParameter treeItemParameter { get { throw new InvalidOperationException(); } }
     public override IBaseDirectory treeItemDirectory { get { throw new InvalidOperationException(); } }
     public override IBaseSeparator treeItemSeparator { get { return this.m_database.separatorTable.separators[this.m_nSeparatorID]; } }
