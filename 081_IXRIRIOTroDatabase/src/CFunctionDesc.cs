@@ -75,7 +75,7 @@ namespace IXRIRIO.TroDatabase
 
         public CTroDatabase parent { get; private set; }
 
-        public static CFunctionDesc getFunctionDesc(string a_strToken, CLanguageTable a_languageTable, bool a_bGenerateEmptyFunction)
+        public static CFunctionDesc getFunctionDesc(string a_strToken, CLanguageTable a_languageTable, bool a_bGenerateEmptyFunction = true)
         {
             return getFunctionDesc(a_strToken, a_languageTable, a_bGenerateEmptyFunction, false);
         }

@@ -15,7 +15,7 @@ namespace IXRIRIO.TroDatabase
 
 		public CTroDatabase		parent { get; private set; }
 
-		public void parse(string a_strToken, CTroDatabase a_parent, bool a_bSpecialComboboxLink)
+		public void parse(string a_strToken, CTroDatabase a_parent, bool a_bSpecialComboboxLink = false)
 		{
 			parent = a_parent;
 

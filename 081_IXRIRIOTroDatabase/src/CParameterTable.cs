@@ -419,7 +419,7 @@ namespace IXRIRIO.TroDatabase
                 {
                     bUseReferenceParam = true;
                 }
-                if (parameter.persistence != CParameter.PersistenceType.NotPersistent)
+                if (parameter.persistence != PersistenceType.FALSE)
                 {
                     bUsePersistence = true;
                 }
@@ -692,9 +692,9 @@ namespace IXRIRIO.TroDatabase
                 columnCounter++;
                 sValues[columnCounter] = parameter.state.ToString();
                 columnCounter++;
-                // Saving has a side effect: it forces a table link on the conversion of COMBOBOX
+                // Saving has a side effect: it forces a table link on the conversion of COMBO
                 // and TOGGLE parameters.
-                if (parameter.Class.classtype == CClass.CLASSES.COMBOBOX
+                if (parameter.Class.classtype == CClass.CLASSES.COMBO
                     || parameter.Class.classtype == CClass.CLASSES.TOGGLE)
                 {
                     if (!parameter.conversion.tableLink)

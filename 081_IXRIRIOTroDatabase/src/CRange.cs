@@ -165,9 +165,9 @@ namespace IXRIRIO.TroDatabase
             }
             else
             {
-                // Only NUMBER ranges are split into begin..end. Other classes keep the whole text
+                // Only VALUE ranges are split into begin..end. Other classes keep the whole text
                 // as one expression.
-                if (type == CClass.CLASSES.NUMBER)
+                if (type == CClass.CLASSES.VALUE)
                 {
                     if (a_strValue.Length == 0)
                     {

@@ -1,4 +1,3 @@
-using IXRIRIO.Turbodb;
 
 namespace IXRIRIO.TroDatabase
 {

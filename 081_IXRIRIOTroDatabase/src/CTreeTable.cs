@@ -918,7 +918,7 @@ namespace IXRIRIO.TroDatabase
 				{
 					if (node.source != CTreeNode.SOURCE._SEPARATOR)
 					{
-						if (node.edit.permissionKind != CTreeNodePermission.KIND.intRange)
+						if (node.edit.permissionKind != CTreeNodePermission.PermissionKind.INT_RANGE)
 						{
 							throw new System.NotSupportedException("Es darf keinen logischen Ausdruck in der LOCKED Spalte geben für die Umkehrung in der EDIT-Spalte.");
 						}
