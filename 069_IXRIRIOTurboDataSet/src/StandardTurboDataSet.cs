@@ -179,7 +179,7 @@ namespace IXRIRIO.TurboDataSet
             deleteColumn(indexOfColumn(a_strColumnName));
         }
 
-        public void addRow(string[] a_strItems)
+        public void addRow(params string[] a_strItems)
         {
             if (m_parentLoadDataSet != null)
             {

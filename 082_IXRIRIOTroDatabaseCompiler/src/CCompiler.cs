@@ -249,12 +249,12 @@ namespace IXRIRIO.TroDatabaseCompiler
 					a_sb.Append(getParameterID(a_link.linkedID));
 					a_sb.Append(",\"" + toCSString(a_link.column)+"\",m_database)");
 					break;
-				case CLink.TARGET.LOCALPARAMETER:
+				case CLink.TARGET.LOCAL_PARAMETER:
 					a_sb.Append("new CLocalParameterLinkLinkResolver(");
 					a_sb.Append(getParameterID(a_link.linkedID));
 					a_sb.Append(",\"" + toCSString(a_link.column)+ "\",m_database)");
 					break;
-				case CLink.TARGET.GROUPPARAMETER:
+				case CLink.TARGET.GROUP_PARAMETER:
 					a_sb.Append("new CGroupParameterLinkLinkResolver(");
 					a_sb.Append("\"" + toCSString(a_link.nameInGroup) + "\",");
 					a_sb.Append(getParameterID(a_link.linkedID));
@@ -584,7 +584,7 @@ namespace IXRIRIO.TroDatabaseCompiler
 			}
 			Stopwatch sw=new Stopwatch();
 			sw.Start();
-			Microsoft.CodeAnalysis.SyntaxTree tree=Microsoft.CodeAnalysis.CSharp.SyntaxFactory.ParseSyntaxTree(m_sb.ToString(),null,m_strSourceCodeFileName,Encoding.UTF8,null);
+			Microsoft.CodeAnalysis.SyntaxTree tree=Microsoft.CodeAnalysis.CSharp.SyntaxFactory.ParseSyntaxTree(m_sb.ToString(),null,m_strSourceCodeFileName,Encoding.UTF8);
 			IEnumerable<Microsoft.CodeAnalysis.Diagnostic> warnings=tree.GetDiagnostics();
 			// Syntax errors are reported before references are collected or anything is emitted.
 			if (warnings.Any(p=>p.IsWarningAsError||p.Severity==Microsoft.CodeAnalysis.DiagnosticSeverity.Error))
@@ -619,10 +619,12 @@ namespace IXRIRIO.TroDatabaseCompiler
 			else
 			{
 				string strRuntimePath = System.IO.Path.GetDirectoryName(typeof(System.Object).Assembly.Location);
-				m_strAssemblies.Add(Path.Combine(strRuntimePath,"mscorlib.dll"));
-				m_strAssemblies.Add(Path.Combine(strRuntimePath,"System.dll"));
-				m_strAssemblies.Add(Path.Combine(strRuntimePath,"System.Core.dll"));
-				m_strAssemblies.Add(Path.Combine(strRuntimePath,"netstandard.dll"));
+				foreach (string strAsm in new string[]{"mscorlib.dll","System.dll","System.Core.dll","netstandard.dll"})
+				{
+					// Mono keeps facades such as netstandard.dll in the Facades folder of the runtime.
+					string strFile=Path.Combine(strRuntimePath,strAsm);
+					m_strAssemblies.Add(File.Exists(strFile)?strFile:Path.Combine(strRuntimePath,"Facades",strAsm));
+				}
 				strRuntimePath = System.IO.Path.GetDirectoryName(this.GetType().Assembly.Location);
 				m_strAssemblies.Add(Path.Combine(strRuntimePath,"StandardCoreDatabaseLogic.dll"));
 				m_strAssemblies.Add(Path.Combine(strRuntimePath,"StandardCoreObjects.dll"));
@@ -3841,7 +3843,7 @@ namespace IXRIRIO.TroDatabaseCompiler
 			{
 				m_sb.AppendLine("internal bool "+a_tnpmm.getMethodNameOfPermission(permission)+"()");
 				m_sb.AppendLine("{");
-				if (permission.permissionKind==CTreeNodePermission.PermissionKind.BOOLEANEXPRESSION)
+				if (permission.permissionKind==CTreeNodePermission.PermissionKind.BOOLEAN_EXPRESSION)
 				{
 					int i=0;
 					// First pass: each link becomes a parsed double f0, f1… Second pass: the
@@ -3916,13 +3918,13 @@ namespace IXRIRIO.TroDatabaseCompiler
 			        }
 			        switch (tn.source)
 			        {
-			            case CTreeNode.SOURCE.DIRECTORY:
+			            case CTreeNode.SOURCE._DIRECTORY:
 			                m_sb.Append("node=new " + this.getUsableBaseClass("CDirectoryTreeNode") + "(");
 			                break;
-			            case CTreeNode.SOURCE.SEPARATOR:
+			            case CTreeNode.SOURCE._SEPARATOR:
 			                m_sb.Append("node=new " + this.getUsableBaseClass("CSeparatorTreeNode") + "(");
 			                break;
-			            case CTreeNode.SOURCE.PARAMETER:
+			            case CTreeNode.SOURCE._PARAMETER:
 			                m_sb.Append("node=new " + this.getUsableBaseClass("CParameterTreeNode") + "(");
 			                break;
 			            default:
@@ -3936,22 +3938,22 @@ namespace IXRIRIO.TroDatabaseCompiler
 			        m_sb.Append(",\"");
 			        if (tn.parent.parent.parent._STATIC.isVersion42OrNewer)
 			        {
-			            if(tn.read.permissionKind==CTreeNodePermission.PermissionKind.BOOLEAN)
+			            if(tn.read.permissionKind==CTreeNodePermission.PermissionKind.INT_RANGE)
 			            {
 			                m_sb.Append(tn.read.ToString());
 			            }
 			            m_sb.Append("\",\"");
-			            if(tn.write.permissionKind==CTreeNodePermission.PermissionKind.BOOLEAN)
+			            if(tn.write.permissionKind==CTreeNodePermission.PermissionKind.INT_RANGE)
 			            {
 			            m_sb.Append(tn.write.ToString());
 			            }
 			            m_sb.Append("\",\"");
-			            if(tn.edit.permissionKind==CTreeNodePermission.PermissionKind.BOOLEAN)
+			            if(tn.edit.permissionKind==CTreeNodePermission.PermissionKind.INT_RANGE)
 			            {
 			            m_sb.Append(tn.edit.ToString());
 			            }
 			            m_sb.Append("\",\"");
-			            if(tn.visible.permissionKind==CTreeNodePermission.PermissionKind.BOOLEAN)
+			            if(tn.visible.permissionKind==CTreeNodePermission.PermissionKind.INT_RANGE)
 			            {
 			            m_sb.Append(tn.visible.ToString());
 			            }
@@ -4005,7 +4007,7 @@ namespace IXRIRIO.TroDatabaseCompiler
 		private void addPermissionDelegate(CTreeNodePermission a_TreeNodePermission,CTreeNodePermissionMethodManager a_tnpmm,string a_sourceCol,int a_nTID)
 		{
 			// Constant permissions are passed as text, so no delegate is needed.
-			if (a_TreeNodePermission.permissionKind==CTreeNodePermission.PermissionKind.BOOLEAN)
+			if (a_TreeNodePermission.permissionKind==CTreeNodePermission.PermissionKind.INT_RANGE)
 			{
 				m_sb.Append("null");
 				return;
@@ -4334,7 +4336,7 @@ namespace IXRIRIO.TroDatabaseCompiler
 					m_sb.AppendLine(";");
                 }
                 m_sb.Append("m_userColumns[" + i + "," + m_db._VERSION.otherColumns.Count + "]=");
-                this.addNewObjectFunctionParameterListLinkedString(new CFunctionParameterListLinkedString("" + vts.version, m_db._LANGUAGE, lstring.Source.PLAIN, true),(CDependencySource)"VER");
+                this.addNewObjectFunctionParameterListLinkedString(new CFunctionParameterListLinkedString("" + vts.version, m_db._LANGUAGE, lstring.Source.Other, true),(CDependencySource)"VER");
 				m_sb.AppendLine(";");
 				
 				

@@ -192,7 +192,7 @@ namespace IXRIRIO.TroDatabaseCompiler
         {
             string methodName = "getPermission";
             string perm = a_TreeNodePermission.ToString();
-            if (a_TreeNodePermission.permissionKind == CTreeNodePermission.PermissionKind.Expression)
+            if (a_TreeNodePermission.permissionKind == CTreeNodePermission.PermissionKind.BOOLEAN_EXPRESSION)
             {
                 // Order matters. "&&" must go before "&", "&T", "&VER" and "&UserLevel" before the
                 // bare "&", and ">=" and "<=" before "<" and ">". Otherwise the longer tokens
