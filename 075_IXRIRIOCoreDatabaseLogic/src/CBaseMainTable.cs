@@ -19,13 +19,14 @@ namespace IXRIRIO.CoreDatabaseLogic
 
         public abstract IBaseParameter[] fileNameParameters { get; }
         
-        public abstract string[] helpFiles { get; }
+        // A database without a help table names no help files.
+        public virtual string[] helpFiles { get { return new string[0]; } }
         
 
-        public abstract string[] helpNames { get; }
+        public virtual string[] helpNames { get { return new string[0]; } }
 
 
-        public abstract string[] helpGroups { get; }
+        public virtual string[] helpGroups { get { return new string[0]; } }
 
         [EditorBrowsable(EditorBrowsableState.Never)]
         public CBaseMainTable(CBaseDatabase a_database)

@@ -431,11 +431,11 @@ namespace IXRIRIO.TroDatabaseCompiler
 				m_db._VERSION.treeOptimizeList=m_TreeOptimizeList;
 			}
 			this.m_strModuleName=a_strFileName;
-			// Keeps only the file name after the last backslash and removes a ".xml" extension
+			// Keeps only the file name after the last directory separator and removes a ".xml" extension
 			// case-insensitively.
-			if (this.m_strModuleName.IndexOf("\\")>=0)
+			if (this.m_strModuleName.IndexOf(Path.DirectorySeparatorChar)>=0)
 			{
-				this.m_strModuleName=this.m_strModuleName.Substring(this.m_strModuleName.LastIndexOf("\\")+1);
+				this.m_strModuleName=this.m_strModuleName.Substring(this.m_strModuleName.LastIndexOf(Path.DirectorySeparatorChar)+1);
 			}
 			if (this.m_strModuleName.ToLowerInvariant().EndsWith(".xml"))
 			{
@@ -469,10 +469,10 @@ namespace IXRIRIO.TroDatabaseCompiler
 				{
 					m_strTargetAssembly=m_strTargetAssembly.Substring(0,m_strTargetAssembly.LastIndexOf("."));
 				}
-				if (m_strTargetAssembly.IndexOf("\\")>=0)
+				if (m_strTargetAssembly.IndexOf(Path.DirectorySeparatorChar)>=0)
 				{
-					m_strTargetPath=m_strTargetAssembly.Substring(0,m_strTargetAssembly.LastIndexOf("\\")+1);
-					m_strTargetAssembly=m_strTargetAssembly.Substring(m_strTargetAssembly.LastIndexOf("\\")+1);
+					m_strTargetPath=m_strTargetAssembly.Substring(0,m_strTargetAssembly.LastIndexOf(Path.DirectorySeparatorChar)+1);
+					m_strTargetAssembly=m_strTargetAssembly.Substring(m_strTargetAssembly.LastIndexOf(Path.DirectorySeparatorChar)+1);
 				}
 			}
 			m_sb.Length=0;
