@@ -10,7 +10,7 @@ using System.Globalization;
 
 namespace IXRIRIO.Trovis5006_TV4
 {
-    public class CMain
+    public partial class CMain
     {
         #region Methods
 
