@@ -34,9 +34,8 @@ namespace IXRIRIO.BaseAlgos
             if (!dictUnsettled.ContainsKey(target))
             {
               double fNewDist = fCurrentDist + edge.weight;
-              // TWayPoint hashes by node only, but equality compares both fields, so the same
-              // target reached from different predecessors is stored as separate queue entries;
-              // the first one dequeued settles the node.
+              // TWayPoint hashes and compares by node only, so a target reached again from
+              // another predecessor finds its queue entry and takes the new way when it is shorter.
               TWayPoint newWayPoint = new TWayPoint(target, current);
               if (queue.contains(newWayPoint))
               {
@@ -61,8 +60,6 @@ namespace IXRIRIO.BaseAlgos
           KeyValuePair<double, TWayPoint> next = queue.dequeue();
           fCurrentDist = next.Key;
           current = next.Value.node;
-          // A node can be dequeued again through another waypoint; Add would then throw on the
-          // duplicate key.
           resultDict.Add(next.Value.node, new KeyValuePair<TWayPoint, double>(next.Value, fCurrentDist));
         }
       }
@@ -100,6 +97,10 @@ namespace IXRIRIO.BaseAlgos
       public override int GetHashCode()
       {
         return m_node.GetHashCode();
+      }
+      public override bool Equals(object obj)
+      {
+        return obj is TWayPoint && m_node.Equals(((TWayPoint)obj).m_node);
       }
       private TNodes m_node;
       private TNodes m_fromNode;
