@@ -174,10 +174,11 @@ namespace IXRIRIO.EmulatorIOCommunication
 
 				m_udp = new UdpClient(new IPEndPoint(IPAddress.Any, 0));
 				m_udp.Connect(deviceAddress);
-				// Turns off reporting of ICMP port-unreachable as a receive error, so a missing
+				// On Windows, turns off reporting of ICMP port-unreachable as a receive error, so a missing
 				// server shows up as a timeout instead of an exception.
 				const int SIO_UDP_CONNRESET = -1744830452;
-				m_udp.Client.IOControl(SIO_UDP_CONNRESET, new byte[1], new byte[1]);
+				if (CPlatformDetection.IsWindows)
+					m_udp.Client.IOControl(SIO_UDP_CONNRESET, new byte[1], new byte[1]);
 				// A single byte is enough to make the server answer with the full device
 				// description.
 				m_udp.Send(new byte[1], 1);
