@@ -7,7 +7,8 @@ using System.Windows.Controls.Primitives;
 namespace IXRIRIO.CommonWPFControls
 {
     /// <summary>
-    /// A slider with a text box beside it. The value may be dragged or typed; typed text that is no
+    /// A slider with a text box beside it, both showing decimalPlaces decimals (a dragged value is
+    /// rounded to them). The value may be dragged or typed; typed text that is no
     /// number or lies outside Minimum..Maximum leaves the value unchanged and makes hasValidValue
     /// false until valid text is entered or the value is set again.
     /// </summary>
@@ -22,6 +23,11 @@ namespace IXRIRIO.CommonWPFControls
         public static readonly DependencyProperty MaximumProperty = RangeBase.MaximumProperty.AddOwner(
             typeof(CNumericSlider),
             new FrameworkPropertyMetadata(100.0, rangePropertyChanged));
+        public static readonly DependencyProperty decimalPlacesProperty = DependencyProperty.Register(
+            "decimalPlaces",
+            typeof(int),
+            typeof(CNumericSlider),
+            new FrameworkPropertyMetadata(0, decimalPlacesPropertyChanged));
 
         private Slider m_ctrlSlider = new Slider();
         private TextBox m_ctrlTextBox = new TextBox();
@@ -44,7 +50,7 @@ namespace IXRIRIO.CommonWPFControls
             panel.Children.Add(m_ctrlSlider);
             Content = panel;
 
-            m_ctrlSlider.ValueChanged += (s, e) => Value = e.NewValue;
+            m_ctrlSlider.ValueChanged += (s, e) => Value = Math.Round(e.NewValue, decimalPlaces);
             m_ctrlTextBox.TextChanged += m_ctrlTextBox_TextChanged;
             updateText();
         }
@@ -65,6 +71,12 @@ namespace IXRIRIO.CommonWPFControls
         {
             get { return (double)GetValue(MaximumProperty); }
             set { SetValue(MaximumProperty, value); }
+        }
+
+        public int decimalPlaces
+        {
+            get { return (int)GetValue(decimalPlacesProperty); }
+            set { SetValue(decimalPlacesProperty, value); }
         }
 
         public bool hasValidValue
@@ -102,10 +114,17 @@ namespace IXRIRIO.CommonWPFControls
             slider.m_ctrlSlider.Maximum = slider.Maximum;
         }
 
+        private static void decimalPlacesPropertyChanged(DependencyObject d, DependencyPropertyChangedEventArgs e)
+        {
+            CNumericSlider slider = (CNumericSlider)d;
+            slider.m_ctrlSlider.SmallChange = Math.Pow(10.0, -slider.decimalPlaces);
+            slider.updateText();
+        }
+
         private void updateText()
         {
             m_bUpdatingText = true;
-            m_ctrlTextBox.Text = Value.ToString(CultureInfo.CurrentCulture);
+            m_ctrlTextBox.Text = Value.ToString("F" + Math.Max(0, decimalPlaces), CultureInfo.CurrentCulture);
             m_bUpdatingText = false;
         }
 
