@@ -1,4 +1,6 @@
 using System.Collections.Generic;
+using System.Diagnostics;
+using System.Threading;
 using System.Linq;
 using System.Net;
 using System.Net.Sockets;
@@ -110,6 +112,40 @@ namespace View4.Tests
 				client.sendReceive(0, false, null);
 				Assert.Empty(client.IOs);
 			});
+		}
+
+		[Fact]
+		public void asyncClientExchangesCyclicallyOnItsOwnThread()
+		{
+			CDevice device = new CDevice();
+			device.io.Add(io("Out1", false, 2));
+			CUDPServerThread server = new CUDPServerThread(new CDirectExecuteInvokeWrapper()) { emulator = device, port = getFreePort() };
+			server.startThread();
+			try
+			{
+				using (CDeviceCommunication client = new CDeviceCommunication(new IPEndPoint(IPAddress.Loopback, server.port), new CDirectExecuteInvokeWrapper(), 10, false))
+				{
+					int nCycles = 0;
+					client.deviceIOsValuesChangedEvent += (s, e) => Interlocked.Increment(ref nCycles);
+					client.init();
+					Thread.Sleep(50);
+					Assert.Equal(0, nCycles);
+
+					client.start();
+					Stopwatch sw = Stopwatch.StartNew();
+					while (nCycles < 5 && sw.ElapsedMilliseconds < 5000)
+						Thread.Sleep(5);
+
+					Assert.True(nCycles >= 5);
+					Assert.True(client.isConnected);
+					Assert.True(client.calculateAverageCycleTime() > 0);
+				}
+			}
+			finally
+			{
+				server.stopThread();
+				server.waitForTerminate(true);
+			}
 		}
 
 		[Fact]

@@ -26,6 +26,20 @@ namespace View4.Tests
 			}
 		}
 
+		class CBaseLoopWorker : CMyBaseWorkerThread
+		{
+			public int loops;
+			protected override int workerMain()
+			{
+				while (!m_bTerminate)
+				{
+					loops++;
+					Thread.Sleep(5);
+				}
+				return 0;
+			}
+		}
+
 		static void waitUntil(Func<bool> a_condition)
 		{
 			Stopwatch sw = Stopwatch.StartNew();
@@ -93,6 +107,26 @@ namespace View4.Tests
 
 			Assert.False(worker.isRunning);
 			Assert.False(bSelfTerminated);
+		}
+
+		[Fact]
+		public void baseWorkerStopsAndStartsAgain()
+		{
+			CBaseLoopWorker worker = new CBaseLoopWorker();
+			Assert.False(worker.isRunning);
+			for (int nRun = 0; nRun < 2; nRun++)
+			{
+				worker.loops = 0;
+				worker.startThread();
+				waitUntil(() => worker.loops > 0);
+				Assert.True(worker.isRunning);
+				Assert.False(worker.isTerminating);
+
+				worker.stopThread();
+				worker.waitForTerminate();
+
+				Assert.False(worker.isRunning);
+			}
 		}
 
 		[Fact]
