@@ -80,6 +80,9 @@ namespace View4.Tests
 				Assert.Same(clientOut, client.IOs[2]);
 				Assert.Equal(3.5, clientOut.Value);
 				Assert.Equal(1, nIOsChanged);
+
+				// an input that the device did not report has no index to be sent under
+				Assert.Throws<System.ArgumentException>(() => client.sendReceive(2, true, new[] { new CIOInfo() }));
 			});
 		}
 
