@@ -74,10 +74,10 @@ namespace IXRIRIO.TurboDataSet
         /// <summary>
         /// Returns null when the set holds no table of that name.
         /// </summary>
-        public CTurboDataTable getTable(string a_strName)
+        public CTurboDataTable getTable(string name)
         {
             CTurboDataTable table;
-            m_tablesDict.TryGetValue(a_strName, out table);
+            m_tablesDict.TryGetValue(name, out table);
             return table;
         }
 

@@ -45,9 +45,9 @@ namespace IXRIRIO.TurboDataSet
             // Generate Unique Name to get a (nearly) unique hash code.
             m_strName = "__" + Guid.NewGuid().ToString("D");
         }
-        public CTurboDataTable(string a_strName)
+        public CTurboDataTable(string name)
         {
-            m_strName = a_strName;
+            m_strName = name;
         }
         internal void setDelayLoad(CTurboDataSet a_parentLoadDataSet)
         {
