@@ -1,0 +1,71 @@
+using System;
+
+using IXRIRIO.CoreObjects;
+
+namespace IXRIRIO.TV4Interfaces
+{
+	/// <summary>
+	/// A node of the application's trees: its full path of names, and the events through which an
+	/// add-on may override whether it is visible, readable, writeable or locked.
+	/// </summary>
+	public interface ITV4TreeNode : IBaseTreeNode
+	{
+		string fullName { get; }
+		int realTreeID { get; }
+		bool isItemInvalidAndWriteable { get; }
+		event EventHandler<CIsItemOverrideEventArgs> isItemVisibleOverrideEvent;
+		event EventHandler<CIsItemOverrideEventArgs> isItemReadableOverrideEvent;
+		event EventHandler<CIsItemOverrideEventArgs> isItemWriteableOverrideEvent;
+		event EventHandler<CIsItemOverrideEventArgs> isItemLockedOverrideEvent;
+	}
+
+	public interface ITV4DirectoryTreeNode : ITV4TreeNode, IBaseDirectoryTreeNode
+	{
+		IDirectoryType directoryType { get; }
+		void updateDataBinding();
+	}
+
+	/// <summary>
+	/// A parameter as the application keeps it: where its value came from and when the device
+	/// last gave it.
+	/// </summary>
+	public interface ITV4Parameter : IBaseParameter
+	{
+		DateTime lastDeviceTime { get; set; }
+		bool parameterHasValueRange { get; }
+		int defaultColor { get; }
+		void setValueAndParameterSource(string a_strValue, TParameterDataSource a_parameterSource);
+	}
+
+	public interface ITV4Directory
+	{
+		string currentLanguageName { get; set; }
+	}
+
+	/// <summary>
+	/// The kind of a directory (normal, user tree, trend viewer, ...): what the views may do with it.
+	/// </summary>
+	public interface IDirectoryType
+	{
+		bool isPrintable { get; }
+		bool isVisibleInNormalTree { get; }
+		bool isSearchable { get; }
+		object closedFolderImage { get; set; }
+		object openFolderImage { get; set; }
+		bool isInNavigation { get; }
+		bool isDragAndDropMoveAllowed { get; }
+		bool isCutable { get; }
+		bool isPasteable { get; }
+		bool isDeleteable { get; }
+	}
+
+	public interface IDirectoryLayout
+	{
+		int[] columnWidth { get; set; }
+	}
+
+	public interface IOperatingMode
+	{
+		int getUserLevel();
+	}
+}
