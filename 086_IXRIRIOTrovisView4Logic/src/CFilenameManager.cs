@@ -2,6 +2,7 @@ using IXRIRIO.BaseInterfacesAndTypes;
 using IXRIRIO.CoreDatabaseLogic;
 using IXRIRIO.CoreObjects;
 using IXRIRIO.PureBaseTools;
+using IXRIRIO.TV4Interfaces;
 using System;
 using System.Globalization;
 
@@ -65,7 +66,7 @@ namespace IXRIRIO.TrovisView4Logic
         private void updateFilenameIfRequired()
         {
             // While the database is writing, parameter changes do not rename the file.
-            if ((m_applicationControlManager.database.tv4Action & CTV4Action.WRITING)== CTV4Action.WRITING)
+            if ((m_applicationControlManager.database.tv4Action & TTV4Action.WRITE)== TTV4Action.WRITE)
             {
                 return;
             }
