@@ -1,0 +1,55 @@
+using System.Collections.Generic;
+using System.Linq;
+using IXRIRIO.CoreDatabaseLogic;
+
+namespace IXRIRIO.TrovisView4Logic
+{
+    /// <summary>
+    /// Separator that the user adds to a virtual tree; its name is kept per language in
+    /// languageDict and may be edited.
+    /// </summary>
+    public class CVirtualSeparator : CTV4Separator
+    {
+        public CVirtualSeparator(CBaseDatabase a_database, string a_strName)
+            : base(a_database)
+        {
+            languageDict[m_database.language] = a_strName;
+        }
+
+        protected CVirtualSeparator(CBaseDatabase a_database)
+            : base(a_database)
+        { }
+
+        /// <summary>
+        /// Name per language key (for example "ger", "eng").
+        /// </summary>
+        public Dictionary<string, string> languageDict { get; } = new Dictionary<string, string>();
+
+        /// <summary>
+        /// The text of the current language; without one, the first text of another language.
+        /// </summary>
+        public override string name
+        {
+            get
+            {
+                string strName;
+                if (languageDict.TryGetValue(m_database.language, out strName))
+                {
+                    return strName;
+                }
+                return languageDict.Values.FirstOrDefault(str => !string.IsNullOrEmpty(str)) ?? "";
+            }
+        }
+
+        public override string currentLanguageName
+        {
+            get { return name; }
+            set { languageDict[m_database.language] = value; }
+        }
+
+        public override bool isNameEditable
+        {
+            get { return true; }
+        }
+    }
+}
