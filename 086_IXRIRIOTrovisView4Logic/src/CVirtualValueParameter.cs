@@ -9,9 +9,6 @@ namespace IXRIRIO.TrovisView4Logic
     /// </summary>
     public class CVirtualValueParameter : CTV4ValueParameter
     {
-        private string m_strEdit;
-        private double m_fMinValue;
-        private double m_fMaxValue;
         private string m_strCommunicationID;
 
         public CVirtualValueParameter(int a_nID, CBaseParameterTable a_table, string a_strName, string a_strShortName,
@@ -27,25 +24,10 @@ namespace IXRIRIO.TrovisView4Logic
             // The range is read back with CMathHelper.tryParseDouble, which takes invariant numbers.
             defaultConstRangeString = a_fMinValue.ToString(CultureInfo.InvariantCulture) + ".." + a_fMaxValue.ToString(CultureInfo.InvariantCulture);
             defaultConstDefaultValue = a_fDefaultValue.ToString(CultureInfo.InvariantCulture);
-            m_strEdit = a_strEdit;
-            m_fMinValue = a_fMinValue;
-            m_fMaxValue = a_fMaxValue;
+            defaultConstFormatEditValue = a_strEdit;
+            defaultConstMinValue = a_fMinValue;
+            defaultConstMaxValue = a_fMaxValue;
             m_strCommunicationID = a_strCommunicationID;
-        }
-
-        public override string formatConversion
-        {
-            get { return m_strEdit; }
-        }
-
-        public override double minValue
-        {
-            get { return m_fMinValue; }
-        }
-
-        public override double maxValue
-        {
-            get { return m_fMaxValue; }
         }
 
         public override string communicationItem
