@@ -260,7 +260,9 @@ namespace IXRIRIO.TurboDataSet
         private static XmlWriterSettings createWriterSettings()
         {
             XmlWriterSettings settings = new XmlWriterSettings();
-            settings.Encoding = new UTF8Encoding(false);
+            // UTF-8 with its byte order mark: the clipboard copy of the database developer add-on
+            // skips those three bytes.
+            settings.Encoding = Encoding.UTF8;
             settings.Indent = true;
             settings.IndentChars = "\t";
             // Keeps "\r\n" and "\r" inside cells as they are; the parser would turn them into "\n".

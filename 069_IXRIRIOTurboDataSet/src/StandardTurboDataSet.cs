@@ -179,7 +179,7 @@ namespace IXRIRIO.TurboDataSet
             deleteColumn(indexOfColumn(a_strColumnName));
         }
 
-        public void addRow(string[] a_strItems)
+        public void addRow(params string[] a_strItems)
         {
             if (m_parentLoadDataSet != null)
             {
@@ -954,6 +954,10 @@ namespace IXRIRIO.TurboDataSet
         {
             get
             {
+                if (m_parentLoadDataSet != null)
+                {
+                    loadDataFromTemp();
+                }
                 // Each row object reads the table live by index. Inserting or deleting rows while
                 // enumerating shifts what each object points to.
                 for (int i = 0; i < m_rows.Count; i++)

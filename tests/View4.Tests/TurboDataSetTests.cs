@@ -1,5 +1,6 @@
 using System;
 using System.IO;
+using System.Linq;
 using IXRIRIO.TurboDataSet;
 using Xunit;
 
@@ -64,6 +65,8 @@ namespace View4.Tests
                 Assert.Null(read.getTable("_Missing"));
                 assertEqual(addOns, read.getTable("_AddOns"));
                 Assert.Equal(1000, read.getTable(1).rowCount);
+                // Enumerating the rows loads a delayed table too.
+                Assert.Equal("999", read.getTable(1).rows.Last()["ID"]);
                 Assert.Equal("999", read.getTable("_PARAMETER").findRow("ID", "999")[0]);
                 assertEqual(big, read.getTable("_PARAMETER"));
             }
