@@ -9,7 +9,7 @@ namespace View4.Tests
 {
     public class CommunicationDatabaseTests
     {
-        private static CTurboDataTable table(string a_strName, string[] a_columns, params string[][] a_rows)
+        internal static CTurboDataTable table(string a_strName, string[] a_columns, params string[][] a_rows)
         {
             CTurboDataTable t = new CTurboDataTable(a_strName);
             foreach (string column in a_columns)

@@ -12,25 +12,15 @@ namespace View4.Tests
     /// </summary>
     public class InfoWindowLayoutTests
     {
-        private static CTurboDataTable table(string a_strName, string[] a_columns, params string[][] a_rows)
-        {
-            CTurboDataTable t = new CTurboDataTable(a_strName);
-            foreach (string column in a_columns)
-                t.addColumn(column);
-            foreach (string[] row in a_rows)
-                t.addRow(row);
-            return t;
-        }
-
         private static CTurboDataSet layout()
         {
             CTurboDataSet ds = new CTurboDataSet("InfoWindow");
-            ds.addTable(table("_LANGUAGE", new[] { "ID", "eng" }, new[] { "TITLE", "Valve info" }));
-            ds.addTable(table("WINDOW", new[] { "ID", "Type", "Value" },
+            ds.addTable(CommunicationDatabaseTests.table("_LANGUAGE", new[] { "ID", "eng" }, new[] { "TITLE", "Valve info" }));
+            ds.addTable(CommunicationDatabaseTests.table("WINDOW", new[] { "ID", "Type", "Value" },
                 new[] { "1", "Text{FontSize=14}", "$TITLE" },
                 new[] { "2", "LinkButton", "&T12" },
                 new[] { "3", "ifNot (&%OnlineMode%) LinkContainer else Hide", "PANEL" }));
-            ds.addTable(table("PANEL", new[] { "ID", "ElementType", "ElementValue" },
+            ds.addTable(CommunicationDatabaseTests.table("PANEL", new[] { "ID", "ElementType", "ElementValue" },
                 new[] { "1", "Text", "inside" }));
             return ds;
         }
