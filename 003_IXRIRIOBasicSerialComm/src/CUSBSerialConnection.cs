@@ -3,6 +3,8 @@ using System.Linq;
 using System.Text;
 using IXRIRIO.BaseInterfacesAndTypes;
 using IXRIRIO.PureBaseTools;
+using IXRIRIO.ZalneLix;
+using static IXRIRIO.ZalneLix.CFT232RPInvoke;
 
 namespace IXRIRIO.BasicSerialComm
 {
@@ -47,19 +49,19 @@ namespace IXRIRIO.BasicSerialComm
 			switch ( m_parity ) 
 			{
 				default:
-				case ParityType.None:
+				case ParityType.NONE:
 					return 0;
 			
-				case ParityType.Odd:
+				case ParityType.ODD:
 					return 1;
 	
-				case ParityType.Even:
+				case ParityType.EVEN:
 					return 2;
 
-				case ParityType.Mark:
+				case ParityType.MARK:
 					return 3;
 
-				case ParityType.Space:
+				case ParityType.SPACE:
 					return 4;
 			}
 		}
@@ -92,7 +94,7 @@ namespace IXRIRIO.BasicSerialComm
 				if ( CFT232RPInvoke.FT_SetDataCharacteristics( m_hDevice, 8, 0, getParityByteValue() ) != FT_STATUS.FT_OK )
 					throw new Exception( m_SerialProtocol.rm.getString( "strUSBProtocolException" ) );
 
-				if ( CFT232RPInvoke.FT_Purge( m_hDevice, FT_Purges.FT_PURGE_TX | FT_Purges.FT_PURGE_RX ) != FT_STATUS.FT_OK )
+				if ( CFT232RPInvoke.FT_Purge( m_hDevice, FT_PURGE_TX | FT_PURGE_RX ) != FT_STATUS.FT_OK )
 					throw new Exception( m_SerialProtocol.rm.getString( "strUSBProtocolException" ) );
 
 				// A 2 ms latency timer makes the adapter hand short frames to the host quickly.
@@ -158,7 +160,7 @@ namespace IXRIRIO.BasicSerialComm
 			// call.
 			if ( dwDataInQueue != 0 
 				&& 
-				CFT232RPInvoke.FT_Purge( m_hDevice, FT_Purges.FT_PURGE_TX | FT_Purges.FT_PURGE_RX ) != FT_STATUS.FT_OK )
+				CFT232RPInvoke.FT_Purge( m_hDevice, FT_PURGE_TX | FT_PURGE_RX ) != FT_STATUS.FT_OK )
 			{
 				return false;
 			}
@@ -243,7 +245,7 @@ namespace IXRIRIO.BasicSerialComm
 						uint dwID;
 						uint dwType;
 						uint dwLocId;
-						uint hDevice;
+						IntPtr hDevice;
 
 						if ( CFT232RPInvoke.FT_GetDeviceInfoDetail( i, out dwFlags, out dwType, out dwID, out dwLocId, szSerialNumber, szDescription, out hDevice ) == FT_STATUS.FT_OK )
 						{

@@ -23,7 +23,7 @@ namespace IXRIRIO.BasicSerialComm
 		/// </summary>
 		private int m_nBitCount = 10;
 
-		private FlowControl m_flowControl = FlowControl.WithTimeout;
+		private FlowControl m_flowControl = FlowControl.RTS_CTS_SOFTWARE;
 
 		private CMMSleep m_sleep = null;
 
@@ -44,26 +44,26 @@ namespace IXRIRIO.BasicSerialComm
 			switch ( a_SerialProtocol.parity )
 			{
 				default:
-				case ParityType.None:
+				case ParityType.NONE:
 					m_nParity = 0;
 					break;
 
-				case ParityType.Odd:
+				case ParityType.ODD:
 					m_nParity = 1;
 					m_nBitCount = 11;
 					break;
 
-				case ParityType.Even:
+				case ParityType.EVEN:
 					m_nParity = 2;
 					m_nBitCount = 11;
 					break;
 
-				case ParityType.Mark:
+				case ParityType.MARK:
 					m_nParity = 3;
 					m_nBitCount = 11;
 					break;
 
-				case ParityType.Space:
+				case ParityType.SPACE:
 					m_nParity = 4;
 					m_nBitCount = 11;
 					break;
@@ -124,7 +124,7 @@ namespace IXRIRIO.BasicSerialComm
 			serialParams.Parity = m_nParity;
 			serialParams.StopBits = 0;
 
-			if ( m_flowControl == FlowControl.None )
+			if ( m_flowControl == FlowControl.NONE )
 			{
 				// Packed DCB flag bits select binary mode and handshake settings; the other branch
 				// selects the RTS handling that sendData drives by hand.
@@ -292,7 +292,7 @@ namespace IXRIRIO.BasicSerialComm
 		public override bool sendData( byte[] a_nData )
 		{
 			// Manage a special case where the PC asserts the RTS at each send (transmit) and relsease it only when the transfer completes
-			if ( m_flowControl == FlowControl.WithTimeout )
+			if ( m_flowControl == FlowControl.RTS_CTS_SOFTWARE )
 			{
 				// RTS stays asserted for the whole transmission and is cleared only once the last
 				// byte should be on the line.
@@ -315,7 +315,7 @@ namespace IXRIRIO.BasicSerialComm
 				return false;
 			}
 
-			if ( m_flowControl == FlowControl.WithTimeout )
+			if ( m_flowControl == FlowControl.RTS_CTS_SOFTWARE )
 			{
 				// Time to clock out the frame plus one spare byte, minus time already spent in
 				// WriteFile, plus 2 ms. Example: 10 bytes, 11 bits, 9600 baud: 11*11*1000/9600 =

@@ -313,11 +313,11 @@ namespace IXRIRIO.BasicSerialComm
       ushort nValue = 0x08;
       switch (m_parity)
       {
-        case ParityType.none: nValue |= (ushort)(0x00 << 8); break;
-        case ParityType.odd: nValue |= (ushort)(0x01 << 8); break;
-        case ParityType.even: nValue |= (ushort)(0x02 << 8); break;
-        case ParityType.mark: nValue |= (ushort)(0x03 << 8); break;
-        case ParityType.space: nValue |= (ushort)(0x04 << 8); break;
+        case ParityType.NONE: nValue |= (ushort)(0x00 << 8); break;
+        case ParityType.ODD: nValue |= (ushort)(0x01 << 8); break;
+        case ParityType.EVEN: nValue |= (ushort)(0x02 << 8); break;
+        case ParityType.MARK: nValue |= (ushort)(0x03 << 8); break;
+        case ParityType.SPACE: nValue |= (ushort)(0x04 << 8); break;
       }
 
 

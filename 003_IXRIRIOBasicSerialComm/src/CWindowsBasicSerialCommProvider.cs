@@ -4,7 +4,6 @@ using IXRIRIO.BasicSerialComm.BLE;
 using IXRIRIO.BaseInterfacesAndTypes;
 using IXRIRIO.CommunicationDNA.WindowsBLE;
 using System.Linq;
-using IXRIRIO.BaseInterfacesAndTypes.Utils;
 using System.Reflection;
 
 namespace IXRIRIO.BasicSerialComm

@@ -237,7 +237,7 @@ namespace IXRIRIO.ZalneLix
                     }
                     else
                     {
-                        readWriteParameter.error = new TParameterErrorInfo() { errorEnum = RWParameterErrorEnum.GENERIC_ERROR, errorText = "OTHER_ERROR" };
+                        readWriteParameter.error = new TParameterErrorInfo() { errorEnum = RWParameterErrorEnum.OTHER_ERROR, errorText = "OTHER_ERROR" };
                     }
 
                     // Every parameter gets a time stamp, including ones that failed. Duplicate
@@ -397,7 +397,7 @@ namespace IXRIRIO.ZalneLix
                         // Commands whose initial read failed never enter the dictionary, so their
                         // parameters are reported as NO_ERROR without any write.
                         readWriteParameter.data = new string(Encoding.ASCII.GetChars(rc));
-                        readWriteParameter.error = new TParameterErrorInfo() { errorEnum = RWParameterErrorEnum.GENERIC_ERROR, errorText = "OTHER_ERROR" };
+                        readWriteParameter.error = new TParameterErrorInfo() { errorEnum = RWParameterErrorEnum.OTHER_ERROR, errorText = "OTHER_ERROR" };
                     }
                     else
                     {
@@ -455,7 +455,7 @@ namespace IXRIRIO.ZalneLix
                     else
                     {
                         readWriteParameter.data = new string(Encoding.ASCII.GetChars(rcmd));
-                        readWriteParameter.error = new TParameterErrorInfo() { errorEnum = RWParameterErrorEnum.GENERIC_ERROR, errorText = "OTHER_ERROR" };
+                        readWriteParameter.error = new TParameterErrorInfo() { errorEnum = RWParameterErrorEnum.OTHER_ERROR, errorText = "OTHER_ERROR" };
                     }
 
                     readWriteParameter.timeStamp = CPerformanceCounter.getAbsoluteMS();
