@@ -67,7 +67,7 @@ namespace View4.Tests
 			Assert.ThrowsAny<Exception>(() => formatter(a_strFormatter).read(damaged));
 		}
 
-		static int freePort()
+		internal static int freePort()
 		{
 			TcpListener l = new TcpListener(IPAddress.Loopback, 0);
 			l.Start();

@@ -1,7 +1,5 @@
 using System;
 using System.IO;
-using System.Net;
-using System.Net.Sockets;
 using System.Threading;
 using IXRIRIO.BaseInterfaces;
 using IXRIRIO.BaseInterfacesAndTypes;
@@ -27,19 +25,10 @@ namespace View4.Tests
 			CBaseLanguageResourceManager.addLanguagePath(Path.GetDirectoryName(typeof(CTCPClientConnection).Assembly.Location));
 		}
 
-		static int freePort()
-		{
-			TcpListener l = new TcpListener(IPAddress.Loopback, 0);
-			l.Start();
-			int nPort = ((IPEndPoint)l.LocalEndpoint).Port;
-			l.Stop();
-			return nPort;
-		}
-
 		[Fact]
 		public void clientGetsServerPropertiesAndServerErrors()
 		{
-			int nPort = freePort();
+			int nPort = SbcFramingTests.freePort();
 			CGenericServer server = new CGenericServer();
 			server.startServer(nPort, true, "SCS test server");
 			CCoreSCS core = new CCoreSCS();
@@ -96,7 +85,7 @@ namespace View4.Tests
 		public void refusedConnectionIsReported()
 		{
 			CTCPClientConnection client = new CTCPClientConnection();
-			Assert.Throws<CNoAnswerException>(() => client.connectToServer(new object[] { "127.0.0.1", freePort(), 0 }));
+			Assert.Throws<CNoAnswerException>(() => client.connectToServer(new object[] { "127.0.0.1", SbcFramingTests.freePort(), 0 }));
 			Assert.False(client.isServerConnected);
 		}
 	}
