@@ -167,7 +167,9 @@ namespace View4.Tests
 				server.startThread();
 				try
 				{
-					client.sendReceive(0, true, null);
+					// the server thread binds its socket once it runs: ask again until it answers
+					for (int i = 0; i < 20 && !client.isConnected; ++i)
+						Record.Exception(() => client.sendReceive(0, true, null));
 					Assert.True(client.isConnected);
 					Assert.Equal("In1", client.IOs.Single().name);
 				}
