@@ -74,10 +74,10 @@ namespace IXRIRIO.TurboDataSet
         /// <summary>
         /// Returns null when the set holds no table of that name.
         /// </summary>
-        public CTurboDataTable getTable(string a_strName)
+        public CTurboDataTable getTable(string name)
         {
             CTurboDataTable table;
-            m_tablesDict.TryGetValue(a_strName, out table);
+            m_tablesDict.TryGetValue(name, out table);
             return table;
         }
 
@@ -260,7 +260,9 @@ namespace IXRIRIO.TurboDataSet
         private static XmlWriterSettings createWriterSettings()
         {
             XmlWriterSettings settings = new XmlWriterSettings();
-            settings.Encoding = new UTF8Encoding(false);
+            // UTF-8 with its byte order mark: the clipboard copy of the database developer add-on
+            // skips those three bytes.
+            settings.Encoding = Encoding.UTF8;
             settings.Indent = true;
             settings.IndentChars = "\t";
             // Keeps "\r\n" and "\r" inside cells as they are; the parser would turn them into "\n".

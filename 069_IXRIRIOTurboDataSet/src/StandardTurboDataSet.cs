@@ -45,9 +45,9 @@ namespace IXRIRIO.TurboDataSet
             // Generate Unique Name to get a (nearly) unique hash code.
             m_strName = "__" + Guid.NewGuid().ToString("D");
         }
-        public CTurboDataTable(string a_strName)
+        public CTurboDataTable(string name)
         {
-            m_strName = a_strName;
+            m_strName = name;
         }
         internal void setDelayLoad(CTurboDataSet a_parentLoadDataSet)
         {
@@ -954,6 +954,10 @@ namespace IXRIRIO.TurboDataSet
         {
             get
             {
+                if (m_parentLoadDataSet != null)
+                {
+                    loadDataFromTemp();
+                }
                 // Each row object reads the table live by index. Inserting or deleting rows while
                 // enumerating shifts what each object points to.
                 for (int i = 0; i < m_rows.Count; i++)
