@@ -153,9 +153,9 @@ namespace IXRIRIO.BaseLayoutEngine
         {
           CConditionEvaluator currentConditionEvaluator = new CConditionEvaluator( entry.condition, m_valueResolver );
           Visibility elseVisibility = Visibility.Visible;
-          if( entry.condition.elseType == ElseType.hidden )
+          if( entry.condition.elseType == ElseType.Hide )
             elseVisibility = Visibility.Hidden;
-          if( entry.condition.elseType == ElseType.collapsed )
+          if( entry.condition.elseType == ElseType.Collapse )
             elseVisibility = Visibility.Collapsed;
           int childCountForCurrentFrameworkElement;
           FrameworkElement currentFrameworkElement = parseFrameworkElementEntry( entry, out childCountForCurrentFrameworkElement );
@@ -362,7 +362,7 @@ namespace IXRIRIO.BaseLayoutEngine
     /// <summary>
     /// A non-integer panel value makes the panel take every remaining entry.
     /// </summary>
-    private int getPanelChildElementCount( CLayoutTableEntryPanelValue a_LayoutTableEntryPanelValue )
+    private int getPanelChildElementCount( CLayoutTableEntryValue a_LayoutTableEntryPanelValue )
     {
       if( a_LayoutTableEntryPanelValue.entryValue is int )
         return (int)a_LayoutTableEntryPanelValue.entryValue;
@@ -392,15 +392,15 @@ namespace IXRIRIO.BaseLayoutEngine
     {
       if( a_entry.layoutEntryType == CLayoutEntryType.Text )
       {
-        ((TextBlock)a_frameworkElement).Text = m_valueResolver.parseText( ((CLString)a_entry.Value.entryValue).rawValue );
+        ((TextBlock)a_frameworkElement).Text = m_valueResolver.parseText( ((CLString)a_entry.Value.entryValue).rawValue, true );
       }
       else if( a_entry.layoutEntryType == CLayoutEntryType.MarkdownText )
       {
-        ((IXRIRIO.CommonWPF4Controls.CMarkDownTextBlock)a_frameworkElement).markdownText = m_valueResolver.parseText( ((CLString)a_entry.Value.entryValue).rawValue );
+        ((IXRIRIO.CommonWPF4Controls.CMarkDownTextBlock)a_frameworkElement).markdownText = m_valueResolver.parseText( ((CLString)a_entry.Value.entryValue).rawValue, true );
       }
       else if( a_entry.layoutEntryType == CLayoutEntryType.Image )
       {
-        string strFileName = m_valueResolver.parseText( ((CLString)a_entry.Value.entryValue).rawValue );
+        string strFileName = m_valueResolver.parseText( ((CLString)a_entry.Value.entryValue).rawValue, true );
         ((System.Windows.Controls.Image)a_frameworkElement).Source = CIconManager.getImage( strFileName, m_strImageDirectory );
       }
       else if( a_entry.layoutEntryType == CLayoutEntryType.Needle )
@@ -739,7 +739,7 @@ namespace IXRIRIO.BaseLayoutEngine
     {
       // Each token part has the form "Name=Value". Duration and BeginTime are in milliseconds; a
       // part without "=" fails at Substring.
-      List<string> properties = CLayoutTableEntry.splitProperties( a_strAnimationToken );
+      IList<string> properties = CLayoutTableEntry.splitProperties( a_strAnimationToken );
       foreach( string property in properties )
       {
         int splitIndex = property.IndexOf( '=' );
@@ -829,7 +829,7 @@ namespace IXRIRIO.BaseLayoutEngine
       // re-evaluated on each update.
       a_bVolatile = m_valueResolver.isVolatile( a_strValue );
 
-      a_strValue = m_valueResolver.parseText( a_strValue );
+      a_strValue = m_valueResolver.parseText( a_strValue, true );
 
       if( a_type == typeof( Object ) )
         returnValue = a_strValue;
