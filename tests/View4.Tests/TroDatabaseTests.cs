@@ -1,0 +1,52 @@
+using System;
+using System.IO;
+using System.Linq;
+using IXRIRIO.TroDatabase;
+using Xunit;
+
+namespace View4.Tests
+{
+    public class TroDatabaseTests : IDisposable
+    {
+        internal static readonly string DEFINITION = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "Data", "SmallDatabase.xml");
+
+        private readonly string m_strDir = Path.Combine(Path.GetTempPath(), "trodb_" + Guid.NewGuid().ToString("N"));
+
+        public TroDatabaseTests()
+        {
+            Directory.CreateDirectory(m_strDir);
+        }
+
+        public void Dispose()
+        {
+            Directory.Delete(m_strDir, true);
+        }
+
+        [Fact]
+        public void definitionLoadedSavedAndLoadedAgain_isEqual()
+        {
+            CTroDatabase db = new CTroDatabase();
+            db.loadFrom(DEFINITION);
+            string strFirst = Path.Combine(m_strDir, "first.xml");
+            db.saveTo(strFirst, false);
+
+            CTroDatabase reloaded = new CTroDatabase();
+            reloaded.loadFrom(strFirst);
+            string strSecond = Path.Combine(m_strDir, "second.xml");
+            reloaded.saveTo(strSecond, false);
+
+            Assert.Equal(File.ReadAllText(strFirst), File.ReadAllText(strSecond));
+            CVersionTableSet version = reloaded._VERSION.versionTableSets.Single();
+            Assert.Equal(100, version.version);
+            Assert.Equal(new[] { 1, 2, 3, 4 }, version.PARAMETER.parameters.Keys);
+            IParameter mode = version.PARAMETER.parameters[3];
+            Assert.Equal(CClass.CLASSES.COMBO, mode.Class.classtype);
+            Assert.Equal("Modes", mode.conversion.conversion.ToString());
+            IParameter tag = version.PARAMETER.parameters[4];
+            Assert.Equal("STRING(8)", tag.Class.ToString());
+            Assert.Equal("0.1;%.1f", version.PARAMETER.parameters[1].conversion.ToString());
+            Assert.Equal(7, version.TREE.TREENodes.Count);
+            Assert.Equal(3, reloaded._VERSION.UserTables.Single(t => t.name == "Modes").rows.Count);
+        }
+    }
+}
