@@ -212,7 +212,11 @@ namespace IXRIRIO.TrovisView4SettingsManager
     /// </summary>
     public class CSettingsManager
     {
-        public static ITV4SettingsProvider provider { get; set; }
+        /// <summary>
+        /// Settings come from the installed configuration files and the registry unless another
+        /// provider is set.
+        /// </summary>
+        public static ITV4SettingsProvider provider { get; set; } = new CWindowsSettingsManagerProvider();
 
         /// <summary>
         /// List of installed modules

@@ -118,6 +118,12 @@ namespace IXRIRIO.TrovisView4SettingsManager
         private static string getTrovisViewInstallPath()
         {
             string strInstallPath = Path.GetDirectoryName( Process.GetCurrentProcess().MainModule.FileName );
+            // Under Mono the process is the runtime itself; the program lies in the application's
+            // base folder.
+            if( Type.GetType( "Mono.Runtime" ) != null )
+            {
+                strInstallPath = AppDomain.CurrentDomain.BaseDirectory.TrimEnd( Path.DirectorySeparatorChar );
+            }
 
             // This strips the build output folder so a developer run resolves to the project
             // folder, e.g. "C:\Src\App\bin\Debug" becomes "C:\Src\App". The test is nIndex > 0, so
