@@ -2628,7 +2628,7 @@ namespace IXRIRIO.TroDatabaseCompiler
 					m_derivedParameterTypeDict[a_parameter] = true;
 					m_sb.AppendLine("public override StringType stringType");
 					m_sb.AppendLine("{get{");
-					m_sb.AppendLine("return StringType.UTF;");
+					m_sb.AppendLine("return StringType.UTF8;");
 					m_sb.AppendLine("}}");
 					break;
 				default:
