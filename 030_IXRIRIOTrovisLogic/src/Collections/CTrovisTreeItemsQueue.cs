@@ -78,7 +78,7 @@ namespace IXRIRIO.TrovisLogic.Collections
       // Constant string items are never counted as invalid.
       if (!(a_treeItem is TConstStringITreeItem))
       {
-        if (a_treeItem.parameterFlags.HasFlag(TParameterFlags.TPF_INVALID))
+        if (a_treeItem.parameterFlags.HasFlag(TParameterFlags.Invalid))
         {
           invalidDeqeuedItemsCount++;
         }

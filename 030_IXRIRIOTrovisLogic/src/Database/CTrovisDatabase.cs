@@ -35,7 +35,7 @@ namespace IXRIRIO.TrovisLogic.Database
   }
 
   /// <summary>
-  /// Repeats an action method until it stops returning TR_DELAY, performing each pending delayed
+  /// Repeats an action method until it stops returning Delayed, performing each pending delayed
   /// operation between calls.
   /// </summary>
   internal class CTrovisDelayMethodInvoker : IDelayMethodInvoker
@@ -52,19 +52,19 @@ namespace IXRIRIO.TrovisLogic.Database
     [System.Diagnostics.DebuggerStepThrough]
     public bool invokeActionMethod(System.Func<System.Collections.Generic.IList<IDelayedOperation>, IActionResult> a_method)
     {
-      return invokeDynamic(a_method).result == TResult.TR_OK;
+      return invokeDynamic(a_method).result == TResult.OK;
     }
 
     [System.Diagnostics.DebuggerStepThrough]
     public bool invokeActionMethod(System.Func<int, System.Collections.Generic.IList<IDelayedOperation>, IActionResult> a_method, int a_nIndex)
     {
-      return invokeDynamic(a_method, a_nIndex).result == TResult.TR_OK;
+      return invokeDynamic(a_method, a_nIndex).result == TResult.OK;
     }
 
     [System.Diagnostics.DebuggerStepThrough]
     public bool invokeActionMethod(System.Func<System.Collections.Generic.IList<IBaseParameter>, System.Collections.Generic.IList<IDelayedOperation>, IActionResult> a_method, System.Collections.Generic.IList<IBaseParameter> a_paramList)
     {
-      return invokeDynamic(a_method, a_paramList).result == TResult.TR_OK;
+      return invokeDynamic(a_method, a_paramList).result == TResult.OK;
     }
 
     /// <summary>
@@ -74,7 +74,7 @@ namespace IXRIRIO.TrovisLogic.Database
     private IActionResult invokeDynamic(System.Delegate a_method, params object[] a_args)
     {
       System.Collections.Generic.IList<IDelayedOperation> resultDelayedPropertyStore = new System.Collections.Generic.List<IDelayedOperation>();
-      // Loops with no bound; it ends only when the method returns something other than TR_DELAY.
+      // Loops with no bound; it ends only when the method returns something other than Delayed.
       while (true)
       {
         object[] combinedParams = new object[a_args.Length + 1];
@@ -83,7 +83,7 @@ namespace IXRIRIO.TrovisLogic.Database
         IActionResult result = (IActionResult)a_method.DynamicInvoke(combinedParams);
 
         // evaluate results of method
-        if (result.result != TResult.TR_DELAY)
+        if (result.result != TResult.Delayed)
         {
           return result;
         }
@@ -134,7 +134,7 @@ namespace IXRIRIO.TrovisLogic.Database
     [System.Diagnostics.DebuggerStepThrough]
     public bool invokeVersionConversionMethod(System.Func<int, int, System.Collections.Generic.IList<IDelayedOperation>, IActionResult> a_method, int a_nFrom, int a_nTo)
     {
-      return invokeDynamic(a_method, a_nFrom, a_nTo).result == TResult.TR_OK;
+      return invokeDynamic(a_method, a_nFrom, a_nTo).result == TResult.OK;
     }
   }
 }
