@@ -9,7 +9,6 @@ using System.Linq;
 using IXRIRIO.BaseInterfacesAndTypes;
 using IXRIRIO.CoreObjects;
 using IXRIRIO.TrovisLogic;
-using IXRIRIO.TrovisFileManager;
 using IXRIRIO.TV4Interfaces;
 using IXRIRIO.PureBaseTools;
 using IXRIRIO.CommunicationUtils;
