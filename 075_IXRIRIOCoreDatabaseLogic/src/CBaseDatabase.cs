@@ -117,8 +117,9 @@ namespace IXRIRIO.CoreDatabaseLogic
 
 		protected virtual void onUserLevelChanged()
 		{
-			// Rights of parameters, directories and separators follow the user level.
-			if (currentTreeTable != null)
+			// Rights of parameters, directories and separators follow the user level, once a
+			// version is current.
+			if ((m_versionTable != null) && (currentTreeTable != null))
 			{
 				currentTreeTable.loadDefaultFlags();
 			}

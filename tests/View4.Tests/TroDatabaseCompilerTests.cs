@@ -72,6 +72,11 @@ namespace View4.Tests
             Assert.Equal(new[] { 1 }, limit.getDependentParameters("Range", TDependencyResolveFlags.AllPossibleDependencies).Select(p => p.id));
             setpoint.Value = "1001";
             Assert.True(setpoint.invalidFlag);
+
+            // Tree node 3 (parameter 2) is visible from user level 1 on.
+            Assert.False(db.currentTreeTable.nodeDictionary[3].isItemVisible);
+            db.userLevel = 1;
+            Assert.True(db.currentTreeTable.nodeDictionary[3].isItemVisible);
         }
 
         [Fact]
