@@ -183,4 +183,13 @@ namespace IXRIRIO.TV4Interfaces
 		Button2 = 101,
 		Button3 = 102,
 	}
+
+	/// <summary>
+	/// In which program the database and its device modules run; the kernel hands it on as the
+	/// additional value "ClientServerContext".
+	/// </summary>
+	public enum EClientServerContexts
+	{
+		cscView,
+	}
 }
