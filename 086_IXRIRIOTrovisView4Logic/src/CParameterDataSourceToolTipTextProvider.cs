@@ -13,31 +13,31 @@ namespace IXRIRIO.TrovisView4Logic {
             if (a_treeNode.treeItemType == CoreObjects.TTreeItemTypes.Directory) {
                 return "";
             }
-            if (a_treeNode.treeItemType == CoreObjects.TTreeItemTypes.Action) {
+            if (a_treeNode.treeItemType == CoreObjects.TTreeItemTypes.Separator) {
                 return "";
             }
 
             // Only parameter nodes reach this point, so the parameter cast applies only to them.
             switch (((CoreObjects.IBaseParameter)((TV4Interfaces.ITV4Parameter)a_treeNode.treeItemParameter)).parameterSource) {
-                case CoreObjects.TParameterDataSource.unknown:
+                case CoreObjects.TParameterDataSource.None:
                     return "";
-                case CoreObjects.TParameterDataSource.fieldbus:
+                case CoreObjects.TParameterDataSource.Device:
                     return CTV4LanguageManager.languageManager.getString("strDataSourceFromDevice");
-                case CoreObjects.TParameterDataSource.edit:
+                case CoreObjects.TParameterDataSource.Edit:
                     return CTV4LanguageManager.languageManager.getString("strDataSourceFromEdit");
-                case CoreObjects.TParameterDataSource.fileTemplate:
+                case CoreObjects.TParameterDataSource.File:
                     return CTV4LanguageManager.languageManager.getString("strDataSourceFromFile");
-                case CoreObjects.TParameterDataSource.memopen:
+                case CoreObjects.TParameterDataSource.Memopen:
                     return CTV4LanguageManager.languageManager.getString("strDataSourceFromMemopen");
                 case CoreObjects.TParameterDataSource.IO:
                     return CTV4LanguageManager.languageManager.getString("strDataSourceFromIO");
-                case CoreObjects.TParameterDataSource.fieldbusAndFile:
+                case CoreObjects.TParameterDataSource.Device | CoreObjects.TParameterDataSource.File:
                     return CTV4LanguageManager.languageManager.getString("strDataSourceFromFileAndDevice");
-                case CoreObjects.TParameterDataSource.memopenAndFile: 
+                case CoreObjects.TParameterDataSource.Memopen | CoreObjects.TParameterDataSource.File: 
                     return CTV4LanguageManager.languageManager.getString("strDataSourceFromFileAndMemopen");
-                case CoreObjects.TParameterDataSource.IOAndFile:
+                case CoreObjects.TParameterDataSource.IO | CoreObjects.TParameterDataSource.File:
                     return CTV4LanguageManager.languageManager.getString("strDataSourceFromFileAndIO");
-                case CoreObjects.TParameterDataSource.editAndFile:
+                case CoreObjects.TParameterDataSource.Edit | CoreObjects.TParameterDataSource.File:
                     return CTV4LanguageManager.languageManager.getString("strDataSourceFromFileAndEdit");
                 default:
                     return "";

@@ -12,7 +12,7 @@ namespace IXRIRIO.TrovisView4Logic
 
         public RWParameterErrorEnum errorEnum { get; }
 
-        public bool hasError => errorEnum != RWParameterErrorEnum.NONE;
+        public bool hasError => errorEnum != RWParameterErrorEnum.NO_ERROR;
 
         public int progress { get; }
 

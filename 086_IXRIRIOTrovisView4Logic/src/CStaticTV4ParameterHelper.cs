@@ -68,7 +68,7 @@ namespace IXRIRIO.TrovisView4Logic
             }
             if ((a_database.tv4Action & TTV4Action.eDownloadFromTrovis) == TTV4Action.eDownloadFromTrovis)
             {
-                a_tv4Parameter.parameterSource = TParameterDataSource.eTrovis;
+                a_tv4Parameter.parameterSource = TParameterDataSource.Device;
             }
         }
 

@@ -1322,12 +1322,12 @@ namespace IXRIRIO.TrovisView4Logic
             bool bParameterWrittenOrRead = false;
             foreach (IBaseTreeNode freeTreeNode in database.currentTreeTable.nodeList)
             {
-                if (freeTreeNode.treeItemType == TTreeItemTypes.treeNodeParameter)
+                if (freeTreeNode.treeItemType == TTreeItemTypes.Parameter)
                 {
                     ITV4Parameter parameter = freeTreeNode.treeItemParameter as ITV4Parameter;
                     if (freeTreeNode.isItemReadable)
                     {
-                        if (parameter.parameterSource == TParameterDataSource.ePARAMETER_DATA_SOURCE_COMMUNICATION)
+                        if (parameter.parameterSource == TParameterDataSource.Device)
                         {
                             if (String.IsNullOrEmpty(parameter.errorMessage))
                             {
@@ -1367,7 +1367,7 @@ namespace IXRIRIO.TrovisView4Logic
             {
                 foreach (IBaseTreeNode node in selectedNodes)
                 {
-                    if (node.treeItemType == TTreeItemTypes.treeNodeParameter && node.treeItemParameter.communicationFlag)
+                    if (node.treeItemType == TTreeItemTypes.Parameter && node.treeItemParameter.communicationFlag)
                     {
                         m_currentOperation = TOperation.connectAndDoEdit;
                         communicationManager.doCommunication(TCommunicationCommand.connect, m_EditConnectGuid);
@@ -1398,7 +1398,7 @@ namespace IXRIRIO.TrovisView4Logic
                 this.currentSelectedTreeNodes.CopyTo(selectedNodes, 0);
                 foreach (IBaseTreeNode node in selectedNodes)
                 {
-                    if (node.treeItemType == TTreeItemTypes.treeNodeParameter)
+                    if (node.treeItemType == TTreeItemTypes.Parameter)
                     {
                         doEditParameter(node, node.treeItemParameter.defaultValue);
                     }
@@ -1419,7 +1419,7 @@ namespace IXRIRIO.TrovisView4Logic
                 this.currentSelectedTreeNodes.CopyTo(selectedNodes, 0);
                 foreach (IBaseTreeNode node in selectedNodes)
                 {
-                    if (node.treeItemType == TTreeItemTypes.treeNodeParameter)
+                    if (node.treeItemType == TTreeItemTypes.Parameter)
                     {
                         // "r" with the invariant culture gives a round-trippable text, so parsing
                         // it back yields exactly minValue.
@@ -1443,7 +1443,7 @@ namespace IXRIRIO.TrovisView4Logic
                 this.currentSelectedTreeNodes.CopyTo(selectedNodes, 0);
                 foreach (IBaseTreeNode node in selectedNodes)
                 {
-                    if (node.treeItemType == TTreeItemTypes.treeNodeParameter)
+                    if (node.treeItemType == TTreeItemTypes.Parameter)
                     {
                         doEditParameter(node, node.treeItemParameter.maxValue.ToString("r", CultureInfo.InvariantCulture));
                     }
@@ -1507,11 +1507,11 @@ namespace IXRIRIO.TrovisView4Logic
         {
             try
             {
-                if (a_node.treeItemType == TTreeItemTypes.treeNodeDirectory)
+                if (a_node.treeItemType == TTreeItemTypes.Directory)
                 {
                     openDirectory(a_node as ITV4DirectoryTreeNode);
                 }
-                if (a_node.treeItemType == TTreeItemTypes.treeNodeParameter)
+                if (a_node.treeItemType == TTreeItemTypes.Parameter)
                 {
                     doEditParameter(a_node, null);
                 }
@@ -1590,7 +1590,7 @@ namespace IXRIRIO.TrovisView4Logic
                                 bForceEdit = true;
                             }
                         }
-                        if (bForceEdit || m_Database.delayMethodInvoker.invokeEditActionMethod(parameter.doEdit, a_ParameterTreeNode).result == TResult.eOK)
+                        if (bForceEdit || m_Database.delayMethodInvoker.invokeEditActionMethod(parameter.doEdit, a_ParameterTreeNode).result == TResult.OK)
                         {
                             // A postEdit refusal rolls the value back. Success marks the dataset
                             // inconsistent and clears the previous communication error.
@@ -1855,7 +1855,7 @@ namespace IXRIRIO.TrovisView4Logic
             HashSet<ISIFDataCoreWrapper> processedSifs = new HashSet<ISIFDataCoreWrapper>();
             foreach (IBaseTreeNode node in database.currentTreeTable.nodeList)
             {
-                if (node.treeItemType == TTreeItemTypes.treeNodeDirectory)
+                if (node.treeItemType == TTreeItemTypes.Directory)
                 {
                     CTV4Directory directory = node.treeItemDirectory as CTV4Directory;
                     if (!processedSifs.Contains(directory.sif))
@@ -1978,7 +1978,7 @@ namespace IXRIRIO.TrovisView4Logic
 
         private void exportSifs(CTurboDataSet a_ds, IBaseTreeNode a_treeNode, HashSet<ISIFDataCoreWrapper> a_sifHashSet)
         {
-            if (a_treeNode.treeItemType == TTreeItemTypes.treeNodeDirectory)
+            if (a_treeNode.treeItemType == TTreeItemTypes.Directory)
             {
                 if (a_treeNode.treeItemDirectory.hasSIF)
                 {
@@ -2007,7 +2007,7 @@ namespace IXRIRIO.TrovisView4Logic
             {
                 switch (a_treeNode.treeItemType)
                 {
-                    case TTreeItemTypes.treeNodeParameter:
+                    case TTreeItemTypes.Parameter:
                         {
                             string[] astrRow = new string[a_parameterTable.columnCount];
                             astrRow[0] = a_treeNode.treeItemParameter.id.ToString();
@@ -2037,13 +2037,13 @@ namespace IXRIRIO.TrovisView4Logic
                             a_parameterTable.addRow(astrRow);
                         }
                         break;
-                    case TTreeItemTypes.treeNodeDirectory:
+                    case TTreeItemTypes.Directory:
                         {
                             string[] astrRow = new string[] { "Directory", a_treeNode.treeItemDirectory.name, "", "", "", "", "", a_treeNode.help };
                             a_parameterTable.addRow(astrRow);
                         }
                         break;
-                    case TTreeItemTypes.treeNodeSeparator:
+                    case TTreeItemTypes.Separator:
                         {
                             //ignore Separators
                         }
@@ -2119,7 +2119,7 @@ namespace IXRIRIO.TrovisView4Logic
         {
             switch (a_OriginalTreeNode.treeItemType)
             {
-                case TTreeItemTypes.treeNodeParameter:
+                case TTreeItemTypes.Parameter:
                     while (a_OriginalTreeNode is CVirtualLinkedParameterTreeNode)
                     {
                         a_OriginalTreeNode = ((CVirtualLinkedParameterTreeNode)a_OriginalTreeNode).linkedTreeNode;
@@ -2130,7 +2130,7 @@ namespace IXRIRIO.TrovisView4Logic
                         m_virtualTreeManager.rebuildTreeFlags();
                     }
                     return linkedParameter;
-                case TTreeItemTypes.treeNodeDirectory:
+                case TTreeItemTypes.Directory:
                     while (a_OriginalTreeNode is CVirtualLinkedDirectoryTreeNode)
                     {
                         a_OriginalTreeNode = ((CVirtualLinkedDirectoryTreeNode)a_OriginalTreeNode).linkedTreeNode;
@@ -2155,7 +2155,7 @@ namespace IXRIRIO.TrovisView4Logic
                         m_virtualTreeManager.rebuildTreeFlags();
                     }
                     return directory;
-                case TTreeItemTypes.treeNodeSeparator:
+                case TTreeItemTypes.Separator:
                     while (a_OriginalTreeNode is CVirtualLinkedSeparatorTreeNode)
                     {
                         a_OriginalTreeNode = ((CVirtualLinkedSeparatorTreeNode)a_OriginalTreeNode).linkedTreeNode;
@@ -2199,11 +2199,11 @@ namespace IXRIRIO.TrovisView4Logic
             //order all Nodes to put directories in the front
             foreach (IBaseTreeNode node in a_OriginalTreeNodes)
             {
-                if (node.treeItemType == TTreeItemTypes.treeNodeParameter)
+                if (node.treeItemType == TTreeItemTypes.Parameter)
                 {
                     totalOriginalNodes.Add(node);
                 }
-                if (node.treeItemType == TTreeItemTypes.treeNodeDirectory)
+                if (node.treeItemType == TTreeItemTypes.Directory)
                 {
                     totalOriginalNodes.Add(node);
                     totalOriginalNodes.AddRange(((IBaseDirectoryTreeNode)node).getAllTreeNodesInDirectory(true));
@@ -2234,13 +2234,13 @@ namespace IXRIRIO.TrovisView4Logic
         {
             switch (a_TreeNodeToDelete.treeItemType)
             {
-                case TTreeItemTypes.treeNodeParameter:
+                case TTreeItemTypes.Parameter:
                     m_virtualTreeManager.deleteOrRemoveVirtualParameter(a_TreeNodeToDelete);
                     break;
-                case TTreeItemTypes.treeNodeDirectory:
+                case TTreeItemTypes.Directory:
                     m_virtualTreeManager.deleteOrRemoveVirtualDirectory(a_TreeNodeToDelete as ITV4DirectoryTreeNode);
                     break;
-                case TTreeItemTypes.treeNodeSeparator:
+                case TTreeItemTypes.Separator:
                     m_virtualTreeManager.deleteOrRemoveVirtualSeparator(a_TreeNodeToDelete);
                     break;
                 default:

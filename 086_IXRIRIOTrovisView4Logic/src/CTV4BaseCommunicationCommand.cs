@@ -358,7 +358,7 @@ namespace IXRIRIO.TrovisView4Logic {
             // Directory: takes all nodes below it (subdirectories only when
             // a_bRekursivOnSubdirectories is set), plus the directory itself and every parent up
             // to the root. The dependencies of enclosing directories are then collected too.
-            if (a_nodeToCheck.treeItemType == TTreeItemTypes.DIRECTORY) {                
+            if (a_nodeToCheck.treeItemType == TTreeItemTypes.Directory) {                
                 treeNodes = ((CTV4DirectoryTreeNode)a_nodeToCheck).getAllTreeNodesInDirectory (a_bRekursivOnSubdirectories);
                 List <IBaseTreeNode> tempList = new List <IBaseTreeNode> ();
                 do {
@@ -366,7 +366,7 @@ namespace IXRIRIO.TrovisView4Logic {
                     a_nodeToCheck = a_nodeToCheck.parentDirectoryTreeNode;
                 } while (a_nodeToCheck != null);
                 treeNodes = tempList.Concat (treeNodes); // ordered from root directory to specified directory
-            } else if (a_nodeToCheck.treeItemType == TTreeItemTypes.PARAMETER) {
+            } else if (a_nodeToCheck.treeItemType == TTreeItemTypes.Parameter) {
                 // In GUI mode a parameter pulls in its sibling nodes (non-recursive). Outside GUI
                 // mode, only the parameter and its parents are used.
                 if (applicationControlManager.isInGUIMode) {
@@ -390,12 +390,12 @@ namespace IXRIRIO.TrovisView4Logic {
                 // A write collects only WRITE dependencies. A read collects READ dependencies,
                 // plus VISIBLE and LOCKED ones when in GUI mode.
                 if (a_bWrite) {
-                    autoDepParameters = databaseFunctions.database.currentTreeTable.getDependentParameters ("WRITE", nodeInRoot.id, TDependencyResolveFlags.recursive);
+                    autoDepParameters = databaseFunctions.database.currentTreeTable.getDependentParameters ("WRITE", nodeInRoot.id, TDependencyResolveFlags.AllPossibleDependencies);
                 } else {
-                    autoDepParameters = databaseFunctions.database.currentTreeTable.getDependentParameters ("READ", nodeInRoot.id, TDependencyResolveFlags.recursive);
+                    autoDepParameters = databaseFunctions.database.currentTreeTable.getDependentParameters ("READ", nodeInRoot.id, TDependencyResolveFlags.AllPossibleDependencies);
                     if (applicationControlManager.isInGUIMode) { // add visibility and lockedness parameters, only for GUI
-                        autoDepParameters = autoDepParameters.Concat (databaseFunctions.database.currentTreeTable.getDependentParameters ("VISIBLE", nodeInRoot.id, TDependencyResolveFlags.recursive));
-                        autoDepParameters = autoDepParameters.Concat (databaseFunctions.database.currentTreeTable.getDependentParameters ("LOCKED", nodeInRoot.id, TDependencyResolveFlags.recursive));
+                        autoDepParameters = autoDepParameters.Concat (databaseFunctions.database.currentTreeTable.getDependentParameters ("VISIBLE", nodeInRoot.id, TDependencyResolveFlags.AllPossibleDependencies));
+                        autoDepParameters = autoDepParameters.Concat (databaseFunctions.database.currentTreeTable.getDependentParameters ("LOCKED", nodeInRoot.id, TDependencyResolveFlags.AllPossibleDependencies));
                     }
                 }
                 foreach (IBaseParameter autoDepParameter in autoDepParameters) {

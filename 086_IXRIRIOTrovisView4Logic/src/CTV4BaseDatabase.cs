@@ -483,20 +483,20 @@ namespace IXRIRIO.TrovisView4Logic
         {
             switch(a_Node.treeItemType)
             {
-                case TTreeItemTypes.parameter:
+                case TTreeItemTypes.Parameter:
                     setParameterTreeNodeToSpecialValue(a_Node, a_ParameterValue);
                     break;
-                case TTreeItemTypes.directory:
+                case TTreeItemTypes.Directory:
                     foreach (IBaseTreeNode node in (a_Node as CTV4DirectoryTreeNode).getAllTreeNodesInDirectory(true))
                     {
-                        if (node.treeItemType == TTreeItemTypes.parameter)
+                        if (node.treeItemType == TTreeItemTypes.Parameter)
                         {
                             setParameterTreeNodeToSpecialValue(node, a_ParameterValue);
                         }
                     }
 
                     break;
-                case TTreeItemTypes.label:
+                case TTreeItemTypes.Separator:
                     break;
                 default:
                     throw new Exception("Unknown nodetype");
@@ -592,7 +592,7 @@ namespace IXRIRIO.TrovisView4Logic
             List<IBaseTreeNode> additions = new List<IBaseTreeNode>();
             foreach (IBaseTreeNode node in a_List)
             {
-                if (node.treeItemType == TTreeItemTypes.parameter)
+                if (node.treeItemType == TTreeItemTypes.Parameter)
                 {
                     foreach (IBaseTreeNode childnode in node.childNodes)
                     {

@@ -128,7 +128,7 @@ namespace IXRIRIO.TrovisView4Logic
                // update value source
                for (int i = 0; i < dimension; i++)
                {
-                  setParameterDataSource(TParameterDataSource.auto, i);
+                  setParameterDataSource(TParameterDataSource.Default, i);
                }
                errorMessage = null;
             }
@@ -137,7 +137,7 @@ namespace IXRIRIO.TrovisView4Logic
          {
             for (int i = 0; i < dimension; i++)
             {
-               setParameterDataSource(TParameterDataSource.auto, i);
+               setParameterDataSource(TParameterDataSource.Default, i);
             }
             errorMessage = null;
             modifiedFlag = false;

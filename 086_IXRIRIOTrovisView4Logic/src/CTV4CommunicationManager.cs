@@ -1055,7 +1055,7 @@ namespace IXRIRIO.TrovisView4Logic
             foreach (IBaseTreeNode treeNode in a_nodeList)
             {
                 HashSet<IBaseTreeNode> nodes = new HashSet<IBaseTreeNode> { treeNode };
-                if (treeNode.treeItemType == TTreeItemTypes.treeDirectory)
+                if (treeNode.treeItemType == TTreeItemTypes.Directory)
                 {
                     foreach (IBaseTreeNode node in ((CTV4DirectoryTreeNode)treeNode).getAllTreeNodesInDirectory(false))
                     {
@@ -1072,10 +1072,10 @@ namespace IXRIRIO.TrovisView4Logic
 
                 foreach (IBaseTreeNode node in nodes)
                 {
-                    IEnumerable<IBaseParameter> readDepParameters = applicationControlManager.database.currentTreeTable.getDependentParameters("READ", node.id, TDependencyResolveFlags.none);
-                    IEnumerable<IBaseParameter> writeDepParameters = applicationControlManager.database.currentTreeTable.getDependentParameters("WRITE", node.id, TDependencyResolveFlags.none);
-                    IEnumerable<IBaseParameter> visibleDepParameters = applicationControlManager.database.currentTreeTable.getDependentParameters("VISIBLE", node.id, TDependencyResolveFlags.none);
-                    IEnumerable<IBaseParameter> lockedDepParameters = applicationControlManager.database.currentTreeTable.getDependentParameters("LOCKED", node.id, TDependencyResolveFlags.none);
+                    IEnumerable<IBaseParameter> readDepParameters = applicationControlManager.database.currentTreeTable.getDependentParameters("READ", node.id, TDependencyResolveFlags.DependentOfCurrentValues);
+                    IEnumerable<IBaseParameter> writeDepParameters = applicationControlManager.database.currentTreeTable.getDependentParameters("WRITE", node.id, TDependencyResolveFlags.DependentOfCurrentValues);
+                    IEnumerable<IBaseParameter> visibleDepParameters = applicationControlManager.database.currentTreeTable.getDependentParameters("VISIBLE", node.id, TDependencyResolveFlags.DependentOfCurrentValues);
+                    IEnumerable<IBaseParameter> lockedDepParameters = applicationControlManager.database.currentTreeTable.getDependentParameters("LOCKED", node.id, TDependencyResolveFlags.DependentOfCurrentValues);
                     foreach (IBaseParameter parameter in readDepParameters.Concat(writeDepParameters.Concat(visibleDepParameters.Concat(lockedDepParameters))))
                     {
                         if (!resultList.Contains(parameter))
@@ -1085,9 +1085,9 @@ namespace IXRIRIO.TrovisView4Logic
                     }
                 }
             }
-            foreach (IBaseTreeNode node in applicationControlManager.database.currentTreeTable.nodeList.Where(tn => tn.treeItemType == TTreeItemTypes.treeDirectory))
+            foreach (IBaseTreeNode node in applicationControlManager.database.currentTreeTable.nodeList.Where(tn => tn.treeItemType == TTreeItemTypes.Directory))
             {
-                foreach (IBaseParameter parameter in applicationControlManager.database.currentTreeTable.getDependentParameters("VISIBLE", node.id, TDependencyResolveFlags.none))
+                foreach (IBaseParameter parameter in applicationControlManager.database.currentTreeTable.getDependentParameters("VISIBLE", node.id, TDependencyResolveFlags.DependentOfCurrentValues))
                 {
                     if (!resultList.Contains(parameter))
                     {

@@ -117,7 +117,7 @@ namespace IXRIRIO.TrovisView4Logic {
                         bBreak = true;
                     }
                     break;
-                case TTreeItemTypes.Action:
+                case TTreeItemTypes.Separator:
                     break;
                 default:
                     throw new ArgumentException();
@@ -164,7 +164,7 @@ namespace IXRIRIO.TrovisView4Logic {
                         bBreak = true;
                     }
                     break;
-                case TTreeItemTypes.Action:
+                case TTreeItemTypes.Separator:
                     break;
                 default:
                     throw new ArgumentException();

@@ -128,7 +128,7 @@ namespace IXRIRIO.TrovisView4Logic
       a_dirs.Add((CTV4Directory) a_Node.treeItemDirectory);
       foreach (IBaseTreeNode tmpNode in a_Node.childNodes)
       {
-        if (tmpNode.treeItemType == TTreeItemTypes.TIT_DIRECTORY)
+        if (tmpNode.treeItemType == TTreeItemTypes.Directory)
         {
           addDirectoryWithSubDirsInternal(tmpNode, a_dirs, a_commType);
         }
@@ -170,20 +170,20 @@ namespace IXRIRIO.TrovisView4Logic
     {
       switch (a_Node.treeItemType)
       {
-        case TTreeItemTypes.TIT_DIRECTORY:
+        case TTreeItemTypes.Directory:
           // The search covers all nested directories. It is true as soon as any item in them is
           // both invalid and writeable.
           foreach (IBaseTreeNode tmpNode in ((CTV4DirectoryTreeNode) a_Node).getAllTreeNodesInDirectory(true))
           {
-            if ((tmpNode.treeItemType == TTreeItemTypes.TIT_ITEM) && tmpNode.isInvalid && tmpNode.isItemWriteable)
+            if ((tmpNode.treeItemType == TTreeItemTypes.Parameter) && tmpNode.isInvalid && tmpNode.isItemWriteable)
             {
               return true;
             }
           }
           return false;
-        case TTreeItemTypes.TIT_ITEM:
+        case TTreeItemTypes.Parameter:
           return a_Node.isInvalid && a_Node.isItemWriteable;
-        case TTreeItemTypes.TIT_SEPARATOR:
+        case TTreeItemTypes.Separator:
           return false;
         default:
           throw new Exception("Unknown TTreeItemType");
@@ -241,7 +241,7 @@ namespace IXRIRIO.TrovisView4Logic
       {
         return TParameterDataSource.MEMORYMODULE;
       }
-      return TParameterDataSource.VOLATILE;
+      return TParameterDataSource.Device;
     }
     internal TTV4Action getCommunicationTV4Action()
     {
@@ -337,7 +337,7 @@ namespace IXRIRIO.TrovisView4Logic
         {
           switch (tmpNode.treeItemType)
           {
-            case TTreeItemTypes.TIT_ITEM:
+            case TTreeItemTypes.Parameter:
               // Parameters with executeFlag are skipped by write pre and post functions when more
               // than one node is selected. A single selected node still runs them. This matches
               // the filter in generateCommParametersDict.
@@ -352,10 +352,10 @@ namespace IXRIRIO.TrovisView4Logic
                 return;
               }
               break;
-            case TTreeItemTypes.TIT_DIRECTORY:
+            case TTreeItemTypes.Directory:
               foreach (IBaseTreeNode tmpTreeNode in ((CTV4DirectoryTreeNode) tmpNode).getAllTreeNodesInDirectory(a_bRekursivOnDirectories))
               {
-                if (tmpTreeNode.treeItemType == TTreeItemTypes.TIT_ITEM)
+                if (tmpTreeNode.treeItemType == TTreeItemTypes.Parameter)
                 {
                   // Inside a directory, executeFlag parameters are always skipped on write,
                   // whatever the selection size.
@@ -372,7 +372,7 @@ namespace IXRIRIO.TrovisView4Logic
                 }
               }
               break;
-            case TTreeItemTypes.TIT_SEPARATOR:
+            case TTreeItemTypes.Separator:
               break;
             default:
               throw new Exception("Unknown treeItemType");
@@ -427,9 +427,9 @@ namespace IXRIRIO.TrovisView4Logic
         }
         switch (tmpNode.treeItemType)
         {
-          case TTreeItemTypes.TIT_SEPARATOR:
+          case TTreeItemTypes.Separator:
             break;
-          case TTreeItemTypes.TIT_DIRECTORY:
+          case TTreeItemTypes.Directory:
             foreach (IBaseTreeNode tmpTreeNode in ((CTV4DirectoryTreeNode) tmpNode).getAllTreeNodesInDirectory(a_bRekursivOnDirectories))
             {
               if ((a_commType == TCommunicationType.read) && (!tmpTreeNode.isItemReadable))
@@ -440,7 +440,7 @@ namespace IXRIRIO.TrovisView4Logic
               {
                 continue;
               }
-              if (tmpTreeNode.treeItemType == TTreeItemTypes.TIT_ITEM)
+              if (tmpTreeNode.treeItemType == TTreeItemTypes.Parameter)
               {
                 if ((a_commType == TCommunicationType.write) && (tmpTreeNode.treeItemParameter.executeFlag))
                 {
@@ -460,7 +460,7 @@ namespace IXRIRIO.TrovisView4Logic
               }
             }
             break;
-          case TTreeItemTypes.TIT_ITEM:
+          case TTreeItemTypes.Parameter:
             // A single selected executeFlag item is still written. In a selection of several it is
             // left out, as in executeParameterPrePostFunctions.
             if ((a_commType == TCommunicationType.write) && (tmpNode.treeItemParameter.executeFlag) && (a_Nodes.Count > 1))
@@ -557,7 +557,7 @@ namespace IXRIRIO.TrovisView4Logic
         for (int i = 0; i < a_NodeList.Count; i++)
         {
           IBaseTreeNode tmpTreeNode = a_NodeList[i];
-          if (tmpTreeNode.treeItemType == TTreeItemTypes.TIT_DIRECTORY)
+          if (tmpTreeNode.treeItemType == TTreeItemTypes.Directory)
           {
             IBaseDirectory tmpDir = tmpTreeNode.treeItemDirectory;
             bool bExecutePrePost = true;
@@ -620,7 +620,7 @@ namespace IXRIRIO.TrovisView4Logic
       List<CTV4Directory> tmpList = new List<CTV4Directory>();
       foreach (IBaseTreeNode tmpNode in a_NodeList)
       {
-        if (tmpNode.treeItemType == TTreeItemTypes.TIT_DIRECTORY)
+        if (tmpNode.treeItemType == TTreeItemTypes.Directory)
         {
           addDirectoryWithSubDirsInternal(tmpNode, tmpList, a_commType);
         }

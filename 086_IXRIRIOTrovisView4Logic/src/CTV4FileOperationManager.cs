@@ -273,7 +273,7 @@ namespace IXRIRIO.TrovisView4Logic
          HashSet<ISIFDataCoreWrapper> dirSet = new HashSet<ISIFDataCoreWrapper>();
          foreach (CBaseTreeNode node in a_applicationControlManager.database.currentTreeTable.nodeList)
          {
-            if (node.treeItemType == TTreeItemTypes.directory)
+            if (node.treeItemType == TTreeItemTypes.Directory)
             {
                CTV4Directory dir = (CTV4Directory)node.treeItemDirectory;
                // Several directories may share one wrapper; the set makes each wrapper read the
@@ -365,7 +365,7 @@ namespace IXRIRIO.TrovisView4Logic
          HashSet<ISIFDataCoreWrapper> dirSet = new HashSet<ISIFDataCoreWrapper>();
          foreach (CBaseTreeNode node in a_applicationControlManager.database.currentTreeTable.nodeList)
          {
-            if (node.treeItemType == TTreeItemTypes.directory)
+            if (node.treeItemType == TTreeItemTypes.Directory)
             {
                // The directory itself is included here, while parameters further down must be real
                // children of it.
@@ -384,7 +384,7 @@ namespace IXRIRIO.TrovisView4Logic
          // add all non separators to parameterData, if they are not an executefunctions
          foreach (IBaseTreeNode treeNode in a_applicationControlManager.database.currentTreeTable.nodeList)
          {
-            if (treeNode.treeItemType == TTreeItemTypes.tableParameter)
+            if (treeNode.treeItemType == TTreeItemTypes.Parameter)
             {
                // A parameter is skipped only when it has the execute flag, is locked and is not
                // readable.
@@ -400,7 +400,7 @@ namespace IXRIRIO.TrovisView4Logic
                         // The auto bit is cleared, so a reloaded value never counts as set
                         // automatically. For example, a state of auto plus one other bit is stored
                         // as that other bit alone.
-                        tempState &= ~(int)TParameterDataSource.auto;
+                        tempState &= ~(int)TParameterDataSource.Default;
                         troParameter.state = tempState; // do not save any auto bit
 
                         // Handlers may change the id written to the file; loading uses the

@@ -55,7 +55,7 @@ namespace IXRIRIO.TrovisView4Logic
                 // so only the closest heading is appended.
                 for (int i=parentDirectoryTreeNode.childNodes.IndexOf(this) - 1;i>=0;i--)
                 {
-                    if (parentDirectoryTreeNode.childNodes[i].isItemVisible && parentDirectoryTreeNode.childNodes[i].treeItemType == TTreeItemTypes.tTIT_SEPARATOR)
+                    if (parentDirectoryTreeNode.childNodes[i].isItemVisible && parentDirectoryTreeNode.childNodes[i].treeItemType == TTreeItemTypes.Separator)
                     {
                         strName = strName+",Sep:" + parentDirectoryTreeNode.childNodes[i].treeItemSeparator.name;
                         break;

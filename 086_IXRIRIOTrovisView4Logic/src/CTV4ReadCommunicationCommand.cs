@@ -158,7 +158,7 @@ namespace IXRIRIO.TrovisView4Logic
                             List<CTV4Directory> list = new List<CTV4Directory>();
                             foreach (IBaseTreeNode node in m_NodeList)
                             {
-                                if (node.treeItemType == TTreeItemTypes.directoryTreeItem)
+                                if (node.treeItemType == TTreeItemTypes.Directory)
                                 {
                                     // bei nicht rekursivem Lesen werden Unterverzeichnisse ausgelassen
                                     list.Add((CTV4Directory)node.treeItemDirectory);

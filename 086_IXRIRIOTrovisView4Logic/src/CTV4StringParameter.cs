@@ -122,7 +122,7 @@ namespace IXRIRIO.TrovisView4Logic
                 if (a_bForceDefault)
                 {
                     for (int dimensionIndex = 0; dimensionIndex < this.dimension; dimensionIndex++)
-                        setParameterDataSource(TParameterDataSource.eDefault, dimensionIndex);
+                        setParameterDataSource(TParameterDataSource.Default, dimensionIndex);
                     this.errorMessage = null;
                 }
 
@@ -130,7 +130,7 @@ namespace IXRIRIO.TrovisView4Logic
             else
             {
                 for (int dimensionIndex = 0; dimensionIndex < this.dimension; dimensionIndex++)
-                    setParameterDataSource(TParameterDataSource.eDefault, dimensionIndex);
+                    setParameterDataSource(TParameterDataSource.Default, dimensionIndex);
                 this.errorMessage = null;
                 // Cleared last because each source change above sets modifiedFlag to true through
                 // onParameterDataSourceChanged.

@@ -58,7 +58,7 @@ namespace IXRIRIO.TrovisView4Logic
             // Directories keep their own modified state, which the base class does not track.
             foreach (IBaseTreeNode node in m_treeNodeList)
             {
-                if (node.treeItemType==TTreeItemTypes.tTIT_DIRECTORY)
+                if (node.treeItemType==TTreeItemTypes.Directory)
                     ((CTV4Directory) node.treeItemDirectory).sif.clearModified();
             }
         }
@@ -69,7 +69,7 @@ namespace IXRIRIO.TrovisView4Logic
                 return true;
             foreach (IBaseTreeNode node in m_treeNodeList)
             {
-                if (node.treeItemType == TTreeItemTypes.tTIT_DIRECTORY && ((CTV4Directory)node.treeItemDirectory).sif.checkModified())
+                if (node.treeItemType == TTreeItemTypes.Directory && ((CTV4Directory)node.treeItemDirectory).sif.checkModified())
                     return true;
             }
             return false;

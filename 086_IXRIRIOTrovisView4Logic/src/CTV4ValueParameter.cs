@@ -93,7 +93,7 @@ namespace IXRIRIO.TrovisView4Logic
                 if (a_bForceDefault)
                 {
                     for (int dimensionIndex = 0; dimensionIndex < this.dimension; dimensionIndex++)
-                        setParameterDataSource(TParameterDataSource.eDefault, dimensionIndex);
+                        setParameterDataSource(TParameterDataSource.Default, dimensionIndex);
                     this.errorMessage = null;
                 }
 
@@ -101,7 +101,7 @@ namespace IXRIRIO.TrovisView4Logic
             else
             {
                 for (int dimensionIndex = 0; dimensionIndex < this.dimension; dimensionIndex++)
-                    setParameterDataSource(TParameterDataSource.eDefault, dimensionIndex);
+                    setParameterDataSource(TParameterDataSource.Default, dimensionIndex);
                 this.errorMessage = null;
                 // Must come after the source loop, which sets modifiedFlag through
                 // onParameterDataSourceChanged.

@@ -190,7 +190,7 @@ internal class CTV4WriteCommunicationCommand : CTV4BaseCommunicationCommand
 
                 foreach (IBaseTreeNode node in this.m_NodeList)
                 {
-                    if ( node.treeItemType == TTreeItemTypes.tiDirectory )
+                    if ( node.treeItemType == TTreeItemTypes.Directory )
                     {
                         lList.Add( (CTV4Directory) node.treeItemDirectory);
                     }
@@ -438,7 +438,7 @@ internal class CTV4WriteCommunicationCommand : CTV4BaseCommunicationCommand
     /// </summary>
     private static void addAllWriteParametersInternal(IBaseTreeNode a_node, HashSet<IBaseParameter> a_writeParameters)
     {
-        if (a_node.treeItemType == TTreeItemTypes.tiParameter )
+        if (a_node.treeItemType == TTreeItemTypes.Parameter )
         {
             if (a_node.isItemWriteable)
             {

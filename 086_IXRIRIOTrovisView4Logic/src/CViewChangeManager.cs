@@ -100,17 +100,17 @@ namespace IXRIRIO.TrovisView4Logic
       {
          switch (a_TreeNode.treeItemType)
          {
-            case TTreeItemTypes.directory:
+            case TTreeItemTypes.Directory:
             {
                signalRebuildAll();
                break;
             }
-            case TTreeItemTypes.tableParameter:
+            case TTreeItemTypes.Parameter:
             {
                signalParameterUpdate();
                break;
             }
-            case TTreeItemTypes.tableSeparator:
+            case TTreeItemTypes.Separator:
             {
                signalParameterUpdate();
                break;

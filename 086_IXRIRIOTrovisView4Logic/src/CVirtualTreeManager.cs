@@ -547,13 +547,13 @@ namespace IXRIRIO.TrovisView4Logic
             // have already been deleted.
             switch (a_treeNode.treeItemType)
             {
-                case TTreeItemTypes.dir:
+                case TTreeItemTypes.Directory:
                     deleteOrRemoveVirtualDirectoryInternal((ITV4DirectoryTreeNode)a_treeNode);
                     break;
-                case TTreeItemTypes.para:
+                case TTreeItemTypes.Parameter:
                     deleteOrRemoveVirtualParameterInternal(a_treeNode);
                     break;
-                case TTreeItemTypes.sep:
+                case TTreeItemTypes.Separator:
                     deleteOrRemoveVirtualSeparatorInternal(a_treeNode);
                     break;
                 default:
@@ -720,7 +720,7 @@ namespace IXRIRIO.TrovisView4Logic
             // SortID counts the visited nodes depth-first, so every parent gets a lower SortID
             // than its children.
             foreach (IBaseTreeNode treeNode in m_database.currentTreeTable.rootNode.childNodes)
-                if (treeNode.treeItemType == TTreeItemTypes.dir)
+                if (treeNode.treeItemType == TTreeItemTypes.Directory)
                     saveTreeNodeIncludingChildren(a_dirType, treeNode, treeTable, directoryLanguageTable, separatorLanguageTable, valueParameterTable, ref nSortID);
 
             // The column index 1 is SortID. The language tables are sorted by their ID column.
@@ -742,7 +742,7 @@ namespace IXRIRIO.TrovisView4Logic
             CTurboDataTable a_directoryLanguageTable, CTurboDataTable a_separatorLanguageTable, CTurboDataTable a_parameterTable, ref int a_nSortID)
         {
             // Directories of another directory type are skipped together with their whole subtree.
-            if (a_baseTreeNode.treeItemType == TTreeItemTypes.dir && ((ITV4DirectoryTreeNode)a_baseTreeNode).directoryType != a_dirType) 
+            if (a_baseTreeNode.treeItemType == TTreeItemTypes.Directory && ((ITV4DirectoryTreeNode)a_baseTreeNode).directoryType != a_dirType) 
                 return;
             
             saveTreeNode(a_baseTreeNode, a_treeTable, a_directoryLanguageTable, a_separatorLanguageTable, a_parameterTable,
@@ -1044,7 +1044,7 @@ namespace IXRIRIO.TrovisView4Logic
                 return null;
 
             IBaseTreeNode linkedTreeNode = m_database.currentTreeTable.nodeDictionary[a_nLinkedID];
-			if (linkedTreeNode.treeItemType != TTreeItemTypes.sep)
+			if (linkedTreeNode.treeItemType != TTreeItemTypes.Separator)
 				return null;
 
 			CVirtualLinkedSeparatorTreeNode linkedSeperatorTreeNode =addVirtualLinkedSeparator(a_parentDirTreeNode, linkedTreeNode);

@@ -119,8 +119,38 @@ namespace IXRIRIO.TV4Interfaces
 
 	public class CTV4ContextMenuItem
 	{
+		/// <summary>
+		/// What a context menu entry does; the views name some entries in their own way, these
+		/// names stand side by side for the same value.
+		/// </summary>
 		public enum TContextMenuEntryType
 		{
+			ReadMenu,
+			TContextMenuEntryTypeRead = ReadMenu,
+			WriteMenu,
+			TContextMenuEntryTypeWrite = WriteMenu,
+			ReadAllMenu,
+			WriteAllMenu,
+			SaveEditMenu,
+			TContextMenuEntryTypeSave = SaveEditMenu,
+			SaveEditAllMenu,
+			ReloadMemOpenMenu,
+			SetDefaultValueMenu,
+			TContextMenuEntryTypeDefault = SetDefaultValueMenu,
+			SetDefaultMinimum,
+			SetDefaultMaximum,
+			CopySubdirectoryMenu,
+			PasteSubdirectoryMenu,
+			ZoomMenu,
+			ZoomExecMenu,
+			SeparatorMenu,
+			TContextMenuEntryTypeSeparator = SeparatorMenu,
+			TContextMenuEntryTypeFilterSeparator,
+			TContextMenuEntryTypeDDCSeparator,
+			TContextMenuEntryTypeLinkingSeparator,
+			TContextMenuEntryTypeLabelSeparator,
+			TContextMenuEntryTypePrint,
+			TContextMenuEntryTypeExport,
 		}
 
 		public CTV4ContextMenuItem(bool a_bEnabled, TContextMenuEntryType a_contextMenuType)
