@@ -29,12 +29,22 @@ namespace IXRIRIO.TV4Interfaces
 	/// A parameter as the application keeps it: where its value came from and when the device
 	/// last gave it.
 	/// </summary>
-	public interface ITV4Parameter : IBaseParameter
+	public interface ITV4Parameter : IBaseParameter, IParameterLayout
 	{
 		DateTime lastDeviceTime { get; set; }
-		bool parameterHasValueRange { get; }
-		int defaultColor { get; }
 		void setValueAndParameterSource(string a_strValue, TParameterDataSource a_parameterSource);
+	}
+
+	/// <summary>
+	/// How the views show a parameter: its colour and the range that they offer by default; the
+	/// settings database sets them per module.
+	/// </summary>
+	public interface IParameterLayout
+	{
+		bool parameterHasValueRange { get; }
+		int defaultColor { get; set; }
+		double defaultRangeMin { get; set; }
+		double defaultRangeMax { get; set; }
 	}
 
 	public interface ITV4Directory
