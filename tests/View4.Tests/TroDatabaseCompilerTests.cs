@@ -9,14 +9,6 @@ using Xunit;
 
 namespace View4.Tests
 {
-    // Compiling takes the processor for a while, so it runs apart from the tests that time a
-    // connection.
-    [CollectionDefinition("TroDatabaseCompiler", DisableParallelization = true)]
-    public class TroDatabaseCompilerCollection
-    {
-    }
-
-    [Collection("TroDatabaseCompiler")]
     public class TroDatabaseCompilerTests : IDisposable
     {
         private readonly string m_strDir = Path.Combine(Path.GetTempPath(), "trocomp_" + Guid.NewGuid().ToString("N"));
