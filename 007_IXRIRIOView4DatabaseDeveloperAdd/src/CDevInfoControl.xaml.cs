@@ -3,6 +3,7 @@ using IXRIRIO.CommonWPFControls;
 using IXRIRIO.CoreObjects;
 using IXRIRIO.GARNOTEC;
 using IXRIRIO.TrovisView4Logic;
+using IXRIRIO.TroFileManager;
 using IXRIRIO.TurboDataSet;
 using IXRIRIO.TV4Interfaces;
 using System;
