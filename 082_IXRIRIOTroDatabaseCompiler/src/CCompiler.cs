@@ -593,7 +593,7 @@ namespace IXRIRIO.TroDatabaseCompiler
 			}
 
 			// For TROVIS_VIEW_CORE, the runtime's System*.dll files and the listed libraries are
-			// referenced. Each is looked up in the runtime directory first and then next to this
+			// referenced. Each is looked up in the runtime directory (and its Facades folder) first and then next to this
 			// assembly, and missing ones are skipped.
 			if (m_platform==TargetPlatform.TROVIS_VIEW_CORE)
 			{
@@ -609,6 +609,11 @@ namespace IXRIRIO.TroDatabaseCompiler
 					if (System.IO.File.Exists(Path.Combine(strRuntimePath,strAsm)))
 					{
 						this.m_strAssemblies.Add(Path.Combine(strRuntimePath,strAsm));
+					}
+					else if (File.Exists(Path.Combine(strRuntimePath,"Facades",strAsm)))
+					{
+						// Mono keeps facades such as netstandard.dll in the Facades folder.
+						this.m_strAssemblies.Add(Path.Combine(strRuntimePath,"Facades",strAsm));
 					}
 					else if (File.Exists(Path.Combine(strRunningAssemblyPath,strAsm)))
 					{
