@@ -18,7 +18,6 @@ namespace IXRIRIO.CoreDatabaseLogic
 		public CStringParameter(CBaseParameterTable a_parameterTable)
 			: base(a_parameterTable)
 		{
-			defaultConstDefaultValue = "";
 		}
 
 		public virtual int maxStringByteLength
