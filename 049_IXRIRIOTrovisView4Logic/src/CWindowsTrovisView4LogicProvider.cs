@@ -149,7 +149,7 @@ namespace IXRIRIO.TrovisView4Logic
 
 
       
-      if (Assembly.GetExecutingAssembly().isAssemblyBeta())
+      if (BetaVersionAttribute.isAssemblyBeta(Assembly.GetExecutingAssembly()))
         bIsLogicModuleVersionString = true;
 
       // Only assemblies outside this fixed list of framework and shared libraries decide whether
@@ -165,7 +165,7 @@ namespace IXRIRIO.TrovisView4Logic
               || ar.Name == "TrovisLogic"
               || ar.Name == "StandardTrovisLogic"
               || ar.Name == "mscorlib"))
-          if (Assembly.Load(ar).isAssemblyBeta())
+          if (BetaVersionAttribute.isAssemblyBeta(Assembly.Load(ar)))
             {
             bIsSIFModuleVersionBeta = true;
             break;

@@ -528,7 +528,7 @@ namespace IXRIRIO.TrovisView4Logic
                 throw new InvalidOperationException();
             }
             List<TTreeNodeFindInfo> currentSelectionList = saveCurrentSelectionState();
-            if (fileOperationManager.loadFile(a_strPath, this, new CTV4FileOperationManager.checkLoadDelegate(checkLoad), true) == LoadFileErrorCode.ERROR_NO_ERROR)
+            if (fileOperationManager.loadFile(a_strPath, this, new CTV4FileOperationManager.checkLoadDelegate(checkLoad), true) == CTV4FileOperationManager.LoadFileResult.OK)
             {
                 fileName = a_strPath;
                 bool b;

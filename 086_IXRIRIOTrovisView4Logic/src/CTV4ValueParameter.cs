@@ -300,32 +300,32 @@ namespace IXRIRIO.TrovisView4Logic
 
             public bool postEdit()
             {
-                return m_originalParameter.postEdit();
+                return m_originalParameter.m_database.delayMethodInvoker.invokeActionMethod(m_originalParameter.postEdit);
             }
 
             public bool postRead()
             {
-                return m_originalParameter.postRead();
+                return m_originalParameter.m_database.delayMethodInvoker.invokeActionMethod(m_originalParameter.postRead);
             }
 
             public bool postWrite()
             {
-                return m_originalParameter.postWrite();
+                return m_originalParameter.m_database.delayMethodInvoker.invokeActionMethod(m_originalParameter.postWrite);
             }
 
             public bool preEdit()
             {
-                return m_originalParameter.preEdit();
+                return m_originalParameter.m_database.delayMethodInvoker.invokeActionMethod(m_originalParameter.preEdit);
             }
 
             public bool preRead()
             {
-                return m_originalParameter.preRead();
+                return m_originalParameter.m_database.delayMethodInvoker.invokeActionMethod(m_originalParameter.preRead);
             }
 
             public bool preWrite()
             {
-                return m_originalParameter.preWrite();
+                return m_originalParameter.m_database.delayMethodInvoker.invokeActionMethod(m_originalParameter.preWrite);
             }
 
             public void setParameterSourceAccordingToCurrentAction()
