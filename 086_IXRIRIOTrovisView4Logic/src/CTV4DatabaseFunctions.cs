@@ -532,6 +532,34 @@ namespace IXRIRIO.TrovisView4Logic
         popTV4Action();
       }
     }
+    /// <summary>
+    /// The database's global pre-write function over the parameters of a write; false vetoes the
+    /// write.
+    /// </summary>
+    internal bool executeGlobalPreWrite(IList<CTV4CommunicationParameter> a_parameterList, TTV4Action a_tv4Action)
+    {
+      m_Database.pushTV4Action(a_tv4Action);
+      try
+      {
+        return m_Database.delayMethodInvoker.invokeActionMethod(m_Database.currentMainTable.globalPreWrite, makeIBaseParameterListFromCommParameterList(a_parameterList));
+      }
+      finally
+      {
+        popTV4Action();
+      }
+    }
+    internal void executeGlobalPostWrite(IList<CTV4CommunicationParameter> a_parameterList, TTV4Action a_tv4Action)
+    {
+      m_Database.pushTV4Action(a_tv4Action);
+      try
+      {
+        m_Database.delayMethodInvoker.invokeActionMethod(m_Database.currentMainTable.globalPostWrite, makeIBaseParameterListFromCommParameterList(a_parameterList));
+      }
+      finally
+      {
+        popTV4Action();
+      }
+    }
     static List<IBaseParameter> makeIBaseParameterListFromCommParameterList(IList<CTV4CommunicationParameter> a_parameterList)
     {
       List<IBaseParameter> tmpList = new List<IBaseParameter>(a_parameterList.Count);
