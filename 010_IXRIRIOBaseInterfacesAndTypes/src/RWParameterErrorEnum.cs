@@ -14,6 +14,12 @@ namespace IXRIRIO.BaseInterfacesAndTypes
         TIMEOUT,
         WRITE_PROTECTED,
         BUSY,
-        CANCELED
+        CANCELED,
+        /// <summary>
+        /// The device has no packet of the requested type; the kernel goes on with the next module.
+        /// </summary>
+        NO_PACKET_OF_THIS_TYPE_EXISTING,
+        WRONG_PARAMETER_LIST_CHECKSUM,
+        UNKNOWN_PARAMETER_ERROR
     }
 }

@@ -289,6 +289,18 @@ namespace IXRIRIO.CoreObjects
 		/// file source.
 		/// </summary>
 		File = 0x00000080,
+		/// <summary>
+		/// Only viewed while the device was accessed (view access or configuration mode).
+		/// </summary>
+		eViewAccess = 0x00000020,
+		/// <summary>
+		/// An upload or a download reported an error for the parameter.
+		/// </summary>
+		eError = 0x00000040,
+		/// <summary>
+		/// Changed online (set to its default, minimum or maximum), not yet saved.
+		/// </summary>
+		onlineButNotSaved = 0x00000100,
 	}
 
 	/// <summary>

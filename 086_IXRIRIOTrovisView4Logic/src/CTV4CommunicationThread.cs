@@ -9,7 +9,6 @@ using System.Linq;
 using IXRIRIO.BaseInterfacesAndTypes;
 using IXRIRIO.CoreObjects;
 using IXRIRIO.TrovisLogic;
-using IXRIRIO.TrovisFileManager;
 using IXRIRIO.TV4Interfaces;
 using IXRIRIO.PureBaseTools;
 using IXRIRIO.CommunicationUtils;
@@ -620,7 +619,7 @@ namespace IXRIRIO.TrovisView4Logic
                         string strErrorText = errorInfo.errorText;
                         // Driver messages are used as they are; other errors get the driver's text
                         // for the error code.
-                        if (errorInfo.errorEnum != RWParameterErrorEnum.ERROR_MESSAGE_FROM_DRIVER)
+                        if (errorInfo.errorEnum != RWParameterErrorEnum.OTHER_ERROR)
                         {
                             strErrorText = m_ISdcBaseGUI.getParameterErrorEnumText(errorInfo.errorEnum);
                         }
@@ -934,7 +933,7 @@ namespace IXRIRIO.TrovisView4Logic
             if (progressChangedEvent != null)
             {
                 string strErrorText = a_errorInfo.errorText;
-                if (a_errorInfo.errorEnum != RWParameterErrorEnum.ERROR_MESSAGE_FROM_DRIVER && a_errorInfo.hasError)
+                if (a_errorInfo.errorEnum != RWParameterErrorEnum.OTHER_ERROR && a_errorInfo.hasError)
                 {
                     strErrorText = m_ISdcBaseGUI.getParameterErrorEnumText(a_errorInfo.errorEnum);
                 }

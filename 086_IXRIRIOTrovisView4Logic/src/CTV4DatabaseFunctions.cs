@@ -239,7 +239,7 @@ namespace IXRIRIO.TrovisView4Logic
       // volatile source.
       if (m_Database.currentMainTable.currentSdcProtocolTable.dataSource == "MEMORYMODULE")
       {
-        return TParameterDataSource.MEMORYMODULE;
+        return TParameterDataSource.Memopen;
       }
       return TParameterDataSource.Device;
     }

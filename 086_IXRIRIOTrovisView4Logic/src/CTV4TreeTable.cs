@@ -1,10 +1,8 @@
 using System.Collections.Generic;
 
 using IXRIRIO.CoreDatabaseLogic;
-using IXRIRIO.TrovisLogic.Data;
 using IXRIRIO.CoreObjects;
 using IXRIRIO.PureBaseTools;
-using IXRIRIO.TrovisLogic.Configurations;
 using IXRIRIO.TV4Interfaces;
 
 namespace IXRIRIO.TrovisView4Logic
