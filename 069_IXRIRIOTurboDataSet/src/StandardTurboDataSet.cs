@@ -954,6 +954,10 @@ namespace IXRIRIO.TurboDataSet
         {
             get
             {
+                if (m_parentLoadDataSet != null)
+                {
+                    loadDataFromTemp();
+                }
                 // Each row object reads the table live by index. Inserting or deleting rows while
                 // enumerating shifts what each object points to.
                 for (int i = 0; i < m_rows.Count; i++)
