@@ -1,5 +1,4 @@
 using System.Collections.Generic;
-using System.Linq;
 using IXRIRIO.CoreDatabaseLogic;
 
 namespace IXRIRIO.TrovisView4Logic
@@ -25,20 +24,9 @@ namespace IXRIRIO.TrovisView4Logic
         /// </summary>
         public Dictionary<string, string> languageDict { get; } = new Dictionary<string, string>();
 
-        /// <summary>
-        /// The text of the current language; without one, the first text of another language.
-        /// </summary>
         public override string name
         {
-            get
-            {
-                string strName;
-                if (languageDict.TryGetValue(m_database.language, out strName))
-                {
-                    return strName;
-                }
-                return languageDict.Values.FirstOrDefault(str => !string.IsNullOrEmpty(str)) ?? "";
-            }
+            get { return CVirtualItemNames.getName(languageDict, m_database.language, null); }
         }
 
         public override string currentLanguageName

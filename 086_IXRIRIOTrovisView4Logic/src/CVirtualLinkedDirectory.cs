@@ -20,15 +20,7 @@ namespace IXRIRIO.TrovisView4Logic
 
         public override string name
         {
-            get
-            {
-                string strName;
-                if (languageDict.TryGetValue(m_database.language, out strName) && !string.IsNullOrEmpty(strName))
-                {
-                    return strName;
-                }
-                return linkedDirectory.name;
-            }
+            get { return CVirtualItemNames.getName(languageDict, m_database.language, linkedDirectory.name); }
         }
 
         public override ISIFDataCoreWrapper sif

@@ -19,15 +19,7 @@ namespace IXRIRIO.TrovisView4Logic
 
         public override string name
         {
-            get
-            {
-                string strName;
-                if (languageDict.TryGetValue(m_database.language, out strName) && !string.IsNullOrEmpty(strName))
-                {
-                    return strName;
-                }
-                return linkedSeparator.name;
-            }
+            get { return CVirtualItemNames.getName(languageDict, m_database.language, linkedSeparator.name); }
         }
 
         public override TSeparatorFlags separatorFlags
