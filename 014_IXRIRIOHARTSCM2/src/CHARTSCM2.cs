@@ -326,9 +326,7 @@ namespace IXRIRIO.HARTSCM2
                 }
                 catch (Exception ex)
                 {
-                    a_ParameterList[0].error = new TParameterErrorInfo();
-                    a_ParameterList[0].error.errorEnum = RWParameterErrorEnum.Unknown;
-                    a_ParameterList[0].error.errorText = ex.Message;
+                    a_ParameterList[0].error = new TParameterErrorInfo() { errorEnum = RWParameterErrorEnum.OTHER_ERROR, errorText = ex.Message };
                     a_ParameterList[0].timeStamp = CPerformanceCounter.getAbsoluteMS();
                 }
             }
@@ -405,9 +403,9 @@ namespace IXRIRIO.HARTSCM2
             {
                 Thread.Sleep(20);
             }
-            // Only NotConnected counts as absent. Timeouts or other errors still report the device
+            // Only NOT_CONNECTED counts as absent. Timeouts or other errors still report the device
             // as connected.
-            return dummy.error.errorEnum != RWParameterErrorEnum.NotConnected;
+            return dummy.error.errorEnum != RWParameterErrorEnum.NOT_CONNECTED;
         }
 
         public Boolean isDeviceConnected()
@@ -779,9 +777,7 @@ namespace IXRIRIO.HARTSCM2
                     Int64 nTime = CPerformanceCounter.getAbsoluteMS();
                     foreach (CReadWriteParameter param in m_currentWriteQueueEntry.parameterList)
                     {
-                        param.error = new TParameterErrorInfo();
-                        param.error.errorEnum = RWParameterErrorEnum.Unknown;
-                        param.error.errorText = ex.Message;
+                        param.error = new TParameterErrorInfo() { errorEnum = RWParameterErrorEnum.OTHER_ERROR, errorText = ex.Message };
                         param.timeStamp = nTime;
                     }
                 }

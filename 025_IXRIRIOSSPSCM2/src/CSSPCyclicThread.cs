@@ -93,7 +93,7 @@ namespace IXRIRIO.SSPSCM2
 					foreach (var parameter in parameterList)
 					{
                         // Each parameter gets its own error object holding the exception message.
-                        parameter.error = new TParameterErrorInfo { errorEnum = RWParameterErrorEnum.Exception, errorText = exception.Message };
+                        parameter.error = new TParameterErrorInfo { errorEnum = RWParameterErrorEnum.OTHER_ERROR, errorText = exception.Message };
 						parameter.timeStamp = stamp;
 					}
 				}

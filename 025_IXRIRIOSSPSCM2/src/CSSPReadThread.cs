@@ -129,7 +129,7 @@ namespace IXRIRIO.SSPSCM2
                         // A null parameter list would fail here as well, inside the catch block.
                         foreach (var parameter in m_currentReadQueueEntry.parameterList)
                         {
-                            parameter.error = new TParameterErrorInfo { errorEnum = RWParameterErrorEnum.Exception, errorText = exception.Message };
+                            parameter.error = new TParameterErrorInfo { errorEnum = RWParameterErrorEnum.OTHER_ERROR, errorText = exception.Message };
                             parameter.timeStamp = stamp;
                         }
                     }

@@ -97,7 +97,7 @@ namespace IXRIRIO.SSPSCM2 {
                     // carrying the exception message, all with one timestamp.
                     foreach (CReadWriteParameter rwp in m_currentWriteQueueEntry.parameterList) {
                         rwp.error = new TParameterErrorInfo() {
-                            errorEnum = RWParameterErrorEnum.errorUnknownError,
+                            errorEnum = RWParameterErrorEnum.OTHER_ERROR,
                             errorText = ex.Message
                         };
                         rwp.timeStamp = abstime;

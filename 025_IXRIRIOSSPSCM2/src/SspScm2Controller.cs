@@ -481,7 +481,7 @@ namespace IXRIRIO.SSPSCM2
 
             // Only a missing response counts as disconnected. Any other error still proves the
             // device answered.
-            return (par.error.errorEnum != RWParameterErrorEnum.ePEI_NO_RESPONSE);
+            return (par.error.errorEnum != RWParameterErrorEnum.TIMEOUT);
         }
 
         public bool isDeviceConnected()

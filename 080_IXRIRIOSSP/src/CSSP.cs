@@ -217,7 +217,7 @@ namespace IXRIRIO.SSP
         {
           case 0:
           default:
-            return ParityType.NO_PARITY;
+            return ParityType.NONE;
         }
       }
     }
@@ -543,7 +543,7 @@ namespace IXRIRIO.SSP
     /// error and are left out of the work list. Results and errors are written into the passed
     /// CReadWriteParameter objects.
     /// </summary>
-    public void readParametersFromDevice(IList<CReadWriteParameter> a_ParameterList, bool a_bLoop, ProgressDelegate a_progessDelegate)
+    public void readParametersFromDevice(IList<CReadWriteParameter> a_ParameterList, bool a_bLoop, ProgressDelegate a_progessDelegate = null)
     {
       addLogLine("CSSP::readParametersFromDevice() Count:" + a_ParameterList.Count + " Loop:" + a_bLoop.ToString(), 1);
       if (!checkOpen(a_ParameterList))
@@ -561,10 +561,10 @@ namespace IXRIRIO.SSP
       List<CReadWriteParameter> complexWriteParameters;
       buildComplexWriteParametersSeperatedLists(allParameterList, out normalParameters, out complexWriteParameters);
 
-      // A one-off read uses CONFIRMED analysis. A loop read uses FAST.
-      TStructAnalyseQuality quality = TStructAnalyseQuality.CONFIRMED;
+      // A one-off read uses exact analysis. A loop read uses fast.
+      TStructAnalyseQuality quality = TStructAnalyseQuality.exact;
       if (a_bLoop)
-        quality = TStructAnalyseQuality.FAST;
+        quality = TStructAnalyseQuality.fast;
 
       List<IList<CCommunicationCommand<CSSPReadCommand, CSSPWriteCommand>>> commandsListList;
       Dictionary<IList<CCommunicationCommand<CSSPReadCommand, CSSPWriteCommand>>, Dictionary<string, CReadWriteParameter>> commandsListParametersDict;
@@ -603,7 +603,7 @@ namespace IXRIRIO.SSP
             // example 1500 ms × 2 retries = 3000 ms passes, while 8000 × 2 = 16000 > 14000 fails.
             if (command.readTimeout * maxErrorRetries > MAX_COMMAND_DURATION)
             {
-              setCommandParametersError(parameterDict, command, new TParameterErrorInfo() { errorEnum = RWParameterErrorEnum.COMMUNICATION_ERROR, errorText = "Max. Command Duration (readTimeout*maxErrorRetries) >" + MAX_COMMAND_DURATION + "ms" }, CPerformanceCounter.getAbsoluteMS());
+              setCommandParametersError(parameterDict, command, new TParameterErrorInfo() { errorEnum = RWParameterErrorEnum.OTHER_ERROR, errorText = "Max. Command Duration (readTimeout*maxErrorRetries) >" + MAX_COMMAND_DURATION + "ms" }, CPerformanceCounter.getAbsoluteMS());
               if (onProgress(a_progessDelegate, a_ParameterList))
                 continue;
               return;
@@ -712,7 +712,7 @@ namespace IXRIRIO.SSP
                 if (!command.Struct.setParameterValuesFromByteArray(commandBytes, 9, commandBytes.Length - (9 + 2), false))
                 {
                   addLogLine("CSSP::readParametersFromDevice() not fitting response from device for Command :" + command.id, 0);
-                  setCommandParametersError(parameterDict, command, new TParameterErrorInfo() { errorEnum = RWParameterErrorEnum.COMMUNICATION_ERROR, errorText = m_rm.getString("strIllegalAnswerFromDevice") }, nTime);
+                  setCommandParametersError(parameterDict, command, new TParameterErrorInfo() { errorEnum = RWParameterErrorEnum.OTHER_ERROR, errorText = m_rm.getString("strIllegalAnswerFromDevice") }, nTime);
                 }
                 else
                 {
@@ -801,7 +801,7 @@ namespace IXRIRIO.SSP
                   addLogLine("CSSP::writeParametersToDevice() optimize error. Required parameter was not readed before. ParameterID:" + parameter.id, 0);
                   // A member the optimizer did not list for reading marks the whole request as
                   // failed, not just this command.
-                  setParametersError(a_ParameterList, new TParameterErrorInfo() { errorEnum = RWParameterErrorEnum.COMMUNICATION_ERROR, errorText = m_rm.getString("strOptimizeErrorException") }, CPerformanceCounter.getAbsoluteMS());
+                  setParametersError(a_ParameterList, new TParameterErrorInfo() { errorEnum = RWParameterErrorEnum.OTHER_ERROR, errorText = m_rm.getString("strOptimizeErrorException") }, CPerformanceCounter.getAbsoluteMS());
                   bHaveToContinue = true;
                   break;
                 }
@@ -809,7 +809,7 @@ namespace IXRIRIO.SSP
                 if (tmpRW.timeStamp == 0 || tmpRW.error.hasError)
                 {
                   addLogLine("CSSP::writeParametersToDevice() Required parameter was not readed successfully before. ParameterID:" + tmpRW.id, 0);
-                  setCommandParametersError(parameterDict, command, new TParameterErrorInfo() { errorEnum = RWParameterErrorEnum.COMMUNICATION_ERROR, errorText = m_rm.getString("strReadBeforeWriteError") }, CPerformanceCounter.getAbsoluteMS());
+                  setCommandParametersError(parameterDict, command, new TParameterErrorInfo() { errorEnum = RWParameterErrorEnum.OTHER_ERROR, errorText = m_rm.getString("strReadBeforeWriteError") }, CPerformanceCounter.getAbsoluteMS());
                   bHaveToContinue = true;
                   break;
                 }
@@ -862,7 +862,7 @@ namespace IXRIRIO.SSP
 
             if (command.writeTimeout * maxErrorRetries > MAX_COMMAND_DURATION)
             {
-              setCommandParametersError(parameterDict, command, new TParameterErrorInfo() { errorEnum = RWParameterErrorEnum.COMMUNICATION_ERROR, errorText = "Max. Command Duration (writeTimeout*maxErrorRetries) >" + MAX_COMMAND_DURATION + "ms" }, CPerformanceCounter.getAbsoluteMS());
+              setCommandParametersError(parameterDict, command, new TParameterErrorInfo() { errorEnum = RWParameterErrorEnum.OTHER_ERROR, errorText = "Max. Command Duration (writeTimeout*maxErrorRetries) >" + MAX_COMMAND_DURATION + "ms" }, CPerformanceCounter.getAbsoluteMS());
               if (!onProgress(a_progessDelegate, a_ParameterList))
                 return;
               continue;
@@ -960,7 +960,7 @@ namespace IXRIRIO.SSP
             foreach (CParameter<CSSPReadCommand, CSSPWriteCommand> parameter in command.Struct.parameters)
             {
               if (parameterDict.ContainsKey(parameter.id))
-                setParameterError(parameterDict[parameter.id], new TParameterErrorInfo() { errorEnum = RWParameterErrorEnum.COMMUNICATION_ERROR, errorText = ex.Message }, CPerformanceCounter.getAbsoluteMS());
+                setParameterError(parameterDict[parameter.id], new TParameterErrorInfo() { errorEnum = RWParameterErrorEnum.OTHER_ERROR, errorText = ex.Message }, CPerformanceCounter.getAbsoluteMS());
             }
           }
         }
@@ -1067,7 +1067,7 @@ namespace IXRIRIO.SSP
         foreach (CReadWriteParameter parameter in a_complexWriteParameters)
         {
           IList<CCommunicationCommand<CSSPReadCommand, CSSPWriteCommand>> forcedComplexCommands = getForcedCommands(new CReadWriteParameter[] { parameter });
-          IList<CCommunicationCommand<CSSPReadCommand, CSSPWriteCommand>> complextCommands = m_database.getReadCommands(new string[] { getPlainParameterID(parameter.id) }, TStructAnalyseQuality.CONFIRMED, forcedComplexCommands);
+          IList<CCommunicationCommand<CSSPReadCommand, CSSPWriteCommand>> complextCommands = m_database.getReadCommands(new string[] { getPlainParameterID(parameter.id) }, TStructAnalyseQuality.exact, forcedComplexCommands);
           a_commandsListList.Add(complextCommands);
           a_commandsListParametersDict.Add(complextCommands, createParameterDict(new CReadWriteParameter[] { parameter }));
         }
@@ -1075,7 +1075,7 @@ namespace IXRIRIO.SSP
       catch (Exception ex)
       {
         addLogLine("CSSP::readParametersFromDevice() optimize error :" + ex.ToString(), 0);
-        setParametersError(a_parameterList, new TParameterErrorInfo() { errorEnum = RWParameterErrorEnum.COMMUNICATION_ERROR, errorText = m_rm.getString("strOptimizeErrorException") }, CPerformanceCounter.getAbsoluteMS());
+        setParametersError(a_parameterList, new TParameterErrorInfo() { errorEnum = RWParameterErrorEnum.OTHER_ERROR, errorText = m_rm.getString("strOptimizeErrorException") }, CPerformanceCounter.getAbsoluteMS());
         return false;
       }
       return true;
@@ -1117,7 +1117,7 @@ namespace IXRIRIO.SSP
       catch (Exception ex)
       {
         addLogLine("CSSP::writeParametersFromDevice() optimize error :" + ex.ToString(), 0);
-        setParametersError(a_parameterList, new TParameterErrorInfo() { errorEnum = RWParameterErrorEnum.COMMUNICATION_ERROR, errorText = m_rm.getString("strOptimizeErrorException") }, CPerformanceCounter.getAbsoluteMS());
+        setParametersError(a_parameterList, new TParameterErrorInfo() { errorEnum = RWParameterErrorEnum.OTHER_ERROR, errorText = m_rm.getString("strOptimizeErrorException") }, CPerformanceCounter.getAbsoluteMS());
         return false;
       }
       return true;
@@ -1148,9 +1148,9 @@ namespace IXRIRIO.SSP
       {
         string pureID = getPlainParameterID(parameter.id);
         if (!m_database.parameterDict.ContainsKey(pureID))//not available in database
-          setParameterError(parameter, new TParameterErrorInfo() { errorEnum = RWParameterErrorEnum.COMMUNICATION_ERROR, errorText = m_rm.getString("strUnknownCommand") }, CPerformanceCounter.getAbsoluteMS());
+          setParameterError(parameter, new TParameterErrorInfo() { errorEnum = RWParameterErrorEnum.OTHER_ERROR, errorText = m_rm.getString("strUnknownCommand") }, CPerformanceCounter.getAbsoluteMS());
         else if (a_bRead && !m_database.isParameterReadable(pureID) || !a_bRead && !m_database.isParameterWriteable(pureID))//not allowed
-          setParameterError(parameter, new TParameterErrorInfo() { errorEnum = RWParameterErrorEnum.COMMUNICATION_ERROR, errorText = m_rm.getString("strNotAllowedCommand") }, CPerformanceCounter.getAbsoluteMS());
+          setParameterError(parameter, new TParameterErrorInfo() { errorEnum = RWParameterErrorEnum.OTHER_ERROR, errorText = m_rm.getString("strNotAllowedCommand") }, CPerformanceCounter.getAbsoluteMS());
         else
           readWriteList.Add(parameter);
       }
@@ -1341,12 +1341,12 @@ namespace IXRIRIO.SSP
       bool bHandled = false;
       if ((a_commandBytes[8] & 1) == 1)
       {
-        setCommandParametersError(a_parameterDict, a_command, new TParameterErrorInfo() { errorEnum = RWParameterErrorEnum.COMMUNICATION_ERROR, errorText = m_rm.getString("strUnknownCommand") }, a_nTimeStamp);
+        setCommandParametersError(a_parameterDict, a_command, new TParameterErrorInfo() { errorEnum = RWParameterErrorEnum.OTHER_ERROR, errorText = m_rm.getString("strUnknownCommand") }, a_nTimeStamp);
         bHandled = true;
       }
       if (!bHandled && (a_commandBytes[8] & 2) == 2)
       {
-        setCommandParametersError(a_parameterDict, a_command, new TParameterErrorInfo() { errorEnum = RWParameterErrorEnum.COMMUNICATION_ERROR, errorText = m_rm.getString("strNotAllowedCommand") }, a_nTimeStamp);
+        setCommandParametersError(a_parameterDict, a_command, new TParameterErrorInfo() { errorEnum = RWParameterErrorEnum.OTHER_ERROR, errorText = m_rm.getString("strNotAllowedCommand") }, a_nTimeStamp);
         bHandled = true;
       }
       if (!bHandled && (a_commandBytes[8] & 4) == 4)
@@ -1366,12 +1366,12 @@ namespace IXRIRIO.SSP
           errorResult = rwParameter.error;
           if (!errorResult.hasError)
           {
-            CResponseCode responseCode = a_command.respCodeTable.getMatchingResponseCode(Int32.Parse(rwParameter.data));
+            CResponseCode responseCode = a_command.respCodeTable.getMatchingResponseCode(new int[] { Int32.Parse(rwParameter.data) });
             if (responseCode != null)
               strInternalError = responseCode.getText(m_rm.getLanguage());
           }
         }
-        setCommandParametersError(a_parameterDict, a_command, new TParameterErrorInfo() { errorEnum = RWParameterErrorEnum.COMMUNICATION_ERROR, errorText = strInternalError }, a_nTimeStamp);
+        setCommandParametersError(a_parameterDict, a_command, new TParameterErrorInfo() { errorEnum = RWParameterErrorEnum.OTHER_ERROR, errorText = strInternalError }, a_nTimeStamp);
         bHandled = true;
       }
       if (!bHandled && (a_commandBytes[8] & 8) == 8)
@@ -1386,7 +1386,7 @@ namespace IXRIRIO.SSP
       }
       if (!bHandled)
       {
-        setCommandParametersError(a_parameterDict, a_command, new TParameterErrorInfo() { errorEnum = RWParameterErrorEnum.COMMUNICATION_ERROR, errorText = m_rm.getString("strIllegalAnswerFromDevice") }, a_nTimeStamp);
+        setCommandParametersError(a_parameterDict, a_command, new TParameterErrorInfo() { errorEnum = RWParameterErrorEnum.OTHER_ERROR, errorText = m_rm.getString("strIllegalAnswerFromDevice") }, a_nTimeStamp);
       }
     }
 

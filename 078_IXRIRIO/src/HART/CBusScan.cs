@@ -595,7 +595,7 @@ namespace IXRIRIO.HART
                 }
                 else
                 {
-                    if (parameters.Any(p => p.error.errorEnum == RWParameterErrorEnum.BusyError))
+                    if (parameters.Any(p => p.error.errorEnum == RWParameterErrorEnum.BUSY))
                     {
                         // A busy reply means a delayed response is pending; it is flushed so it
                         // does not get in the way of the next address.

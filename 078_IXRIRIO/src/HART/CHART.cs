@@ -758,7 +758,7 @@ namespace IXRIRIO.HART
                         getForcedCommands(new CReadWriteParameter[] { rwParameter });
                     IList<CCommunicationCommand<CHartReadCommand, CHartWriteCommand>> subCmdList =
                         m_database.getReadCommands(new String[] { getPlainParameterID(rwParameter.id) },
-                        CommunicationDatabase.TStructAnalyseQuality.SHORTEST_RESPONSETIME_OR_MINIMAL_COMMANDS, complexForcedCommands);
+                        CommunicationDatabase.TStructAnalyseQuality.exact, complexForcedCommands);
                     a_commandsListList.Add(subCmdList);
                     a_commandsListParametersDict.Add(subCmdList,
                         createParameterDict(new CReadWriteParameter[] { rwParameter }));
@@ -768,7 +768,7 @@ namespace IXRIRIO.HART
             catch (Exception ex)
             {
                 addLogLine("CHART::readParametersFromDevice() optimize error :" + ex.ToString(), 0);
-                setParametersError(a_parameterList, new TParameterErrorInfo { errorEnum = RWParameterErrorEnum.GENERAL_ERROR, errorText = m_rm.getString("strOptimizeErrorException") }, CPerformanceCounter.getAbsoluteMS());
+                setParametersError(a_parameterList, new TParameterErrorInfo { errorEnum = RWParameterErrorEnum.OTHER_ERROR, errorText = m_rm.getString("strOptimizeErrorException") }, CPerformanceCounter.getAbsoluteMS());
                 return false;
             }
             return true;
@@ -817,7 +817,7 @@ namespace IXRIRIO.HART
             catch (Exception ex)
             {
                 addLogLine("CHART::writeParametersFromDevice() optimize error :" + ex.ToString(), 0);
-                setParametersError(a_parameterList, new TParameterErrorInfo { errorEnum = RWParameterErrorEnum.GENERAL_ERROR, errorText = m_rm.getString("strOptimizeErrorException") }, CPerformanceCounter.getAbsoluteMS());
+                setParametersError(a_parameterList, new TParameterErrorInfo { errorEnum = RWParameterErrorEnum.OTHER_ERROR, errorText = m_rm.getString("strOptimizeErrorException") }, CPerformanceCounter.getAbsoluteMS());
                 return false;
             }
             return true;
@@ -851,13 +851,13 @@ namespace IXRIRIO.HART
                 String strParameterID = getPlainParameterID(rwParameter.id);
                 if (!m_database.parameterDict.ContainsKey(strParameterID))
                 {
-                    setParameterError(rwParameter, new TParameterErrorInfo { errorEnum = RWParameterErrorEnum.GENERAL_ERROR, errorText = m_rm.getString("strUnknownCommand") }, CPerformanceCounter.getAbsoluteMS());
+                    setParameterError(rwParameter, new TParameterErrorInfo { errorEnum = RWParameterErrorEnum.OTHER_ERROR, errorText = m_rm.getString("strUnknownCommand") }, CPerformanceCounter.getAbsoluteMS());
                     continue;
                 }
                 if ((a_bRead && !m_database.isParameterReadable(strParameterID))
                     || (!a_bRead && !m_database.isParameterWriteable(strParameterID)))
                 {
-                    setParameterError(rwParameter, new TParameterErrorInfo { errorEnum = RWParameterErrorEnum.GENERAL_ERROR, errorText = m_rm.getString("strNotAllowedCommand") }, CPerformanceCounter.getAbsoluteMS());
+                    setParameterError(rwParameter, new TParameterErrorInfo { errorEnum = RWParameterErrorEnum.OTHER_ERROR, errorText = m_rm.getString("strNotAllowedCommand") }, CPerformanceCounter.getAbsoluteMS());
                     continue;
                 }
                 workingRWParameters.Add(rwParameter);
@@ -1092,7 +1092,7 @@ namespace IXRIRIO.HART
             if (respByte.isCommandNotImplementedError)
             {
                 setCommandParametersError(a_parameterDict, a_command,
-                    new TParameterErrorInfo() { errorEnum = RWParameterErrorEnum.GENERAL_ERROR, errorText = m_rm.getString("strUnknownCommand") }, a_nTimeStamp);
+                    new TParameterErrorInfo() { errorEnum = RWParameterErrorEnum.OTHER_ERROR, errorText = m_rm.getString("strUnknownCommand") }, a_nTimeStamp);
                 bNoPRocessOfError = true;
             }
 
@@ -1106,7 +1106,7 @@ namespace IXRIRIO.HART
             if (!bNoPRocessOfError)
             {
                 setCommandParametersError(a_parameterDict, a_command, new TParameterErrorInfo(){
-                    errorEnum = RWParameterErrorEnum.GENERAL_ERROR, errorText = m_rm.getString("strIllegalAnswerFromDevice")},a_nTimeStamp);
+                    errorEnum = RWParameterErrorEnum.OTHER_ERROR, errorText = m_rm.getString("strIllegalAnswerFromDevice")},a_nTimeStamp);
             }
         }
 
@@ -1414,13 +1414,13 @@ namespace IXRIRIO.HART
 
 
             CommunicationDatabase.TStructAnalyseQuality quality = 
-                CommunicationDatabase.TStructAnalyseQuality.SHORTEST_RESPONSETIME_OR_MINIMAL_COMMANDS;
+                CommunicationDatabase.TStructAnalyseQuality.exact;
 
             // Loop reads favour response time over the number of commands, because the plan is
             // reused on every pass.
             if (a_bLoop)
             {
-                quality = CommunicationDatabase.TStructAnalyseQuality.SHORTEST_RESPONSETIME;
+                quality = CommunicationDatabase.TStructAnalyseQuality.fast;
             }
 
             List<IList<CCommunicationCommand<CHartReadCommand, CHartWriteCommand>>> listOfReadCommandsList;
@@ -1473,7 +1473,7 @@ namespace IXRIRIO.HART
                             if (command.readTimeout * maxErrorRetries > MAX_COMMAND_DURATION)
                             {
                                 setCommandParametersError(parameterDict, command, 
-                                    new TParameterErrorInfo() { errorEnum = RWParameterErrorEnum.GENERAL_ERROR, 
+                                    new TParameterErrorInfo() { errorEnum = RWParameterErrorEnum.OTHER_ERROR, 
                                         errorText = "Max. Command Duration (readTimeout*maxErrorRetries) >" + MAX_COMMAND_DURATION.ToString() + "ms" }
                                         , CPerformanceCounter.getAbsoluteMS());
                                 if (!onProgress(a_progessDelegate)) {
@@ -1611,7 +1611,7 @@ namespace IXRIRIO.HART
                                     {
                                         addLogLine("CHART::readParametersFromDevice() not fitting response from device for Command :" + command.id, 0);
                                         setCommandParametersError(parameterDict, command, 
-                                            new TParameterErrorInfo() { errorEnum = RWParameterErrorEnum.GENERAL_ERROR, 
+                                            new TParameterErrorInfo() { errorEnum = RWParameterErrorEnum.OTHER_ERROR, 
                                                 errorText =m_rm.getString("strIllegalAnswerFromDevice") }, nTimeStamp);
                                     }
                                     else
@@ -1734,7 +1734,7 @@ namespace IXRIRIO.HART
                                         // inconsistent, so every parameter in the request is
                                         // failed, not just this command's.
                                         setParametersError(a_ParameterList,
-                                            new TParameterErrorInfo { errorEnum = RWParameterErrorEnum.GENERAL_ERROR, errorText = m_rm.getString("strOptimizeErrorException") }, CPerformanceCounter.getAbsoluteMS());
+                                            new TParameterErrorInfo { errorEnum = RWParameterErrorEnum.OTHER_ERROR, errorText = m_rm.getString("strOptimizeErrorException") }, CPerformanceCounter.getAbsoluteMS());
                                         bError = true;
                                         break;
                                     }
@@ -1745,7 +1745,7 @@ namespace IXRIRIO.HART
                                     {
                                         addLogLine("CHART::writeParametersToDevice() Required parameter was not readed successfully before. ParameterID:" + rwParameter.id, 0);
                                         setCommandParametersError(parameterDict, command,
-                                            new TParameterErrorInfo { errorEnum = RWParameterErrorEnum.GENERAL_ERROR, errorText = m_rm.getString("strReadBeforeWriteError") }, CPerformanceCounter.getAbsoluteMS());
+                                            new TParameterErrorInfo { errorEnum = RWParameterErrorEnum.OTHER_ERROR, errorText = m_rm.getString("strReadBeforeWriteError") }, CPerformanceCounter.getAbsoluteMS());
                                         bError = true;
                                         break;
                                     }
@@ -1796,7 +1796,7 @@ namespace IXRIRIO.HART
                                 setCommandParametersError(parameterDict, command,
                                     new TParameterErrorInfo()
                                     {
-                                        errorEnum = RWParameterErrorEnum.GENERAL_ERROR,
+                                        errorEnum = RWParameterErrorEnum.OTHER_ERROR,
                                         errorText = "Max. Command Duration (writeTimeout*maxErrorRetries) >" + MAX_COMMAND_DURATION.ToString() + "ms"
                                     }
                                         , CPerformanceCounter.getAbsoluteMS());
@@ -1934,7 +1934,7 @@ namespace IXRIRIO.HART
                         {
                             if (parameterDict.ContainsKey(parameter.id))
                             {
-                                setParameterError(parameterDict[parameter.id], new TParameterErrorInfo() { errorEnum = RWParameterErrorEnum.GENERAL_ERROR, errorText = ex.Message }, CPerformanceCounter.getAbsoluteMS());
+                                setParameterError(parameterDict[parameter.id], new TParameterErrorInfo() { errorEnum = RWParameterErrorEnum.OTHER_ERROR, errorText = ex.Message }, CPerformanceCounter.getAbsoluteMS());
                             }
                         }
                     }
@@ -2104,7 +2104,7 @@ namespace IXRIRIO.HART
                 // This is the minimum on-wire duration of the reply. The constant gives
                 // 10000000/baud µs per byte, which matches the 11 bits per byte used for the
                 // preamble correction above, not 10.
-                Int64 nResponseDur = a_Response.Length * 10000000 / m_hardwareHART.getEffectiveBaud();
+                Int64 nResponseDur = (Int64)(a_Response.Length * 10000000 / m_hardwareHART.getEffectiveBaud());
                 // If the bytes arrived faster than possible, for example from a buffer, the start
                 // time is moved back so the monitor shows a realistic frame duration.
                 if (nSecondReceived - nFirstReceived < nResponseDur)
