@@ -59,7 +59,7 @@ namespace IXRIRIO.FLoad2SspLib.BootloaderCommands
             {
                 cReadWriteParameter
             });
-            if (cReadWriteParameter.error.errorEnum != RWParameterErrorEnum.NoError)
+            if (cReadWriteParameter.error.errorEnum != RWParameterErrorEnum.NO_ERROR)
             {
                 handleParameterError(cReadWriteParameter);
             }

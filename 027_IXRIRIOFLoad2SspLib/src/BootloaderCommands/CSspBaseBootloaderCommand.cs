@@ -301,9 +301,9 @@ namespace IXRIRIO.FLoad2SspLib.BootloaderCommands
             // enums and localized texts.
             switch (a_parameter.error.errorEnum)
             {
-                case RWParameterErrorEnum.NoError:
+                case RWParameterErrorEnum.NO_ERROR:
                     break;
-                case RWParameterErrorEnum.Timeout:
+                case RWParameterErrorEnum.TIMEOUT:
                     errorEnum = EDeviceFunctionErrorEnum.Timeout;
                     setError(CSspLibLanguageManager.getString("strTimeoutText"));
                     break;

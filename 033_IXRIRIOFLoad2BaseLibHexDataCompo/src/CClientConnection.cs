@@ -1,0 +1,41 @@
+using System;
+using System.Linq;
+using System.Reflection;
+using IXRIRIO.BaseInterfacesAndTypes;
+
+namespace IXRIRIO.FLoad2BaseLib
+{
+  /// <summary>
+  /// Opens the device communication that a connection names. A connection
+  /// "ReflectionLoad:[assembly]:[type]" creates that IClientDeviceCommunication type, given the
+  /// connection string if it takes one, as the serial connections do. Bootloader drivers for other
+  /// connections are not part of this code base.
+  /// </summary>
+  public static class CClientConnection
+  {
+    private const string REFLECTION_LOAD_PREFIX = "ReflectionLoad:";
+
+    public static IClientDeviceCommunication open (string a_strConnection)
+    {
+      if (a_strConnection == null || !a_strConnection.StartsWith (REFLECTION_LOAD_PREFIX))
+      {
+        throw new NotSupportedException ("There is no bootloader driver for the connection \"" + a_strConnection + "\"!");
+      }
+
+      string[] connectionParts = a_strConnection.Split (':');
+      Type type = Assembly.Load (connectionParts[1]).GetTypes ().FirstOrDefault (a_type => a_type.Name == connectionParts[2]);
+
+      if (type == null)
+      {
+        throw new TypeLoadException ("The connection type \"" + connectionParts[2] + "\" was not found!");
+      }
+
+      if (type.GetConstructor (new Type[] { typeof (string) }) != null)
+      {
+        return (IClientDeviceCommunication)Activator.CreateInstance (type, a_strConnection);
+      }
+
+      return (IClientDeviceCommunication)Activator.CreateInstance (type);
+    }
+  }
+}
