@@ -182,7 +182,7 @@ namespace IXRIRIO.FLoad2RenrozoLib.DeviceFunctions
 					Thread.Sleep(THREAD_SLEEP_TIME_IN_MS);
 				}
 			} while(m_nCurrentParamActionProgress < 100
-				&& m_currentParamErrorEnum == RWParameterErrorEnum.OK
+				&& m_currentParamErrorEnum == RWParameterErrorEnum.NO_ERROR
 				&& !isCancelled);
 
 			// The group is cleared on every exit path, so the next call can reuse the same group
@@ -290,7 +290,7 @@ namespace IXRIRIO.FLoad2RenrozoLib.DeviceFunctions
 					Thread.Sleep(THREAD_SLEEP_TIME_IN_MS);
 				}
 			} while(m_nCurrentParamActionProgress < 100
-				&& m_currentParamErrorEnum == RWParameterErrorEnum.OK
+				&& m_currentParamErrorEnum == RWParameterErrorEnum.NO_ERROR
 				&& !isCancelled);
 
 			clientDeviceCommunication.clearGroup(name);

@@ -87,7 +87,7 @@ namespace IXRIRIO.FLoad2RenrozoLib.DeviceFunctions
 				};
 				writeParams(new List<CReadWriteParameter> { param });
 
-				if(param.error.errorEnum == RWParameterErrorEnum.OK)
+				if(param.error.errorEnum == RWParameterErrorEnum.NO_ERROR)
 				{
 					param = new CReadWriteParameter
 					{
@@ -95,7 +95,7 @@ namespace IXRIRIO.FLoad2RenrozoLib.DeviceFunctions
 					};
 					readParams(new List<CReadWriteParameter> { param });
 
-					if(param.error.errorEnum == RWParameterErrorEnum.OK)
+					if(param.error.errorEnum == RWParameterErrorEnum.NO_ERROR)
 					{
 						param = new CReadWriteParameter
 						{
@@ -103,7 +103,7 @@ namespace IXRIRIO.FLoad2RenrozoLib.DeviceFunctions
 						};
 
 						readParams(new List<CReadWriteParameter> { param });
-						if(param.error.errorEnum == RWParameterErrorEnum.OK)
+						if(param.error.errorEnum == RWParameterErrorEnum.NO_ERROR)
 						{
 							// This reply is decoded but not kept. It only has to succeed.
 							CHexEncoding.getBytes(param.data);
@@ -111,10 +111,10 @@ namespace IXRIRIO.FLoad2RenrozoLib.DeviceFunctions
 					}
 				}
 
-				if(param.error.errorEnum != RWParameterErrorEnum.OK) --nCounter;
-			} while(param.error.errorEnum != RWParameterErrorEnum.OK && nCounter > 0);
+				if(param.error.errorEnum != RWParameterErrorEnum.NO_ERROR) --nCounter;
+			} while(param.error.errorEnum != RWParameterErrorEnum.NO_ERROR && nCounter > 0);
 
-			if(param.error.errorEnum == RWParameterErrorEnum.OK)
+			if(param.error.errorEnum == RWParameterErrorEnum.NO_ERROR)
 			{
 				byte nStatus = 0;
 				CProgressCalculator progressCalculator = new CProgressCalculator(totalProgressStepsCount, true);
@@ -150,7 +150,7 @@ namespace IXRIRIO.FLoad2RenrozoLib.DeviceFunctions
 
 						writeParams(new List<CReadWriteParameter> { param });
 
-						if(param.error.errorEnum == RWParameterErrorEnum.OK)
+						if(param.error.errorEnum == RWParameterErrorEnum.NO_ERROR)
 						{
 							param = new CReadWriteParameter
 							{
@@ -158,7 +158,7 @@ namespace IXRIRIO.FLoad2RenrozoLib.DeviceFunctions
 							};
 							readParams(new List<CReadWriteParameter> { param });
 
-							if(param.error.errorEnum == RWParameterErrorEnum.OK)
+							if(param.error.errorEnum == RWParameterErrorEnum.NO_ERROR)
 							{
 								param = new CReadWriteParameter
 								{
@@ -166,7 +166,7 @@ namespace IXRIRIO.FLoad2RenrozoLib.DeviceFunctions
 								};
 								readParams(new List<CReadWriteParameter> { param });
 
-								if(param.error.errorEnum == RWParameterErrorEnum.OK)
+								if(param.error.errorEnum == RWParameterErrorEnum.NO_ERROR)
 								{
 									readParamValue = CHexEncoding.getBytes(param.data);
 
@@ -180,17 +180,17 @@ namespace IXRIRIO.FLoad2RenrozoLib.DeviceFunctions
 							}
 						}
 
-						if(param.error.errorEnum != RWParameterErrorEnum.OK)
+						if(param.error.errorEnum != RWParameterErrorEnum.NO_ERROR)
 						{
 							--nCounter;
 						}
 						// run this while we receive an error and we have some counts left
-					} while(param.error.errorEnum != RWParameterErrorEnum.OK && nCounter > 0);
+					} while(param.error.errorEnum != RWParameterErrorEnum.NO_ERROR && nCounter > 0);
 
-					if(param.error.errorEnum != RWParameterErrorEnum.OK)
+					if(param.error.errorEnum != RWParameterErrorEnum.NO_ERROR)
 					{
 						// we are here so we have an error
-						statusInfo.errorEnum = param.error.errorEnum == RWParameterErrorEnum.TIMEOUT_ERROR ? EDeviceFunctionErrorEnum.DF_TIMEOUT : EDeviceFunctionErrorEnum.DF_FUNCTION_FAILED;
+						statusInfo.errorEnum = param.error.errorEnum == RWParameterErrorEnum.TIMEOUT ? EDeviceFunctionErrorEnum.DF_TIMEOUT : EDeviceFunctionErrorEnum.DF_FUNCTION_FAILED;
 						statusInfo.errorText = string.IsNullOrEmpty(param.error.errorText) ? param.error.errorEnum.ToString() : param.error.errorText;
 						return;
 					}
@@ -201,7 +201,7 @@ namespace IXRIRIO.FLoad2RenrozoLib.DeviceFunctions
 			}
 			else
 			{
-				statusInfo.errorEnum = param.error.errorEnum == RWParameterErrorEnum.TIMEOUT_ERROR ? EDeviceFunctionErrorEnum.DF_TIMEOUT : EDeviceFunctionErrorEnum.DF_FUNCTION_FAILED;
+				statusInfo.errorEnum = param.error.errorEnum == RWParameterErrorEnum.TIMEOUT ? EDeviceFunctionErrorEnum.DF_TIMEOUT : EDeviceFunctionErrorEnum.DF_FUNCTION_FAILED;
 				statusInfo.errorText = string.IsNullOrEmpty(param.error.errorText) ? param.error.errorEnum.ToString() : param.error.errorText;
 				currentActionDescription = executedActionDescription;
 				return;

@@ -66,7 +66,7 @@ namespace IXRIRIO.FLoad2RenrozoLib.DeviceFunctions
 				};
 				writeParams(new List<CReadWriteParameter> { param });
 
-				if(param.error.errorEnum == RWParameterErrorEnum.OK)
+				if(param.error.errorEnum == RWParameterErrorEnum.NO_ERROR)
 				{
 					param = new CReadWriteParameter
 					{
@@ -74,7 +74,7 @@ namespace IXRIRIO.FLoad2RenrozoLib.DeviceFunctions
 					};
 					readParams(new List<CReadWriteParameter> { param });
 
-					if(param.error.errorEnum == RWParameterErrorEnum.OK)
+					if(param.error.errorEnum == RWParameterErrorEnum.NO_ERROR)
 					{
 						param = new CReadWriteParameter
 						{
@@ -82,7 +82,7 @@ namespace IXRIRIO.FLoad2RenrozoLib.DeviceFunctions
 						};
 
 						readParams(new List<CReadWriteParameter> { param });
-						if(param.error.errorEnum == RWParameterErrorEnum.OK)
+						if(param.error.errorEnum == RWParameterErrorEnum.NO_ERROR)
 						{
 							// An empty result means blank. A non-empty one ends the function at
 							// once without a retry.
@@ -98,15 +98,15 @@ namespace IXRIRIO.FLoad2RenrozoLib.DeviceFunctions
 					}
 				}
 
-				if(param.error.errorEnum != RWParameterErrorEnum.OK)
+				if(param.error.errorEnum != RWParameterErrorEnum.NO_ERROR)
 				{
 					--nCounter;
 				}
-			} while(param.error.errorEnum != RWParameterErrorEnum.OK && nCounter > 0);
+			} while(param.error.errorEnum != RWParameterErrorEnum.NO_ERROR && nCounter > 0);
 
 			// This is reached only after three failed attempts. A timeout maps to DF_TIMEOUT and
 			// everything else to DF_FUNCTION_FAILED.
-			statusInfo.errorEnum = param.error.errorEnum == RWParameterErrorEnum.TIMEOUT_ERROR ? EDeviceFunctionErrorEnum.DF_TIMEOUT : EDeviceFunctionErrorEnum.DF_FUNCTION_FAILED;
+			statusInfo.errorEnum = param.error.errorEnum == RWParameterErrorEnum.TIMEOUT ? EDeviceFunctionErrorEnum.DF_TIMEOUT : EDeviceFunctionErrorEnum.DF_FUNCTION_FAILED;
 			statusInfo.errorText = string.IsNullOrEmpty(param.error.errorText) ? param.error.errorEnum.ToString() : param.error.errorText;
 			currentActionDescription = executedActionDescription;
 		}

@@ -70,7 +70,7 @@ namespace IXRIRIO.FLoad2RenrozoLib.DeviceFunctions
 				};
 				writeParams(new List<CReadWriteParameter> { param });
 
-				if(param.error.errorEnum == RWParameterErrorEnum.OK)
+				if(param.error.errorEnum == RWParameterErrorEnum.NO_ERROR)
 				{
 					param = new CReadWriteParameter
 					{
@@ -78,7 +78,7 @@ namespace IXRIRIO.FLoad2RenrozoLib.DeviceFunctions
 					};
 					readParams(new List<CReadWriteParameter> { param });
 
-					if(param.error.errorEnum == RWParameterErrorEnum.OK)
+					if(param.error.errorEnum == RWParameterErrorEnum.NO_ERROR)
 					{
 						param = new CReadWriteParameter
 						{
@@ -86,7 +86,7 @@ namespace IXRIRIO.FLoad2RenrozoLib.DeviceFunctions
 						};
 
 						readParams(new List<CReadWriteParameter> { param });
-						if(param.error.errorEnum == RWParameterErrorEnum.OK)
+						if(param.error.errorEnum == RWParameterErrorEnum.NO_ERROR)
 						{
 							if(!string.IsNullOrEmpty(param.data))
 							{
@@ -101,14 +101,14 @@ namespace IXRIRIO.FLoad2RenrozoLib.DeviceFunctions
 
 				// On a timeout only the enum is set, and errorText stays empty. getStatusCopy()
 				// later fills in the localized timeout text.
-				if(param.error.errorEnum == RWParameterErrorEnum.TIMEOUT_ERROR)
+				if(param.error.errorEnum == RWParameterErrorEnum.TIMEOUT)
 				{
 					// we are here so we have a communication timeout
 					statusInfo.errorEnum = EDeviceFunctionErrorEnum.DF_TIMEOUT;
 				}
 				else
 				{
-					statusInfo.errorEnum = param.error.errorEnum == RWParameterErrorEnum.TIMEOUT_ERROR ? EDeviceFunctionErrorEnum.DF_TIMEOUT : EDeviceFunctionErrorEnum.DF_FUNCTION_FAILED;
+					statusInfo.errorEnum = param.error.errorEnum == RWParameterErrorEnum.TIMEOUT ? EDeviceFunctionErrorEnum.DF_TIMEOUT : EDeviceFunctionErrorEnum.DF_FUNCTION_FAILED;
 					statusInfo.errorText = string.IsNullOrEmpty(param.error.errorText) ? param.error.errorEnum.ToString() : param.error.errorText;
 					CTracer.traceError(
 						"CRenrozoClearFirmwareAreaDeviceFunction.runInternal",

@@ -57,7 +57,7 @@ namespace IXRIRIO.FLoad2RenrozoLib.DeviceFunctions
 
 				writeParams(new List<CReadWriteParameter> { param });
 
-				if(param.error.errorEnum == RWParameterErrorEnum.OK)
+				if(param.error.errorEnum == RWParameterErrorEnum.NO_ERROR)
 				{
 					param = new CReadWriteParameter
 					{
@@ -65,7 +65,7 @@ namespace IXRIRIO.FLoad2RenrozoLib.DeviceFunctions
 					};
 					readParams(new List<CReadWriteParameter> { param });
 
-					if(param.error.errorEnum == RWParameterErrorEnum.OK)
+					if(param.error.errorEnum == RWParameterErrorEnum.NO_ERROR)
 					{
 						if(!string.IsNullOrEmpty(param.data))
 						{
@@ -92,11 +92,11 @@ namespace IXRIRIO.FLoad2RenrozoLib.DeviceFunctions
 					}
 				}
 
-				if(param.error.errorEnum != RWParameterErrorEnum.OK)
+				if(param.error.errorEnum != RWParameterErrorEnum.NO_ERROR)
 				{
 					--nCounter;
 				}
-			} while(param.error.errorEnum != RWParameterErrorEnum.OK && nCounter > 0);
+			} while(param.error.errorEnum != RWParameterErrorEnum.NO_ERROR && nCounter > 0);
 
 			// This keeps DF_WRONG_COMPATIBILITY_CODE from being overwritten by the generic
 			// mapping, because param.error is OK here.
@@ -105,7 +105,7 @@ namespace IXRIRIO.FLoad2RenrozoLib.DeviceFunctions
 				return;
 			}
 
-			statusInfo.errorEnum = param.error.errorEnum == RWParameterErrorEnum.TIMEOUT_ERROR ? EDeviceFunctionErrorEnum.DF_TIMEOUT : EDeviceFunctionErrorEnum.DF_FUNCTION_FAILED;
+			statusInfo.errorEnum = param.error.errorEnum == RWParameterErrorEnum.TIMEOUT ? EDeviceFunctionErrorEnum.DF_TIMEOUT : EDeviceFunctionErrorEnum.DF_FUNCTION_FAILED;
 			statusInfo.errorText = string.IsNullOrEmpty(param.error.errorText) ? param.error.errorEnum.ToString() : param.error.errorText;
 		}
 	}

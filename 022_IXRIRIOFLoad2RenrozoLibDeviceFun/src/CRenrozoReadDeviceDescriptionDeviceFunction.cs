@@ -141,12 +141,12 @@ namespace IXRIRIO.FLoad2RenrozoLib.DeviceFunctions
 
                 writeParams(new List<CReadWriteParameter> { parameterInfo });
 
-                if (parameterInfo.error.errorEnum == RWParameterErrorEnum.Success)
+                if (parameterInfo.error.errorEnum == RWParameterErrorEnum.NO_ERROR)
                 {
                     parameterInfo = new CReadWriteParameter { id = "$$BOOTLOADER_00_DEVICE_DESCRIPTION" };
                     readParams(new List<CReadWriteParameter> { parameterInfo });
 
-                    if (parameterInfo.error.errorEnum == RWParameterErrorEnum.Success && string.IsNullOrEmpty(parameterInfo.data) == false)
+                    if (parameterInfo.error.errorEnum == RWParameterErrorEnum.NO_ERROR && string.IsNullOrEmpty(parameterInfo.data) == false)
                     {
                         result = new Dictionary<string, string>();
 
@@ -206,7 +206,7 @@ namespace IXRIRIO.FLoad2RenrozoLib.DeviceFunctions
                 }
 
                 // Return if communication errors
-                if (parameterInfo.error.errorEnum == RWParameterErrorEnum.MissingResponseErrorEnum)
+                if (parameterInfo.error.errorEnum == RWParameterErrorEnum.TIMEOUT)
                 {
                     onCommunicationErrorEvent();
                     return;
@@ -214,8 +214,8 @@ namespace IXRIRIO.FLoad2RenrozoLib.DeviceFunctions
 
                 // A password error does not use up a retry, and the loop condition ends the loop
                 // on it.
-                if (parameterInfo.error.errorEnum != RWParameterErrorEnum.Success
-                    && parameterInfo.error.errorEnum != RWParameterErrorEnum.PasswordErrorEnum)
+                if (parameterInfo.error.errorEnum != RWParameterErrorEnum.NO_ERROR
+                    && parameterInfo.error.errorEnum != RWParameterErrorEnum.WRITE_PROTECTED)
                 {
                     --nNumRetries;
 
@@ -223,12 +223,12 @@ namespace IXRIRIO.FLoad2RenrozoLib.DeviceFunctions
                         "CRenrozoReadDeviceDescriptionDeviceFunction.runInternal");
                 }
 
-                if (parameterInfo.error.errorEnum == RWParameterErrorEnum.Success)
+                if (parameterInfo.error.errorEnum == RWParameterErrorEnum.NO_ERROR)
                 {
                     break;
                 }
             }
-            while (parameterInfo.error.errorEnum != RWParameterErrorEnum.PasswordErrorEnum && nNumRetries > 0);
+            while (parameterInfo.error.errorEnum != RWParameterErrorEnum.WRITE_PROTECTED && nNumRetries > 0);
 
             // If nothing was accepted, the password state is reset so the cycle starts again from
             // entry 0.

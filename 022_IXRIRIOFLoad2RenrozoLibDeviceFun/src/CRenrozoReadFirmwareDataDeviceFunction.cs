@@ -125,12 +125,12 @@ namespace IXRIRIO.FLoad2RenrozoLib.DeviceFunctions
 
                     writeParams(new List<CReadWriteParameter> { parameterInfo });
 
-                    if (parameterInfo.error.errorEnum == RWParameterErrorEnum.Success)
+                    if (parameterInfo.error.errorEnum == RWParameterErrorEnum.NO_ERROR)
                     {
                         parameterInfo = new CReadWriteParameter { id = "$$BOOTLOADER_08_READ_FIRMWARE_DATA" };
                         readParams(new List<CReadWriteParameter> { parameterInfo });
 
-                        if (parameterInfo.error.errorEnum == RWParameterErrorEnum.Success)
+                        if (parameterInfo.error.errorEnum == RWParameterErrorEnum.NO_ERROR)
                         {
                             //the first six bytes are the repeated address and lenght information
                             Array.Copy(CHexEncoding.getBytes(parameterInfo.data), 6, byBuffer, nCurrentTargetAddress - m_nDeviceStartAddress, nBytesToRead);
@@ -149,19 +149,19 @@ namespace IXRIRIO.FLoad2RenrozoLib.DeviceFunctions
 
                     // A failure of either the start write or the read uses one attempt. The retry
                     // sends the same address again.
-                    if (parameterInfo.error.errorEnum != RWParameterErrorEnum.Success)
+                    if (parameterInfo.error.errorEnum != RWParameterErrorEnum.NO_ERROR)
                     {
                         --nNumRetries;
                     }
                 }
-                while (parameterInfo.error.errorEnum != RWParameterErrorEnum.Success && nNumRetries > 0);
+                while (parameterInfo.error.errorEnum != RWParameterErrorEnum.NO_ERROR && nNumRetries > 0);
 
-                if (parameterInfo.error.errorEnum != RWParameterErrorEnum.Success)
+                if (parameterInfo.error.errorEnum != RWParameterErrorEnum.NO_ERROR)
                 {
                     // A password error is reported as such; every other failure counts as a
                     // communication error. errorText falls back to the enum name.
                     statusInfo.errorEnum =
-                        (parameterInfo.error.errorEnum == RWParameterErrorEnum.PasswordErrorEnum) ? 
+                        (parameterInfo.error.errorEnum == RWParameterErrorEnum.WRITE_PROTECTED) ? 
                         EDeviceFunctionErrorEnum.passwordErrorEnum :
                         EDeviceFunctionErrorEnum.communicationErrorEnum;
 

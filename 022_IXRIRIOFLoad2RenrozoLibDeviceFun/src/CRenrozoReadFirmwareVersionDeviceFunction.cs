@@ -58,12 +58,12 @@ namespace IXRIRIO.FLoad2RenrozoLib.DeviceFunctions
                 parameterInfo = new CReadWriteParameter { id = "$$BOOTLOADER_20_START_FW_VERSION" };
                 writeParams(new List<CReadWriteParameter> { parameterInfo });
 
-                if (parameterInfo.error.errorEnum == RWParameterErrorEnum.Success)
+                if (parameterInfo.error.errorEnum == RWParameterErrorEnum.NO_ERROR)
                 {
                     parameterInfo = new CReadWriteParameter { id = "$$BOOTLOADER_20_FW_VERSION" };
                     readParams(new List<CReadWriteParameter> { parameterInfo });
 
-                    if (parameterInfo.error.errorEnum == RWParameterErrorEnum.Success)
+                    if (parameterInfo.error.errorEnum == RWParameterErrorEnum.NO_ERROR)
                     {
                         //if the processor firmware did not suppoort reading the version, RENROZO 
                         //returns true, but responds with string "90" for the parameter value
@@ -92,16 +92,16 @@ namespace IXRIRIO.FLoad2RenrozoLib.DeviceFunctions
                     }
                 }
 
-                if (parameterInfo.error.errorEnum != RWParameterErrorEnum.Success)
+                if (parameterInfo.error.errorEnum != RWParameterErrorEnum.NO_ERROR)
                 {
                     --nNumRetries;
                 }
             }
-            while (parameterInfo.error.errorEnum != RWParameterErrorEnum.Success && nNumRetries > 0);
+            while (parameterInfo.error.errorEnum != RWParameterErrorEnum.NO_ERROR && nNumRetries > 0);
 
             // Reached only after all three attempts have failed.
             statusInfo.errorEnum =
-                (parameterInfo.error.errorEnum == RWParameterErrorEnum.PasswordErrorEnum) ?
+                (parameterInfo.error.errorEnum == RWParameterErrorEnum.WRITE_PROTECTED) ?
                 EDeviceFunctionErrorEnum.passwordErrorEnum :
                 EDeviceFunctionErrorEnum.communicationErrorEnum;
 

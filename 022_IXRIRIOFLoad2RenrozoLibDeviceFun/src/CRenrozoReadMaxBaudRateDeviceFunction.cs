@@ -61,13 +61,13 @@ namespace IXRIRIO.FLoad2RenrozoLib.DeviceFunctions
                 
                 writeParams(new List<CReadWriteParameter> { parameterInfo });
 
-                if (parameterInfo.error.errorEnum == RWParameterErrorEnum.Success)
+                if (parameterInfo.error.errorEnum == RWParameterErrorEnum.NO_ERROR)
                 {
                     // The same parameter id is used to write the request and to read the answer.
                     parameterInfo = new CReadWriteParameter { id = "$$BOOTLOADER_21_BAUD_RATE" };
                     readParams(new List<CReadWriteParameter> { parameterInfo });
 
-                    if (parameterInfo.error.errorEnum == RWParameterErrorEnum.Success)
+                    if (parameterInfo.error.errorEnum == RWParameterErrorEnum.NO_ERROR)
                     {
                         if (string.IsNullOrEmpty(parameterInfo.data) == false)
                         {
@@ -87,16 +87,16 @@ namespace IXRIRIO.FLoad2RenrozoLib.DeviceFunctions
                     }
                 }
 
-                if (parameterInfo.error.errorEnum != RWParameterErrorEnum.Success)
+                if (parameterInfo.error.errorEnum != RWParameterErrorEnum.NO_ERROR)
                 {
                     --nNumRetries;
                 }
             }
-            while (parameterInfo.error.errorEnum != RWParameterErrorEnum.Success && nNumRetries > 0);
+            while (parameterInfo.error.errorEnum != RWParameterErrorEnum.NO_ERROR && nNumRetries > 0);
 
             // Reached only after all three attempts have failed.
             statusInfo.errorEnum =
-                (parameterInfo.error.errorEnum == RWParameterErrorEnum.PasswordErrorEnum) ?
+                (parameterInfo.error.errorEnum == RWParameterErrorEnum.WRITE_PROTECTED) ?
                 EDeviceFunctionErrorEnum.passwordErrorEnum :
                 EDeviceFunctionErrorEnum.communicationErrorEnum;
 

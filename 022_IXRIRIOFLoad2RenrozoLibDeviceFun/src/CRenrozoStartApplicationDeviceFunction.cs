@@ -56,22 +56,22 @@ namespace IXRIRIO.FLoad2RenrozoLib.DeviceFunctions
                 parameterInfo = new CReadWriteParameter { id = "$$BOOTLOADER_07_START_APPLICATION" };
                 writeParams(new List<CReadWriteParameter> { parameterInfo });
 
-                if (parameterInfo.error.errorEnum == RWParameterErrorEnum.Success)
+                if (parameterInfo.error.errorEnum == RWParameterErrorEnum.NO_ERROR)
                 {
                     return;
                 }
 
-                if (parameterInfo.error.errorEnum != RWParameterErrorEnum.Success)
+                if (parameterInfo.error.errorEnum != RWParameterErrorEnum.NO_ERROR)
                 {
                     --nNumRetries;
                 }
             }
-            while (parameterInfo.error.errorEnum != RWParameterErrorEnum.Success && nNumRetries > 0);
+            while (parameterInfo.error.errorEnum != RWParameterErrorEnum.NO_ERROR && nNumRetries > 0);
 
             // A password error is reported as such; every other failure counts as a communication
             // error.
             statusInfo.errorEnum =
-                (parameterInfo.error.errorEnum == RWParameterErrorEnum.PasswordErrorEnum) ?
+                (parameterInfo.error.errorEnum == RWParameterErrorEnum.WRITE_PROTECTED) ?
                 EDeviceFunctionErrorEnum.passwordErrorEnum :
                 EDeviceFunctionErrorEnum.communicationErrorEnum;
 

@@ -3,7 +3,9 @@ namespace IXRIRIO.FLoad2RenrozoLib.DeviceFunctions
     using FLoad2BaseLib;
     using FLoad2BaseLib.DeviceFunctionsImplementation;
     using FLoad2BaseLib.HexDataComponents;
+    using FLoad2BaseLib.HexDataComponents.MetaData;
     using System;
+    using System.Collections.Generic;
 
     /// <summary>
     /// Updates firmware and provides its checksum and version
@@ -105,6 +107,76 @@ namespace IXRIRIO.FLoad2RenrozoLib.DeviceFunctions
             {
                 return "CRenrozoUpdateFirmwareDeviceFunction";
             }
+        }
+    
+
+        /// <summary>
+        /// Clears the firmware area, writes the file, lets the device calculate the checksum,
+        /// validates the firmware and, when the file names a version, writes it; stops at the first
+        /// child that fails, whose error stays in the status.
+        /// </summary>
+        protected override void runInternal()
+        {
+            result = null;
+            m_clearFirmwareAreaDeviceFunction = new CRenrozoClearFirmwareAreaDeviceFunction();
+            m_writeFirmwareDataDeviceFunction = new CRenrozoWriteFirmwareDataDeviceFunction(m_firmwareFile, m_nDeviceStartAddress, m_nDeviceEndAddress);
+            m_calculateChecksumDeviceFunction = new CRenrozoCalculateChecksumDeviceFunction(m_nDeviceStartAddress, m_nDeviceEndAddress);
+            m_validateFirmwareDeviceFunction = new CRenrozoValidateFirmwareDeviceFunction();
+            m_writeFirmwareVersionDeviceFunction = null;
+
+            string strFirmwareVersion = null;
+            var metaData = m_firmwareFile.metaDataDic;
+            if (metaData != null && metaData.ContainsKey(CVersionMetaDataItem.ITEM_KEY))
+            {
+                ushort nVersion = ((CVersionMetaDataItem)metaData[CVersionMetaDataItem.ITEM_KEY]).value;
+                ushort nSubVersion = metaData.ContainsKey(CSubVersionMetaDataItem.ITEM_KEY) ? ((CSubVersionMetaDataItem)metaData[CSubVersionMetaDataItem.ITEM_KEY]).value : (ushort)0;
+                m_writeFirmwareVersionDeviceFunction = new CRenrozoWriteFirmwareVersionDeviceFunction(nVersion, nSubVersion);
+                strFirmwareVersion = CVersionFormatter.getVersionText(nVersion, nSubVersion);
+            }
+
+            var deviceFunctions = new List<CBaseDeviceFunction> { m_clearFirmwareAreaDeviceFunction, m_writeFirmwareDataDeviceFunction,
+                m_calculateChecksumDeviceFunction, m_validateFirmwareDeviceFunction };
+            if (m_writeFirmwareVersionDeviceFunction != null)
+            {
+                deviceFunctions.Add(m_writeFirmwareVersionDeviceFunction);
+            }
+
+            int nTotalSteps = 0;
+            foreach (CBaseDeviceFunction deviceFunction in deviceFunctions)
+            {
+                nTotalSteps += deviceFunction.totalProgressStepsCount;
+                deviceFunction.finishedProgressStepsCountChanged += deviceFunction_finishedProgressStepsCountChanged;
+            }
+            totalProgressStepsCount = Math.Max(1, nTotalSteps);
+
+            try
+            {
+                foreach (CBaseDeviceFunction deviceFunction in deviceFunctions)
+                {
+                    if (isCancelled)
+                    {
+                        statusInfo.errorEnum = EDeviceFunctionErrorEnum.CanceledByUser;
+                        return;
+                    }
+
+                    m_currentDeviceFunction = deviceFunction;
+                    if (!runFunctionAndWait(deviceFunction))
+                    {
+                        return;
+                    }
+                }
+            }
+            finally
+            {
+                m_currentDeviceFunction = null;
+            }
+
+            result = new CRenrozoUpdateFirmwareResult
+            {
+                checksum = m_calculateChecksumDeviceFunction.result,
+                firmwareversion = strFirmwareVersion
+            };
+            currentActionDescription = executedActionDescription;
         }
     }
 }

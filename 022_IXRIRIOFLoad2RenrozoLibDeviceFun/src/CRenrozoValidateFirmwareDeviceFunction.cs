@@ -66,28 +66,28 @@ namespace IXRIRIO.FLoad2RenrozoLib.DeviceFunctions
                     parameterInfo = new CReadWriteParameter { id = "$$BOOTLOADER_03_START_VALIDATION" };
                     writeParams(new List<CReadWriteParameter> { parameterInfo });
 
-                    if (parameterInfo.error.errorEnum == RWParameterErrorEnum.Success)
+                    if (parameterInfo.error.errorEnum == RWParameterErrorEnum.NO_ERROR)
                     {
                         parameterInfo = new CReadWriteParameter { id = "$$BOOTLOADER_ACKNOWLEDGE_BYTE" };
                         readParams(new List<CReadWriteParameter> { parameterInfo });
 
-                        if (parameterInfo.error.errorEnum == RWParameterErrorEnum.Success)
+                        if (parameterInfo.error.errorEnum == RWParameterErrorEnum.NO_ERROR)
                         {
                             // Leaves through the finally block, which counts the second step.
                             return;
                         }
                     }
 
-                    if (parameterInfo.error.errorEnum != RWParameterErrorEnum.Success)
+                    if (parameterInfo.error.errorEnum != RWParameterErrorEnum.NO_ERROR)
                     {
                         --nNumRetries;
                     }
                 }
-                while (parameterInfo.error.errorEnum != RWParameterErrorEnum.Success && nNumRetries > 0);
+                while (parameterInfo.error.errorEnum != RWParameterErrorEnum.NO_ERROR && nNumRetries > 0);
 
                 // Reached only after all three attempts have failed.
                 statusInfo.errorEnum =
-                    (parameterInfo.error.errorEnum == RWParameterErrorEnum.PasswordErrorEnum) ?
+                    (parameterInfo.error.errorEnum == RWParameterErrorEnum.WRITE_PROTECTED) ?
                     EDeviceFunctionErrorEnum.passwordErrorEnum :
                     EDeviceFunctionErrorEnum.communicationErrorEnum;
 

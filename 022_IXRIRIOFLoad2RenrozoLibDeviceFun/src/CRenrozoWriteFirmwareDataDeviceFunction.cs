@@ -105,14 +105,14 @@ namespace IXRIRIO.FLoad2RenrozoLib.DeviceFunctions
                         };
                         writeParams(new List<CReadWriteParameter>() { parameter });
 
-                        if (parameter.error.errorEnum == RWParameterErrorEnum.RWSuccess)
+                        if (parameter.error.errorEnum == RWParameterErrorEnum.NO_ERROR)
                         {
                             parameter = new CReadWriteParameter()
                             {
                                 id = "$$BOOTLOADER_ACKNOWLEDGE_BYTE"
                             };
                             readParams(new List<CReadWriteParameter>() { parameter });
-                            if (parameter.error.errorEnum == RWParameterErrorEnum.RWSuccess)
+                            if (parameter.error.errorEnum == RWParameterErrorEnum.NO_ERROR)
                             {
                                 // The address moves on by the full block size. This matches the
                                 // data sent only while split returns full-length pieces; only the
@@ -126,17 +126,17 @@ namespace IXRIRIO.FLoad2RenrozoLib.DeviceFunctions
 
                         // At this point parameter holds the acknowledge result when the write
                         // succeeded, or the write result when it failed.
-                        if (parameter.error.errorEnum != RWParameterErrorEnum.RWSuccess)
+                        if (parameter.error.errorEnum != RWParameterErrorEnum.NO_ERROR)
                             nNumberOfTries--;
 
 
-                    } while (parameter.error.errorEnum != RWParameterErrorEnum.RWSuccess && nNumberOfTries > 0);
+                    } while (parameter.error.errorEnum != RWParameterErrorEnum.NO_ERROR && nNumberOfTries > 0);
 
-                    if (parameter.error.errorEnum != RWParameterErrorEnum.RWSuccess)
+                    if (parameter.error.errorEnum != RWParameterErrorEnum.NO_ERROR)
                     {
-                        // Only RWWriteFailed counts as a device-side failure; every other error is
+                        // Only OTHER_ERROR counts as a device-side failure; every other error is
                         // reported as a communication error.
-                        statusInfo.errorEnum = parameter.error.errorEnum == RWParameterErrorEnum.RWWriteFailed ?
+                        statusInfo.errorEnum = parameter.error.errorEnum == RWParameterErrorEnum.OTHER_ERROR ?
                             EDeviceFunctionErrorEnum.DeviceFunctionFailed :
                             EDeviceFunctionErrorEnum.DeviceCommunicationError;
                         statusInfo.errorText = string.IsNullOrEmpty(parameter.error.errorText) ?

@@ -82,7 +82,7 @@ namespace IXRIRIO.FLoad2RenrozoLib.DeviceFunctions
                         };
                         writeParams(new List<CReadWriteParameter>() { parameter });
 
-                        if (parameter.error.errorEnum == RWParameterErrorEnum.RWSuccess)
+                        if (parameter.error.errorEnum == RWParameterErrorEnum.NO_ERROR)
                         {
                             // The readback uses the same id and only checks that the read
                             // succeeded; the value read back is not compared with what was
@@ -92,7 +92,7 @@ namespace IXRIRIO.FLoad2RenrozoLib.DeviceFunctions
                                 id = "$$BOOTLOADER_20_FW_VERSION"
                             };
                             readParams(new List<CReadWriteParameter>() { parameter });
-                            if (parameter.error.errorEnum == RWParameterErrorEnum.RWSuccess)
+                            if (parameter.error.errorEnum == RWParameterErrorEnum.NO_ERROR)
                             {
                                 // Success returns early; the finally block still completes the
                                 // second progress step.
@@ -100,14 +100,14 @@ namespace IXRIRIO.FLoad2RenrozoLib.DeviceFunctions
                             }
                         }
 
-                        if (parameter.error.errorEnum != RWParameterErrorEnum.RWSuccess)
+                        if (parameter.error.errorEnum != RWParameterErrorEnum.NO_ERROR)
                             nNumberOfTries--;
 
-                    } while (parameter.error.errorEnum != RWParameterErrorEnum.RWSuccess && nNumberOfTries > 0);
+                    } while (parameter.error.errorEnum != RWParameterErrorEnum.NO_ERROR && nNumberOfTries > 0);
 
-                    // Reached only after all 3 attempts fail. RWWriteFailed maps to a function
+                    // Reached only after all 3 attempts fail. OTHER_ERROR maps to a function
                     // failure, anything else to a communication error.
-                    statusInfo.errorEnum = parameter.error.errorEnum == RWParameterErrorEnum.RWWriteFailed ?
+                    statusInfo.errorEnum = parameter.error.errorEnum == RWParameterErrorEnum.OTHER_ERROR ?
                         EDeviceFunctionErrorEnum.DeviceFunctionFailed : 
                         EDeviceFunctionErrorEnum.DeviceCommunicationError;
                     statusInfo.errorText = string.IsNullOrEmpty(parameter.error.errorText) ?
