@@ -65,8 +65,8 @@ namespace IXRIRIO.FLoad2SspLib.BootloaderCommands
         {
             get
             {
-                // Defined only after initialize has split the file; reading it earlier throws.
-                return m_hexDataBlockPortions.Length;
+                // Known once initialize has split the file; 0 before, or when initialize failed.
+                return m_hexDataBlockPortions == null ? 0 : m_hexDataBlockPortions.Length;
             }
         }
 

@@ -57,6 +57,15 @@ namespace IXRIRIO.FLoad2SspLib.BootloaderCommands
             CTracer.traceMethodBegin("CSspFirmwareUpdateCommand.execute");
             try
             {
+                // a step that could not be initialized (e.g. a file outside the bootloader's range)
+                // stops the update before anything is erased or written
+                var failedStep = m_updateSteps.FirstOrDefault(a_step => a_step.isFailed);
+                if (failedStep != null)
+                {
+                    errorEnum = failedStep.errorEnum;
+                    setError(failedStep.errorText);
+                    return;
+                }
                 foreach (var updateStep in m_updateSteps)
                 {
                     if (isCancelled)
