@@ -122,19 +122,19 @@ namespace IXRIRIO.SdcSSP5GUI
           {
             return "";
           }
-        case RWParameterErrorEnum.ACCESS_DENIED_BUSY:
+        case RWParameterErrorEnum.BUSY:
           {
             return rm.getString("strBusy");
           }
-        case RWParameterErrorEnum.ACCESS_DENIED_NOT_CONNECTED:
+        case RWParameterErrorEnum.NOT_CONNECTED:
           {
             return rm.getString("strNotConnected");
           }
-        case RWParameterErrorEnum.ACCESS_NOT_ENABLED_OTHER_ERROR:
+        case RWParameterErrorEnum.OTHER_ERROR:
           {
             return "An other error occured!";
           }
-        case RWParameterErrorEnum.NO_CONNECTION:
+        case RWParameterErrorEnum.TIMEOUT:
           {
             // Case-insensitive match, so a connection such as "USB1" selects the USB timeout text.
             if (remoteClientConnection.connection.ToLowerInvariant().Contains("usb"))
@@ -146,7 +146,7 @@ namespace IXRIRIO.SdcSSP5GUI
               return rm.getString("strCOMTimeout");
             }
           }
-        case RWParameterErrorEnum.ACCESS_DENIED_WRITE_PROTECTED:
+        case RWParameterErrorEnum.WRITE_PROTECTED:
           {
             return rm.getString("strWriteProtected");
           }

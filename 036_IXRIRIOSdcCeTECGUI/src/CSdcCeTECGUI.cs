@@ -43,7 +43,8 @@ namespace IXRIRIO.SdcCeTECGUI {
                 }).ToArray(),
                 connections.Select(delegate(CConnectionInfo ci) {
                     return ci.connectionDisplayName;
-                }).ToArray()
+                }).ToArray(),
+                connections.Count, false, null, 0
             );
             // The chosen connection is saved after the dialog closes, so setupConnection restores
             // it the next time the plugin starts.
@@ -93,16 +94,16 @@ namespace IXRIRIO.SdcCeTECGUI {
         public override string getParameterErrorEnumText(RWParameterErrorEnum a_error) {
             switch (a_error) {
                 ////Operation succeeded
-                case RWParameterErrorEnum.successful: return "";
+                case RWParameterErrorEnum.NO_ERROR: return "";
 
-                case RWParameterErrorEnum.spmBusyOrNotReady: return m_rm.getString("strBusy");
+                case RWParameterErrorEnum.BUSY: return m_rm.getString("strBusy");
 
-                case RWParameterErrorEnum.notConnected: return m_rm.getString("strNotConnected");
+                case RWParameterErrorEnum.NOT_CONNECTED: return m_rm.getString("strNotConnected");
 
-                case RWParameterErrorEnum.otherError: return "An other error occured!";
+                case RWParameterErrorEnum.OTHER_ERROR: return "An other error occured!";
 
                 ////Response was not received in time
-                case RWParameterErrorEnum.currentlyNotAvailable:
+                case RWParameterErrorEnum.TIMEOUT:
                     // Timeout text depends on the stored connection string: any string containing
                     // "usb", in any case, gives the USB message, and everything else gets the COM
                     // message.
@@ -113,7 +114,7 @@ namespace IXRIRIO.SdcCeTECGUI {
                     }
 
                 ////Write protected parameter
-                case RWParameterErrorEnum.parameterIsWriteProtected: return m_rm.getString("strWriteProtected");
+                case RWParameterErrorEnum.WRITE_PROTECTED: return m_rm.getString("strWriteProtected");
 
                 ////unknown error
                 default:

@@ -393,7 +393,7 @@ namespace IXRIRIO.SdcBaseGUI
         {
             // For Other, the connection's own text is returned. All other codes are mapped by the
             // derived class.
-            if (a_readWriteParameter.error.errorEnum == RWParameterErrorEnum.Other)
+            if (a_readWriteParameter.error.errorEnum == RWParameterErrorEnum.OTHER_ERROR)
             {
                 return a_readWriteParameter.error.errorText;
             }

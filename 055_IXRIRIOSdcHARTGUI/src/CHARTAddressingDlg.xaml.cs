@@ -243,7 +243,7 @@ namespace IXRIRIO.SdcHARTGUI
 
         private void m_timer_Tick(object sender, EventArgs e)
         {
-            CWPFInvokeWrapper wrapper = this;
+            CWPFInvokeWrapper wrapper = (CWPFInvokeWrapper)this;
             CReadWriteParameter[] parameters = new CReadWriteParameter[1];
             parameters[0] = new CReadWriteParameter();
             parameters[0].id = BUSSCAN_READ_COMMAND;

@@ -126,15 +126,15 @@ namespace IXRIRIO.SdcHARTGUI
         {
             switch (a_error)
             {
-                case RWParameterErrorEnum.NoError:
+                case RWParameterErrorEnum.NO_ERROR:
                     return "";
-                case RWParameterErrorEnum.Busy:
+                case RWParameterErrorEnum.BUSY:
                     return m_rm.getString("strBusy");
-                case RWParameterErrorEnum.NotConnected:
+                case RWParameterErrorEnum.NOT_CONNECTED:
                     return m_rm.getString("strNotConnected");
-                case RWParameterErrorEnum.OtherError:
+                case RWParameterErrorEnum.OTHER_ERROR:
                     return "An other error occured!";
-                case RWParameterErrorEnum.Timeout:
+                case RWParameterErrorEnum.TIMEOUT:
                     // A timeout on a connection string containing "usb" gets a different text than
                     // serial or IP links.
                     if (remoteClientConnection.connection.ToLowerInvariant().Contains("usb"))
@@ -145,7 +145,7 @@ namespace IXRIRIO.SdcHARTGUI
                     {
                         return m_rm.getString("strCOMTimeout");
                     }
-                case RWParameterErrorEnum.WriteProtected:
+                case RWParameterErrorEnum.WRITE_PROTECTED:
                     return m_rm.getString("strWriteProtected");
                 default:
                     return "";
