@@ -1,4 +1,7 @@
+using System;
+using System.Collections.Generic;
 using System.Globalization;
+using System.Windows.Media.Animation;
 using System.Windows.Media;
 
 namespace IXRIRIO.CommonWPFControls
@@ -9,7 +12,7 @@ namespace IXRIRIO.CommonWPFControls
     /// </summary>
     public static class CColorHelper
     {
-        public static Color colorFromString(string a_strColor)
+        public static Color colorFromString(this string a_strColor)
         {
             string strColor = (a_strColor ?? "").Trim();
             if (strColor.StartsWith("0x") || strColor.StartsWith("0X"))
@@ -20,6 +23,24 @@ namespace IXRIRIO.CommonWPFControls
                 return Color.FromArgb((byte)(nValue >> 24), (byte)(nValue >> 16), (byte)(nValue >> 8), (byte)nValue);
             }
             return (Color)ColorConverter.ConvertFromString(strColor);
+        }
+
+        private static readonly Dictionary<Color, Brush> s_flashingBrushes = new Dictionary<Color, Brush>();
+
+        /// <summary>
+        /// A brush of the color that fades in and out without end; one brush a color is shared by
+        /// all that flash in it.
+        /// </summary>
+        public static Brush getOrCreateFlashingBrush(this Color a_color)
+        {
+            Brush brush;
+            if (!s_flashingBrushes.TryGetValue(a_color, out brush))
+            {
+                brush = new SolidColorBrush(a_color);
+                brush.BeginAnimation(Brush.OpacityProperty, new DoubleAnimation(1.0, 0.0, new System.Windows.Duration(TimeSpan.FromMilliseconds(500))) { AutoReverse = true, RepeatBehavior = RepeatBehavior.Forever });
+                s_flashingBrushes.Add(a_color, brush);
+            }
+            return brush;
         }
 
         public static string getStringFromColor(Color a_color)

@@ -10,6 +10,7 @@ using IXRIRIO.CommonWPFControls;
 using IXRIRIO.CoreObjects;
 using IXRIRIO.GARNOTEC;
 using IXRIRIO.TV4Interfaces;
+using Visibility = System.Windows.Visibility;
 
 namespace IXRIRIO.View4.CommonTreeAddOn
 {
@@ -313,7 +314,7 @@ namespace IXRIRIO.View4.CommonTreeAddOn
 
         protected virtual bool isItemPartOfTree(IBaseTreeNode a_Node)
         {
-            if (a_Node.treeItemType == TTreeItemTypes.TTreeItemTypeRootContainer)
+            if (a_Node.treeItemType == TTreeItemTypes.Directory)
             {
                 // A root container is hidden when its directory type is not visible in the normal
                 // tree.
@@ -323,7 +324,7 @@ namespace IXRIRIO.View4.CommonTreeAddOn
                 }
             }
 
-            if (a_Node.treeItemType == TTreeItemTypes.TTreeItemTypeDirectoryItem)
+            if (a_Node.treeItemType == TTreeItemTypes.Parameter)
             {
                 // A directory item is hidden when the directory type of its parent is not visible
                 // in the normal tree.
@@ -362,7 +363,7 @@ namespace IXRIRIO.View4.CommonTreeAddOn
             // other node types.
             foreach (IBaseTreeNode child in a_Node.childNodes)
             {
-                if (child.treeItemType == TTreeItemTypes.TTreeItemTypeRootContainer)
+                if (child.treeItemType == TTreeItemTypes.Directory)
                 {
                     // directory
                     addTreeItems(child, itemCollectionValue, a_dict);

@@ -229,13 +229,13 @@ namespace IXRIRIO.SearchAddOn
 			if (a_treeNode.isItemVisible == false)
 				return false;
 
-			if (a_treeNode.treeItemType == TTreeItemTypes.simpleForm)
+			if (a_treeNode.treeItemType == TTreeItemTypes.Separator)
 				return false;
 
 			if (a_treeNode.parentDirectoryTreeNode != null && ((ITV4DirectoryTreeNode)a_treeNode.parentDirectoryTreeNode).directoryType.isSearchable == false)
 				return false;
 
-			if (a_treeNode.treeItemType == TTreeItemTypes.item)
+			if (a_treeNode.treeItemType == TTreeItemTypes.Parameter)
 			{
 
 				// The match is a case-insensitive substring test on name, shortName, comment and

@@ -213,7 +213,7 @@ namespace IXRIRIO.CommonAddOn.LinksTable
                 // first one on ties because the comparison is strict. Starting from null (score
                 // -1), any match beats none, even an invisible one. With no match, null is
                 // returned.
-                foreach (IBaseTreeNode foundNode in m_database.currentTreeTable.nodeList.Where(n=>n.treeItemType==TTreeItemTypes.TTIT_PARAMETER && n.treeItemParameter.id==nID))
+                foreach (IBaseTreeNode foundNode in m_database.currentTreeTable.nodeList.Where(n=>n.treeItemType==TTreeItemTypes.Parameter && n.treeItemParameter.id==nID))
                 {
                     int nPossibiliyCounter = getPossiblityValue(foundNode);
                     if (nPossibiliyCounter > getPossiblityValue(currentNode))
