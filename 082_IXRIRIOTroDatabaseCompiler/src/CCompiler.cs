@@ -593,7 +593,7 @@ namespace IXRIRIO.TroDatabaseCompiler
 			}
 
 			// For TROVIS_VIEW_CORE, the runtime's System*.dll files and the listed libraries are
-			// referenced. Each is looked up in the runtime directory first and then next to this
+			// referenced. Each is looked up in the runtime directory (and its Facades folder) first and then next to this
 			// assembly, and missing ones are skipped.
 			if (m_platform==TargetPlatform.TROVIS_VIEW_CORE)
 			{
@@ -609,6 +609,11 @@ namespace IXRIRIO.TroDatabaseCompiler
 					if (System.IO.File.Exists(Path.Combine(strRuntimePath,strAsm)))
 					{
 						this.m_strAssemblies.Add(Path.Combine(strRuntimePath,strAsm));
+					}
+					else if (File.Exists(Path.Combine(strRuntimePath,"Facades",strAsm)))
+					{
+						// Mono keeps facades such as netstandard.dll in the Facades folder.
+						this.m_strAssemblies.Add(Path.Combine(strRuntimePath,"Facades",strAsm));
 					}
 					else if (File.Exists(Path.Combine(strRunningAssemblyPath,strAsm)))
 					{
@@ -2628,7 +2633,7 @@ namespace IXRIRIO.TroDatabaseCompiler
 					m_derivedParameterTypeDict[a_parameter] = true;
 					m_sb.AppendLine("public override StringType stringType");
 					m_sb.AppendLine("{get{");
-					m_sb.AppendLine("return StringType.UTF;");
+					m_sb.AppendLine("return StringType.UTF8;");
 					m_sb.AppendLine("}}");
 					break;
 				default:

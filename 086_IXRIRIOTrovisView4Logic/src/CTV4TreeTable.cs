@@ -1,10 +1,8 @@
 using System.Collections.Generic;
 
 using IXRIRIO.CoreDatabaseLogic;
-using IXRIRIO.TrovisLogic.Data;
 using IXRIRIO.CoreObjects;
 using IXRIRIO.PureBaseTools;
-using IXRIRIO.TrovisLogic.Configurations;
 using IXRIRIO.TV4Interfaces;
 
 namespace IXRIRIO.TrovisView4Logic
@@ -58,7 +56,7 @@ namespace IXRIRIO.TrovisView4Logic
             // Directories keep their own modified state, which the base class does not track.
             foreach (IBaseTreeNode node in m_treeNodeList)
             {
-                if (node.treeItemType==TTreeItemTypes.tTIT_DIRECTORY)
+                if (node.treeItemType==TTreeItemTypes.Directory)
                     ((CTV4Directory) node.treeItemDirectory).sif.clearModified();
             }
         }
@@ -69,7 +67,7 @@ namespace IXRIRIO.TrovisView4Logic
                 return true;
             foreach (IBaseTreeNode node in m_treeNodeList)
             {
-                if (node.treeItemType == TTreeItemTypes.tTIT_DIRECTORY && ((CTV4Directory)node.treeItemDirectory).sif.checkModified())
+                if (node.treeItemType == TTreeItemTypes.Directory && ((CTV4Directory)node.treeItemDirectory).sif.checkModified())
                     return true;
             }
             return false;
