@@ -192,6 +192,14 @@ namespace IXRIRIO.IGfAllBase
             get { return (m_fCurrentIntervall > 0 ? m_fCurrentIntervall : Math.Abs(m_fCurrentRange)) / 1000.0; }
         }
 
+        /// <summary>
+        /// The interval of the current scales.
+        /// </summary>
+        protected double currentIntervall
+        {
+            get { return m_fCurrentIntervall; }
+        }
+
         public bool applyNewScaleListIfDifferent(IList<double> a_newScales)
         {
             if (m_calculatedScales.SequenceEqual(a_newScales))

@@ -36,4 +36,12 @@ namespace IXRIRIO.IGfAllBase
 
         public event EventHandler dataUpdatedEvent;
     }
+
+    /// <summary>
+    /// The data core of a logged value (trend viewer): x is the time in seconds, points are
+    /// appended as they are logged or read from a file.
+    /// </summary>
+    public class CLoggingDataCore : CSimpleDataCore
+    {
+    }
 }

@@ -54,6 +54,18 @@ namespace View4.Tests
 		}
 
 		[Fact]
+		public void timeAxeStepsInClockUnitsAndWritesTimes()
+		{
+			CPureTimeAxeCore axe = new CPureTimeAxeCore() { currentMin = 0, currentRange = 3600 };
+			axe.calculateCurrentScale(7, true);
+			Assert.Equal(new[] { 0.0, 600.0, 1200.0, 1800.0, 2400.0, 3000.0, 3600.0 }, axe.calculatedScales);
+			Assert.Equal("10:00", axe.getScaleNumberString(600));
+			Assert.Equal("1:00:00", axe.getScaleNumberString(3600));
+			Assert.Equal("1d 02:00:05", axe.getTimeString(93605, 1));
+			Assert.Equal("-0:01" + CultureInfo.CurrentCulture.NumberFormat.NumberDecimalSeparator + "5", axe.getTimeString(-1.5, 0.5));
+		}
+
+		[Fact]
 		public void metaDataRaisesOnlyRealChanges()
 		{
 			CGraphMetaData metaData = new CGraphMetaData();
