@@ -46,4 +46,26 @@ namespace IXRIRIO.IGfAllBase
         public bool avoidClipping { get { return m_bAvoidClipping; } set { setField(ref m_bAvoidClipping, value, "avoidClipping"); } }
         public string toolTip { get { return m_strToolTip; } set { setField(ref m_strToolTip, value, "toolTip"); } }
     }
+
+    /// <summary>
+    /// A rectangle between two points in axis values, filled with a gradient from startColor to
+    /// endColor running at colorAngle degrees (0: left to right, 90: top to bottom); with isLine
+    /// only the line from startPoint to endPoint is drawn, in startColor.
+    /// </summary>
+    public class CShadeBlockData : CNotifyingMetaData
+    {
+        private TPoint m_startPoint;
+        private TPoint m_endPoint;
+        private string m_strStartColor = "0xFF000000";
+        private string m_strEndColor = "0xFF000000";
+        private double m_fColorAngle;
+        private bool m_bIsLine;
+
+        public TPoint startPoint { get { return m_startPoint; } set { setField(ref m_startPoint, value, "startPoint"); } }
+        public TPoint endPoint { get { return m_endPoint; } set { setField(ref m_endPoint, value, "endPoint"); } }
+        public string startColor { get { return m_strStartColor; } set { setField(ref m_strStartColor, value, "startColor"); } }
+        public string endColor { get { return m_strEndColor; } set { setField(ref m_strEndColor, value, "endColor"); } }
+        public double colorAngle { get { return m_fColorAngle; } set { setField(ref m_fColorAngle, value, "colorAngle"); } }
+        public bool isLine { get { return m_bIsLine; } set { setField(ref m_bIsLine, value, "isLine"); } }
+    }
 }
