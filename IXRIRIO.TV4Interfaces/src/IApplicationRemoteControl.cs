@@ -1,7 +1,5 @@
 using System;
 
-using IXRIRIO.TroFileManager;
-
 namespace IXRIRIO.TV4Interfaces
 {
 	/// <summary>

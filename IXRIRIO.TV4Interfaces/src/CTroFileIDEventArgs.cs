@@ -1,6 +1,6 @@
 using System;
 
-namespace IXRIRIO.TroFileManager
+namespace IXRIRIO.TV4Interfaces
 {
 	/// <summary>
 	/// The ID under which a parameter is written to or read from a file; a handler may change it
