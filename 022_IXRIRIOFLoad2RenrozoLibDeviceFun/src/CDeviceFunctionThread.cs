@@ -68,16 +68,23 @@ namespace IXRIRIO.FLoad2RenrozoLib.DeviceFunctions
 					break;
 				}
 
-				if(currentDeviceFunction != null)
+				CBaseDeviceFunction deviceFunction = currentDeviceFunction;
+				if(deviceFunction != null)
 				{
-					currentDeviceFunction.run();
+					deviceFunction.run();
 				}
 
 				if(!m_bCyclicThread)
 				{
 					// Clearing the function here lets startDeviceFunctionAsync accept the next
-					// one.
-					currentDeviceFunction = null;
+					// one; a function queued since the check above is kept for the next pass.
+					lock(m_myLock)
+					{
+						if(currentDeviceFunction == deviceFunction)
+						{
+							currentDeviceFunction = null;
+						}
+					}
 				}
 				else
 				{
@@ -139,6 +146,8 @@ namespace IXRIRIO.FLoad2RenrozoLib.DeviceFunctions
 		/// </summary>
 		internal void startDeviceFunctionAsync(CBaseDeviceFunction a_deviceFunction)
 		{
+			lock(m_myLock)
+			{
 			if(currentDeviceFunction != null)
 			{
 				CTracer.traceError(
@@ -148,6 +157,7 @@ namespace IXRIRIO.FLoad2RenrozoLib.DeviceFunctions
 					"There is already a device function running!");
 			}
 			currentDeviceFunction = a_deviceFunction;
+			}
 		}
 	}
 }
