@@ -324,6 +324,8 @@ namespace IXRIRIO.FLoad2Logic
                         renrozoDeviceManager.messageProvider = this.messageProvider;
                         this.currentDeviceManager = renrozoDeviceManager;
                         break;
+                    case CBootloaderProtocol.Variants.SSP_5_1:
+                    case CBootloaderProtocol.Variants.SSP_5_2:
                     case CBootloaderProtocol.Variants.Ssp:
                     case CBootloaderProtocol.Variants.Usbssp:
                     case CBootloaderProtocol.Variants.Unsigned:
