@@ -14,6 +14,8 @@ namespace IXRIRIO.BaseInterfacesAndTypes
         TIMEOUT,
         WRITE_PROTECTED,
         BUSY,
-        CANCELED
+        CANCELED,
+        COMMUNICATION_ERROR,
+        COMMUNICATION_ABORTED
     }
 }

@@ -289,6 +289,18 @@ namespace IXRIRIO.CoreObjects
 		/// file source.
 		/// </summary>
 		File = 0x00000080,
+		/// <summary>
+		/// Read from the device's memory (the device source).
+		/// </summary>
+		PARAMETER_SOURCE_RAM = Device,
+		/// <summary>
+		/// Read from the device, consistent with it.
+		/// </summary>
+		REMOTE_N_CONSISTENT = Device,
+		/// <summary>
+		/// Loaded from a file that holds what was read from the device.
+		/// </summary>
+		FILE_N_REMOTE_N_CONSISTENT = File | Device,
 	}
 
 	/// <summary>

@@ -14,6 +14,7 @@ using IXRIRIO.TV4Interfaces;
 using IXRIRIO.BaseInterfacesAndTypes;
 using IXRIRIO.CoreObjects;
 using IXRIRIO.TurboDataSet;
+using IXRIRIO.TroFileManager;
 
 namespace IXRIRIO.StandardTrovisCommonSIF
 {
