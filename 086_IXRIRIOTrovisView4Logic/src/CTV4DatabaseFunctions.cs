@@ -239,7 +239,7 @@ namespace IXRIRIO.TrovisView4Logic
       // volatile source.
       if (m_Database.currentMainTable.currentSdcProtocolTable.dataSource == "MEMORYMODULE")
       {
-        return TParameterDataSource.MEMORYMODULE;
+        return TParameterDataSource.Memopen;
       }
       return TParameterDataSource.Device;
     }
@@ -529,6 +529,34 @@ namespace IXRIRIO.TrovisView4Logic
       finally
       {
         // This pops through the wrapper, which pops the same database stack as the push above.
+        popTV4Action();
+      }
+    }
+    /// <summary>
+    /// The database's global pre-write function over the parameters of a write; false vetoes the
+    /// write.
+    /// </summary>
+    internal bool executeGlobalPreWrite(IList<CTV4CommunicationParameter> a_parameterList, TTV4Action a_tv4Action)
+    {
+      m_Database.pushTV4Action(a_tv4Action);
+      try
+      {
+        return m_Database.delayMethodInvoker.invokeActionMethod(m_Database.currentMainTable.globalPreWrite, makeIBaseParameterListFromCommParameterList(a_parameterList));
+      }
+      finally
+      {
+        popTV4Action();
+      }
+    }
+    internal void executeGlobalPostWrite(IList<CTV4CommunicationParameter> a_parameterList, TTV4Action a_tv4Action)
+    {
+      m_Database.pushTV4Action(a_tv4Action);
+      try
+      {
+        m_Database.delayMethodInvoker.invokeActionMethod(m_Database.currentMainTable.globalPostWrite, makeIBaseParameterListFromCommParameterList(a_parameterList));
+      }
+      finally
+      {
         popTV4Action();
       }
     }
