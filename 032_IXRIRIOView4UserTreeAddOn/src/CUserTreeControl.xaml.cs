@@ -361,7 +361,7 @@ namespace IXRIRIO.View4.UserTreeAddOn {
             if(droppedNodes != null && !m_applicationRemoteControl.isOnlineMode) {
                 e.Effects = DragDropEffects.Copy;
                 foreach(IBaseTreeNode droppedNode in droppedNodes) {
-                    if(droppedNode.treeItemType != TTreeItemTypes.directory) {
+                    if(droppedNode.treeItemType != TTreeItemTypes.Directory) {
                         e.Effects = DragDropEffects.None;
                         break;
                     }
@@ -399,7 +399,7 @@ namespace IXRIRIO.View4.UserTreeAddOn {
                     foreach(IBaseTreeNode droppedNode in droppedNodes) {
                         ITV4DirectoryTreeNode dropTargetNode = treeViewItem.Tag as ITV4DirectoryTreeNode;
                         // A folder cannot be dropped into itself or into any folder beneath it.
-                        if(droppedNode.treeItemType == TTreeItemTypes.directory && dropTargetIsInSource(dropTargetNode, droppedNode as ITV4DirectoryTreeNode)) {
+                        if(droppedNode.treeItemType == TTreeItemTypes.Directory && dropTargetIsInSource(dropTargetNode, droppedNode as ITV4DirectoryTreeNode)) {
                             e.Effects = DragDropEffects.None;
                             break;
                         }
@@ -506,10 +506,10 @@ namespace IXRIRIO.View4.UserTreeAddOn {
         protected override bool isItemPartOfTree(IBaseTreeNode a_Node) {
             // Directories count only if they are of the user-tree type; data items count only if
             // their parent directory is.
-            if(a_Node.treeItemType == TTreeItemTypes.directory && (a_Node as ITV4DirectoryTreeNode).directoryType != CUserTreeDirectoryType.singelton) {
+            if(a_Node.treeItemType == TTreeItemTypes.Directory && (a_Node as ITV4DirectoryTreeNode).directoryType != CUserTreeDirectoryType.singelton) {
                 return false;
             }
-            if(a_Node.treeItemType == TTreeItemTypes.data && (a_Node.parentDirectoryTreeNode as ITV4DirectoryTreeNode).directoryType != CUserTreeDirectoryType.singelton) {
+            if(a_Node.treeItemType == TTreeItemTypes.Parameter && (a_Node.parentDirectoryTreeNode as ITV4DirectoryTreeNode).directoryType != CUserTreeDirectoryType.singelton) {
                 return false;
             }
             return true;
@@ -862,7 +862,7 @@ namespace IXRIRIO.View4.UserTreeAddOn {
         private bool isUserTreeEmpty() {
             for(int i = 0; i < m_database.currentTreeTable.rootNode.childNodes.Count; i++) {
                 IBaseTreeNode node = m_database.currentTreeTable.rootNode.childNodes[i];
-                if(node.treeItemType == TTreeItemTypes.directory) {
+                if(node.treeItemType == TTreeItemTypes.Directory) {
                     if((node as ITV4DirectoryTreeNode).directoryType == CUserTreeDirectoryType.singelton) {
                         return false;
                     }
@@ -881,7 +881,7 @@ namespace IXRIRIO.View4.UserTreeAddOn {
             }
             for(int i = 0; i < m_database.currentTreeTable.rootNode.childNodes.Count; i++) {
                 IBaseTreeNode node = m_database.currentTreeTable.rootNode.childNodes[i];
-                if(node.treeItemType == TTreeItemTypes.directory) {
+                if(node.treeItemType == TTreeItemTypes.Directory) {
                     if((node as ITV4DirectoryTreeNode).directoryType == CUserTreeDirectoryType.singelton) {
                         m_applicationRemoteControl.deleteVirtualTreeNode(node);
                         // Deleting the node removes it from childNodes, so the index is stepped
