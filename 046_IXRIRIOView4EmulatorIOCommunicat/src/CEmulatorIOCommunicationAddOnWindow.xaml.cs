@@ -360,7 +360,7 @@ namespace IXRIRIO.View4.EmulatorIOCommunicationAddOn
 			ITV4DirectoryTreeNode dirNode = null;
 			
 			dirNode = m_applicationRemoteControl.createVirtualDirectory(m_database.currentTreeTable.rootNode, CEmulatorIOCommunicationDirectoryType.singelton);
-			dirNode.treeItemDirectory.currentLanguageName = devComm.serverTitle;
+			(dirNode.treeItemDirectory as ITV4Directory).currentLanguageName = devComm.serverTitle;
 
 			foreach (var ioGroup in devComm.IOs.OrderBy(io => io.name).GroupBy(io => io.name))
 			{
@@ -403,8 +403,8 @@ namespace IXRIRIO.View4.EmulatorIOCommunicationAddOn
 				if (outputIO != null)
 				{
 					vparaNode.treeItemParameter.errorMessage = null;
-					vparaNode.treeItemParameter.setValueAndParameterSource(outputIO.Value.ToString("r", CultureInfo.InvariantCulture), TParameterDataSource.Device);
-					vparaNode.treeItemParameter.lastDeviceTime = DateTime.Now;
+					((ITV4Parameter)vparaNode.treeItemParameter).setValueAndParameterSource(outputIO.Value.ToString("r", CultureInfo.InvariantCulture), TParameterDataSource.Device);
+					((ITV4Parameter)vparaNode.treeItemParameter).lastDeviceTime = DateTime.Now;
 				}
 				
 				// Add throws if the parameter is already mapped.

@@ -101,7 +101,9 @@ namespace IXRIRIO.CoreObjects
 		/// <summary>
 		/// Indicates the item is a <see cref="IBaseSeparator">separator</see>.
 		/// </summary>
-		Separator
+		Separator,
+		PARAMETER = Parameter,
+		Ordner = Directory,
 	};
 
 	/// <summary>
@@ -252,7 +254,13 @@ namespace IXRIRIO.CoreObjects
 		/// <summary>
 		/// The object's value has been written from a physical device to memory.
 		/// </summary>
-		Write = 0x00000040
+		Write = 0x00000040,
+		// The names that the emulator IO add-on gives the same rights: every IO shown, inputs
+		// written, outputs read, outputs without an input locked.
+		MessWertArchivNichtLoeschen = Visible,
+		BenutzerSchreibschutz = Write,
+		Versteckt = Read,
+		ProgrammSchreibschutz = Locked,
 	};
 
 	/// <summary>
