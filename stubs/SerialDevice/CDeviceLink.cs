@@ -6,7 +6,8 @@ namespace SerialDevice
 {
 	/// <summary>
 	/// Every frame sent is handed to the device at once; its answer waits in the receive queue.
-	/// A read of more bytes than are queued fails as a serial timeout would.
+	/// A read of more bytes than are queued fails as a serial timeout would. The protocols time
+	/// the frames by the protocol's baud rate, as on a real line.
 	/// </summary>
 	public abstract class CDeviceLink : CSerialConnection
 	{
@@ -68,14 +69,6 @@ namespace SerialDevice
 					a_nArray[i] = m_receiveQueue.Dequeue();
 			}
 			return true;
-		}
-
-		/// <summary>
-		/// The device is in the same process, so no line slows the bytes down.
-		/// </summary>
-		public override double getEffectiveBaud()
-		{
-			return 10000000;
 		}
 	}
 }
