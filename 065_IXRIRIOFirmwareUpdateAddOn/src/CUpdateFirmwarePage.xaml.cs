@@ -69,7 +69,7 @@ namespace IXRIRIO.FirmwareUpdateAddOn {
             m_finishPage = new CFinishPage(m_rm, m_database);
             nextPage = m_finishPage;
 
-            m_invoker = this;
+            m_invoker = (CWPFInvokeWrapper)this;
 
             needsDataBackup = false;
             resetParameter = null;
