@@ -24,6 +24,10 @@ namespace IXRIRIO.StandardTrovisCommonSIF
         private string m_strLanguage;
 
         public event PropertyChangedEventHandler PropertyChanged;
+        /// <summary>Raised after the language was changed and onLanguageChanged has run.</summary>
+        public event EventHandler LanguageChanged;
+        public event EventHandler UpdateFromSIFExecuted;
+        public event EventHandler UpdateToSIFExecuted;
 
         public SIFEventHandler WM_UpdateEvent { get; set; }
         public SIFEventHandler createGUIRequestedEvent { get; set; }
@@ -31,7 +35,7 @@ namespace IXRIRIO.StandardTrovisCommonSIF
         /// <summary>The GUI showing this data core; it sets itself here when it is given the data core.</summary>
         public IfSIF4GUI SIFGui { get; set; }
 
-        protected IApplicationInfo applicationInfo { get; private set; }
+        public IApplicationInfo applicationInfo { get; private set; }
         protected IApplicationControlManagerBase applicationRemoteControl { get; private set; }
         protected IClientConnection clientConnection { get; private set; }
 
@@ -66,8 +70,13 @@ namespace IXRIRIO.StandardTrovisCommonSIF
                 if (m_bIsModified == value)
                     return;
                 m_bIsModified = value;
-                PropertyChanged?.Invoke(this, new PropertyChangedEventArgs("isModified"));
+                raisePropertyChanged("isModified");
             }
+        }
+
+        protected void raisePropertyChanged(string a_strName)
+        {
+            PropertyChanged?.Invoke(this, new PropertyChangedEventArgs(a_strName));
         }
 
         public virtual bool requiresParentDirectoryDataForReading => true;
@@ -86,6 +95,7 @@ namespace IXRIRIO.StandardTrovisCommonSIF
                 return;
             m_strLanguage = a_strLanguage;
             onLanguageChanged(a_strLanguage);
+            LanguageChanged?.Invoke(this, EventArgs.Empty);
         }
 
         public void create(IList<ITreeItem> a_params, IApplicationInfo a_appInfo)
@@ -98,11 +108,13 @@ namespace IXRIRIO.StandardTrovisCommonSIF
         public void updateFromSIF(IList<ITreeItem> a_params, IApplicationInfo a_appInfo)
         {
             onUpdateFromSIF(a_params, a_appInfo);
+            UpdateFromSIFExecuted?.Invoke(this, EventArgs.Empty);
         }
 
         public void updateToSIF(IList<ITreeItem> a_params, IApplicationInfo a_appInfo)
         {
             onUpdateToSIF(a_params, a_appInfo);
+            UpdateToSIFExecuted?.Invoke(this, EventArgs.Empty);
         }
 
         public TParameterErrorInfo read(IList<ITreeItem> a_params, IApplicationInfo a_appInfo, progressDelegate a_progressDelegate)
@@ -131,7 +143,7 @@ namespace IXRIRIO.StandardTrovisCommonSIF
             verifyOnlineMode();
         }
 
-        public void setCommunication(IClientConnection a_clientConnection)
+        public virtual void setCommunication(IClientConnection a_clientConnection)
         {
             clientConnection = a_clientConnection;
         }
