@@ -9,14 +9,6 @@ using Xunit;
 
 namespace View4.Tests
 {
-    // Compiling takes the processor for a while, so it runs apart from the tests that time a
-    // connection.
-    [CollectionDefinition("TroDatabaseCompiler", DisableParallelization = true)]
-    public class TroDatabaseCompilerCollection
-    {
-    }
-
-    [Collection("TroDatabaseCompiler")]
     public class TroDatabaseCompilerTests : IDisposable
     {
         private readonly string m_strDir = Path.Combine(Path.GetTempPath(), "trocomp_" + Guid.NewGuid().ToString("N"));
@@ -72,6 +64,11 @@ namespace View4.Tests
             Assert.Equal(new[] { 1 }, limit.getDependentParameters("Range", TDependencyResolveFlags.AllPossibleDependencies).Select(p => p.id));
             setpoint.Value = "1001";
             Assert.True(setpoint.invalidFlag);
+
+            // Tree node 3 (parameter 2) is visible from user level 1 on.
+            Assert.False(db.currentTreeTable.nodeDictionary[3].isItemVisible);
+            db.userLevel = 1;
+            Assert.True(db.currentTreeTable.nodeDictionary[3].isItemVisible);
         }
 
         [Fact]
