@@ -330,6 +330,16 @@ namespace IXRIRIO.TestDeviceAddOn
             randomSeed++;
         }
 
+        /// <summary>
+        /// Shows the entry's parameter in the application's tree.
+        /// </summary>
+        private void m_ctrlListViewItem_MouseDoubleClick(object sender, MouseButtonEventArgs e)
+        {
+            CTreeNodeTestEntry entry = (sender as ListViewItem).Content as CTreeNodeTestEntry;
+            m_applicationRemoteControl.ensureVisibilityOfTreeNode(entry.treeNode);
+            m_applicationRemoteControl.focusTreeNode(entry.treeNode);
+        }
+
         private void DeleteCommandBinding_Executed(object sender, ExecutedRoutedEventArgs e)
         {
             while (m_ctrlListView.SelectedItems.Count > 0)
