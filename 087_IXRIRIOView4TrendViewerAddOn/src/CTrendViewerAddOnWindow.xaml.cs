@@ -1389,7 +1389,7 @@ namespace IXRIRIO.View4.TrendViewerAddOn
           {
             drawPointStyle = (TDrawPointStyles)TDrawPointStyles.Parse(typeof(TDrawPointStyles), main.getItem("DrawPointStyle", j));
           }
-          IGfAllBase.DashStyle dashStyle = IGfAllBase.DashStyle.Solid;
+          IGfAllBase.DashStyle dashStyle = IGfAllBase.DashStyle.solid;
           if (main.containsColumn("DashStyle") == true)
           {
             dashStyle = (IGfAllBase.DashStyle)IGfAllBase.DashStyle.Parse(typeof(IGfAllBase.DashStyle), main.getItem("DashStyle", j));
