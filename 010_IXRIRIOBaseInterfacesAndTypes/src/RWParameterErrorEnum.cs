@@ -20,6 +20,8 @@ namespace IXRIRIO.BaseInterfacesAndTypes
         /// </summary>
         NO_PACKET_OF_THIS_TYPE_EXISTING,
         WRONG_PARAMETER_LIST_CHECKSUM,
-        UNKNOWN_PARAMETER_ERROR
+        UNKNOWN_PARAMETER_ERROR,
+        COMMUNICATION_ERROR,
+        COMMUNICATION_ABORTED
     }
 }

@@ -309,6 +309,18 @@ namespace IXRIRIO.CoreObjects
 		/// Changed online (set to its default, minimum or maximum), not yet saved.
 		/// </summary>
 		onlineButNotSaved = 0x00000100,
+		/// <summary>
+		/// Read from the device's memory (the device source).
+		/// </summary>
+		PARAMETER_SOURCE_RAM = Device,
+		/// <summary>
+		/// Read from the device, consistent with it.
+		/// </summary>
+		REMOTE_N_CONSISTENT = Device,
+		/// <summary>
+		/// Loaded from a file that holds what was read from the device.
+		/// </summary>
+		FILE_N_REMOTE_N_CONSISTENT = File | Device,
 	}
 
 	/// <summary>
