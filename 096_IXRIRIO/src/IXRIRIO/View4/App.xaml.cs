@@ -15,6 +15,24 @@ namespace IXRIRIO.View4 {
             // library is activated before any window uses it.
             DockSite.ActivateProduct("SANDDOCK_LICENSE_KEY_PLACEHOLDER");
         }
+
+        /// <summary>
+        /// Reads the command line. With /s or /e the jobs it names run without a window, and the
+        /// program ends with them (exit code 1 when one failed).
+        /// </summary>
+        protected override void OnStartup(StartupEventArgs e) {
+            CProgramm.commandLine = new CCommandLineParser(e.Args);
+            if (CProgramm.commandLine.forceSoftwareRendering) {
+                System.Windows.Media.RenderOptions.ProcessRenderMode = System.Windows.Interop.RenderMode.SoftwareOnly;
+            }
+            CCommandLineJobs.waitForProcessExit(CProgramm.commandLine);
+            if (CProgramm.commandLine.invisible) {
+                StartupUri = null;
+                ShutdownMode = ShutdownMode.OnExplicitShutdown;
+                System.Threading.Tasks.Task.Run(() => CCommandLineJobs.runInvisible(CProgramm.commandLine)).ContinueWith(a_task => Dispatcher.Invoke(() => Shutdown(a_task.Result ? 0 : 1)));
+            }
+            base.OnStartup(e);
+        }
     }
 
     /// <summary>
