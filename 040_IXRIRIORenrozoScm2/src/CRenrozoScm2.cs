@@ -153,7 +153,7 @@ namespace IXRIRIO.RenrozoScm2
             a_command.readCommand.dataBytes = new byte[0];
             // The default error state stays in place only if a full frame or an acknowledge is
             // read without a timeout or a protocol error.
-            a_command.readCommand.errorEnum = RWParameterErrorEnum.REProperty;
+            a_command.readCommand.errorEnum = RWParameterErrorEnum.NO_ERROR;
             a_command.readCommand.errorText = string.Empty;
 
             // The read delay runs before the timeout is set, so it adds to the total wait rather
@@ -184,7 +184,7 @@ namespace IXRIRIO.RenrozoScm2
                     {
                         // A timeout leaves whatever dataBytes was set so far. Only protocol and
                         // general errors clear it again.
-                        a_command.readCommand.errorEnum = RWParameterErrorEnum.RETimeout;
+                        a_command.readCommand.errorEnum = RWParameterErrorEnum.TIMEOUT;
                         a_command.readCommand.errorText = "Timeout detected!";
                         return;
                     }
@@ -294,7 +294,7 @@ namespace IXRIRIO.RenrozoScm2
 
                                 if ((i < (lengthByte - 1)) && (!this.readByte(out oneByte)))
                                 {
-                                    a_command.readCommand.errorEnum = RWParameterErrorEnum.RETimeout;
+                                    a_command.readCommand.errorEnum = RWParameterErrorEnum.TIMEOUT;
                                     a_command.readCommand.errorText = "Timeout detected!";
                                     return;
                                 }
@@ -335,7 +335,7 @@ namespace IXRIRIO.RenrozoScm2
                     if (!String.IsNullOrEmpty(sErrorMessage))
                     {
                         a_command.readCommand.dataBytes = new byte[0];
-                        a_command.readCommand.errorEnum = RWParameterErrorEnum.ECCommunicationError;
+                        a_command.readCommand.errorEnum = RWParameterErrorEnum.OTHER_ERROR;
                         a_command.readCommand.errorText = sErrorMessage;
                         break;
                     }
@@ -344,7 +344,7 @@ namespace IXRIRIO.RenrozoScm2
             }
             catch (Exception exp)
             {
-                a_command.readCommand.errorEnum = RWParameterErrorEnum.ECGeneralError;
+                a_command.readCommand.errorEnum = RWParameterErrorEnum.OTHER_ERROR;
                 a_command.readCommand.errorText = exp.Message;
                 a_command.readCommand.dataBytes = new byte[0];
             }
@@ -404,14 +404,14 @@ namespace IXRIRIO.RenrozoScm2
                 }
                 catch (TimeoutException)
                 {
-                    a_command.writeCommand.errorEnum = RWParameterErrorEnum.RETimeout;
+                    a_command.writeCommand.errorEnum = RWParameterErrorEnum.TIMEOUT;
                     a_command.writeCommand.errorText = "Timeout detected!";
                     return;
                 }
             }
             catch (Exception exp)
             {
-                a_command.writeCommand.errorEnum = RWParameterErrorEnum.ECGeneralError;
+                a_command.writeCommand.errorEnum = RWParameterErrorEnum.OTHER_ERROR;
                 a_command.writeCommand.errorText = exp.Message;
             }
             this.addLogLine("writeCommand returned", 0);

@@ -72,7 +72,7 @@ namespace IXRIRIO.Communication
         {
             get
             {
-                return FlowControl.None;
+                return FlowControl.NONE;
             }
         }        
 

@@ -142,7 +142,7 @@ namespace IXRIRIO.Communication.Modules
             // including ones that would fail the database checks.
             if (!isDeviceConnected())
             {
-                setParametersError(a_paramsList, RWParameterErrorEnum.COMMUNICATION_ERROR, CCommunicationResources.LANGUAGE_MANAGER.getString("DeviceNotConnected"), "CCommunicationDatabaseScm2.readParametersFromDeviceInternal");
+                setParametersError(a_paramsList, RWParameterErrorEnum.OTHER_ERROR, CCommunicationResources.LANGUAGE_MANAGER.getString("DeviceNotConnected"), "CCommunicationDatabaseScm2.readParametersFromDeviceInternal");
                 return;
             }
 
@@ -164,12 +164,12 @@ namespace IXRIRIO.Communication.Modules
             var commandsListList = new List<IList<CCommunicationCommand<TReadCommand, TWriteCommand>>>();
             var commandsListParametersDict = new Dictionary<IList<CCommunicationCommand<TReadCommand, TWriteCommand>>, Dictionary<string, CReadWriteParameter>>();
 
-            // Cyclic reading asks the database for LOW-quality command analysis. Complex write
-            // parameters are always planned with HIGH.
-            TStructAnalyseQuality quality = TStructAnalyseQuality.HIGH;
+            // Cyclic reading asks the database for fast command analysis. Complex write
+            // parameters are always planned with exact.
+            TStructAnalyseQuality quality = TStructAnalyseQuality.exact;
             if (a_bCyclicReadEnabled)
             {
-                quality = TStructAnalyseQuality.LOW;
+                quality = TStructAnalyseQuality.fast;
             }
             // If planning fails, every working parameter already carries an error from
             // buildReadCommandsLists, so this returns without a progress report.
@@ -225,7 +225,7 @@ namespace IXRIRIO.Communication.Modules
                             // can be lost partway through a long or cyclic read.
                             if (!isDeviceConnected())
                             {
-                                setCommandParametersError(parameterDict, command, RWParameterErrorEnum.COMMUNICATION_ERROR, CCommunicationResources.LANGUAGE_MANAGER.getString("DeviceNotConnected"), "CCommunicationDatabaseScm2.readParametersFromDeviceInternal");
+                                setCommandParametersError(parameterDict, command, RWParameterErrorEnum.OTHER_ERROR, CCommunicationResources.LANGUAGE_MANAGER.getString("DeviceNotConnected"), "CCommunicationDatabaseScm2.readParametersFromDeviceInternal");
 
                                 //test if the user canceled the process
                                 if (!onProgress(a_progessDelegate))
@@ -268,7 +268,7 @@ namespace IXRIRIO.Communication.Modules
                             {
                                 string errorText = string.Format(CCommunicationResources.LANGUAGE_MANAGER.getString("IllegalAnswerFromDevice"), command.id);
 
-                                setCommandParametersError(parameterDict, command, RWParameterErrorEnum.COMMON_ERROR, errorText, "CCommunicationDatabaseScm2.readParametersFromDeviceInternal");
+                                setCommandParametersError(parameterDict, command, RWParameterErrorEnum.OTHER_ERROR, errorText, "CCommunicationDatabaseScm2.readParametersFromDeviceInternal");
                             }
                             else
                             {
@@ -280,7 +280,7 @@ namespace IXRIRIO.Communication.Modules
                             // An exception marks only this command's parameters. The rest of the
                             // commands still run.
                             CTracer.traceException("CCommunicationDatabaseScm2.readParametersFromDeviceInternal", ex, "Command failed!");
-                            setCommandParametersError(parameterDict, command, RWParameterErrorEnum.COMMON_ERROR, ex.Message, null);
+                            setCommandParametersError(parameterDict, command, RWParameterErrorEnum.OTHER_ERROR, ex.Message, null);
                         }
 
 
@@ -310,7 +310,7 @@ namespace IXRIRIO.Communication.Modules
         {
             if (!isDeviceConnected())
             {
-                setParametersError(a_paramsList, RWParameterErrorEnum.COMMUNICATION_ERROR, CCommunicationResources.LANGUAGE_MANAGER.getString("DeviceNotConnected"), "CCommunicationDatabaseScm2.writeParametersToDeviceInternal");
+                setParametersError(a_paramsList, RWParameterErrorEnum.OTHER_ERROR, CCommunicationResources.LANGUAGE_MANAGER.getString("DeviceNotConnected"), "CCommunicationDatabaseScm2.writeParametersToDeviceInternal");
                 return;
             }
 
@@ -384,7 +384,7 @@ namespace IXRIRIO.Communication.Modules
                                     // A missing read value marks the whole request list as failed,
                                     // not just this command. The scan still goes on to the next
                                     // command.
-                                    setParametersError(a_paramsList, RWParameterErrorEnum.COMMON_ERROR, errorText, "CCommunicationDatabaseScm2.writeParametersToDeviceInternal");
+                                    setParametersError(a_paramsList, RWParameterErrorEnum.OTHER_ERROR, errorText, "CCommunicationDatabaseScm2.writeParametersToDeviceInternal");
                                     skip = true;
                                     break;
                                 }
@@ -395,7 +395,7 @@ namespace IXRIRIO.Communication.Modules
                                 {
                                     string errorText = string.Format(CCommunicationResources.LANGUAGE_MANAGER.getString("ReadBeforeWriteError"), structParameter.id, readParameter.error.errorText);
 
-                                    setCommandParametersError(parameterDict, command, RWParameterErrorEnum.COMMON_ERROR, errorText, "CCommunicationDatabaseScm2.writeParametersToDeviceInternal");
+                                    setCommandParametersError(parameterDict, command, RWParameterErrorEnum.OTHER_ERROR, errorText, "CCommunicationDatabaseScm2.writeParametersToDeviceInternal");
                                     skip = true;
                                     break;
                                 }
@@ -449,7 +449,7 @@ namespace IXRIRIO.Communication.Modules
 
                         if (!isDeviceConnected())
                         {
-                            setCommandParametersError(parameterDict, command, RWParameterErrorEnum.COMMUNICATION_ERROR, CCommunicationResources.LANGUAGE_MANAGER.getString("DeviceNotConnected"), "CCommunicationDatabaseScm2.writeParametersToDeviceInternal");
+                            setCommandParametersError(parameterDict, command, RWParameterErrorEnum.OTHER_ERROR, CCommunicationResources.LANGUAGE_MANAGER.getString("DeviceNotConnected"), "CCommunicationDatabaseScm2.writeParametersToDeviceInternal");
 
                             //test if the user canceled the process
                             if (!onProgress(a_progessDelegate))
@@ -478,7 +478,7 @@ namespace IXRIRIO.Communication.Modules
                     catch (Exception ex)
                     {
                         CTracer.traceException("CCommunicationDatabaseScm2.writeParametersToDeviceInternal", ex, "Command failed!");
-                        setCommandParametersError(parameterDict, command, RWParameterErrorEnum.COMMON_ERROR, ex.Message, null);
+                        setCommandParametersError(parameterDict, command, RWParameterErrorEnum.OTHER_ERROR, ex.Message, null);
                     }
 
 
@@ -566,7 +566,7 @@ namespace IXRIRIO.Communication.Modules
                 foreach (CReadWriteParameter param in a_complexWriteParameters)
                 {
                     forcedCommands = getForcedCommands(new CReadWriteParameter[] { param });
-                    commandsList = communicationDatabaseManager.getReadCommands(new string[] { getPlainParameterID(param.id) }, TStructAnalyseQuality.HIGH, forcedCommands);
+                    commandsList = communicationDatabaseManager.getReadCommands(new string[] { getPlainParameterID(param.id) }, TStructAnalyseQuality.exact, forcedCommands);
 
                     a_commandsListList.Add(commandsList);
                     a_commandsListParametersDict.Add(commandsList, createParameterDict(new CReadWriteParameter[] { param }));
@@ -575,7 +575,7 @@ namespace IXRIRIO.Communication.Modules
             catch (Exception ex)
             {
                 CTracer.traceException("CCommunicationDatabaseScm2.buildReadCommandsLists", ex);
-                setParametersError(a_parameterList, RWParameterErrorEnum.COMMON_ERROR, string.Format(CCommunicationResources.LANGUAGE_MANAGER.getString("OptimizeErrorException"), ex.Message), "CCommunicationDatabaseScm2.buildReadCommandsLists");
+                setParametersError(a_parameterList, RWParameterErrorEnum.OTHER_ERROR, string.Format(CCommunicationResources.LANGUAGE_MANAGER.getString("OptimizeErrorException"), ex.Message), "CCommunicationDatabaseScm2.buildReadCommandsLists");
                 return false;
             }
 
@@ -625,7 +625,7 @@ namespace IXRIRIO.Communication.Modules
             catch (Exception ex)
             {
                 CTracer.traceException("CCommunicationDatabaseScm2.buildWriteCommandsLists", ex);
-                setParametersError(a_parameterList, RWParameterErrorEnum.COMMON_ERROR, string.Format(CCommunicationResources.LANGUAGE_MANAGER.getString("OptimizeErrorException"), ex.Message), "CCommunicationDatabaseScm2.buildWriteCommandsLists");
+                setParametersError(a_parameterList, RWParameterErrorEnum.OTHER_ERROR, string.Format(CCommunicationResources.LANGUAGE_MANAGER.getString("OptimizeErrorException"), ex.Message), "CCommunicationDatabaseScm2.buildWriteCommandsLists");
                 return false;
             }
 
@@ -658,19 +658,19 @@ namespace IXRIRIO.Communication.Modules
                 if (!communicationDatabaseManager.parameterDict.ContainsKey(id))
                 {
                     string strErrorName = a_bRead ? "UnassignedReadableCommParam" : "UnassignedWriteableCommParam";
-                    setParameterError(param, RWParameterErrorEnum.COMMON_ERROR, string.Format(CCommunicationResources.LANGUAGE_MANAGER.getString(strErrorName), id), "CCommunicationDatabaseScm2.createWorkingParameterList");
+                    setParameterError(param, RWParameterErrorEnum.OTHER_ERROR, string.Format(CCommunicationResources.LANGUAGE_MANAGER.getString(strErrorName), id), "CCommunicationDatabaseScm2.createWorkingParameterList");
                     continue;
                 }
 
                 if (a_bRead && !communicationDatabaseManager.isParameterReadable(id))
                 {
-                    setParameterError(param, RWParameterErrorEnum.COMMON_ERROR, string.Format(CCommunicationResources.LANGUAGE_MANAGER.getString("NotAllowedReadCommand"), id), "CCommunicationDatabaseScm2.createWorkingParameterList");
+                    setParameterError(param, RWParameterErrorEnum.OTHER_ERROR, string.Format(CCommunicationResources.LANGUAGE_MANAGER.getString("NotAllowedReadCommand"), id), "CCommunicationDatabaseScm2.createWorkingParameterList");
                     continue;
                 }
 
                 if (!a_bRead && !communicationDatabaseManager.isParameterWriteable(id))
                 {
-                    setParameterError(param, RWParameterErrorEnum.COMMON_ERROR, string.Format(CCommunicationResources.LANGUAGE_MANAGER.getString("NotAllowedWriteCommand"), id), "CCommunicationDatabaseScm2.createWorkingParameterList");
+                    setParameterError(param, RWParameterErrorEnum.OTHER_ERROR, string.Format(CCommunicationResources.LANGUAGE_MANAGER.getString("NotAllowedWriteCommand"), id), "CCommunicationDatabaseScm2.createWorkingParameterList");
                     continue;
                 }
 

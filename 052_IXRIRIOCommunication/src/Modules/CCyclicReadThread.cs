@@ -61,7 +61,7 @@ namespace IXRIRIO.Communication.Modules
                     catch (Exception e)
                     {
                         this.m_baseSCM2.addLogLine("CCyclicReadThread | workerMain", "Exception catched! Message: " + e.Message);
-                        this.setErrorsInParametersList(paramsArray, RWParameterErrorEnum.SCM_ERROR, e.Message);
+                        this.setErrorsInParametersList(paramsArray, RWParameterErrorEnum.OTHER_ERROR, e.Message);
                     }
 
                     // Wait a bit only if list has not changed meanwhile

@@ -76,7 +76,7 @@ namespace IXRIRIO.Communication.Modules
                     // see the failure instead of stale data.
                     if (m_currentReadQueueEntry != null)
                     {
-                        setErrorsInParametersList(m_currentReadQueueEntry.parameterList, RWParameterErrorEnum.SCM_ERROR, e.Message);
+                        setErrorsInParametersList(m_currentReadQueueEntry.parameterList, RWParameterErrorEnum.OTHER_ERROR, e.Message);
                     }
                 }
                 m_currentReadQueueEntry = null;

@@ -74,7 +74,7 @@ namespace IXRIRIO.Communication.Modules
                     // On failure every parameter of the entry gets SCM_ERROR and no data.
                     if (m_currentWriteQueueEntry != null)
                     {
-                        setErrorsInParametersList(m_currentWriteQueueEntry.parameterList, RWParameterErrorEnum.SCM_ERROR, e.Message);
+                        setErrorsInParametersList(m_currentWriteQueueEntry.parameterList, RWParameterErrorEnum.OTHER_ERROR, e.Message);
                     }
                 }
                 m_currentWriteQueueEntry = null;
