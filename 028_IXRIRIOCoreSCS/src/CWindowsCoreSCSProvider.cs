@@ -79,7 +79,7 @@ namespace IXRIRIO.CoreSCS
             {
                 SSP.CSSP.provider = new BasicSerialComm.CWindowsBasicSerialCommProvider(new string[] { "EMULATOR", "COM", "WINUSB", "USB", "BLE_SUS:" });
             }
-            SSPSCM2.CSSPSCM2 scm = new SSPSCM2.CSSPSCM2(); 
+            SSPSCM2.SspScm2Controller scm = new SSPSCM2.SspScm2Controller(); 
             try 
 	        { 
                 Microsoft.Win32.RegistryKey key; 
