@@ -9,7 +9,6 @@ using IXRIRIO.FLoad2BaseLib.HexDataComponents;
 using IXRIRIO.FLoad2SspLib.BootloaderCommands;
 using IXRIRIO.LittleTools;
 using IXRIRIO.LittleTools.Collections;
-using Microsoft.Win32;
 
 namespace IXRIRIO.FLoad2SspLib
 {
@@ -18,23 +17,17 @@ namespace IXRIRIO.FLoad2SspLib
     /// it read from it and runs the bootloader commands one after the other on its command queue;
     /// the commands reach the bootloader through it (IBootloaderCommandActions).
     /// </summary>
-    public class CSspBootloaderManager : IBaseDeviceManager, IBootloaderCommandActions
+    public class CSspBootloaderManager : CBaseDeviceManager, IBootloaderCommandActions
     {
         private const string GROUP_NAME = "CSspBootloaderManager";
-        private const string CONNECTION_VALUE_NAME = "SspConnection";
-        private const string FILES_VALUE_NAME = "SspFirmwareFiles";
 
         private readonly object m_dataLock = new object();
         private readonly object m_communicationLock = new object();
         private readonly CAsyncCommandsProcessingQueue m_commandQueue = new CAsyncCommandsProcessingQueue();
         private readonly CAsyncCommandsProcessingQueue m_eventQueue = new CAsyncCommandsProcessingQueue();
         private Dictionary<string, object> m_bootloaderData;
-        private CFirmwareFileStorage m_firmwareFileStorage;
         private CSspBaseBootloaderCommand m_currentCommand;
         private CDeviceFunctionStatusInfo m_statusInfo;
-        private string m_strConnection;
-
-        public string initialConnection { get; set; }
 
         public bool isAutomaticModeEnabled { get; set; }
 
@@ -42,19 +35,6 @@ namespace IXRIRIO.FLoad2SspLib
         /// How long a bootloader is looked for after a reboot request.
         /// </summary>
         public int bootloaderScanTimeAfterRebootingInSeconds { get; set; }
-
-        public bool ignoreWrongBootloaders { get; set; }
-
-        public IClientDeviceCommunication clientDeviceCommunication { get; private set; }
-
-        public bool isBootloaderConnected { get; private set; }
-
-        public bool wasLastFirmwareUpdateSuccessful { get; private set; }
-
-        public CBaseHexFile[] loadedFirmwareFiles
-        {
-            get { return m_firmwareFileStorage == null ? null : m_firmwareFileStorage.firmwareFiles; }
-        }
 
         public bool isBootloaderDataAvailable
         {
@@ -67,11 +47,10 @@ namespace IXRIRIO.FLoad2SspLib
             }
         }
 
-        public event EventHandler firmwareUpdateFinishedEvent;
-        public event EventHandler communicationChangedEvent;
-        public event EventHandler communicationNotChangedEvent;
-        public event EventHandler<CCommunicationErrorEventArgs> communicationErrorEvent;
-        public event EventHandler deviceChangedEvent;
+        protected override string settingsPrefix
+        {
+            get { return "Ssp"; }
+        }
 
         public CSspBootloaderManager()
         {
@@ -163,45 +142,19 @@ namespace IXRIRIO.FLoad2SspLib
             }
         }
 
-        public void setFirmwareFiles(CFirmwareFileStorage a_firmwareFileStorage)
+        /// <summary>
+        /// A new connection has no bootloader data yet.
+        /// </summary>
+        protected override void onCommunicationChanged()
         {
-            m_firmwareFileStorage = a_firmwareFileStorage;
-            communicationNotChangedEvent?.Invoke(this, EventArgs.Empty);
-        }
-
-        public void changeCommunication(string a_strConnection)
-        {
-            if (clientDeviceCommunication != null && a_strConnection == m_strConnection)
-            {
-                communicationNotChangedEvent?.Invoke(this, EventArgs.Empty);
-                return;
-            }
-            clientDeviceCommunication = CClientConnection.open(a_strConnection);
-            m_strConnection = a_strConnection;
             resetBootloaderDataStorage();
-            isBootloaderConnected = false;
-            communicationChangedEvent?.Invoke(this, EventArgs.Empty);
         }
 
         /// <summary>
-        /// Opens the initial connection if none is open and looks for a bootloader until one is
-        /// found.
+        /// Looks for a bootloader until one is found.
         /// </summary>
-        public void startService()
+        protected override void startBootloaderSearch()
         {
-            if (clientDeviceCommunication == null)
-            {
-                try
-                {
-                    changeCommunication(initialConnection);
-                }
-                catch (Exception exc)
-                {
-                    CTracer.traceException("CSspBootloaderManager.startService", exc);
-                    communicationErrorEvent?.Invoke(this, new CCommunicationErrorEventArgs(exc.Message, exc));
-                    return;
-                }
-            }
             queueIdentification(-1);
         }
 
@@ -209,7 +162,7 @@ namespace IXRIRIO.FLoad2SspLib
         /// Asks the application to reboot into its bootloader and looks for the bootloader for
         /// bootloaderScanTimeAfterRebootingInSeconds.
         /// </summary>
-        public void startDeviceRebooting()
+        public override void startDeviceRebooting()
         {
             cancelCurrentCommand();
             resetBootloaderDataStorage();
@@ -222,12 +175,12 @@ namespace IXRIRIO.FLoad2SspLib
         /// Updates the connected bootloader with the loaded files; firmwareUpdateFinishedEvent
         /// tells the end, getDeviceFunctionStatus the result.
         /// </summary>
-        public void startFirmwareUpdate()
+        public override void startFirmwareUpdate()
         {
             cancelCurrentCommand();
             CSspFirmwareUpdateCommand updateCommand = loadedFirmwareFiles != null && loadedFirmwareFiles.Length > 0 &&
                 CBootloaderProtocol.getProtocolTypeOfFile(loadedFirmwareFiles[0]) == CBootloaderProtocol.Variants.SSP_5_2
-                ? new CSsp52FirmwareUpdateCommand(this, m_firmwareFileStorage)
+                ? new CSsp52FirmwareUpdateCommand(this, firmwareFileStorage)
                 : new CSspFirmwareUpdateCommand(this);
             wasLastFirmwareUpdateSuccessful = false;
             startCommand(updateCommand, (a_sender, a_eventArgs) =>
@@ -239,11 +192,11 @@ namespace IXRIRIO.FLoad2SspLib
                     resetBootloaderDataStorage();
                     isBootloaderConnected = false;
                 }
-                queueEvent(new CEventHandlerEvent(this, firmwareUpdateFinishedEvent, "FirmwareUpdateFinished_EventHandlerEvent"));
+                queueEvent(new CEventHandlerEvent(this, (a_eventSender, a_finishedEventArgs) => onFirmwareUpdateFinished(), "FirmwareUpdateFinished_EventHandlerEvent"));
             });
         }
 
-        public CDeviceFunctionStatusInfo getDeviceFunctionStatus()
+        public override CDeviceFunctionStatusInfo getDeviceFunctionStatus()
         {
             lock (m_dataLock)
             {
@@ -276,13 +229,13 @@ namespace IXRIRIO.FLoad2SspLib
             {
                 setStatus(string.Empty, 100, EDeviceFunctionErrorEnum.CONNECTED_BOOTLOADER_NOT_MATCHING, CSspLibLanguageManager.getString("strDeviceRangeViolation"));
             }
-            deviceChangedEvent?.Invoke(this, EventArgs.Empty);
+            onDeviceChanged();
         }
 
         private void identificationCommand_BootloaderDisconnected(object a_sender, EventArgs a_eventArgs)
         {
             isBootloaderConnected = false;
-            deviceChangedEvent?.Invoke(this, EventArgs.Empty);
+            onDeviceChanged();
         }
 
         /// <summary>
@@ -324,33 +277,7 @@ namespace IXRIRIO.FLoad2SspLib
             m_commandQueue.waitForEmptyQueue();
         }
 
-        public void saveSettingsToRegistry(RegistryKey a_registryKey, bool a_bSaveFileNames)
-        {
-            if (m_strConnection != null)
-            {
-                a_registryKey.SetValue(CONNECTION_VALUE_NAME, m_strConnection);
-            }
-            if (a_bSaveFileNames && m_firmwareFileStorage != null)
-            {
-                a_registryKey.SetValue(FILES_VALUE_NAME, m_firmwareFileStorage.fileNames, RegistryValueKind.MultiString);
-            }
-        }
-
-        public string[] loadSettingsFromRegistry(RegistryKey a_registryKey)
-        {
-            if (a_registryKey == null)
-            {
-                return null;
-            }
-            string strConnection = a_registryKey.GetValue(CONNECTION_VALUE_NAME) as string;
-            if (!string.IsNullOrEmpty(strConnection))
-            {
-                initialConnection = strConnection;
-            }
-            return a_registryKey.GetValue(FILES_VALUE_NAME) as string[];
-        }
-
-        public void Dispose()
+        public override void Dispose()
         {
             CSspBaseBootloaderCommand currentCommand = m_currentCommand;
             if (currentCommand != null && !currentCommand.isExecuted)
