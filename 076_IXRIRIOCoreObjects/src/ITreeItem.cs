@@ -179,7 +179,19 @@ namespace IXRIRIO.CoreObjects
 		/// <summary>
 		/// The parameter is only directly evaluated wite writing observers.
 		/// </summary>
-		Direct = 0x02000000
+		Direct = 0x02000000,
+		/// <summary>
+		/// The parameter's dialog only shows the value.
+		/// </summary>
+		CmgReadOnly = 0x0200,
+		/// <summary>
+		/// The parameter's dialog lets the value be edited.
+		/// </summary>
+		CmgReadWrite = 0x0400,
+		/// <summary>
+		/// The parameter's dialog requires a value.
+		/// </summary>
+		CmgRequired = 0x0800
 	}
 
 	/// <summary>

@@ -1,0 +1,26 @@
+using System;
+using System.Globalization;
+
+namespace IXRIRIO.StandardTrovisCommonTools3;
+
+/// <summary>
+/// Helpers of the custom edit methods.
+/// </summary>
+public class CEdit
+{
+  /// <summary>
+  /// Splits a conversion "&lt;n&gt;%&lt;format&gt;" into the factor 10^n by which stored values are
+  /// multiplied for display and the printf format, e.g. "3%.2f" gives 1000 and "%.2f"; without a
+  /// leading number the factor is 1.
+  /// </summary>
+  public static void splitConversion(string a_strConversion, out double a_fRangePower10, out string a_strFooter)
+  {
+    int nPercent = a_strConversion.IndexOf('%');
+    string strExponent = nPercent < 0 ? a_strConversion : a_strConversion.Substring(0, nPercent);
+    a_strFooter = nPercent < 0 ? "" : a_strConversion.Substring(nPercent);
+    int nExponent;
+    if (!int.TryParse(strExponent.Trim(), NumberStyles.Integer, CultureInfo.InvariantCulture, out nExponent))
+      nExponent = 0;
+    a_fRangePower10 = Math.Pow(10.0, nExponent);
+  }
+}
