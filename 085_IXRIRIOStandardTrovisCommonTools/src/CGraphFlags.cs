@@ -1,6 +1,6 @@
 using System;
 
-namespace IXRIRIO.TrovisCommonTools3
+namespace IXRIRIO.StandardTrovisCommonTools3
 {
 	/// <summary>
 	/// How a graph view is laid out; in the database a list of names separated by "|".
