@@ -65,6 +65,7 @@ namespace View4.Tests
 	{
 		public readonly Dictionary<string, string> communicationParameters = new Dictionary<string, string>();
 		public readonly List<string> writes = new List<string>();
+		public readonly List<string> clearedGroups = new List<string>();
 		public readonly Dictionary<int, IBaseParameter> parameters = new Dictionary<int, IBaseParameter>();
 		public int userLevel;
 		private readonly Dictionary<string, Delegate> m_commands = new Dictionary<string, Delegate>();
@@ -80,25 +81,29 @@ namespace View4.Tests
 				{ "executeCommand", a => m_commands[(string)a[0]].DynamicInvoke((object[])a[1]) },
 			});
 			long nTime = 0;
+			Func<object[], object> answer = a =>
+			{
+				foreach (CReadWriteParameter p in (IList<CReadWriteParameter>)a[1])
+				{
+					string strID = p.id;
+					Match m;
+					while ((m = Regex.Match(strID, @"^\$\[Write:([^\]]*)\]\$")).Success)
+					{
+						lock (writes) writes.Add(m.Groups[1].Value);
+						strID = strID.Substring(m.Length);
+					}
+					p.data = a_device(strID);
+					p.error = TParameterErrorInfo.NO_ERROR;
+					p.timeStamp = Interlocked.Increment(ref nTime);
+				}
+				return null;
+			};
 			connection = CStub<IClientConnection>.create(new Dictionary<string, Func<object[], object>>
 			{
-				{ "readGroupAsync", a =>
-					{
-						foreach (CReadWriteParameter p in (IList<CReadWriteParameter>)a[1])
-						{
-							string strID = p.id;
-							Match m;
-							while ((m = Regex.Match(strID, @"^\$\[Write:([^\]]*)\]\$")).Success)
-							{
-								lock (writes) writes.Add(m.Groups[1].Value);
-								strID = strID.Substring(m.Length);
-							}
-							p.data = a_device(strID);
-							p.error = TParameterErrorInfo.NO_ERROR;
-							p.timeStamp = Interlocked.Increment(ref nTime);
-						}
-						return null;
-					} },
+				{ "readGroupAsync", answer },
+				// a cyclic read is answered once
+				{ "readGroupCyclicRegister", answer },
+				{ "clearGroup", a => { lock (clearedGroups) clearedGroups.Add((string)a[0]); return null; } },
 				{ "getAsyncGroupState", a => { a[1] = RWParameterErrorEnum.NO_ERROR; a[2] = (byte)100; return null; } },
 			});
 			IBaseParameterTable table = CStub<IBaseParameterTable>.create(new Dictionary<string, Func<object[], object>> { { "get_parameters", a => parameters } });
@@ -221,6 +226,41 @@ namespace View4.Tests
 			Assert.False(sif.read(new List<ITreeItem>(), host, noProgress).hasError);
 			Assert.Equal(new[] { "LineStart=200", "LineEnd=201", "LineStart=202", "LineEnd=202" }, host.writes);
 			Assert.Empty(sif.graphInfos[0].dataCore.graphPoints);
+		}
+
+		[Fact]
+		public void lineSifReadsOnlineWhileItsViewIsVisibleAndStopsWhenOffline()
+		{
+			CSifHost host = new CSifHost(strID => strID == "200" ? "0A141E28" : throw new ArgumentException(strID));
+			CLineXYSelfReadSIF sif = new CLineXYSelfReadSIF();
+			sif.setCommunication(host.connection);
+			sif.create(CTestTreeItem.list("Line", "Line title", 1,
+				"Index", "", 0, 10, 0, 10, 1, "%.0f",
+				1, "Value", "", 0, 255, 0, 255, 1, "%.0f",
+				"comment", 1, 0,
+				0,
+				1, "Graph", "G1", 0, "0xFF0000FF", "0", 0, 4, "CONST", 0, 1, 200, "LineStart", "LineEnd", "200", "BYTE", 1), host);
+			sif.updateToSIF(CTestTreeItem.list("Graph", "G1", 4, 0, 1, 4, "intel"), host);
+			sif.SIFGui = CStub<ILineXYSIF_GUI>.create(new Dictionary<string, Func<object[], object>> { { "get_isVisible", a => true } });
+
+			sif.setOperatingMode(true);
+			try
+			{
+				DateTime end = DateTime.Now.AddSeconds(5);
+				while (sif.graphInfos[0].dataCore.graphPoints.Count == 0 && DateTime.Now < end)
+					Thread.Sleep(20);
+			}
+			finally
+			{
+				sif.setOperatingMode(false);
+			}
+
+			Assert.Equal(new[] { 10.0, 20.0, 30.0, 40.0 }, sif.graphInfos[0].dataCore.graphPoints.Select(p => p.y));
+			int nCleared = host.clearedGroups.Count;
+			Thread.Sleep(300);
+			// the online thread has ended: it cleared its cyclic group and clears nothing more
+			Assert.NotEqual(0, nCleared);
+			Assert.Equal(nCleared, host.clearedGroups.Count);
 		}
 
 		/// <summary>
