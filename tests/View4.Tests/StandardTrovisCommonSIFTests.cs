@@ -160,6 +160,23 @@ namespace View4.Tests
 
 		static progressDelegate noProgress = (p, e, s) => { };
 
+		/// <summary>
+		/// A line SIF as a database describes it: x axis 0..10, one y axis 0..255, one graph of four
+		/// points with constant x (0, 1, 2, ...) whose y values are read at block 200 from index 200 on.
+		/// </summary>
+		static CLineXYSelfReadSIF createLineSif(CSifHost a_host, string a_strGraphName, string a_strDataTypeY)
+		{
+			CLineXYSelfReadSIF sif = new CLineXYSelfReadSIF();
+			sif.setCommunication(a_host.connection);
+			sif.create(CTestTreeItem.list("Line", "Line title", 1,
+				"Index", "", 0, 10, 0, 10, 1, "%.0f",
+				1, "Value", "", 0, 255, 0, 255, 1, "%.0f",
+				"comment", 1, 0,
+				0,
+				1, a_strGraphName, "G1", 0, "0xFF0000FF", "0", 0, 4, "CONST", 0, 1, 200, "LineStart", "LineEnd", "200", a_strDataTypeY, 1), a_host);
+			return sif;
+		}
+
 		[Fact]
 		public void lineSifReadsItsPointsFromTheDemoDeviceAndExportsThem()
 		{
@@ -178,14 +195,7 @@ namespace View4.Tests
 					Assert.True(read.Wait(5000));
 					return p.data;
 				});
-				CLineXYSelfReadSIF sif = new CLineXYSelfReadSIF();
-				sif.setCommunication(host.connection);
-				sif.create(CTestTreeItem.list("Line", "Line title", 1,
-					"Index", "", 0, 10, 0, 10, 1, "%.0f",
-					1, "Value", "", 0, 255, 0, 255, 1, "%.0f",
-					"comment", 1, 0,
-					0,
-					1, "Graph¶1", "G1", 0, "0xFF0000FF", "0", 0, 4, "CONST", 0, 1, 200, "LineStart", "LineEnd", "200", "BYTE", 1), host);
+				CLineXYSelfReadSIF sif = createLineSif(host, "Graph¶1", "BYTE");
 				sif.updateToSIF(CTestTreeItem.list("Graph 1", "G1", 4, 0, 1, 4, "intel"), host);
 
 				Assert.Equal(100, sif.getReadItemCount());
@@ -213,14 +223,7 @@ namespace View4.Tests
 		public void lineSifDropsDataOfTheWrongLength()
 		{
 			CSifHost host = new CSifHost(strID => "0A14");
-			CLineXYSelfReadSIF sif = new CLineXYSelfReadSIF();
-			sif.setCommunication(host.connection);
-			sif.create(CTestTreeItem.list("Line", "Line title", 1,
-				"Index", "", 0, 10, 0, 10, 1, "%.0f",
-				1, "Value", "", 0, 255, 0, 255, 1, "%.0f",
-				"comment", 1, 0,
-				0,
-				1, "Graph", "G1", 0, "0xFF0000FF", "0", 0, 4, "CONST", 0, 1, 200, "LineStart", "LineEnd", "200", "WORD", 1), host);
+			CLineXYSelfReadSIF sif = createLineSif(host, "Graph", "WORD");
 			sif.updateToSIF(CTestTreeItem.list("Graph", "G1", 3, 0, 1, 2, "intel"), host);
 			// three WORD values in chunks of two: the device gives two values for each chunk, four in all
 			Assert.False(sif.read(new List<ITreeItem>(), host, noProgress).hasError);
@@ -232,14 +235,7 @@ namespace View4.Tests
 		public void lineSifReadsOnlineWhileItsViewIsVisibleAndStopsWhenOffline()
 		{
 			CSifHost host = new CSifHost(strID => strID == "200" ? "0A141E28" : throw new ArgumentException(strID));
-			CLineXYSelfReadSIF sif = new CLineXYSelfReadSIF();
-			sif.setCommunication(host.connection);
-			sif.create(CTestTreeItem.list("Line", "Line title", 1,
-				"Index", "", 0, 10, 0, 10, 1, "%.0f",
-				1, "Value", "", 0, 255, 0, 255, 1, "%.0f",
-				"comment", 1, 0,
-				0,
-				1, "Graph", "G1", 0, "0xFF0000FF", "0", 0, 4, "CONST", 0, 1, 200, "LineStart", "LineEnd", "200", "BYTE", 1), host);
+			CLineXYSelfReadSIF sif = createLineSif(host, "Graph", "BYTE");
 			sif.updateToSIF(CTestTreeItem.list("Graph", "G1", 4, 0, 1, 4, "intel"), host);
 			sif.SIFGui = CStub<ILineXYSIF_GUI>.create(new Dictionary<string, Func<object[], object>> { { "get_isVisible", a => true } });
 
