@@ -263,7 +263,7 @@ namespace View4.Tests
 		/// A ring of four entries of which six were logged (the slots hold entries 3 to 6), each with
 		/// a code (10 * entry, WORD) and a time stamp (900 + 10 * entry, DWORD); the device time is 1000.
 		/// </summary>
-		static CSifHost eventLoggingDevice()
+		static CSifHost eventLoggingDevice(string a_strTotalCounter = "6")
 		{
 			Dictionary<int, int> memory = new Dictionary<int, int>();
 			for (int nEntry = 3; nEntry <= 6; nEntry++)
@@ -277,7 +277,7 @@ namespace View4.Tests
 				switch (strID)
 				{
 					case "EvTotal":
-						return "6";
+						return a_strTotalCounter;
 					case "EvTime":
 						return "1000";
 					case "EventLoggingReadValues":
@@ -341,6 +341,19 @@ namespace View4.Tests
 			Assert.False(sif.read(new List<ITreeItem>(), host, noProgress).hasError);
 			Assert.Empty(sif.createEventLoggingItemsList());
 			Assert.Equal(EventLoggingStatusBarArbitraryMessages.NoMessages, sif.viewModel.statusBarViewModel.arbitraryEnum);
+		}
+
+		[Fact]
+		public void eventLoggingReportsACounterItCannotRead()
+		{
+			// the device answers the total counter with no number
+			CSifHost host = eventLoggingDevice("");
+			CEventLoggingSif sif = createEventLoggingSif(host);
+			sif.updateToSIF(CTestTreeItem.list(0), host);
+			TParameterErrorInfo error = sif.read(new List<ITreeItem>(), host, noProgress);
+			Assert.Equal(RWParameterErrorEnum.COMMUNICATION_ERROR, error.errorEnum);
+			Assert.Equal(EventLoggingStatusBarArbitraryMessages.ReadingError, sif.viewModel.statusBarViewModel.arbitraryEnum);
+			Assert.Empty(sif.createEventLoggingItemsList());
 		}
 	}
 }
