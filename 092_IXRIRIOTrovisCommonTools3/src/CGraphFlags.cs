@@ -1,6 +1,6 @@
 using System;
 
-namespace IXRIRIO.StandardTrovisCommonTools3
+namespace IXRIRIO.TrovisCommonTools3
 {
 	/// <summary>
 	/// How a graph view is laid out; in the database a list of names separated by "|".
