@@ -36,7 +36,7 @@ namespace IXRIRIO.StandardTrovisCommonSIF
         public IfSIF4GUI SIFGui { get; set; }
 
         public IApplicationInfo applicationInfo { get; private set; }
-        protected IApplicationControlManagerBase applicationRemoteControl { get; private set; }
+        public IApplicationControlManagerBase applicationRemoteControl { get; private set; }
         protected IClientConnection clientConnection { get; private set; }
 
         /// <summary>The invoke object of the application (its GUI thread).</summary>
