@@ -165,7 +165,7 @@ namespace IXRIRIO.TWizard
 
         internal override void rebuildContent()
         {
-            ((System.Windows.Controls.TextBlock)Content).Text = m_wizardWindow.valueResolver.parseText("$$$strDirPageContent").Replace("$targetDir$", m_targetTreeNode.treeItemDirectory.name);
+            ((System.Windows.Controls.TextBlock)Content).Text = m_wizardWindow.valueResolver.parseText("$$$strDirPageContent", true).Replace("$targetDir$", m_targetTreeNode.treeItemDirectory.name);
         }
 
         /// <summary/>		

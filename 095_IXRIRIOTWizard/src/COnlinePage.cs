@@ -68,7 +68,7 @@ namespace IXRIRIO.TWizard
 
         internal override void rebuildContent()
         {
-            ((System.Windows.Controls.TextBlock)Content).Text = m_wizardWindow.valueResolver.parseText("$$$strOnlinePageContent");
+            ((System.Windows.Controls.TextBlock)Content).Text = m_wizardWindow.valueResolver.parseText("$$$strOnlinePageContent", true);
         }
 
         internal override System.Windows.Media.ImageSource logoImageSource

@@ -74,7 +74,7 @@ namespace IXRIRIO.TWizard
 
         internal override void rebuildContent()
         {
-            ((System.Windows.Controls.TextBlock)Content).Text = m_wizardWindow.valueResolver.parseText("$$$strResetLayoutPageContent");
+            ((System.Windows.Controls.TextBlock)Content).Text = m_wizardWindow.valueResolver.parseText("$$$strResetLayoutPageContent", true);
         }
 
         internal override string titleText

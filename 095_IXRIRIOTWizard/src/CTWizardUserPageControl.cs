@@ -71,7 +71,7 @@ namespace IXRIRIO.TWizard
         {
             if (a_entry.layoutEntryType == CTWizardLayoutEntryType.MediaPlayer)
             {
-                string path = m_valueResolver.parseText(((CLString)a_entry.Value.entryValue).rawValue);
+                string path = m_valueResolver.parseText(((CLString)a_entry.Value.entryValue).rawValue, true);
                 
                 if(path.ToLower().StartsWith("http://") == false)
                     path = Path.Combine(m_strImageDirectory, path);

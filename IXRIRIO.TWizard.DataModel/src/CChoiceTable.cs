@@ -85,7 +85,7 @@ namespace IXRIRIO.TWizard.DataModel
 
         protected override Type entryType
         {
-            get { return typeof(CTWizardLayoutEntry); }
+            get { return typeof(CTWizardLayoutTableEntry); }
         }
 
         public override void saveToTable(CTurboDataTable a_table)

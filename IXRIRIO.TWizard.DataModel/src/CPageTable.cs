@@ -15,7 +15,10 @@ namespace IXRIRIO.TWizard.DataModel
     {
         private const string CLASS_ROW_TYPE = "Class";
 
-        private static readonly Type[] PAGE_TABLE_TYPES = new Type[]
+        /// <summary>
+        /// The kinds of page a wizard can hold.
+        /// </summary>
+        public static readonly IList<Type> PAGE_TABLE_TYPES = new Type[]
         {
             typeof(CUserPageTable), typeof(COnlinePageTable), typeof(CDirPageTable), typeof(CResetLayoutPageTable)
         };
@@ -54,7 +57,7 @@ namespace IXRIRIO.TWizard.DataModel
 
         protected override Type entryType
         {
-            get { return typeof(CTWizardLayoutEntry); }
+            get { return typeof(CTWizardLayoutTableEntry); }
         }
 
         /// <summary>

@@ -54,6 +54,12 @@ namespace IXRIRIO.CommonWPFControls.Wizard
         public event EventHandler leavePageEvent;
 
         /// <summary>
+        /// Raised when the user moves on, before the next page is read, so a page can still
+        /// change where Next leads.
+        /// </summary>
+        public event EventHandler previewLeavePageEvent;
+
+        /// <summary>
         /// Raised whenever the navigation of the page changes, so the wizard updates its buttons.
         /// </summary>
         internal event EventHandler navigationChanged;
@@ -61,6 +67,11 @@ namespace IXRIRIO.CommonWPFControls.Wizard
         internal void onEnterPage()
         {
             enterPageEvent?.Invoke(this, EventArgs.Empty);
+        }
+
+        internal void onPreviewLeavePage()
+        {
+            previewLeavePageEvent?.Invoke(this, EventArgs.Empty);
         }
 
         internal void onLeavePage()

@@ -76,6 +76,7 @@ namespace IXRIRIO.CommonWPFControls.Wizard
             if (m_currentPage == null || !m_currentPage.allowMoveNext)
                 return;
 
+            m_currentPage.onPreviewLeavePage();
             if (m_currentPage.nextPage == null)
             {
                 m_currentPage.onLeavePage();

@@ -216,21 +216,21 @@ namespace IXRIRIO.TWizard.Editor
 		{
 			CPageTableLink pageLink = (CPageTableLink)((sender as Button).DataContext as CLayoutTableEntry).Value.entryValue;
 			if (pageLink.link != null)
-				((CVisualExtention.getVisualParentByType(this, typeof(CTWizardEditorDlg)) as CTWizardEditorDlg).gotoPage(pageLink.link));
+				(CVisualExtention.getVisualParentByType(this, typeof(CTWizardEditorDlg)) as CTWizardEditorDlg).gotoPage(pageLink.link);
 		}
 
 		private void m_ctrlMoveToPanel_Click(object sender, RoutedEventArgs e)
 		{
 			CPanelTable panel = ((sender as Button).DataContext as CLayoutTableEntry).Value.entryValue as CPanelTable;
 			if (panel != null)
-				((CVisualExtention.getVisualParentByType(this, typeof(CTWizardEditorDlg)) as CTWizardEditorDlg).gotoPanel(panel));
+				(CVisualExtention.getVisualParentByType(this, typeof(CTWizardEditorDlg)) as CTWizardEditorDlg).gotoPanel(panel);
 		}
 
 		private void m_ctrlMoveToChoice_Click(object sender, RoutedEventArgs e)
 		{
 			CChoiceTable choice = (CChoiceTable)((sender as Button).DataContext as CLayoutTableEntry).Value.entryValue;
 			if (choice != null)
-				((CVisualExtention.getVisualParentByType(this, typeof(CTWizardEditorDlg)) as CTWizardEditorDlg).gotoChoice(choice));
+				(CVisualExtention.getVisualParentByType(this, typeof(CTWizardEditorDlg)) as CTWizardEditorDlg).gotoChoice(choice);
 		}
 
 		// DRAGGING ITEMS

@@ -6,9 +6,9 @@ namespace IXRIRIO.TWizard.DataModel
     /// <summary>
     /// A row of a page or choice table: its type names a layout kind or a wizard kind.
     /// </summary>
-    public class CTWizardLayoutEntry : CLayoutTableEntry
+    public class CTWizardLayoutTableEntry : CLayoutTableEntry
     {
-        public CTWizardLayoutEntry(int a_nID, string a_strType, string a_strValue, CLayoutTable a_layoutTable)
+        public CTWizardLayoutTableEntry(int a_nID, string a_strType, string a_strValue, CLayoutTable a_layoutTable)
             : base(a_nID, a_strType, a_strValue, a_layoutTable)
         {
         }
