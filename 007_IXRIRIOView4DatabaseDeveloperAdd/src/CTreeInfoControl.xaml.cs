@@ -2,6 +2,8 @@ using IXRIRIO.CommonWPFControls;
 using IXRIRIO.CoreDatabaseLogic;
 using IXRIRIO.CoreObjects;
 using IXRIRIO.GARNOTEC;
+using HorizontalAlignment = System.Windows.HorizontalAlignment;
+using Visibility = System.Windows.Visibility;
 using IXRIRIO.TrovisView4Logic;
 using IXRIRIO.TV4Interfaces;
 using System;

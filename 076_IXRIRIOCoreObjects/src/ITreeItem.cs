@@ -104,6 +104,7 @@ namespace IXRIRIO.CoreObjects
 		Separator,
 		PARAMETER = Parameter,
 		Ordner = Directory,
+		DIRECTORY = Directory,
 	};
 
 	/// <summary>
@@ -261,6 +262,12 @@ namespace IXRIRIO.CoreObjects
 		BenutzerSchreibschutz = Write,
 		Versteckt = Read,
 		ProgrammSchreibschutz = Locked,
+		// The names of the database developer's test parameters: shown, read and written; where
+		// they appear in a picture is no right of the tree.
+		NONVITAL = Visible,
+		COMMUNICATION = Read | Write,
+		IS_DISPLAYED_IN_PICTURE = None,
+		IS_NOT_DISPLAYED_IN_PICTURE = None,
 	};
 
 	/// <summary>
@@ -281,6 +288,7 @@ namespace IXRIRIO.CoreObjects
 		/// Device source.
 		/// </summary>
 		Device = 0x00000002,
+		DEVICE = Device,
 		/// <summary>
 		/// memopen, needed to save/load memopen but initiate database objects.
 		/// </summary>
@@ -336,6 +344,10 @@ namespace IXRIRIO.CoreObjects
 		/// all possible dependencies
 		/// </summary>
 		AllPossibleDependencies,
+		NONE = DependentOfCurrentValues,
+		resolveNone = DependentOfCurrentValues,
+		REFERENCED = AllPossibleDependencies,
+		resolveAll = AllPossibleDependencies,
 	}
 
 	/// <summary>
