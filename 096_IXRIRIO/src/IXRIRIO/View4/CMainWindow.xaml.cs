@@ -12,6 +12,7 @@ using IXRIRIO.PureBaseTools;
 using IXRIRIO.TroFileManager;
 using IXRIRIO.TrovisView4Logic;
 using IXRIRIO.TrovisView4SettingsManager;
+using IXRIRIO.TV4DatabasePrinter;
 using IXRIRIO.TV4Interfaces;
 using IXRIRIO.View4ModuleChooser;
 using Microsoft.Win32;
@@ -154,6 +155,7 @@ namespace IXRIRIO.View4
 				SaveFileDialog dlg = new SaveFileDialog() { Filter = "XML (*.xml)|*.xml" };
 				return dlg.ShowDialog(this) == true ? dlg.FileName : null;
 			};
+			acm.printDirectoryCallback = (a_directory, a_projectData) => invoke(() => print(a_directory, a_projectData));
 			acm.getGUIElementRectCallback = a_strName =>
 			{
 				FrameworkElement element = findElement(a_strName);
@@ -264,6 +266,24 @@ namespace IXRIRIO.View4
 			{
 				sif.show(m_ctrlSIFContent);
 			}
+		}
+
+		/// <summary>
+		/// Prints the directory: with /p at once on the chosen printer, else through the print
+		/// dialog with its preview.
+		/// </summary>
+		private void print(IBaseDirectoryTreeNode a_directory, CTroProjectData a_projectData)
+		{
+			bool bPrintDirectly = CProgramm.commandLine.print && !CProgramm.commandLine.printWithDialog;
+			CPrintDataObject printData = new CPrintDataObject(a_directory, a_projectData, m_applicationControlManager.database.applicationTitle, m_applicationControlManager.database.language, bPrintDirectly ? TPrintOptions.PRINT_DIRECTLY : TPrintOptions.DEFAULT);
+			if (printData.PrintDirectly)
+			{
+				printData.Rebuild();
+				printData.BuildPages();
+				printData.PrintPages();
+				return;
+			}
+			new CPrintSetup(printData) { Owner = this }.ShowDialog();
 		}
 
 		private void invoke(Action a_action)

@@ -1,4 +1,7 @@
+using System.Runtime.CompilerServices;
 using IXRIRIO.TrovisView4Logic;
+
+[assembly: InternalsVisibleTo("View4.Tests")]
 
 namespace IXRIRIO.View4
 {

@@ -2,6 +2,7 @@ using System;
 using System.IO;
 using System.Linq;
 using System.Reflection;
+using IXRIRIO.TroDatabaseCompiler;
 using IXRIRIO.TrovisView4Logic;
 using IXRIRIO.TrovisView4SettingsManager;
 using IXRIRIO.TV4Interfaces;
@@ -32,16 +33,36 @@ namespace IXRIRIO.View4
 	static class CView4DatabaseLoader
 	{
 		/// <summary>
-		/// The loader of the module's database: the database class is the one of the module's
-		/// database assembly (named as its database in the settings) that the kernel can load.
+		/// The loader of the module's database (its short key is the loader's module key): the
+		/// class CDatabase of the module's compiled database, named as its database in the
+		/// settings.
 		/// </summary>
 		public static ITrovisView4DatabaseLoader create(string a_strModuleFullKey, string a_strLanguage, int a_nVersionIndex, bool a_bInvisibleMessages)
 		{
 			CTV4ApplicationControlManager.provider = new CWindowsTrovisView4LogicProvider();
-			Assembly databaseAssembly = Assembly.Load(CSettingsManager.getModuleDatabaseName(a_strModuleFullKey));
-			Type databaseType = databaseAssembly.GetTypes().First(t => !t.IsAbstract && typeof(CTV4BaseDatabase).IsAssignableFrom(t) && t.GetConstructor(Type.EmptyTypes) != null);
+			Type databaseType = loadDatabaseAssembly(a_strModuleFullKey).GetTypes().Single(t => t.Name == "CDatabase");
 			Type loaderType = typeof(CView4DatabaseLoader<>).MakeGenericType(databaseType);
-			return (ITrovisView4DatabaseLoader)Activator.CreateInstance(loaderType, a_strModuleFullKey, a_strLanguage, a_nVersionIndex, 0, 0, a_bInvisibleMessages);
+			return (ITrovisView4DatabaseLoader)Activator.CreateInstance(loaderType, a_strModuleFullKey.Split('\\')[1], a_strLanguage, a_nVersionIndex, 0, 0, a_bInvisibleMessages);
+		}
+
+		/// <summary>
+		/// The module ships its database as an assembly or as its XML definition; the definition
+		/// is compiled (its classes derive from the kernel's) into the module's local files.
+		/// </summary>
+		private static Assembly loadDatabaseAssembly(string a_strModuleFullKey)
+		{
+			string strDatabaseName = CSettingsManager.getModuleDatabaseName(a_strModuleFullKey);
+			string strModuleDirectory = CSettingsManager.getModuleDirectory(a_strModuleFullKey, true);
+			string strAssemblyPath = Path.Combine(strModuleDirectory, strDatabaseName + ".dll");
+			if (!File.Exists(strAssemblyPath))
+			{
+				strAssemblyPath = Path.Combine(CTV4ApplicationControlManager.provider.getLocalModuleFilesPath(a_strModuleFullKey), strDatabaseName + ".dll");
+				CCompiler compiler = new CCompiler(CCompiler.TargetPlatform.TROVIS_VIEW);
+				compiler.loadXml(Path.Combine(strModuleDirectory, strDatabaseName + ".xml"));
+				compiler.generateSourceCode(Path.ChangeExtension(strAssemblyPath, ".cs"), new[] { "TrovisView4Logic" }, "1.0.0.0");
+				compiler.compileToFile(false);
+			}
+			return Assembly.LoadFrom(strAssemblyPath);
 		}
 
 		/// <summary>
