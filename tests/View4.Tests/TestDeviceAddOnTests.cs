@@ -69,14 +69,17 @@ namespace View4.Tests
             try { Directory.Delete(m_strDir, true); } catch (IOException) { } catch (UnauthorizedAccessException) { }
         }
 
-        private CBaseDatabase createDatabase()
+        /// <summary>
+        /// The small test database, compiled into a_strDir, at its first version.
+        /// </summary>
+        internal static CBaseDatabase createDatabase(string a_strDir)
         {
             CCompiler compiler = new CCompiler(CCompiler.TargetPlatform.TROVIS_VIEW);
             compiler.loadXml(TroDatabaseTests.DEFINITION);
             string strName = "TestDeviceDb" + Guid.NewGuid().ToString("N");
-            compiler.generateSourceCode(Path.Combine(m_strDir, strName + ".cs"), new string[0], "1.0.0.0");
+            compiler.generateSourceCode(Path.Combine(a_strDir, strName + ".cs"), new string[0], "1.0.0.0");
             compiler.compileToFile(false);
-            Type databaseType = Assembly.LoadFrom(Path.Combine(m_strDir, strName + ".dll")).GetTypes().Single(t => t.Name == "CDatabase");
+            Type databaseType = Assembly.LoadFrom(Path.Combine(a_strDir, strName + ".dll")).GetTypes().Single(t => t.Name == "CDatabase");
             CBaseDatabase db = (CBaseDatabase)Activator.CreateInstance(databaseType);
             db.versionTableInternal.setCurrentVersionIndex(0);
             return db;
@@ -104,7 +107,7 @@ namespace View4.Tests
         [Fact]
         public void persistenceTest_valuesWrittenAndReadBackAfterDefaults_failOnlyWhereTheDeviceDroppedThem()
         {
-            CBaseDatabase db = createDatabase();
+            CBaseDatabase db = createDatabase(m_strDir);
             CDeviceRemoteControl device = new CDeviceRemoteControl(db);
             device.ignoredWrites.Add(2);
             db.setAdditionalValue("ApplicationRemoteControl", device);
