@@ -65,6 +65,7 @@ namespace View4.Tests
 	{
 		public readonly Dictionary<string, string> communicationParameters = new Dictionary<string, string>();
 		public readonly List<string> writes = new List<string>();
+		public readonly List<string> clearedGroups = new List<string>();
 		public readonly Dictionary<int, IBaseParameter> parameters = new Dictionary<int, IBaseParameter>();
 		public int userLevel;
 		private readonly Dictionary<string, Delegate> m_commands = new Dictionary<string, Delegate>();
@@ -80,25 +81,29 @@ namespace View4.Tests
 				{ "executeCommand", a => m_commands[(string)a[0]].DynamicInvoke((object[])a[1]) },
 			});
 			long nTime = 0;
+			Func<object[], object> answer = a =>
+			{
+				foreach (CReadWriteParameter p in (IList<CReadWriteParameter>)a[1])
+				{
+					string strID = p.id;
+					Match m;
+					while ((m = Regex.Match(strID, @"^\$\[Write:([^\]]*)\]\$")).Success)
+					{
+						lock (writes) writes.Add(m.Groups[1].Value);
+						strID = strID.Substring(m.Length);
+					}
+					p.data = a_device(strID);
+					p.error = TParameterErrorInfo.NO_ERROR;
+					p.timeStamp = Interlocked.Increment(ref nTime);
+				}
+				return null;
+			};
 			connection = CStub<IClientConnection>.create(new Dictionary<string, Func<object[], object>>
 			{
-				{ "readGroupAsync", a =>
-					{
-						foreach (CReadWriteParameter p in (IList<CReadWriteParameter>)a[1])
-						{
-							string strID = p.id;
-							Match m;
-							while ((m = Regex.Match(strID, @"^\$\[Write:([^\]]*)\]\$")).Success)
-							{
-								lock (writes) writes.Add(m.Groups[1].Value);
-								strID = strID.Substring(m.Length);
-							}
-							p.data = a_device(strID);
-							p.error = TParameterErrorInfo.NO_ERROR;
-							p.timeStamp = Interlocked.Increment(ref nTime);
-						}
-						return null;
-					} },
+				{ "readGroupAsync", answer },
+				// a cyclic read is answered once
+				{ "readGroupCyclicRegister", answer },
+				{ "clearGroup", a => { lock (clearedGroups) clearedGroups.Add((string)a[0]); return null; } },
 				{ "getAsyncGroupState", a => { a[1] = RWParameterErrorEnum.NO_ERROR; a[2] = (byte)100; return null; } },
 			});
 			IBaseParameterTable table = CStub<IBaseParameterTable>.create(new Dictionary<string, Func<object[], object>> { { "get_parameters", a => parameters } });
@@ -155,6 +160,23 @@ namespace View4.Tests
 
 		static progressDelegate noProgress = (p, e, s) => { };
 
+		/// <summary>
+		/// A line SIF as a database describes it: x axis 0..10, one y axis 0..255, one graph of four
+		/// points with constant x (0, 1, 2, ...) whose y values are read at block 200 from index 200 on.
+		/// </summary>
+		static CLineXYSelfReadSIF createLineSif(CSifHost a_host, string a_strGraphName, string a_strDataTypeY)
+		{
+			CLineXYSelfReadSIF sif = new CLineXYSelfReadSIF();
+			sif.setCommunication(a_host.connection);
+			sif.create(CTestTreeItem.list("Line", "Line title", 1,
+				"Index", "", 0, 10, 0, 10, 1, "%.0f",
+				1, "Value", "", 0, 255, 0, 255, 1, "%.0f",
+				"comment", 1, 0,
+				0,
+				1, a_strGraphName, "G1", 0, "0xFF0000FF", "0", 0, 4, "CONST", 0, 1, 200, "LineStart", "LineEnd", "200", a_strDataTypeY, 1), a_host);
+			return sif;
+		}
+
 		[Fact]
 		public void lineSifReadsItsPointsFromTheDemoDeviceAndExportsThem()
 		{
@@ -173,14 +195,7 @@ namespace View4.Tests
 					Assert.True(read.Wait(5000));
 					return p.data;
 				});
-				CLineXYSelfReadSIF sif = new CLineXYSelfReadSIF();
-				sif.setCommunication(host.connection);
-				sif.create(CTestTreeItem.list("Line", "Line title", 1,
-					"Index", "", 0, 10, 0, 10, 1, "%.0f",
-					1, "Value", "", 0, 255, 0, 255, 1, "%.0f",
-					"comment", 1, 0,
-					0,
-					1, "Graph¶1", "G1", 0, "0xFF0000FF", "0", 0, 4, "CONST", 0, 1, 200, "LineStart", "LineEnd", "200", "BYTE", 1), host);
+				CLineXYSelfReadSIF sif = createLineSif(host, "Graph¶1", "BYTE");
 				sif.updateToSIF(CTestTreeItem.list("Graph 1", "G1", 4, 0, 1, 4, "intel"), host);
 
 				Assert.Equal(100, sif.getReadItemCount());
@@ -208,14 +223,7 @@ namespace View4.Tests
 		public void lineSifDropsDataOfTheWrongLength()
 		{
 			CSifHost host = new CSifHost(strID => "0A14");
-			CLineXYSelfReadSIF sif = new CLineXYSelfReadSIF();
-			sif.setCommunication(host.connection);
-			sif.create(CTestTreeItem.list("Line", "Line title", 1,
-				"Index", "", 0, 10, 0, 10, 1, "%.0f",
-				1, "Value", "", 0, 255, 0, 255, 1, "%.0f",
-				"comment", 1, 0,
-				0,
-				1, "Graph", "G1", 0, "0xFF0000FF", "0", 0, 4, "CONST", 0, 1, 200, "LineStart", "LineEnd", "200", "WORD", 1), host);
+			CLineXYSelfReadSIF sif = createLineSif(host, "Graph", "WORD");
 			sif.updateToSIF(CTestTreeItem.list("Graph", "G1", 3, 0, 1, 2, "intel"), host);
 			// three WORD values in chunks of two: the device gives two values for each chunk, four in all
 			Assert.False(sif.read(new List<ITreeItem>(), host, noProgress).hasError);
@@ -223,11 +231,39 @@ namespace View4.Tests
 			Assert.Empty(sif.graphInfos[0].dataCore.graphPoints);
 		}
 
+		[Fact]
+		public void lineSifReadsOnlineWhileItsViewIsVisibleAndStopsWhenOffline()
+		{
+			CSifHost host = new CSifHost(strID => strID == "200" ? "0A141E28" : throw new ArgumentException(strID));
+			CLineXYSelfReadSIF sif = createLineSif(host, "Graph", "BYTE");
+			sif.updateToSIF(CTestTreeItem.list("Graph", "G1", 4, 0, 1, 4, "intel"), host);
+			sif.SIFGui = CStub<ILineXYSIF_GUI>.create(new Dictionary<string, Func<object[], object>> { { "get_isVisible", a => true } });
+
+			sif.setOperatingMode(true);
+			try
+			{
+				DateTime end = DateTime.Now.AddSeconds(5);
+				while (sif.graphInfos[0].dataCore.graphPoints.Count == 0 && DateTime.Now < end)
+					Thread.Sleep(20);
+			}
+			finally
+			{
+				sif.setOperatingMode(false);
+			}
+
+			Assert.Equal(new[] { 10.0, 20.0, 30.0, 40.0 }, sif.graphInfos[0].dataCore.graphPoints.Select(p => p.y));
+			int nCleared = host.clearedGroups.Count;
+			Thread.Sleep(300);
+			// the online thread has ended: it cleared its cyclic group and clears nothing more
+			Assert.NotEqual(0, nCleared);
+			Assert.Equal(nCleared, host.clearedGroups.Count);
+		}
+
 		/// <summary>
 		/// A ring of four entries of which six were logged (the slots hold entries 3 to 6), each with
 		/// a code (10 * entry, WORD) and a time stamp (900 + 10 * entry, DWORD); the device time is 1000.
 		/// </summary>
-		static CSifHost eventLoggingDevice()
+		static CSifHost eventLoggingDevice(string a_strTotalCounter = "6")
 		{
 			Dictionary<int, int> memory = new Dictionary<int, int>();
 			for (int nEntry = 3; nEntry <= 6; nEntry++)
@@ -241,7 +277,7 @@ namespace View4.Tests
 				switch (strID)
 				{
 					case "EvTotal":
-						return "6";
+						return a_strTotalCounter;
 					case "EvTime":
 						return "1000";
 					case "EventLoggingReadValues":
@@ -305,6 +341,19 @@ namespace View4.Tests
 			Assert.False(sif.read(new List<ITreeItem>(), host, noProgress).hasError);
 			Assert.Empty(sif.createEventLoggingItemsList());
 			Assert.Equal(EventLoggingStatusBarArbitraryMessages.NoMessages, sif.viewModel.statusBarViewModel.arbitraryEnum);
+		}
+
+		[Fact]
+		public void eventLoggingReportsACounterItCannotRead()
+		{
+			// the device answers the total counter with no number
+			CSifHost host = eventLoggingDevice("");
+			CEventLoggingSif sif = createEventLoggingSif(host);
+			sif.updateToSIF(CTestTreeItem.list(0), host);
+			TParameterErrorInfo error = sif.read(new List<ITreeItem>(), host, noProgress);
+			Assert.Equal(RWParameterErrorEnum.COMMUNICATION_ERROR, error.errorEnum);
+			Assert.Equal(EventLoggingStatusBarArbitraryMessages.ReadingError, sif.viewModel.statusBarViewModel.arbitraryEnum);
+			Assert.Empty(sif.createEventLoggingItemsList());
 		}
 	}
 }
