@@ -101,7 +101,9 @@ namespace IXRIRIO.CoreObjects
 		/// <summary>
 		/// Indicates the item is a <see cref="IBaseSeparator">separator</see>.
 		/// </summary>
-		Separator
+		Separator,
+		PARAMETER = Parameter,
+		Ordner = Directory,
 	};
 
 	/// <summary>
@@ -252,7 +254,13 @@ namespace IXRIRIO.CoreObjects
 		/// <summary>
 		/// The object's value has been written from a physical device to memory.
 		/// </summary>
-		Write = 0x00000040
+		Write = 0x00000040,
+		// The names that the emulator IO add-on gives the same rights: every IO shown, inputs
+		// written, outputs read, outputs without an input locked.
+		MessWertArchivNichtLoeschen = Visible,
+		BenutzerSchreibschutz = Write,
+		Versteckt = Read,
+		ProgrammSchreibschutz = Locked,
 	};
 
 	/// <summary>
@@ -301,6 +309,18 @@ namespace IXRIRIO.CoreObjects
 		/// Changed online (set to its default, minimum or maximum), not yet saved.
 		/// </summary>
 		onlineButNotSaved = 0x00000100,
+		/// <summary>
+		/// Read from the device's memory (the device source).
+		/// </summary>
+		PARAMETER_SOURCE_RAM = Device,
+		/// <summary>
+		/// Read from the device, consistent with it.
+		/// </summary>
+		REMOTE_N_CONSISTENT = Device,
+		/// <summary>
+		/// Loaded from a file that holds what was read from the device.
+		/// </summary>
+		FILE_N_REMOTE_N_CONSISTENT = File | Device,
 	}
 
 	/// <summary>
