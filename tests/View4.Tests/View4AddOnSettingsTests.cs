@@ -12,9 +12,9 @@ namespace View4.Tests
     public class View4AddOnSettingsTests
     {
         /// <summary>
-        /// Each add-on of the program's View4Config.xml names an assembly and a type implementing
-        /// ITV4AddOn, found the way the kernel loads them (Assembly.Load, GetType); creating one needs
-        /// WPF.
+        /// The add-ons of issue 13 stand in the program's View4Config.xml, each with an assembly and
+        /// a type implementing ITV4AddOn, found the way the kernel loads them (Assembly.Load,
+        /// GetType); creating one needs WPF.
         /// </summary>
         [Fact]
         public void programAddOns_nameCreatableAddOnTypes()
@@ -24,9 +24,9 @@ namespace View4.Tests
 
             CAddOnDesc[] addOns = CAddOnDesc.loadAddOnConfigs(ds).ToArray();
 
-            Assert.Contains(addOns, addOn => addOn.name == "TrendViewer");
-            foreach (CAddOnDesc addOn in addOns)
+            foreach (string strName in new[] { "TrendViewer", "FileCompare", "DatabaseDeveloper", "EmulatorIOCommunication", "TestDevice" })
             {
+                CAddOnDesc addOn = addOns.Single(desc => desc.name == strName);
                 Type type = Assembly.Load(addOn.assembly).GetType(addOn.type);
                 Assert.True(type != null, addOn.name);
                 Assert.Contains(typeof(ITV4AddOn).FullName, type.GetInterfaces().Select(i => i.FullName));
