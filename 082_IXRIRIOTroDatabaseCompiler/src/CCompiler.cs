@@ -1719,6 +1719,16 @@ namespace IXRIRIO.TroDatabaseCompiler
 		        throw new FileNotFoundException(a_strAssemblyName);
 		    }
 		    this.m_strAssemblies.Add(assembly.Location);
+			// The assemblies beside it that it references are referenced too: the base classes and
+			// interfaces of its types come from them.
+			foreach (AssemblyName referencedName in assembly.GetReferencedAssemblies())
+			{
+				string strReferenced = Path.Combine(Path.GetDirectoryName(assembly.Location), referencedName.Name + ".dll");
+				if (File.Exists(strReferenced) && !this.m_strAssemblies.Contains(strReferenced))
+				{
+					this.m_strAssemblies.Add(strReferenced);
+				}
+			}
 			this.m_loadedAssemblies.Add(a_strAssemblyName , assembly);
 			return assembly;
 		}

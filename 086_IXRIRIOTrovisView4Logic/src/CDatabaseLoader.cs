@@ -80,8 +80,9 @@ namespace IXRIRIO.TrovisView4Logic
             // Load/Convert
             CTV4BaseDatabase database = new TDatabase();
             database.moduleKey = m_strModuleKey;
+            database.moduleFullKey = CTV4ApplicationControlManager.getFullModuleKey(m_strModuleKey);
             database.languageFilePath = "Languages";
-            database.moduleDirectory = CSettingsManager.getModuleDirectory(m_strModuleKey, false);
+            database.moduleDirectory = CSettingsManager.getModuleDirectory(database.moduleFullKey, false);
             database.language = m_strLanguage;
             database.messageBoxProvider = createMessageboxProvider();
             // A negative version index selects the last version in the table, e.g. with 5 versions

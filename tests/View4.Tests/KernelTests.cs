@@ -1,0 +1,175 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using System.Reflection;
+using IXRIRIO.BaseInterfacesAndTypes;
+using IXRIRIO.BaseResourceManager;
+using IXRIRIO.CoreObjects;
+using IXRIRIO.CoreSCS;
+using IXRIRIO.TroDatabaseCompiler;
+using IXRIRIO.TrovisView4Logic;
+using IXRIRIO.TV4Interfaces;
+using Xunit;
+
+namespace View4.Tests
+{
+	/// <summary>
+	/// The kernel as the program creates it: the platform provider, the module's compiled database
+	/// (its classes derive from the kernel's, TrovisView4Logic), loaded by a CDatabaseLoader for
+	/// the module key the settings install (Test\KernelModule), with the device link that the
+	/// database's _SDC table names (CDemoSdcGUI below: CoreSCS in-process with DemoSCM2).
+	/// </summary>
+	public class KernelTests : IDisposable
+	{
+		private static readonly Lazy<Type> s_databaseType = new Lazy<Type>(compileDatabase);
+		private readonly string m_strDir = Path.Combine(Path.GetTempPath(), "kernel_" + Guid.NewGuid().ToString("N"));
+		private CTV4ApplicationControlManager m_acm;
+
+		private static Type compileDatabase()
+		{
+			string strDir = Path.Combine(Path.GetTempPath(), "kerneldb_" + Guid.NewGuid().ToString("N"));
+			Directory.CreateDirectory(strDir);
+			CCompiler compiler = new CCompiler(CCompiler.TargetPlatform.TROVIS_VIEW);
+			compiler.loadXml(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "Data", "KernelDatabase.xml"));
+			compiler.generateSourceCode(Path.Combine(strDir, "KernelDatabase.cs"), new[] { "TrovisView4Logic" }, "1.0.0.0");
+			compiler.compileToFile(false);
+			return Assembly.LoadFrom(Path.Combine(strDir, "KernelDatabase.dll")).GetTypes().Single(t => t.Name == "CDatabase");
+		}
+
+		public KernelTests()
+		{
+			Directory.CreateDirectory(m_strDir);
+			CBaseLanguageResourceManager.provider = new CWindowsBaseResourceManagerProvider();
+			CTV4ApplicationControlManager.provider = new CWindowsTrovisView4LogicProvider();
+			CCoreSCS.provider = new CDemoCoreSCSProvider();
+			ITrovisView4DatabaseLoader loader = (ITrovisView4DatabaseLoader)Activator.CreateInstance(
+				typeof(CTestDatabaseLoader<>).MakeGenericType(s_databaseType.Value), "KernelModule", "eng", -1, 0, 0);
+			loader.beginLoad();
+			// A failed load would leave applicationControlManager waiting; the task carries its exception.
+			Assert.True(loader.waitForLoadCompletedAsync().Wait(30000));
+			m_acm = loader.applicationControlManager;
+		}
+
+		public void Dispose()
+		{
+			m_acm.Dispose();
+			try { Directory.Delete(m_strDir, true); } catch (IOException) { } catch (UnauthorizedAccessException) { }
+		}
+
+		private IBaseTreeNode node(int a_nId)
+		{
+			return m_acm.database.currentTreeTable.nodeDictionary[a_nId];
+		}
+
+		[Fact]
+		public void loadedModule_hasItsTreeAndDefaults()
+		{
+			Assert.Equal("KernelModule", m_acm.database.moduleKey);
+			Assert.Equal("Test\\KernelModule", m_acm.database.moduleFullKey);
+			Assert.Equal(200, m_acm.database.versionTable.currentVersionNr);
+			Assert.Same(m_acm.database.currentTreeTable.rootNode, m_acm.currentDirectory);
+			Assert.Equal("5.0", node(1).treeItemParameter.getProcessed());
+			Assert.False(m_acm.isModified());
+		}
+
+		/// <summary>Answers every question with OK or Yes.</summary>
+		public class CTestMessageBoxProvider : IMessageBoxProvider
+		{
+			public ProviderMessageBoxResultEx Show(string a_strText) { return ProviderMessageBoxResultEx.OK; }
+			public ProviderMessageBoxResultEx Show(string a_strText, string a_strCaption) { return ProviderMessageBoxResultEx.OK; }
+			public ProviderMessageBoxResultEx Show(string a_strText, string a_strCaption, ProviderMessageBoxButtons a_buttons) { return answer(a_buttons); }
+			public ProviderMessageBoxResultEx Show(string a_strText, string a_strCaption, ProviderMessageBoxButtons a_buttons, ProviderMessageBoxIcon a_icon) { return answer(a_buttons); }
+			public ProviderMessageBoxResultEx Show(string a_strText, string a_strCaption, ProviderMessageBoxButtons a_buttons, ProviderMessageBoxIcon a_icon, ProviderMessageBoxDefaultButton a_defaultButton) { return answer(a_buttons); }
+			public ProviderMessageBoxResultEx Show(string a_strText, string a_strDescText, string a_strCaption, ProviderMessageBoxButtons a_buttons, ProviderMessageBoxIcon a_icon, ProviderMessageBoxDefaultButton a_defaultButton) { return answer(a_buttons); }
+			public ProviderMessageBoxResultEx Show(string a_strText, string a_strDescText, string a_strCaption, string[] a_strButtonText, ProviderMessageBoxIcon a_icon, ProviderMessageBoxDefaultButton a_defaultButton, string a_strNotShowAgainDesc = null, ICollection<KeyValuePair<string, string>> a_translatedDesc = null) { return ProviderMessageBoxResultEx.Button1; }
+			public void Show(Exception a_exception) { }
+			public void Show(string a_strError, Exception a_exception) { }
+			public void setLanguage(string a_strLanguage) { }
+
+			private static ProviderMessageBoxResultEx answer(ProviderMessageBoxButtons a_buttons)
+			{
+				return a_buttons == ProviderMessageBoxButtons.YesNo || a_buttons == ProviderMessageBoxButtons.YesNoCancel ? ProviderMessageBoxResultEx.Yes : ProviderMessageBoxResultEx.OK;
+			}
+		}
+
+		/// <summary>The main window's loader, with the test's message boxes.</summary>
+		public class CTestDatabaseLoader<TDatabase> : CDatabaseLoader<TDatabase> where TDatabase : CTV4BaseDatabase, new()
+		{
+			public CTestDatabaseLoader(string a_strModuleKey, string a_strLanguage, int a_nVersionIndex, int a_nSdcProtocolIndex, int a_nUserLevel)
+				: base(a_strModuleKey, a_strLanguage, a_nVersionIndex, a_nSdcProtocolIndex, a_nUserLevel)
+			{
+			}
+
+			protected override IMessageBoxProvider createMessageboxProvider()
+			{
+				return new CTestMessageBoxProvider();
+			}
+		}
+	}
+
+	/// <summary>
+	/// Test stand-in for a connection GUI (the SDC library the test database names): the shipped
+	/// ones are WPF dialogs; this one opens CoreSCS in-process, as CSdcBaseGUI does for a local
+	/// server, with DemoSCM2 as the device module.
+	/// </summary>
+	public class CDemoSdcGUI : ISdcBaseGUI, IDisposable
+	{
+		private IRemoteClientConnection m_connection;
+
+		public bool hasAddressingDialog { get { return false; } }
+		public bool hasConnectionDialog { get { return false; } }
+		public string addressingDialogName { get { return ""; } }
+		public string connectionDialogName { get { return ""; } }
+		public string[] otherDialogNames { get { return new string[0]; } }
+		public IRemoteClientConnection remoteClientConnection { get { return m_connection; } }
+		public string serverDialogName { get { return ""; } }
+		public string language { get; set; }
+
+		public void showServerDialog(bool a_bShowAlways)
+		{
+			showServerDialog(a_bShowAlways, "");
+		}
+
+		public void showServerDialog(bool a_bShowAlways, string a_strLocalStartReg)
+		{
+			m_connection = new CDirectConnectionWrapper(2);
+			m_connection.connectToServer(null);
+			m_connection.setScmTypeName("IXRIRIO.DemoSCM2.CDemoSCM2, DemoSCM2");
+		}
+
+		public void showConnectionDialog() { }
+		public string showAddressingDialog(string a_strCurrentAddress) { return a_strCurrentAddress; }
+		public void showOtherDeviceDialog(int a_nIndex) { }
+
+		public void setCommunicationParameters(SortedList<string, string> a_communicationParameters)
+		{
+			if (m_connection != null && m_connection.isServerConnected)
+			{
+				m_connection.setCommunicationParameters(a_communicationParameters);
+			}
+		}
+
+		public string getCommunicationParameter(string a_strParameterName) { return m_connection.getCommunicationParameter(a_strParameterName); }
+		public IList<string> getCommunicationParameterNames() { return m_connection.getCommunicationParameterNames(); }
+		public string getParameterErrorEnumText(RWParameterErrorEnum a_error) { return a_error.ToString(); }
+		public string getParameterErrorText(CReadWriteParameter a_readWriteParameter) { return a_readWriteParameter.error.errorText; }
+
+		public void Dispose()
+		{
+			if (m_connection != null && m_connection.isServerConnected)
+			{
+				m_connection.disconnectFromServer();
+			}
+		}
+	}
+
+	/// <summary>Test stand-in for the platform's SCM factory (CWindowsCoreSCSProvider, not yet built): loads the named SCM type.</summary>
+	public class CDemoCoreSCSProvider : ICoreSCSPlatformProvider
+	{
+		public IXRIRIO.GenericSCM2.ISCM createNewSCMInstance(string a_strTypeName)
+		{
+			return (IXRIRIO.GenericSCM2.ISCM)Activator.CreateInstance(Type.GetType(a_strTypeName, true));
+		}
+	}
+}
