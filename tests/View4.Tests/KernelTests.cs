@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using System.Reflection;
+using System.Threading;
 using IXRIRIO.BaseInterfacesAndTypes;
 using IXRIRIO.BaseResourceManager;
 using IXRIRIO.CoreObjects;
@@ -43,6 +44,8 @@ namespace View4.Tests
 			CBaseLanguageResourceManager.provider = new CWindowsBaseResourceManagerProvider();
 			CTV4ApplicationControlManager.provider = new CWindowsTrovisView4LogicProvider();
 			CCoreSCS.provider = new CDemoCoreSCSProvider();
+			// The main window's edit dialog: the user enters 7.0 %.
+			CTV4ValueParameter.editDelegate = (a_parameter, a_node, a_delayed) => { a_parameter.setProcessed("7.0"); return (CSimpleEditActionResult)true; };
 			ITrovisView4DatabaseLoader loader = (ITrovisView4DatabaseLoader)Activator.CreateInstance(
 				typeof(CTestDatabaseLoader<>).MakeGenericType(s_databaseType.Value), "KernelModule", "eng", -1, 0, 0);
 			loader.beginLoad();
@@ -71,6 +74,125 @@ namespace View4.Tests
 			Assert.Same(m_acm.database.currentTreeTable.rootNode, m_acm.currentDirectory);
 			Assert.Equal("5.0", node(1).treeItemParameter.getProcessed());
 			Assert.False(m_acm.isModified());
+		}
+
+		/// <summary>Starts a communication job and waits for its result.</summary>
+		private AsyncCommResult run(Action<asyncCommunicationDelegate> a_job)
+		{
+			AsyncCommResult result = AsyncCommResult.Error;
+			using (ManualResetEvent done = new ManualResetEvent(false))
+			{
+				a_job((a_result, a_bConverted, a_tag) => { result = a_result; done.Set(); });
+				Assert.True(done.WaitOne(20000));
+			}
+			return result;
+		}
+
+		[Fact]
+		public void editParameter_marksItModified()
+		{
+			m_acm.currentSelectedTreeNodes.Add(node(1));
+			m_acm.editCurrentSelectedTreeNodes();
+
+			Assert.Equal("7.0", node(1).treeItemParameter.getProcessed());
+			Assert.True(m_acm.isModified());
+			// the upper limit's default and range follow the setpoint
+			Assert.Equal(70.0, node(3).treeItemParameter.minValue);
+		}
+
+		[Fact]
+		public void saveLoadAndSaveAs()
+		{
+			string strFile = Path.Combine(m_strDir, "first.tro");
+			string strCopy = Path.Combine(m_strDir, "copy.tro");
+			node(1).treeItemParameter.setProcessed("7.0");
+			m_acm.saveFileAs(strFile, (IBaseDirectoryTreeNode)m_acm.database.currentTreeTable.rootNode);
+			Assert.Equal(strFile, m_acm.fileName);
+			Assert.False(m_acm.isModified());
+
+			node(1).treeItemParameter.setProcessed("9.0");
+			m_acm.checkSaveRequiredCallback = () => true;
+			m_acm.checkReloadCallback = () => true;
+			Assert.True(m_acm.loadFile(strFile));
+			Assert.Equal("7.0", node(1).treeItemParameter.getProcessed());
+
+			m_acm.saveFileAs(strCopy, (IBaseDirectoryTreeNode)m_acm.database.currentTreeTable.rootNode);
+			Assert.Equal(strCopy, m_acm.fileName);
+			node(1).treeItemParameter.setProcessed("9.0");
+			Assert.True(m_acm.loadFile(strCopy));
+			Assert.Equal("7.0", node(1).treeItemParameter.getProcessed());
+		}
+
+		[Fact]
+		public void selectionToDefaultMinimumAndMaximum()
+		{
+			m_acm.currentSelectedTreeNodes.Add(node(1));
+			m_acm.setCurrentSelectedTreeNodesToMax();
+			Assert.Equal("10.0", node(1).treeItemParameter.getProcessed());
+			m_acm.setCurrentSelectedTreeNodesToMin();
+			Assert.Equal("0.0", node(1).treeItemParameter.getProcessed());
+			m_acm.setCurrentSelectedTreeNodesToDefault();
+			Assert.Equal("5.0", node(1).treeItemParameter.getProcessed());
+		}
+
+		[Fact]
+		public void navigateToDirectory_backAndForward()
+		{
+			IBaseTreeNode root = m_acm.database.currentTreeTable.rootNode;
+			Assert.True(m_acm.openDirectory((IBaseDirectoryTreeNode)node(4)));
+			Assert.Same(node(4), m_acm.currentDirectory);
+			Assert.True(m_acm.isGoBackPossible);
+
+			m_acm.goBack();
+			Assert.Same(root, m_acm.currentDirectory);
+			Assert.True(m_acm.isGoForwardPossible);
+			m_acm.goForeward();
+			Assert.Same(node(4), m_acm.currentDirectory);
+		}
+
+		[Fact]
+		public void convertToOtherVersion_keepsValues()
+		{
+			node(1).treeItemParameter.setProcessed("7.0");
+			bool bDirectory, bSelection, bCommunication;
+			Assert.True(m_acm.convertVersion(100, out bDirectory, out bSelection, out bCommunication));
+
+			Assert.Equal(100, m_acm.database.versionTable.currentVersionNr);
+			Assert.Equal("7.0", node(1).treeItemParameter.getProcessed());
+		}
+
+		[Fact]
+		public void connectReadWriteOnlineAndDisconnect()
+		{
+			Guid guid = Guid.NewGuid();
+			Assert.Equal(AsyncCommResult.Succeeded, run(cb => m_acm.beginConnectToDevice(guid, cb, false, null)));
+			Assert.True(m_acm.isDeviceConnectionOpen);
+
+			node(1).treeItemParameter.setProcessed("7.0");
+			node(5).treeItemParameter.setProcessed("Automatic");
+			Assert.Equal(AsyncCommResult.Succeeded, run(cb => m_acm.beginWriteCompleteDevice(cb, null, false)));
+
+			node(1).treeItemParameter.setProcessed("1.0");
+			node(5).treeItemParameter.setProcessed("Off");
+			Assert.Equal(AsyncCommResult.Succeeded, run(cb => m_acm.beginReadCompleteDevice(cb, null)));
+			Assert.Equal("7.0", node(1).treeItemParameter.getProcessed());
+			Assert.Equal("Automatic", node(5).treeItemParameter.getProcessed());
+			Assert.Equal(TParameterDataSource.Device, ((ITV4Parameter)node(1).treeItemParameter).parameterSource);
+
+			using (ManualResetEvent changed = new ManualResetEvent(false))
+			{
+				m_acm.isOnlineModeChangedEvent += (s, e) => changed.Set();
+				m_acm.goOnline();
+				Assert.True(changed.WaitOne(20000));
+				Assert.True(m_acm.isOnlineMode);
+				changed.Reset();
+				m_acm.goOffline();
+				Assert.True(changed.WaitOne(20000));
+				Assert.False(m_acm.isOnlineMode);
+			}
+
+			Assert.Equal(AsyncCommResult.Succeeded, run(cb => m_acm.beginDisconnectFromDevice(guid, cb, null)));
+			Assert.False(m_acm.isDeviceConnectionOpen);
 		}
 
 		/// <summary>Answers every question with OK or Yes.</summary>
