@@ -24,6 +24,7 @@ namespace View4.Tests
 	public class KernelTests : IDisposable
 	{
 		private static readonly Lazy<Type> s_databaseType = new Lazy<Type>(compileDatabase);
+		internal static Type databaseType { get { return s_databaseType.Value; } }
 		private readonly string m_strDir = Path.Combine(Path.GetTempPath(), "kernel_" + Guid.NewGuid().ToString("N"));
 		private CTV4ApplicationControlManager m_acm;
 

@@ -1,13 +1,35 @@
+using System;
+using System.IO;
+using System.Threading;
+using IXRIRIO.BaseResourceManager;
+using IXRIRIO.CoreObjects;
+using IXRIRIO.CoreSCS;
+using IXRIRIO.TrovisView4Logic;
+using IXRIRIO.TurboDataSet;
+using IXRIRIO.TV4Interfaces;
 using IXRIRIO.View4;
 using Xunit;
 
 namespace View4.Tests
 {
 	/// <summary>
-	/// The program's start: the command line as App reads it.
+	/// The program's start: the command line as App reads it, and the jobs it names run on the
+	/// kernel as the program runs them without a window (/s).
 	/// </summary>
-	public class View4StartTests
+	public class View4StartTests : IDisposable
 	{
+		private readonly string m_strDir = Path.Combine(Path.GetTempPath(), "start_" + Guid.NewGuid().ToString("N"));
+		private CTV4ApplicationControlManager m_acm;
+
+		public void Dispose()
+		{
+			if (m_acm != null)
+			{
+				m_acm.Dispose();
+			}
+			try { Directory.Delete(m_strDir, true); } catch (IOException) { } catch (UnauthorizedAccessException) { }
+		}
+
 		[Fact]
 		public void commandLine_givesFileModuleUserAndJobs()
 		{
@@ -35,6 +57,71 @@ namespace View4.Tests
 			Assert.Equal(0, parser.convertToVersion);
 			Assert.Null(parser.version);
 			Assert.Null(parser.fileName);
+		}
+
+		private void loadKernel()
+		{
+			Directory.CreateDirectory(m_strDir);
+			CBaseLanguageResourceManager.provider = new CWindowsBaseResourceManagerProvider();
+			CTV4ApplicationControlManager.provider = new CWindowsTrovisView4LogicProvider();
+			CCoreSCS.provider = new CDemoCoreSCSProvider();
+			ITrovisView4DatabaseLoader loader = (ITrovisView4DatabaseLoader)Activator.CreateInstance(
+				typeof(KernelTests.CTestDatabaseLoader<>).MakeGenericType(KernelTests.databaseType), "KernelModule", "eng", -1, 0, 0);
+			loader.beginLoad();
+			Assert.True(loader.waitForLoadCompletedAsync().Wait(30000));
+			m_acm = loader.applicationControlManager;
+		}
+
+		private IBaseParameter parameter(int a_nId)
+		{
+			return m_acm.database.currentTreeTable.nodeDictionary[a_nId].treeItemParameter;
+		}
+
+		[Fact]
+		public void silentRun_loadsReadsSavesAndExports()
+		{
+			loadKernel();
+			IBaseDirectoryTreeNode root = (IBaseDirectoryTreeNode)m_acm.database.currentTreeTable.rootNode;
+			// the device holds 7.0, the file 9.0
+			using (ManualResetEvent done = new ManualResetEvent(false))
+			{
+				m_acm.beginConnectToDevice(Guid.NewGuid(), (r, c, t) => done.Set(), false, null);
+				Assert.True(done.WaitOne(20000));
+				done.Reset();
+				parameter(1).setProcessed("7.0");
+				m_acm.beginWriteCompleteDevice((r, c, t) => done.Set(), null, false);
+				Assert.True(done.WaitOne(20000));
+			}
+			string strIn = Path.Combine(m_strDir, "in.tro"), strOut = Path.Combine(m_strDir, "out.tro"), strExport = Path.Combine(m_strDir, "out.xml");
+			parameter(1).setProcessed("9.0");
+			m_acm.saveFileAs(strIn, root);
+			parameter(1).setProcessed("1.0");
+			m_acm.checkSaveRequiredCallback = () => true;
+			m_acm.checkReloadCallback = () => true;
+
+			CCommandLineParser commandLine = new CCommandLineParser(new[] { "/db", "KernelModule", "/u", "Service", "/r", "/save", strOut, "/export", strExport, "/s", strIn });
+			Assert.True(CCommandLineJobs.setUserLevel(m_acm.database, "Test\\KernelModule", commandLine));
+			Assert.True(new CCommandLineJobs(m_acm, commandLine).run());
+
+			Assert.Equal(1, m_acm.database.userLevel);
+			Assert.Equal(strOut, m_acm.fileName);
+			Assert.Equal("7.0", parameter(1).getProcessed());
+			CTurboDataSet export = new CTurboDataSet();
+			export.readXml(strExport);
+			CTurboDataTable table = export.getTable("PARAMETER");
+			Assert.Equal("7.0", table.getItem("ProcessedValue", table.findRowIndex("ID#", "1")));
+			parameter(1).setProcessed("1.0");
+			Assert.True(m_acm.loadFile(strOut));
+			Assert.Equal("7.0", parameter(1).getProcessed());
+		}
+
+		[Fact]
+		public void silentRun_unknownUserLevelIsRefused()
+		{
+			loadKernel();
+			int nLevel = m_acm.database.userLevel;
+			Assert.False(CCommandLineJobs.setUserLevel(m_acm.database, "Test\\KernelModule", new CCommandLineParser(new[] { "/u", "Nobody" })));
+			Assert.Equal(nLevel, m_acm.database.userLevel);
 		}
 	}
 }

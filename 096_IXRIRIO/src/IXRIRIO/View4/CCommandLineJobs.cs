@@ -77,9 +77,10 @@ namespace IXRIRIO.View4
 
 		/// <summary>
 		/// The run without a window (/s, /e): the kernel for the module named by /db, then the
-		/// jobs. False when no installed module has that name or a job failed.
+		/// jobs; printing goes to the given printer call. False when no installed module has that
+		/// name or a job failed.
 		/// </summary>
-		public static bool runInvisible(CCommandLineParser a_commandLine)
+		public static bool runInvisible(CCommandLineParser a_commandLine, CTV4ApplicationControlManager.printDirectoryDelegate a_printDirectory)
 		{
 			string strModuleFullKey = a_commandLine.moduleKey == null ? null : CTV4ApplicationControlManager.getFullModuleKey(a_commandLine.moduleKey);
 			if (strModuleFullKey == null)
@@ -91,6 +92,7 @@ namespace IXRIRIO.View4
 			loader.beginLoad();
 			CProgramm.moduleFullKey = strModuleFullKey;
 			CProgramm.applicationControlManager = loader.applicationControlManager;
+			CProgramm.applicationControlManager.printDirectoryCallback = a_printDirectory;
 			try
 			{
 				return setUserLevel(CProgramm.database, strModuleFullKey, a_commandLine) && new CCommandLineJobs(CProgramm.applicationControlManager, a_commandLine).run();

@@ -155,7 +155,7 @@ namespace IXRIRIO.View4
 				SaveFileDialog dlg = new SaveFileDialog() { Filter = "XML (*.xml)|*.xml" };
 				return dlg.ShowDialog(this) == true ? dlg.FileName : null;
 			};
-			acm.printDirectoryCallback = (a_directory, a_projectData) => invoke(() => print(a_directory, a_projectData));
+			acm.printDirectoryCallback = (a_directory, a_projectData) => invoke(() => print(a_directory, a_projectData, acm.database, this));
 			acm.getGUIElementRectCallback = a_strName =>
 			{
 				FrameworkElement element = findElement(a_strName);
@@ -272,10 +272,10 @@ namespace IXRIRIO.View4
 		/// Prints the directory: with /p at once on the chosen printer, else through the print
 		/// dialog with its preview.
 		/// </summary>
-		private void print(IBaseDirectoryTreeNode a_directory, CTroProjectData a_projectData)
+		internal static void print(IBaseDirectoryTreeNode a_directory, CTroProjectData a_projectData, CTV4BaseDatabase a_database, Window a_owner)
 		{
 			bool bPrintDirectly = CProgramm.commandLine.print && !CProgramm.commandLine.printWithDialog;
-			CPrintDataObject printData = new CPrintDataObject(a_directory, a_projectData, m_applicationControlManager.database.applicationTitle, m_applicationControlManager.database.language, bPrintDirectly ? TPrintOptions.PRINT_DIRECTLY : TPrintOptions.DEFAULT);
+			CPrintDataObject printData = new CPrintDataObject(a_directory, a_projectData, a_database.applicationTitle, a_database.language, bPrintDirectly ? TPrintOptions.PRINT_DIRECTLY : TPrintOptions.DEFAULT);
 			if (printData.PrintDirectly)
 			{
 				printData.Rebuild();
@@ -283,7 +283,7 @@ namespace IXRIRIO.View4
 				printData.PrintPages();
 				return;
 			}
-			new CPrintSetup(printData) { Owner = this }.ShowDialog();
+			new CPrintSetup(printData) { Owner = a_owner }.ShowDialog();
 		}
 
 		private void invoke(Action a_action)
