@@ -22,6 +22,9 @@ namespace IXRIRIO.View4 {
         /// </summary>
         protected override void OnStartup(StartupEventArgs e) {
             CProgramm.commandLine = new CCommandLineParser(e.Args);
+            // The kernel and the settings take the platform's files, registry and dialogs.
+            IXRIRIO.TrovisView4SettingsManager.CSettingsManager.provider = new IXRIRIO.TrovisView4SettingsManager.CWindowsSettingsManagerProvider();
+            IXRIRIO.TrovisView4Logic.CTV4ApplicationControlManager.provider = new IXRIRIO.TrovisView4Logic.CWindowsTrovisView4LogicProvider();
             if (CProgramm.commandLine.forceSoftwareRendering) {
                 System.Windows.Media.RenderOptions.ProcessRenderMode = System.Windows.Interop.RenderMode.SoftwareOnly;
             }

@@ -34,6 +34,7 @@ namespace IXRIRIO.View4
 		private CTV4ApplicationControlManager m_applicationControlManager;
 		private DispatcherTimer m_fireEventsTimer;
 		private CGUI_SIFWrapper m_shownSif;
+		private readonly Dictionary<DockableWindow, IAddOnWindow> m_addOnWindows = new Dictionary<DockableWindow, IAddOnWindow>();
 
 		public CMainWindow()
 		{
@@ -81,7 +82,11 @@ namespace IXRIRIO.View4
 			Title = m_applicationControlManager.database.applicationTitle ?? Title;
 			CCommandLineJobs.setUserLevel(m_applicationControlManager.database, strModuleFullKey, commandLine);
 
-			showOldNightlyDialog();
+			if (!showOldNightlyDialog())
+			{
+				Close();
+				return;
+			}
 			joinKernel();
 			startAddOns();
 
@@ -91,23 +96,23 @@ namespace IXRIRIO.View4
 
 		/// <summary>
 		/// A nightly build whose build date lies too long back is started only after its dialog has
-		/// counted down (or an update was started from it).
+		/// counted down (or an update was started from it); false when it is cancelled.
 		/// </summary>
-		private void showOldNightlyDialog()
+		private bool showOldNightlyDialog()
 		{
 			if (!BetaVersionAttribute.isNightlyBuildAppDomain())
 			{
-				return;
+				return true;
 			}
 			Version version = System.Reflection.Assembly.GetEntryAssembly().GetName().Version;
 			int nAgeInDays = (int)(DateTime.Now - new DateTime(2000, 1, 1).AddDays(version.Build)).TotalDays;
 			if (nAgeInDays <= OLD_NIGHTLY_DAYS)
 			{
-				return;
+				return true;
 			}
 			COldNightlyDlg dlg = new COldNightlyDlg() { Owner = this, waitTime = nAgeInDays - OLD_NIGHTLY_DAYS };
 			dlg.DataContext = new { buildConfig = "Nightly", ageInDays = nAgeInDays };
-			dlg.ShowDialog();
+			return dlg.ShowDialog() == true;
 		}
 
 		/// <summary>
@@ -172,6 +177,14 @@ namespace IXRIRIO.View4
 			acm.fileNameChangedEvent += (s, a) => invoke(() => Title = acm.database.applicationTitle + " - " + acm.fileName);
 			acm.isOnlineModeChangedEvent += (s, a) => invoke(() => m_ctrlOnlineModeToolbarButton.IsChecked = acm.isOnlineMode);
 			acm.currentDirectoryChangedEvent += (s, a) => invoke(showCurrentDirectory);
+			// The layout goes back to each add-on window's own side.
+			acm.resetLayoutEvent += (s, a) => invoke(() =>
+			{
+				foreach (KeyValuePair<DockableWindow, IAddOnWindow> window in m_addOnWindows)
+				{
+					m_ctrlDockSite.Dock(window.Key, toDock(window.Value.defaultDock));
+				}
+			});
 			showCurrentDirectory();
 
 			m_fireEventsTimer = new DispatcherTimer(TimeSpan.FromMilliseconds(CTV4ApplicationControlManager.provider.onlineTimerPeriod), DispatcherPriority.Background, acm.fireEventsTick, Dispatcher);
@@ -189,6 +202,7 @@ namespace IXRIRIO.View4
 				{
 					DockableWindow window = new DockableWindow() { Title = addOnWindow.windowTitle, Guid = addOnWindow.guid, Content = addOnWindow.frameworkElement };
 					m_ctrlDockSite.Dock(window, toDock(addOnWindow.defaultDock));
+					m_addOnWindows.Add(window, addOnWindow);
 					addOnWindow.visiblityRequestedEvent += (s, a) => invoke(() => m_ctrlDockSite.Activate(window));
 				}
 				foreach (IAddOnMenuItem menuItem in (addOn.addOnMenuItems ?? new IAddOnMenuItem[0]).OrderBy(m => m.order))

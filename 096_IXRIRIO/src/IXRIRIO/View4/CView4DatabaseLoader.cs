@@ -39,7 +39,6 @@ namespace IXRIRIO.View4
 		/// </summary>
 		public static ITrovisView4DatabaseLoader create(string a_strModuleFullKey, string a_strLanguage, int a_nVersionIndex, bool a_bInvisibleMessages)
 		{
-			CTV4ApplicationControlManager.provider = new CWindowsTrovisView4LogicProvider();
 			Type databaseType = loadDatabaseAssembly(a_strModuleFullKey).GetTypes().Single(t => t.Name == "CDatabase");
 			Type loaderType = typeof(CView4DatabaseLoader<>).MakeGenericType(databaseType);
 			return (ITrovisView4DatabaseLoader)Activator.CreateInstance(loaderType, a_strModuleFullKey.Split('\\')[1], a_strLanguage, a_nVersionIndex, 0, 0, a_bInvisibleMessages);
