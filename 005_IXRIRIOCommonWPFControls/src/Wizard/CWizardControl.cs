@@ -17,6 +17,8 @@ namespace IXRIRIO.CommonWPFControls.Wizard
         private Button m_ctrlBackButton = new Button() { Name = "m_ctrlBackButton", MinWidth = 75, Margin = new Thickness(0, 0, 4, 0) };
         private Button m_ctrlNextButton = new Button() { Name = "m_ctrlNextButton", MinWidth = 75, Margin = new Thickness(0, 0, 4, 0), IsDefault = true };
         private Button m_ctrlCancelButton = new Button() { Name = "m_ctrlCancelButton", MinWidth = 75, IsCancel = true };
+        private Image m_ctrlLogoImage = new Image() { Name = "m_ctrlLogoImage", MaxWidth = 120, Margin = new Thickness(0, 0, 8, 0), VerticalAlignment = VerticalAlignment.Top };
+        private TextBlock m_ctrlBottomTextBlock = new TextBlock() { Name = "m_ctrlBottomTextBlock", TextWrapping = TextWrapping.Wrap, Margin = new Thickness(0, 8, 0, 0) };
         private CWizardBasePage m_currentPage;
 
         public event EventHandler finishedEvent;
@@ -33,8 +35,13 @@ namespace IXRIRIO.CommonWPFControls.Wizard
             m_ctrlPageHost.RenderTransform = m_pageTransform;
             m_ctrlPageHost.ClipToBounds = true;
 
+            DockPanel.SetDock(m_ctrlBottomTextBlock, Dock.Bottom);
+            DockPanel.SetDock(m_ctrlLogoImage, Dock.Left);
+
             DockPanel panel = new DockPanel() { Margin = new Thickness(8) };
             panel.Children.Add(buttonPanel);
+            panel.Children.Add(m_ctrlBottomTextBlock);
+            panel.Children.Add(m_ctrlLogoImage);
             panel.Children.Add(m_ctrlPageHost);
             Content = panel;
 
@@ -118,6 +125,9 @@ namespace IXRIRIO.CommonWPFControls.Wizard
 
             m_currentPage = a_page;
             m_ctrlPageHost.Content = a_page;
+            // a page's logo and bottom text follow the page while it is shown
+            m_ctrlLogoImage.SetBinding(Image.SourceProperty, new System.Windows.Data.Binding("logoImageSource") { Source = a_page as CWizardPage });
+            m_ctrlBottomTextBlock.SetBinding(TextBlock.TextProperty, new System.Windows.Data.Binding("bottomText") { Source = a_page as CWizardPage });
 
             if (m_currentPage != null)
             {
