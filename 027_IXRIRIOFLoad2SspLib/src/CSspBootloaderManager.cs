@@ -228,8 +228,15 @@ namespace IXRIRIO.FLoad2SspLib
                 loadedFirmwareFiles.Any(a_file => a_file.range != null && (a_file.range.startAddress < mainBootloaderInfo.startAddress || a_file.range.endAddress > mainBootloaderInfo.endAddress)))
             {
                 setStatus(string.Empty, 100, EDeviceFunctionErrorEnum.CONNECTED_BOOTLOADER_NOT_MATCHING, CSspLibLanguageManager.getString("strDeviceRangeViolation"));
+                onDeviceChanged();
+                return;
             }
             onDeviceChanged();
+            // automatic mode: the files are written as soon as the bootloader is there
+            if (isAutomaticModeEnabled && loadedFirmwareFiles != null && loadedFirmwareFiles.Length > 0)
+            {
+                startFirmwareUpdate();
+            }
         }
 
         private void identificationCommand_BootloaderDisconnected(object a_sender, EventArgs a_eventArgs)

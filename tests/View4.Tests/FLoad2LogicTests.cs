@@ -75,5 +75,27 @@ namespace View4.Tests
             Assert.True(result.wasSuccessful);
             Assert.Equal(firmware, device.read(0x8000, 4));
         }
+
+        [Fact]
+        public void automaticModeRebootsTheApplicationIntoTheBootloaderAndUpdatesIt()
+        {
+            byte[] firmware = new byte[] { 7, 7, 7 };
+            m_manager.isAutomaticModeEnabled = true;
+            m_manager.isAutomaticBootloaderPollingEnabled = false;
+            m_manager.loadFirmwareFiles(new[] { writeSam("fw.sam", "ssp5.2", firmware) });
+            ManualResetEvent finished = new ManualResetEvent(false);
+            m_manager.FirmwareUpdateFinished += (s, e) => finished.Set();
+            IBaseDeviceManager deviceManager = m_manager.currentDeviceManager;
+            deviceManager.changeCommunication("ReflectionLoad:FLoad2BootloaderDevice:CBootloaderDevice");
+            CBootloaderDevice device = (CBootloaderDevice)((CSspBootloaderManager)deviceManager).clientDeviceCommunication;
+            device.isInBootloader = false;
+
+            deviceManager.startService();
+
+            Assert.True(finished.WaitOne(20000));
+            Assert.True(m_manager.wasLastFirmwareUpdateSuccessful);
+            Assert.Equal(firmware, device.read(0x8000, 3));
+            Assert.False(device.isInBootloader);
+        }
     }
 }
