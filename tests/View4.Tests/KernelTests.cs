@@ -65,8 +65,12 @@ namespace View4.Tests
 			return m_acm.database.currentTreeTable.nodeDictionary[a_nId];
 		}
 
+		/// <summary>
+		/// A new file for a module: the kernel's newFile starts the program again with "/db module"
+		/// (followed through the code: it starts the WPF program), whose start is this load.
+		/// </summary>
 		[Fact]
-		public void loadedModule_hasItsTreeAndDefaults()
+		public void newFileForModule_hasItsTreeAndDefaults()
 		{
 			Assert.Equal("KernelModule", m_acm.database.moduleKey);
 			Assert.Equal("Test\\KernelModule", m_acm.database.moduleFullKey);
@@ -179,20 +183,24 @@ namespace View4.Tests
 			Assert.Equal("Automatic", node(5).treeItemParameter.getProcessed());
 			Assert.Equal(TParameterDataSource.Device, ((ITV4Parameter)node(1).treeItemParameter).parameterSource);
 
-			using (ManualResetEvent changed = new ManualResetEvent(false))
-			{
-				m_acm.isOnlineModeChangedEvent += (s, e) => changed.Set();
-				m_acm.goOnline();
-				Assert.True(changed.WaitOne(20000));
-				Assert.True(m_acm.isOnlineMode);
-				changed.Reset();
-				m_acm.goOffline();
-				Assert.True(changed.WaitOne(20000));
-				Assert.False(m_acm.isOnlineMode);
-			}
+			m_acm.goOnline();
+			Assert.True(SpinWait.SpinUntil(() => m_acm.isOnlineMode, 20000));
+			m_acm.goOffline();
+			Assert.True(SpinWait.SpinUntil(() => !m_acm.isOnlineMode, 20000));
 
 			Assert.Equal(AsyncCommResult.Succeeded, run(cb => m_acm.beginDisconnectFromDevice(guid, cb, null)));
 			Assert.False(m_acm.isDeviceConnectionOpen);
+		}
+
+		[Fact]
+		public void addOnsOfTheModule_getSettingsAndDatabase()
+		{
+			// Search is listed for all modules and disabled by this one; the recorder is the module's own.
+			CRecorderAddOn addOn = (CRecorderAddOn)Assert.Single(m_acm.addOns);
+			Assert.Equal("Right", addOn.otherSettings["Dock"]);
+			Assert.Same(m_acm.database, addOn.database);
+			Assert.Equal(new[] { 0, 1 }, m_acm.addOnUserLevelFilterDict[addOn]);
+			Assert.False(m_acm.addOnVersionFilterDict.ContainsKey(addOn));
 		}
 
 		/// <summary>Answers every question with OK or Yes.</summary>
@@ -228,6 +236,22 @@ namespace View4.Tests
 				return new CTestMessageBoxProvider();
 			}
 		}
+	}
+
+	/// <summary>Test add-on (the shipped ones are WPF windows): keeps what the kernel hands it.</summary>
+	public class CRecorderAddOn : ITV4AddOn
+	{
+		public IBaseDatabase database;
+		public Dictionary<string, string> otherSettings;
+
+		public IList<IAddOnWindow> addOnWindows { get { return null; } }
+		public IList<IAddOnMenuItem> addOnMenuItems { get { return null; } }
+		public IList<IAddOnToolBarItem> addOnToolBarItems { get { return null; } }
+		public IList<IAddOnListViewColumn> addOnListViewColumns { get { return null; } }
+		public void setDatabase(IBaseDatabase a_database) { database = a_database; }
+		public void setOtherSettings(Dictionary<string, string> a_otherSettings) { otherSettings = a_otherSettings; }
+		public void startAddOn() { }
+		public void startAddOnsCompleted() { }
 	}
 
 	/// <summary>
