@@ -104,6 +104,7 @@ namespace IXRIRIO.CoreObjects
 		Separator,
 		PARAMETER = Parameter,
 		Ordner = Directory,
+		DIRECTORY = Directory,
 	};
 
 	/// <summary>
@@ -179,7 +180,19 @@ namespace IXRIRIO.CoreObjects
 		/// <summary>
 		/// The parameter is only directly evaluated wite writing observers.
 		/// </summary>
-		Direct = 0x02000000
+		Direct = 0x02000000,
+		/// <summary>
+		/// The parameter's dialog only shows the value.
+		/// </summary>
+		CmgReadOnly = 0x0200,
+		/// <summary>
+		/// The parameter's dialog lets the value be edited.
+		/// </summary>
+		CmgReadWrite = 0x0400,
+		/// <summary>
+		/// The parameter's dialog requires a value.
+		/// </summary>
+		CmgRequired = 0x0800
 	}
 
 	/// <summary>
@@ -261,6 +274,12 @@ namespace IXRIRIO.CoreObjects
 		BenutzerSchreibschutz = Write,
 		Versteckt = Read,
 		ProgrammSchreibschutz = Locked,
+		// The names of the database developer's test parameters: shown, read and written; where
+		// they appear in a picture is no right of the tree.
+		NONVITAL = Visible,
+		COMMUNICATION = Read | Write,
+		IS_DISPLAYED_IN_PICTURE = None,
+		IS_NOT_DISPLAYED_IN_PICTURE = None,
 	};
 
 	/// <summary>
@@ -281,6 +300,7 @@ namespace IXRIRIO.CoreObjects
 		/// Device source.
 		/// </summary>
 		Device = 0x00000002,
+		DEVICE = Device,
 		/// <summary>
 		/// memopen, needed to save/load memopen but initiate database objects.
 		/// </summary>
@@ -336,6 +356,10 @@ namespace IXRIRIO.CoreObjects
 		/// all possible dependencies
 		/// </summary>
 		AllPossibleDependencies,
+		NONE = DependentOfCurrentValues,
+		resolveNone = DependentOfCurrentValues,
+		REFERENCED = AllPossibleDependencies,
+		resolveAll = AllPossibleDependencies,
 	}
 
 	/// <summary>
