@@ -43,7 +43,7 @@ namespace View4.Tests
 			Directory.CreateDirectory(m_strDir);
 			CBaseLanguageResourceManager.provider = new CWindowsBaseResourceManagerProvider();
 			CTV4ApplicationControlManager.provider = new CWindowsTrovisView4LogicProvider();
-			CCoreSCS.provider = new CDemoCoreSCSProvider();
+			CCoreSCS.provider = new CWindowsCoreSCSProvider();
 			// The main window's edit dialog: the user enters 7.0 %.
 			CTV4ValueParameter.editDelegate = (a_parameter, a_node, a_delayed) => { a_parameter.setProcessed("7.0"); return (CSimpleEditActionResult)true; };
 			ITrovisView4DatabaseLoader loader = (ITrovisView4DatabaseLoader)Activator.CreateInstance(
@@ -307,15 +307,6 @@ namespace View4.Tests
 			{
 				m_connection.disconnectFromServer();
 			}
-		}
-	}
-
-	/// <summary>Test stand-in for the platform's SCM factory (CWindowsCoreSCSProvider, not yet built): loads the named SCM type.</summary>
-	public class CDemoCoreSCSProvider : ICoreSCSPlatformProvider
-	{
-		public IXRIRIO.GenericSCM2.ISCM createNewSCMInstance(string a_strTypeName)
-		{
-			return (IXRIRIO.GenericSCM2.ISCM)Activator.CreateInstance(Type.GetType(a_strTypeName, true));
 		}
 	}
 }
