@@ -9,6 +9,7 @@ using System.IO;
 using IXRIRIO.CommonWPFControls;
 using IXRIRIO.CoreObjects;
 using IXRIRIO.TV4Interfaces;
+using ErrorEventHandler = IXRIRIO.TV4Interfaces.ErrorEventHandler;
 
 // Addin
 namespace IXRIRIO.TrovisGSM_TV4
