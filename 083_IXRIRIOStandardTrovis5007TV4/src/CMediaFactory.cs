@@ -5,7 +5,6 @@ using IXRIRIO.StandardTrovis5007_TV4.Containers;
 using IXRIRIO.StandardTrovis5007_TV4.Containers.ContainerEnds;
 using IXRIRIO.StandardTrovis5007_TV4.Media;
 using IXRIRIO.StandardTrovis5007_TV4.Lookup;
-using IXRIRIO.Tools;
 using System;
 using System.Linq;
 
@@ -386,7 +385,7 @@ namespace IXRIRIO.StandardTrovis5007_TV4
       a_nOffset++;
 
       // Any value other than SwitchedOff turns the correction on.
-      medium.isGasColumnCorrectionActive = Convert.ToBoolean(a_parameters[a_nOffset].intValue != (int)EGasColumnCorrection.SwitchedOff);
+      medium.isGasColumnCorrectionActive = Convert.ToBoolean(a_parameters[a_nOffset].intValue != (int)EGasColumnCorrection.Off);
       a_nOffset++;
 
       medium.maxCapacityNominal = a_parameters[a_nOffset].intValue;

@@ -96,8 +96,8 @@ namespace IXRIRIO.Trovis5007_TV4
 			// The filling capacity header is built at load time because its unit suffix depends on
 			// the medium and is not in the translated resources.
 			this.m_ctrlDataTableFillingCapacityGridViewColumnHeader.Content =
-				CMediaResources.languageStrings.get_LanguageString(
-					"strDataTableFillingCapacityGridViewColumnHeader")
+				CMediaResources.languageStrings[
+					"strDataTableFillingCapacityGridViewColumnHeader"]
 				+ " [" + UNITS[(int)m_medium.unit] + ']';
 
 			this.loadVolumeFromHeight();
@@ -107,8 +107,8 @@ namespace IXRIRIO.Trovis5007_TV4
 		{
 			SaveFileDialog dlg = new SaveFileDialog();
 			dlg.DefaultExt = ".txt";
-			dlg.FileName = CMediaResources.languageStrings.get_LanguageString("strFillLevelTableFile");
-			dlg.Filter = CMediaResources.languageStrings.get_LanguageString("strFillLevelTableFilters");
+			dlg.FileName = CMediaResources.languageStrings["strFillLevelTableFile"];
+			dlg.Filter = CMediaResources.languageStrings["strFillLevelTableFilters"];
 
 			// Show save file dialog box
 			Nullable<bool> result = dlg.ShowDialog();
@@ -123,15 +123,15 @@ namespace IXRIRIO.Trovis5007_TV4
 
 					// header to adjust considering the 0%,MCN case. Can also be SCN case.
 					if (fillLevelDataList.Count == m_characteristic.gridPointCount)
-						line = CMediaResources.languageStrings.get_LanguageString("m_ctrlDataTableIDGridViewColumnHeader.Content.Text");
+						line = CMediaResources.languageStrings["m_ctrlDataTableIDGridViewColumnHeader.Content.Text"];
 					else
 						line = "%";
-					line += ";" + CMediaResources.languageStrings.get_LanguageString("m_ctrlDataTableHeightGridViewColumnHeader.Content.Text");
-					line += ";" + CMediaResources.languageStrings.get_LanguageString("m_ctrlDataTableCapacityGridViewColumnHeader.Content.Text");
-					line += ";" + CMediaResources.languageStrings.get_LanguageString("strDataTableFillingCapacityGridViewColumnHeader") 
+					line += ";" + CMediaResources.languageStrings["m_ctrlDataTableHeightGridViewColumnHeader.Content.Text"];
+					line += ";" + CMediaResources.languageStrings["m_ctrlDataTableCapacityGridViewColumnHeader.Content.Text"];
+					line += ";" + CMediaResources.languageStrings["strDataTableFillingCapacityGridViewColumnHeader"] 
 						+ " [" + m_medium.unit.ToString() + "]";
-					line += ";" + CMediaResources.languageStrings.get_LanguageString("m_ctrlDataTableDP100GridViewColumnHeader.Content.Text");
-					line += ";" + CMediaResources.languageStrings.get_LanguageString("m_ctrlDataTableCurrentGridViewColumnHeader.Content.Text");
+					line += ";" + CMediaResources.languageStrings["m_ctrlDataTableDP100GridViewColumnHeader.Content.Text"];
+					line += ";" + CMediaResources.languageStrings["m_ctrlDataTableCurrentGridViewColumnHeader.Content.Text"];
 					output.WriteLine(line);
 
 					foreach (var row in fillLevelDataList)
@@ -153,7 +153,7 @@ namespace IXRIRIO.Trovis5007_TV4
 
 		private void m_ctrlVolumeFromHeight_Click(object sender, RoutedEventArgs e)
 		{
-			m_ctrlDataTableIDGridViewColumnHeader.Content = CMediaResources.languageStrings.get_LanguageString("m_ctrlDataTableIDGridViewColumnHeader.Content.Text");
+			m_ctrlDataTableIDGridViewColumnHeader.Content = CMediaResources.languageStrings["m_ctrlDataTableIDGridViewColumnHeader.Content.Text"];
 			this.loadVolumeFromHeight();
 		}
 

@@ -353,7 +353,7 @@ namespace IXRIRIO.Trovis5007_TV4
 
                 default:
                     TV4Interfaces.IMessageBoxProvider messageBoxProvider = a_applicationInfo.getAdditionalValue("MessageBoxProvider") as TV4Interfaces.IMessageBoxProvider;
-                    messageBoxProvider.Show(StandardTrovis5007_TV4.CMediaResources.languageStrings.get_LanguageString("STR_MSG_6"), a_applicationInfo.applicationTitle, TV4Interfaces.ProviderMessageBoxButtons.OK, TV4Interfaces.ProviderMessageBoxIcon.Error, TV4Interfaces.ProviderMessageBoxDefaultButton.Button1);
+                    messageBoxProvider.Show(StandardTrovis5007_TV4.CMediaResources.languageStrings["STR_MSG_6"], a_applicationInfo.applicationTitle, TV4Interfaces.ProviderMessageBoxButtons.OK, TV4Interfaces.ProviderMessageBoxIcon.Error, TV4Interfaces.ProviderMessageBoxDefaultButton.Button1);
                     return false;
             }
         }

@@ -148,7 +148,7 @@ namespace IXRIRIO.Trovis500x_TV4
         {
             // Indexes UNITS by the enum's integer value, so the array order must match the enum.
             m_ctrlDataTableFillingCapacityGridViewColumnHeader.Content =
-                CMediaResources.languageStrings.get_LanguageString("strDataTableFillingCapacityGridViewColumnHeader") 
+                CMediaResources.languageStrings["strDataTableFillingCapacityGridViewColumnHeader"] 
                 + " [" + CTrovis500xConstants.UNITS[(int)m_medium.unit] + "]";
 
             // This is the default view, with one row per grid point.
@@ -195,8 +195,8 @@ namespace IXRIRIO.Trovis500x_TV4
         {
             SaveFileDialog dlg = new SaveFileDialog();
             dlg.DefaultExt = ".txt";
-            dlg.FileName = CMediaResources.languageStrings.get_LanguageString("strFillLevelTableFile");
-            dlg.Filter = CMediaResources.languageStrings.get_LanguageString("strFillLevelTableFilters");
+            dlg.FileName = CMediaResources.languageStrings["strFillLevelTableFile"];
+            dlg.Filter = CMediaResources.languageStrings["strFillLevelTableFilters"];
 
             if (dlg.ShowDialog() == true)
             {
@@ -211,19 +211,19 @@ namespace IXRIRIO.Trovis500x_TV4
                     // instead.
                     if (fillLevelDataList.Count == m_characteristic.gridPointCount)
                     {
-                        l_strLine = StandardTrovis5007_TV4.CMediaResources.languageStrings.get_LanguageString("m_ctrlDataTableIDGridViewColumnHeader.Content.Text");
+                        l_strLine = StandardTrovis5007_TV4.CMediaResources.languageStrings["m_ctrlDataTableIDGridViewColumnHeader.Content.Text"];
                     }
                     else
                     {
                         l_strLine = "%";
                     }
-                    l_strLine += ";" + StandardTrovis5007_TV4.CMediaResources.languageStrings.get_LanguageString("m_ctrlDataTableHeightGridViewColumnHeader.Content.Text");
-                    l_strLine += ";" + StandardTrovis5007_TV4.CMediaResources.languageStrings.get_LanguageString("m_ctrlDataTableCapacityGridViewColumnHeader.Content.Text");
+                    l_strLine += ";" + StandardTrovis5007_TV4.CMediaResources.languageStrings["m_ctrlDataTableHeightGridViewColumnHeader.Content.Text"];
+                    l_strLine += ";" + StandardTrovis5007_TV4.CMediaResources.languageStrings["m_ctrlDataTableCapacityGridViewColumnHeader.Content.Text"];
                     // Writes the unit enum's name, whereas the window header in Window_Loaded uses
                     // the UNITS text looked up by the enum's integer value.
-                    l_strLine += ";" + CMediaResources.languageStrings.get_LanguageString("strDataTableFillingCapacityGridViewColumnHeader") + " [" + m_medium.unit + "]";
-                    l_strLine += ";" + StandardTrovis5007_TV4.CMediaResources.languageStrings.get_LanguageString("m_ctrlDataTableDP100GridViewColumnHeader.Content.Text");
-                    l_strLine += ";" + StandardTrovis5007_TV4.CMediaResources.languageStrings.get_LanguageString("m_ctrlDataTableCurrentGridViewColumnHeader.Content.Text");
+                    l_strLine += ";" + CMediaResources.languageStrings["strDataTableFillingCapacityGridViewColumnHeader"] + " [" + m_medium.unit + "]";
+                    l_strLine += ";" + StandardTrovis5007_TV4.CMediaResources.languageStrings["m_ctrlDataTableDP100GridViewColumnHeader.Content.Text"];
+                    l_strLine += ";" + StandardTrovis5007_TV4.CMediaResources.languageStrings["m_ctrlDataTableCurrentGridViewColumnHeader.Content.Text"];
                     outputFile.WriteLine(l_strLine);
 
                     foreach (CFillLevelDataRow row in fillLevelDataList)
@@ -251,7 +251,7 @@ namespace IXRIRIO.Trovis500x_TV4
         /// <param name="e">The <see cref="RoutedEventArgs" /> instance containing the event data.</param>
         private void m_ctrlVolumeFromHeight_Click(object sender, RoutedEventArgs e)
         {
-            this.m_ctrlDataTableIDGridViewColumnHeader.Content = StandardTrovis5007_TV4.CMediaResources.languageStrings.get_LanguageString("m_ctrlDataTableIDGridViewColumnHeader.Content.Text");
+            this.m_ctrlDataTableIDGridViewColumnHeader.Content = StandardTrovis5007_TV4.CMediaResources.languageStrings["m_ctrlDataTableIDGridViewColumnHeader.Content.Text"];
             loadVolumeFromHeight();
         }
 

@@ -488,7 +488,7 @@ namespace IXRIRIO.StandardTrovis5007_TV4.Containers
         // For example, a limit of 80 with a volume of 10 gives a permissible volume of 8.
         m_fPermissibleVolume = m_fPermissibleFillingLimit * this.volume / 100;
       }
-      if (a_permissibleParameter == EPermissibleParameter.LEVEL_CHANGED)
+      if (a_permissibleParameter == EPermissibleParameter.HEIGHT_CHANGED)
       {
         m_fPermissibleVolume = this.getVolumeForLevel(m_fPermissibleHeight);
       }

@@ -69,7 +69,7 @@ namespace IXRIRIO.StandardTrovis5007_TV4.UserDatabase
             {
                 // Reached when the version is null, meaning "_Main" exists but does not describe a
                 // media database.
-                throw new NotSupportedException(CMediaResources.languageStrings.get_LanguageString("LoadingFailedDueToUnknownUserDatabaseType"));
+                throw new NotSupportedException(CMediaResources.languageStrings["LoadingFailedDueToUnknownUserDatabaseType"]);
             }
         }
 

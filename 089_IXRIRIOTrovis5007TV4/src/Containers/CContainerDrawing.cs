@@ -132,7 +132,7 @@ namespace IXRIRIO.Trovis5007_TV4.Containers
 
             // Prozent- und Literwerten
             Size size4 = getTextSize("20 mA =");
-            Size size20 = getTextSize(CMediaResources.languageStrings.get_LanguageString("strOverviewMCN") + "/R");
+            Size size20 = getTextSize(CMediaResources.languageStrings["strOverviewMCN"] + "/R");
             double fSizeHalfHeight = size20.Height / 2;
             // This left edge of the label column leaves room for "20 mA =" plus the widest name
             // text, each followed by a margin, to the left of the drawing area.
@@ -144,15 +144,15 @@ namespace IXRIRIO.Trovis5007_TV4.Containers
             {
                 //Beschriftung für  Litern und Turn down bezogen auf MCN
                 drawingGroup.Children.Add(textDrawing("20 mA =", new Point(fDrawingSizeLeft, -fDrawSize - fSizeHalfHeight), TextAlignment.Left));       
-                drawingGroup.Children.Add(textDrawing(CMediaResources.languageStrings.get_LanguageString("strOverviewMCN") + "/R", new Point(fDrawingSizeLeft + DEFAULT_MARGIN + size4.Width, -fDrawSize - fSizeHalfHeight), TextAlignment.Left));
+                drawingGroup.Children.Add(textDrawing(CMediaResources.languageStrings["strOverviewMCN"] + "/R", new Point(fDrawingSizeLeft + DEFAULT_MARGIN + size4.Width, -fDrawSize - fSizeHalfHeight), TextAlignment.Left));
                 drawingGroup.Children.Add(textDrawing(String.Format("{0} %  =", Math.Round(fillingLimit)), new Point(fDrawingSizeLeft, fDrawHs + fSizeHalfHeight), TextAlignment.Left));                       
-                drawingGroup.Children.Add(textDrawing(CMediaResources.languageStrings.get_LanguageString("strOverviewSCN"), new Point(fDrawingSizeLeft + DEFAULT_MARGIN + size4.Width, fDrawHs + fSizeHalfHeight), TextAlignment.Left));
+                drawingGroup.Children.Add(textDrawing(CMediaResources.languageStrings["strOverviewSCN"], new Point(fDrawingSizeLeft + DEFAULT_MARGIN + size4.Width, fDrawHs + fSizeHalfHeight), TextAlignment.Left));
             }
             else
             {
                 drawingGroup.Children.Add(textDrawing("20 mA =", new Point(fDrawingSizeLeft, fDrawHs + fSizeHalfHeight), TextAlignment.Left));
-                drawingGroup.Children.Add(textDrawing(CMediaResources.languageStrings.get_LanguageString("strOverviewMCN"), new Point(fDrawingSizeLeft + DEFAULT_MARGIN + size4.Width, -fDrawSize - fSizeHalfHeight), TextAlignment.Left));
-                drawingGroup.Children.Add(textDrawing(CMediaResources.languageStrings.get_LanguageString("strOverviewSCN") + "/R", new Point(fDrawingSizeLeft + DEFAULT_MARGIN + size4.Width, fDrawHs + fSizeHalfHeight), TextAlignment.Left));
+                drawingGroup.Children.Add(textDrawing(CMediaResources.languageStrings["strOverviewMCN"], new Point(fDrawingSizeLeft + DEFAULT_MARGIN + size4.Width, -fDrawSize - fSizeHalfHeight), TextAlignment.Left));
+                drawingGroup.Children.Add(textDrawing(CMediaResources.languageStrings["strOverviewSCN"] + "/R", new Point(fDrawingSizeLeft + DEFAULT_MARGIN + size4.Width, fDrawHs + fSizeHalfHeight), TextAlignment.Left));
             }
             // These single-point lines run from the left edge to x = 0 at the top, the permissible
             // level and the bottom.
@@ -188,7 +188,7 @@ namespace IXRIRIO.Trovis5007_TV4.Containers
                 double drawingSizeLeft = width / 2 - (size1.Width + DEFAULT_MARGIN + size2.Width / 2);
                 drawingGroup.Children.Add(lineDrawing(new Point(width / 2, -fDrawSize)));
                 drawingGroup.Children.Add(lineDrawing(new Point(drawingSizeLeft + DEFAULT_MARGIN, fDrawHs)));
-                String strTankGaugePipe = CMediaResources.languageStrings.get_LanguageString("strTankGaugePipe");
+                String strTankGaugePipe = CMediaResources.languageStrings["strTankGaugePipe"];
                 drawingGroup.Children.Add(textDrawing(strTankGaugePipe, new Point(-width/2, fDrawHs + getTextSize(strTankGaugePipe).Height / 2), TextAlignment.Left));
                 drawingGroup.Children.Add(lineDrawing(new Point(drawingSizeLeft + getTextSize(strTankGaugePipe).Height / 2, fDrawSize)));
                 drawingGroup.Children.Add(lineDrawing(new Point(-width / 2, fDrawSize + fDrawHmeasuringLine), new Point(width / 2, fDrawSize + fDrawHmeasuringLine)));

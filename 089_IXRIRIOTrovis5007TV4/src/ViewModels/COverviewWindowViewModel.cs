@@ -36,8 +36,8 @@ namespace IXRIRIO.Trovis5007_TV4.ViewModels
             ClosingCommand = new CDelegateCommand(ClosingCommandAction);
             LoadedCommand = new CDelegateCommand(LoadedCommandAction);
 
-            MeasuringRangeWarningText = CMediaResources.languageStrings.get_LanguageString("strOverviewErrorCell");
-            InfoText = CMediaResources.languageStrings.get_LanguageString("strOverviewWarning");
+            MeasuringRangeWarningText = CMediaResources.languageStrings["strOverviewErrorCell"];
+            InfoText = CMediaResources.languageStrings["strOverviewWarning"];
 
             // The parameter list is positional: mode, bargraph option text and value, TAG name,
             // cell range ID, then the range table; every read advances index, so inserting or
@@ -79,7 +79,7 @@ namespace IXRIRIO.Trovis5007_TV4.ViewModels
                             isOverview = true,
                         };
 
-                        TAGText = CMediaResources.languageStrings.get_LanguageString("strOverviewTAG");
+                        TAGText = CMediaResources.languageStrings["strOverviewTAG"];
 
                         MaxDPLowerLimit = a_parameters[index].doubleValue;
                         index++;
@@ -149,7 +149,7 @@ namespace IXRIRIO.Trovis5007_TV4.ViewModels
                     break;
                 case 1: //Basic mode
                     {
-                        TAGText = CMediaResources.languageStrings.get_LanguageString("strOverviewFlowTAG");
+                        TAGText = CMediaResources.languageStrings["strOverviewFlowTAG"];
                         MediumName = a_parameters[index].Value;
                         index++;
                         ConvertionUnit = a_parameters[index].intValue;
@@ -337,7 +337,7 @@ namespace IXRIRIO.Trovis5007_TV4.ViewModels
             // An invalid cell overrides the per-mode results.
             if (!IsMeasuringCellValid)
             {
-                MeasuringRangeWarningText = CMediaResources.languageStrings.get_LanguageString("strCellRangeError");
+                MeasuringRangeWarningText = CMediaResources.languageStrings["strCellRangeError"];
                 IsMeasuringMaxRangeValid = false;
                 IsMeasuringMinRangeValid = false;
                 IsMeasuringRangeValid = false;
@@ -347,7 +347,7 @@ namespace IXRIRIO.Trovis5007_TV4.ViewModels
             if (!IsMeasuringRangeValid)
             {
                 // InfoText keeps its initial warning string when the range is valid.
-                InfoText = CMediaResources.languageStrings.get_LanguageString("strOverviewError");
+                InfoText = CMediaResources.languageStrings["strOverviewError"];
             }
             raisePropertyChangedEvent("InfoText");
             raisePropertyChangedEvent("IsMeasuringCellValid");

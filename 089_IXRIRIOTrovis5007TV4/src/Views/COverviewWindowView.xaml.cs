@@ -15,21 +15,21 @@ namespace IXRIRIO.Trovis5007_TV4.Views
             // The first header falls back to an empty string; the others are padded by two spaces
             // to separate them from the previous column.
             this.m_ctrlNameGridViewColumnHeader0.Content =
-                CMediaResources.languageStrings.get_LanguageString("strOverviewGridViewColumnHeader0") ?? "";
+                CMediaResources.languageStrings["strOverviewGridViewColumnHeader0"] ?? "";
             this.m_ctrlNameGridViewColumnHeader1.Content = "  " +
-                CMediaResources.languageStrings.get_LanguageString("strOverviewGridViewColumnHeader1");
+                CMediaResources.languageStrings["strOverviewGridViewColumnHeader1"];
             this.m_ctrlNameGridViewColumnHeader2.Content = "  " +
-                CMediaResources.languageStrings.get_LanguageString("strOverviewGridViewColumnHeader2");
+                CMediaResources.languageStrings["strOverviewGridViewColumnHeader2"];
             this.m_ctrlNameGridViewColumnHeader3.Content = "  " + 
-                CMediaResources.languageStrings.get_LanguageString("strOverviewGridViewColumnHeader3");
+                CMediaResources.languageStrings["strOverviewGridViewColumnHeader3"];
             this.m_ctrlNameGridViewColumnHeader4.Content = "  " +
-                CMediaResources.languageStrings.get_LanguageString("strOverviewGridViewColumnHeader4");
+                CMediaResources.languageStrings["strOverviewGridViewColumnHeader4"];
             this.m_ctrlNameGridViewColumnHeader5.Content = "  " +
-                CMediaResources.languageStrings.get_LanguageString("strOverviewGridViewColumnHeader5");
+                CMediaResources.languageStrings["strOverviewGridViewColumnHeader5"];
             this.m_ctrlNameGridViewColumnHeader6.Content = "  " +
-                CMediaResources.languageStrings.get_LanguageString("strOverviewGridViewColumnHeader6");
+                CMediaResources.languageStrings["strOverviewGridViewColumnHeader6"];
             this.m_ctrlNameGridViewColumnHeader7.Content = "  " +
-                CMediaResources.languageStrings.get_LanguageString("strOverviewGridViewColumnHeader7");
+                CMediaResources.languageStrings["strOverviewGridViewColumnHeader7"];
 
             // Translation runs after the headers are set; it may override any header it has a
             // resource for.

@@ -1,5 +1,3 @@
-using Trovis5007_TV4.BrFileManager.Database.Tank;
-using Trovis5007_TV4.TrFileManager.Objects.Tank;
 
 namespace IXRIRIO.StandardTrovis5007_TV4.UserDatabase.Services
 {

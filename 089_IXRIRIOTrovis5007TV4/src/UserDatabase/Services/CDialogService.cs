@@ -15,12 +15,12 @@ namespace IXRIRIO.Trovis5007_TV4.UserDatabase.Services
 		/// The caption is always the localized error caption, and the header may be null.
 		/// </summary>
 		public void ShowError(string a_errorMessage, string a_errorHeader = null) =>
-			ShowMessageBox(a_errorMessage, CMediaResources.languageStrings.get_LanguageString("strMessageBoxErrorCaption"),
+			ShowMessageBox(a_errorMessage, CMediaResources.languageStrings["strMessageBoxErrorCaption"],
 				a_errorHeader, ProviderMessageBoxButtons.Ok, ProviderMessageBoxIcon.Error);
 
 		public void ShowInformation(string a_information, string a_informationHeader = null) =>
 			ShowMessageBox(a_information,
-				CMediaResources.languageStrings.get_LanguageString("InformationCaption"), a_informationHeader,
+				CMediaResources.languageStrings["InformationCaption"], a_informationHeader,
 				ProviderMessageBoxButtons.Ok, ProviderMessageBoxIcon.Information);
 
 		/// <summary>
@@ -30,7 +30,7 @@ namespace IXRIRIO.Trovis5007_TV4.UserDatabase.Services
 			ProviderMessageBoxButtons a_buttons = ProviderMessageBoxButtons.Ok,
 			ProviderMessageBoxIcon a_icon = ProviderMessageBoxIcon.Information,
 			ProviderMessageBoxDefaultButton a_defaultButton = ProviderMessageBoxDefaultButton.Button1) =>
-			ShowMessageBox(a_message, a_title ?? CMediaResources.languageStrings.get_LanguageString("InformationCaption"),
+			ShowMessageBox(a_message, a_title ?? CMediaResources.languageStrings["InformationCaption"],
 				null, a_buttons, a_icon, a_defaultButton);
 
 		public ProviderMessageBoxResultEx ShowMessageBox(string a_message, string a_title, string a_messageHeader,
