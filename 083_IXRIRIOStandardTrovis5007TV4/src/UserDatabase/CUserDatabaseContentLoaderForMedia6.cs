@@ -25,7 +25,7 @@ namespace IXRIRIO.StandardTrovis5007_TV4.UserDatabase
             int containerDensityColumnIndex = gasTable.indexOfColumn("DichteGB");
             int fluidDensityColumnIndex = gasTable.indexOfColumn("DichteFL");
             int gasColumnIndex = gasTable.indexOfColumn("Gas");
-            int mediaIdColumnIndex = gasTable.indexOfColumn(CUserDatabaseContentLoaderForMedia7.SUPPORTED_DEVICE_MEDIA_NAME);
+            int mediaIdColumnIndex = gasTable.containsColumn(CUserDatabaseContentLoaderForMedia7.SUPPORTED_DEVICE_MEDIA_NAME) ? gasTable.indexOfColumn(CUserDatabaseContentLoaderForMedia7.SUPPORTED_DEVICE_MEDIA_NAME) : -1;
             int manufacturerColumnIndex = gasTable.indexOfColumn("Hersteller");
             int measuringLineDensityColumnIndex = gasTable.indexOfColumn("DichteGL");
             int mixedDensityColumnIndex = gasTable.indexOfColumn("Mischdichte");
@@ -66,7 +66,7 @@ namespace IXRIRIO.StandardTrovis5007_TV4.UserDatabase
             int diameterColumnIndex = tankTable.indexOfColumn("Durchmesser");
             int fillingLimitColumnIndex = tankTable.indexOfColumn("Zul_Fuellgrad(%)");
             int lengthColumnIndex = tankTable.indexOfColumn("Laenge");
-            int mediaIdColumnIndex = tankTable.indexOfColumn(CUserDatabaseContentLoaderForMedia7.SUPPORTED_DEVICE_MEDIA_NAME);
+            int mediaIdColumnIndex = tankTable.containsColumn(CUserDatabaseContentLoaderForMedia7.SUPPORTED_DEVICE_MEDIA_NAME) ? tankTable.indexOfColumn(CUserDatabaseContentLoaderForMedia7.SUPPORTED_DEVICE_MEDIA_NAME) : -1;
             int tankIdColumnIndex = tankTable.indexOfColumn("Kennzeichen");
 
             for (Int32 i = 0; i < tankTable.rowCount; i++)
