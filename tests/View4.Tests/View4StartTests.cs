@@ -64,7 +64,7 @@ namespace View4.Tests
 			Directory.CreateDirectory(m_strDir);
 			CBaseLanguageResourceManager.provider = new CWindowsBaseResourceManagerProvider();
 			CTV4ApplicationControlManager.provider = new CWindowsTrovisView4LogicProvider();
-			CCoreSCS.provider = new CDemoCoreSCSProvider();
+			CCoreSCS.provider = new CWindowsCoreSCSProvider();
 			ITrovisView4DatabaseLoader loader = (ITrovisView4DatabaseLoader)Activator.CreateInstance(
 				typeof(KernelTests.CTestDatabaseLoader<>).MakeGenericType(KernelTests.databaseType), "KernelModule", "eng", -1, 0, 0);
 			loader.beginLoad();
