@@ -122,14 +122,13 @@ namespace IXRIRIO.View4
 		private void joinKernel()
 		{
 			CTV4ApplicationControlManager acm = m_applicationControlManager;
-			acm.invokeObject = new CWPFInvokeWrapper(this);
-			acm.showHandledExceptionCallback = a_exception => CHandledExceptionDlg.show(a_exception);
-			acm.loadFileAskUserCallback = () =>
+			acm.showHandledExceptionCallback = a_exception => invoke(() => CHandledExceptionDlg.show(a_exception));
+			acm.loadFileAskUserCallback = () => invoke(() =>
 			{
 				OpenFileDialog dlg = new OpenFileDialog() { Filter = "TROVIS-VIEW (*.tro)|*.tro|*.*|*.*" };
 				return dlg.ShowDialog(this) == true && acm.loadFile(dlg.FileName);
-			};
-			acm.saveFileAsAskUserCallback = a_directory =>
+			});
+			acm.saveFileAsAskUserCallback = a_directory => invoke(() =>
 			{
 				SaveFileDialog dlg = new SaveFileDialog() { Filter = "TROVIS-VIEW (*.tro)|*.tro", FileName = acm.filenameManager.getFilename(acm.filenameManager.getFormatString()) };
 				if (dlg.ShowDialog(this) != true)
@@ -138,7 +137,7 @@ namespace IXRIRIO.View4
 				}
 				acm.saveFileAs(dlg.FileName, a_directory);
 				return true;
-			};
+			});
 			acm.saveFileAskUserCallback = a_directory =>
 			{
 				if (string.IsNullOrEmpty(acm.fileName))
@@ -148,24 +147,24 @@ namespace IXRIRIO.View4
 				acm.saveFileAs(acm.fileName, a_directory);
 				return true;
 			};
-			acm.checkSaveRequiredCallback = () =>
+			acm.checkSaveRequiredCallback = () => invoke(() =>
 			{
 				MessageBoxResultEx result = CMessageBox.Show(acm.fileName ?? Title, null, Title, MessageBoxButtons.YesNoCancel, MessageBoxIcon.Question, MessageBoxDefaultButton.Button1);
 				return result == MessageBoxResultEx.No || (result == MessageBoxResultEx.Yes && acm.saveFile(acm.database.currentTreeTable.rootNode as IBaseDirectoryTreeNode));
-			};
-			acm.checkReloadCallback = () => CMessageBox.Show(acm.fileName, null, Title, MessageBoxButtons.YesNo, MessageBoxIcon.Question, MessageBoxDefaultButton.Button2) == MessageBoxResultEx.Yes;
-			acm.inconsistentSaveDatasetCallback = () => CMessageBox.Show(acm.fileName ?? Title, null, Title, MessageBoxButtons.YesNo, MessageBoxIcon.Warning, MessageBoxDefaultButton.Button2) == MessageBoxResultEx.Yes;
-			acm.showExportCallback = () =>
+			});
+			acm.checkReloadCallback = () => invoke(() => CMessageBox.Show(acm.fileName, null, Title, MessageBoxButtons.YesNo, MessageBoxIcon.Question, MessageBoxDefaultButton.Button2) == MessageBoxResultEx.Yes);
+			acm.inconsistentSaveDatasetCallback = () => invoke(() => CMessageBox.Show(acm.fileName ?? Title, null, Title, MessageBoxButtons.YesNo, MessageBoxIcon.Warning, MessageBoxDefaultButton.Button2) == MessageBoxResultEx.Yes);
+			acm.showExportCallback = () => invoke(() =>
 			{
 				SaveFileDialog dlg = new SaveFileDialog() { Filter = "XML (*.xml)|*.xml" };
 				return dlg.ShowDialog(this) == true ? dlg.FileName : null;
-			};
+			});
 			acm.printDirectoryCallback = (a_directory, a_projectData) => invoke(() => print(a_directory, a_projectData, acm.database, this));
-			acm.getGUIElementRectCallback = a_strName =>
+			acm.getGUIElementRectCallback = a_strName => invoke(() =>
 			{
 				FrameworkElement element = findElement(a_strName);
 				return element == null ? (object)null : new Rect(element.PointToScreen(new Point(0, 0)), new Size(element.ActualWidth, element.ActualHeight));
-			};
+			});
 			acm.flashGUIElementsEvent += (s, a) => invoke(() =>
 			{
 				foreach (FrameworkElement element in a.flashGUIElements.Select(findElement).Where(el => el != null))
@@ -300,9 +299,17 @@ namespace IXRIRIO.View4
 			new CPrintSetup(printData) { Owner = a_owner }.ShowDialog();
 		}
 
+		/// <summary>
+		/// The kernel calls from its logic thread; the window's work runs on the window's thread.
+		/// </summary>
 		private void invoke(Action a_action)
 		{
 			Dispatcher.Invoke(a_action);
+		}
+
+		private T invoke<T>(Func<T> a_function)
+		{
+			return Dispatcher.Invoke(a_function);
 		}
 
 		private IBaseDirectoryTreeNode rootDirectory
