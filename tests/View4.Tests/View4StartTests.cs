@@ -116,6 +116,25 @@ namespace View4.Tests
 		}
 
 		[Fact]
+		public void invisibleRun_loadsTheNamedModuleAndRunsItsJobs()
+		{
+			Directory.CreateDirectory(m_strDir);
+			CBaseLanguageResourceManager.provider = new CWindowsBaseResourceManagerProvider();
+			CTV4ApplicationControlManager.provider = new CWindowsTrovisView4LogicProvider();
+			CCoreSCS.provider = new CWindowsCoreSCSProvider();
+			string strExport = Path.Combine(m_strDir, "out.xml");
+
+			Assert.True(CCommandLineJobs.runInvisible(new CCommandLineParser(new[] { "/db", "KernelModule", "/export", strExport, "/s", "/im" }), null));
+			Assert.Equal("Test\\KernelModule", CProgramm.moduleFullKey);
+			CTurboDataSet export = new CTurboDataSet();
+			export.readXml(strExport);
+			CTurboDataTable table = export.getTable("PARAMETER");
+			Assert.Equal("5.0", table.getItem("ProcessedValue", table.findRowIndex("ID#", "1")));
+
+			Assert.False(CCommandLineJobs.runInvisible(new CCommandLineParser(new[] { "/db", "NoSuchModule", "/s" }), null));
+		}
+
+		[Fact]
 		public void silentRun_unknownUserLevelIsRefused()
 		{
 			loadKernel();

@@ -90,6 +90,8 @@ namespace IXRIRIO.View4
 			string strLanguage = a_commandLine.language ?? CWindowsSettingsManagerProvider.languageDefault ?? "eng";
 			ITrovisView4DatabaseLoader loader = CView4DatabaseLoader.create(strModuleFullKey, strLanguage, CView4DatabaseLoader.getVersionIndex(strModuleFullKey, strLanguage, a_commandLine.version), a_commandLine.invisibleMessages);
 			loader.beginLoad();
+			// A failed load leaves the kernel unset: its task hands on the fault.
+			loader.waitForLoadCompletedAsync().Wait();
 			CProgramm.moduleFullKey = strModuleFullKey;
 			CProgramm.applicationControlManager = loader.applicationControlManager;
 			CProgramm.applicationControlManager.printDirectoryCallback = a_printDirectory;

@@ -26,7 +26,7 @@ namespace IXRIRIO.View4
 
 		protected override IMessageBoxProvider createMessageboxProvider()
 		{
-			return new CView4MessageBoxProvider(m_bInvisibleMessages);
+			return m_bInvisibleMessages ? (IMessageBoxProvider)new CHiddenMessageBoxProvider() : new CView4MessageBoxProvider();
 		}
 	}
 
@@ -46,18 +46,24 @@ namespace IXRIRIO.View4
 
 		/// <summary>
 		/// The module ships its database as an assembly or as its XML definition; the definition
-		/// is compiled (its classes derive from the kernel's) into the module's local files.
+		/// is compiled (its classes derive from the kernel's) into the module's local files, once
+		/// for each change of the definition, as a second program of the module may have it loaded.
 		/// </summary>
 		private static Assembly loadDatabaseAssembly(string a_strModuleFullKey)
 		{
 			string strDatabaseName = CSettingsManager.getModuleDatabaseName(a_strModuleFullKey);
 			string strModuleDirectory = CSettingsManager.getModuleDirectory(a_strModuleFullKey, true);
 			string strAssemblyPath = Path.Combine(strModuleDirectory, strDatabaseName + ".dll");
-			if (!File.Exists(strAssemblyPath))
+			if (File.Exists(strAssemblyPath))
 			{
-				strAssemblyPath = Path.Combine(CTV4ApplicationControlManager.provider.getLocalModuleFilesPath(a_strModuleFullKey), strDatabaseName + ".dll");
+				return Assembly.LoadFrom(strAssemblyPath);
+			}
+			string strDefinitionPath = Path.Combine(strModuleDirectory, strDatabaseName + ".xml");
+			strAssemblyPath = Path.Combine(CTV4ApplicationControlManager.provider.getLocalModuleFilesPath(a_strModuleFullKey), strDatabaseName + ".dll");
+			if (!File.Exists(strAssemblyPath) || File.GetLastWriteTimeUtc(strDefinitionPath) > File.GetLastWriteTimeUtc(strAssemblyPath))
+			{
 				CCompiler compiler = new CCompiler(CCompiler.TargetPlatform.TROVIS_VIEW);
-				compiler.loadXml(Path.Combine(strModuleDirectory, strDatabaseName + ".xml"));
+				compiler.loadXml(strDefinitionPath);
 				compiler.generateSourceCode(Path.ChangeExtension(strAssemblyPath, ".cs"), new[] { "TrovisView4Logic" }, "1.0.0.0");
 				compiler.compileToFile(false);
 			}

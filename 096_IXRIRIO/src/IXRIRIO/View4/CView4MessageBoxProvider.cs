@@ -1,6 +1,5 @@
 using System;
 using System.Collections.Generic;
-using System.Diagnostics;
 using System.Windows;
 using IXRIRIO.CommonWPFControls;
 using IXRIRIO.TV4Interfaces;
@@ -8,17 +7,10 @@ using IXRIRIO.TV4Interfaces;
 namespace IXRIRIO.View4
 {
 	/// <summary>
-	/// The program's message boxes for the kernel and the modules. With hidden messages (/im with
-	/// /s or /e) no box is shown: the text is traced and the default button is the answer.
+	/// The program's message boxes for the kernel and the modules.
 	/// </summary>
 	class CView4MessageBoxProvider : IMessageBoxProvider
 	{
-		private readonly bool m_bInvisible;
-
-		public CView4MessageBoxProvider(bool a_bInvisible)
-		{
-			m_bInvisible = a_bInvisible;
-		}
 
 		public ProviderMessageBoxResultEx Show(string a_strText)
 		{
@@ -47,43 +39,17 @@ namespace IXRIRIO.View4
 
 		public ProviderMessageBoxResultEx Show(string a_strText, string a_strDescText, string a_strCaption, ProviderMessageBoxButtons a_buttons, ProviderMessageBoxIcon a_icon, ProviderMessageBoxDefaultButton a_defaultButton)
 		{
-			if (m_bInvisible)
-			{
-				Trace.WriteLine(a_strCaption + ": " + a_strText);
-				// The first button of each set: OK or Yes, the second: Cancel or No.
-				bool bSecond = a_defaultButton == ProviderMessageBoxDefaultButton.Button2;
-				switch (a_buttons)
-				{
-					case ProviderMessageBoxButtons.OKCancel:
-						return bSecond ? (ProviderMessageBoxResultEx)MessageBoxResultEx.Cancel : ProviderMessageBoxResultEx.OK;
-					case ProviderMessageBoxButtons.YesNo:
-					case ProviderMessageBoxButtons.YesNoCancel:
-						return bSecond ? ProviderMessageBoxResultEx.No : ProviderMessageBoxResultEx.Yes;
-					default:
-						return ProviderMessageBoxResultEx.OK;
-				}
-			}
 			// The box enums hold the same buttons, icons and answers under other numbers.
 			return toProviderResult(CMessageBox.Show(a_strText, a_strDescText, a_strCaption, (MessageBoxButtons)(int)a_buttons, (MessageBoxIcon)((int)a_icon / 16), (MessageBoxDefaultButton)((int)a_defaultButton / 256)));
 		}
 
 		public ProviderMessageBoxResultEx Show(string a_strText, string a_strDescText, string a_strCaption, string[] a_strButtonText, ProviderMessageBoxIcon a_icon, ProviderMessageBoxDefaultButton a_defaultButton, string a_strNotShowAgainDesc = null, ICollection<KeyValuePair<string, string>> a_translatedDesc = null)
 		{
-			if (m_bInvisible)
-			{
-				Trace.WriteLine(a_strCaption + ": " + a_strText);
-				return a_defaultButton == ProviderMessageBoxDefaultButton.Button2 ? ProviderMessageBoxResultEx.Button2 : ProviderMessageBoxResultEx.Button1;
-			}
 			return toProviderResult(CMessageBox.Show(a_strText, a_strDescText, a_strCaption, a_strButtonText, (MessageBoxIcon)((int)a_icon / 16), (MessageBoxDefaultButton)((int)a_defaultButton / 256)));
 		}
 
 		public void Show(Exception a_exception)
 		{
-			if (m_bInvisible)
-			{
-				Trace.WriteLine(a_exception.ToString());
-				return;
-			}
 			CHandledExceptionDlg.show(a_exception);
 		}
 
