@@ -28,6 +28,12 @@ namespace IXRIRIO.SbcSCS
 			{ 2, typeof(CSetLanguageCommand) },
 			{ 3, typeof(CPingCommand) },
 			{ 4, typeof(CSetScmTypeNameCommand) },
+			{ 6, typeof(CGetPossibleConnectionsCommand) },
+			{ 7, typeof(CSetConnectionCommand) },
+			{ 8, typeof(CSetCommunicationParametersCommand) },
+			{ 11, typeof(CConnectToDeviceCommand) },
+			{ 12, typeof(CIsDeviceConnectedCommand) },
+			{ 13, typeof(CDisconnectFromDeviceCommand) },
 			{ 25, typeof(CGetGroupUpdateCommand) },
 			{ 26, typeof(CWriteGroupAsyncCommand) },
 		};

@@ -63,7 +63,7 @@ namespace View4.Tests
 				Assert.Equal(Environment.UserName, served.connectionInfo.clientUserName);
 
 				// a command the server cannot execute comes back as the server's exception
-				Assert.Throws<NotSupportedException>(() => client.connectToDevice());
+				Assert.Throws<NotSupportedException>(() => client.getCommunicationParameterNames());
 				Assert.True(client.isServerConnected);
 
 				client.disconnectFromServer();

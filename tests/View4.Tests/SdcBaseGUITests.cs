@@ -1,0 +1,91 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Threading;
+using IXRIRIO.BaseInterfaces;
+using IXRIRIO.BaseInterfacesAndTypes;
+using IXRIRIO.CommunicationTools;
+using IXRIRIO.CoreSCS;
+using IXRIRIO.SbcSCS;
+using IXRIRIO.SbcSCSClient;
+using IXRIRIO.SSP;
+using SerialDevice;
+using Xunit;
+
+namespace View4.Tests
+{
+	/// <summary>
+	/// Beneath the server and connection dialogs of CSdcBaseGUI: its static constructor gives the
+	/// core the Windows module provider; a server hosts client connections of that core, and the
+	/// SCS client that CServerDlg sets up on 127.0.0.1 lists the server's devices and connects to
+	/// the one chosen in CCOMConnectionDlg.
+	/// </summary>
+	[Collection("SerialDevices")]
+	public class SdcBaseGUITests
+	{
+		[Fact]
+		public void serverListsItsDevicesAndConnectsTheChosenOne()
+		{
+			CDeviceTestTools.useLanguageFilesOf(typeof(CSSP));
+			CDeviceTestTools.useLanguageFilesOf(typeof(CTCPClientConnection));
+			// as the static constructor of CSdcBaseGUI sets it
+			CCoreSCS.provider = new CWindowsCoreSCSProvider();
+			CSSPDevice device = new CSSPDevice();
+			CSSPDeviceConnection.device = device;
+
+			int nPort = SbcFramingTests.freePort();
+			CGenericServer server = new CGenericServer();
+			server.startServer(nPort, true, "SCS test server");
+			CCoreSCS core = new CCoreSCS();
+			string strDatabase = CDeviceTestTools.writeDatabase("0,5,0,1,3,0", "0,9,0,1,1,0");
+			CTCPConnectionThread served = null;
+			Thread accept = new Thread(() =>
+			{
+				DateTime end = DateTime.Now.AddSeconds(10);
+				while (served == null && DateTime.Now < end)
+				{
+					IfSbc sbc = server.getServerConnection(false);
+					if (sbc == null)
+					{
+						Thread.Sleep(20);
+						continue;
+					}
+					served = new CTCPConnectionThread(sbc, core.createNewClientConnection(), false);
+					served.startThread();
+				}
+			});
+			accept.Start();
+			CTCPClientConnection client = new CTCPClientConnection();
+			try
+			{
+				client.connectToServer(new object[] { "127.0.0.1", nPort, 0 });
+				client.setScmTypeName("SSP");
+
+				// the server's SSP module lists the serial ports of its machine
+				IList<CConnectionInfo> devices = client.getPossibleConnections();
+				Assert.Contains(devices, d => d.connectionString == "COM1");
+
+				// the port chosen leads to the device stand-in; the device file comes with the parameters
+				client.connection = "COM1;ReflectionLoad:SerialDevice:CSSPDeviceConnection";
+				client.setCommunicationParameters(new SortedList<string, string>() { { "databasefilename", strDatabase } });
+				client.connectToDevice();
+				Assert.True(client.isDeviceConnected);
+				Assert.NotEqual(0, device.frameCount);
+				client.disconnectFromDevice();
+				Assert.False(client.isDeviceConnected);
+				client.disconnectFromServer();
+			}
+			finally
+			{
+				accept.Join();
+				if (served != null)
+				{
+					served.stopThread();
+					served.waitForTerminate();
+				}
+				server.stopServer();
+				File.Delete(strDatabase);
+			}
+		}
+	}
+}
