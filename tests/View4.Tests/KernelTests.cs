@@ -24,6 +24,7 @@ namespace View4.Tests
 	public class KernelTests : IDisposable
 	{
 		private static readonly Lazy<Type> s_databaseType = new Lazy<Type>(compileDatabase);
+		internal static Type databaseType { get { return s_databaseType.Value; } }
 		private readonly string m_strDir = Path.Combine(Path.GetTempPath(), "kernel_" + Guid.NewGuid().ToString("N"));
 		private CTV4ApplicationControlManager m_acm;
 
@@ -43,7 +44,7 @@ namespace View4.Tests
 			Directory.CreateDirectory(m_strDir);
 			CBaseLanguageResourceManager.provider = new CWindowsBaseResourceManagerProvider();
 			CTV4ApplicationControlManager.provider = new CWindowsTrovisView4LogicProvider();
-			CCoreSCS.provider = new CDemoCoreSCSProvider();
+			CCoreSCS.provider = new CWindowsCoreSCSProvider();
 			// The main window's edit dialog: the user enters 7.0 %.
 			CTV4ValueParameter.editDelegate = (a_parameter, a_node, a_delayed) => { a_parameter.setProcessed("7.0"); return (CSimpleEditActionResult)true; };
 			ITrovisView4DatabaseLoader loader = (ITrovisView4DatabaseLoader)Activator.CreateInstance(
@@ -65,8 +66,12 @@ namespace View4.Tests
 			return m_acm.database.currentTreeTable.nodeDictionary[a_nId];
 		}
 
+		/// <summary>
+		/// A new file for a module: the kernel's newFile starts the program again with "/db module"
+		/// (followed through the code: it starts the WPF program), whose start is this load.
+		/// </summary>
 		[Fact]
-		public void loadedModule_hasItsTreeAndDefaults()
+		public void newFileForModule_hasItsTreeAndDefaults()
 		{
 			Assert.Equal("KernelModule", m_acm.database.moduleKey);
 			Assert.Equal("Test\\KernelModule", m_acm.database.moduleFullKey);
@@ -179,20 +184,24 @@ namespace View4.Tests
 			Assert.Equal("Automatic", node(5).treeItemParameter.getProcessed());
 			Assert.Equal(TParameterDataSource.Device, ((ITV4Parameter)node(1).treeItemParameter).parameterSource);
 
-			using (ManualResetEvent changed = new ManualResetEvent(false))
-			{
-				m_acm.isOnlineModeChangedEvent += (s, e) => changed.Set();
-				m_acm.goOnline();
-				Assert.True(changed.WaitOne(20000));
-				Assert.True(m_acm.isOnlineMode);
-				changed.Reset();
-				m_acm.goOffline();
-				Assert.True(changed.WaitOne(20000));
-				Assert.False(m_acm.isOnlineMode);
-			}
+			m_acm.goOnline();
+			Assert.True(SpinWait.SpinUntil(() => m_acm.isOnlineMode, 20000));
+			m_acm.goOffline();
+			Assert.True(SpinWait.SpinUntil(() => !m_acm.isOnlineMode, 20000));
 
 			Assert.Equal(AsyncCommResult.Succeeded, run(cb => m_acm.beginDisconnectFromDevice(guid, cb, null)));
 			Assert.False(m_acm.isDeviceConnectionOpen);
+		}
+
+		[Fact]
+		public void addOnsOfTheModule_getSettingsAndDatabase()
+		{
+			// Search is listed for all modules and disabled by this one; the recorder is the module's own.
+			CRecorderAddOn addOn = (CRecorderAddOn)Assert.Single(m_acm.addOns);
+			Assert.Equal("Right", addOn.otherSettings["Dock"]);
+			Assert.Same(m_acm.database, addOn.database);
+			Assert.Equal(new[] { 0, 1 }, m_acm.addOnUserLevelFilterDict[addOn]);
+			Assert.False(m_acm.addOnVersionFilterDict.ContainsKey(addOn));
 		}
 
 		/// <summary>Answers every question with OK or Yes.</summary>
@@ -228,6 +237,22 @@ namespace View4.Tests
 				return new CTestMessageBoxProvider();
 			}
 		}
+	}
+
+	/// <summary>Test add-on (the shipped ones are WPF windows): keeps what the kernel hands it.</summary>
+	public class CRecorderAddOn : ITV4AddOn
+	{
+		public IBaseDatabase database;
+		public Dictionary<string, string> otherSettings;
+
+		public IList<IAddOnWindow> addOnWindows { get { return null; } }
+		public IList<IAddOnMenuItem> addOnMenuItems { get { return null; } }
+		public IList<IAddOnToolBarItem> addOnToolBarItems { get { return null; } }
+		public IList<IAddOnListViewColumn> addOnListViewColumns { get { return null; } }
+		public void setDatabase(IBaseDatabase a_database) { database = a_database; }
+		public void setOtherSettings(Dictionary<string, string> a_otherSettings) { otherSettings = a_otherSettings; }
+		public void startAddOn() { }
+		public void startAddOnsCompleted() { }
 	}
 
 	/// <summary>
@@ -283,15 +308,6 @@ namespace View4.Tests
 			{
 				m_connection.disconnectFromServer();
 			}
-		}
-	}
-
-	/// <summary>Test stand-in for the platform's SCM factory (CWindowsCoreSCSProvider, not yet built): loads the named SCM type.</summary>
-	public class CDemoCoreSCSProvider : ICoreSCSPlatformProvider
-	{
-		public IXRIRIO.GenericSCM2.ISCM createNewSCMInstance(string a_strTypeName)
-		{
-			return (IXRIRIO.GenericSCM2.ISCM)Activator.CreateInstance(Type.GetType(a_strTypeName, true));
 		}
 	}
 }
