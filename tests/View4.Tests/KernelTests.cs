@@ -183,8 +183,11 @@ namespace View4.Tests
 			Assert.Equal("Automatic", node(5).treeItemParameter.getProcessed());
 			Assert.Equal(TParameterDataSource.Device, ((ITV4Parameter)node(1).treeItemParameter).parameterSource);
 
+			// online, the current directory's parameters are read cyclically
+			node(1).treeItemParameter.setProcessed("1.0");
 			m_acm.goOnline();
 			Assert.True(SpinWait.SpinUntil(() => m_acm.isOnlineMode, 20000));
+			Assert.True(SpinWait.SpinUntil(() => node(1).treeItemParameter.getProcessed() == "7.0", 20000));
 			m_acm.goOffline();
 			Assert.True(SpinWait.SpinUntil(() => !m_acm.isOnlineMode, 20000));
 
