@@ -128,6 +128,24 @@ namespace View4.Tests
 		}
 
 		[Fact]
+		public void fileOfTheOtherVersion_isLoadedInItsVersion()
+		{
+			string strFile = Path.Combine(m_strDir, "v100.tro");
+			bool bDirectory, bSelection, bCommunication;
+			m_acm.convertVersion(100, out bDirectory, out bSelection, out bCommunication);
+			node(1).treeItemParameter.setProcessed("7.0");
+			m_acm.saveFileAs(strFile, (IBaseDirectoryTreeNode)m_acm.database.currentTreeTable.rootNode);
+			m_acm.convertVersion(200, out bDirectory, out bSelection, out bCommunication);
+			node(1).treeItemParameter.setProcessed("9.0");
+
+			m_acm.checkSaveRequiredCallback = () => true;
+			m_acm.checkReloadCallback = () => true;
+			Assert.True(m_acm.loadFile(strFile));
+			Assert.Equal(100, m_acm.database.versionTable.currentVersionNr);
+			Assert.Equal("7.0", node(1).treeItemParameter.getProcessed());
+		}
+
+		[Fact]
 		public void selectionToDefaultMinimumAndMaximum()
 		{
 			m_acm.currentSelectedTreeNodes.Add(node(1));
