@@ -26,6 +26,7 @@ namespace View4.Tests
 		private static readonly Lazy<Type> s_databaseType = new Lazy<Type>(compileDatabase);
 		private readonly string m_strDir = Path.Combine(Path.GetTempPath(), "kernel_" + Guid.NewGuid().ToString("N"));
 		private CTV4ApplicationControlManager m_acm;
+		private static string s_strUserInput;
 
 		private static Type compileDatabase()
 		{
@@ -44,8 +45,16 @@ namespace View4.Tests
 			CBaseLanguageResourceManager.provider = new CWindowsBaseResourceManagerProvider();
 			CTV4ApplicationControlManager.provider = new CWindowsTrovisView4LogicProvider();
 			CCoreSCS.provider = new CWindowsCoreSCSProvider();
-			// The main window's edit dialog: the user enters 7.0 %.
-			CTV4ValueParameter.editDelegate = (a_parameter, a_node, a_delayed) => { a_parameter.setProcessed("7.0"); return (CSimpleEditActionResult)true; };
+			// The main window's edit dialog: the user enters 7.0 %, or with nothing to enter accepts the value shown.
+			s_strUserInput = "7.0";
+			CTV4ValueParameter.editDelegate = (a_parameter, a_node, a_delayed) =>
+			{
+				if (s_strUserInput != null)
+				{
+					a_parameter.setProcessed(s_strUserInput);
+				}
+				return (CSimpleEditActionResult)true;
+			};
 			ITrovisView4DatabaseLoader loader = (ITrovisView4DatabaseLoader)Activator.CreateInstance(
 				typeof(CTestDatabaseLoader<>).MakeGenericType(s_databaseType.Value), "KernelModule", "eng", -1, 0, 0);
 			loader.beginLoad();
@@ -149,6 +158,7 @@ namespace View4.Tests
 		public void selectionToDefaultMinimumAndMaximum()
 		{
 			m_acm.currentSelectedTreeNodes.Add(node(1));
+			s_strUserInput = null;
 			m_acm.setCurrentSelectedTreeNodesToMax();
 			Assert.Equal("10.0", node(1).treeItemParameter.getProcessed());
 			m_acm.setCurrentSelectedTreeNodesToMin();
@@ -206,11 +216,23 @@ namespace View4.Tests
 			m_acm.goOnline();
 			Assert.True(SpinWait.SpinUntil(() => m_acm.isOnlineMode, 20000));
 			Assert.True(SpinWait.SpinUntil(() => node(1).treeItemParameter.getProcessed() == "7.0", 20000));
+			// files stay as they are while online; an edit goes to the device at once
+			Assert.Throws<InvalidOperationException>(() => m_acm.saveFileAs(Path.Combine(m_strDir, "online.tro"), (IBaseDirectoryTreeNode)m_acm.database.currentTreeTable.rootNode));
+			m_acm.currentSelectedTreeNodes.Add(node(1));
+			s_strUserInput = null;
+			m_acm.setCurrentSelectedTreeNodesToMax();
 			m_acm.goOffline();
 			Assert.True(SpinWait.SpinUntil(() => !m_acm.isOnlineMode, 20000));
 
 			Assert.Equal(AsyncCommResult.Succeeded, run(cb => m_acm.beginDisconnectFromDevice(guid, cb, null)));
 			Assert.False(m_acm.isDeviceConnectionOpen);
+
+			// the maximum set online is in the device
+			node(1).treeItemParameter.setProcessed("1.0");
+			Assert.Equal(AsyncCommResult.Succeeded, run(cb => m_acm.beginConnectToDevice(guid, cb, false, null)));
+			Assert.Equal(AsyncCommResult.Succeeded, run(cb => m_acm.beginReadCompleteDevice(cb, null)));
+			Assert.Equal("10.0", node(1).treeItemParameter.getProcessed());
+			Assert.Equal(AsyncCommResult.Succeeded, run(cb => m_acm.beginDisconnectFromDevice(guid, cb, null)));
 		}
 
 		[Fact]
