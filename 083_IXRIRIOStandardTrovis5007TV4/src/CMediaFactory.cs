@@ -326,7 +326,7 @@ namespace IXRIRIO.StandardTrovis5007_TV4
     }
 
 
-    public static CMedium createMediumFromData(IList<ITreeItem> a_parameters, ref int a_nOffset, EMediumFlags a_mediumFlags)
+    public static CMedium createMediumFromData(IList<ITreeItem> a_parameters, ref int a_nOffset, EMediumFlags a_mediumFlags = EMediumFlags.NONE)
     {
       CMedium medium = new CMedium
       {

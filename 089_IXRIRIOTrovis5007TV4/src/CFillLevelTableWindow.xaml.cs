@@ -248,7 +248,7 @@ namespace IXRIRIO.Trovis5007_TV4
 				// Outside Disk mode an extra SCN row is inserted before the first grid point above
 				// the reference height, so it appears in level order; an exact match is labelled
 				// on the grid point instead.
-				if (m_containerSystem.nominalCapacity != ENominalCapacity.Disk &&
+				if (m_containerSystem.nominalCapacity != ENominalCapacity.MAX &&
 					 i > 0 && m_characteristic.gridPoints[i - 1].level < referenceHeight && referenceHeight < m_characteristic.gridPoints[i].level)
 					// workaround for not present Camps
 				{
@@ -284,7 +284,7 @@ namespace IXRIRIO.Trovis5007_TV4
 			double ref_volume = m_container.getVolumeForLevel(this.referenceHeight)*m_medium.shrinkFactor * m_medium.shrinkFactor * m_medium.shrinkFactor;
 			// Disk mode scales the current to the last grid point's volume, others to the
 			// shrink-corrected reference volume.
-			double MaxVolume= m_containerSystem.nominalCapacity == ENominalCapacity.Disk ? m_characteristic.gridPoints[m_characteristic.gridPointCount-1].volume : ref_volume;
+			double MaxVolume= m_containerSystem.nominalCapacity == ENominalCapacity.MAX ? m_characteristic.gridPoints[m_characteristic.gridPointCount-1].volume : ref_volume;
 			// Maps 0..MaxVolume onto 4..20 mA; e.g. half of MaxVolume gives 0.5 * 16 + 4 = 12 mA.
 			// A zero MaxVolume yields infinity or NaN.
 			row.current = a_fVolume / MaxVolume  * 16.0 + 4.0;

@@ -30,7 +30,7 @@ namespace IXRIRIO.Trovis5007_TV4
 
             // Standard container will be used in case this function is executed during the containment creation. Then we do not have
             // container data yet. The same for the characteristic.
-            StandardTrovis5007_TV4.Containers.CContainer container = CMediaFactory.createContainerFromData(a_parameters, ref parameterCounter, StandardTrovis5007_TV4.Containers.EKnownParameters.permissibleVolume);
+            StandardTrovis5007_TV4.Containers.CContainer container = CMediaFactory.createContainerFromData(a_parameters, ref parameterCounter, StandardTrovis5007_TV4.Containers.EKnownParameters.DIAMETER_HEIGHT);
             StandardTrovis5007_TV4.Characteristics.CCharacteristic characteristic = CMediaFactory.createCharacteristicFromData(a_parameters, ref parameterCounter);
             // The container is initialised with the characteristic's grid points, so the
             // characteristic has to be created before this call.
@@ -85,7 +85,7 @@ namespace IXRIRIO.Trovis5007_TV4
             // Skips the mode entry so that the factory reads the container data starting at index
             // 1.
             parameterCounter++;
-            CMediaFactory.updateContainerData(a_parameters, a_applicationInfo, StandardTrovis5007_TV4.Containers.EKnownParameters.permissibleVolume, parameterCounter);
+            CMediaFactory.updateContainerData(a_parameters, a_applicationInfo, StandardTrovis5007_TV4.Containers.EKnownParameters.DIAMETER_HEIGHT, parameterCounter);
             return true;
         }
 
@@ -98,7 +98,7 @@ namespace IXRIRIO.Trovis5007_TV4
             }
 
             parameterCounter++;
-            CMediaFactory.updateContainerData(a_parameters, a_applicationInfo, StandardTrovis5007_TV4.Containers.EKnownParameters.permissibleVolume, parameterCounter);
+            CMediaFactory.updateContainerData(a_parameters, a_applicationInfo, StandardTrovis5007_TV4.Containers.EKnownParameters.DIAMETER_HEIGHT, parameterCounter);
             return true;
         }
 
@@ -113,7 +113,7 @@ namespace IXRIRIO.Trovis5007_TV4
             parameterCounter++;
             // This variant recalculates with the height as the known parameter, while the diameter
             // variant uses the permissible volume.
-            CMediaFactory.updateContainerData(a_parameters, a_applicationInfo, StandardTrovis5007_TV4.Containers.EKnownParameters.height, parameterCounter);
+            CMediaFactory.updateContainerData(a_parameters, a_applicationInfo, StandardTrovis5007_TV4.Containers.EKnownParameters.HEIGHT, parameterCounter);
             return true;
         }
 
@@ -128,7 +128,7 @@ namespace IXRIRIO.Trovis5007_TV4
             parameterCounter++;
             // Here a permissible value (filling level, height or volume) drives the recalculation
             // instead of a known geometric parameter.
-            CMediaFactory.updateContainerDataByPermissibleValue(a_parameters, a_applicationInfo, StandardTrovis5007_TV4.Containers.EPermissibleParameter.fillingLevel, parameterCounter);
+            CMediaFactory.updateContainerDataByPermissibleValue(a_parameters, a_applicationInfo, StandardTrovis5007_TV4.Containers.EPermissibleParameter.FILLING_LEVEL_CHANGED, parameterCounter);
             return true;
         }
 
@@ -141,7 +141,7 @@ namespace IXRIRIO.Trovis5007_TV4
             }
 
             parameterCounter++;
-            CMediaFactory.updateContainerDataByPermissibleValue(a_parameters, a_applicationInfo, StandardTrovis5007_TV4.Containers.EPermissibleParameter.height, parameterCounter);
+            CMediaFactory.updateContainerDataByPermissibleValue(a_parameters, a_applicationInfo, StandardTrovis5007_TV4.Containers.EPermissibleParameter.HEIGHT_CHANGED, parameterCounter);
             return true;
         }
 
@@ -154,7 +154,7 @@ namespace IXRIRIO.Trovis5007_TV4
             }
 
             parameterCounter++;
-            CMediaFactory.updateContainerDataByPermissibleValue(a_parameters, a_applicationInfo, StandardTrovis5007_TV4.Containers.EPermissibleParameter.volume, parameterCounter);
+            CMediaFactory.updateContainerDataByPermissibleValue(a_parameters, a_applicationInfo, StandardTrovis5007_TV4.Containers.EPermissibleParameter.VOLUME_CHANGED, parameterCounter);
             return true;
         }
 
@@ -167,7 +167,7 @@ namespace IXRIRIO.Trovis5007_TV4
             }
 
             parameterCounter++;
-            CMediaFactory.updateContainerData(a_parameters, a_applicationInfo, StandardTrovis5007_TV4.Containers.EKnownParameters.volume, parameterCounter);
+            CMediaFactory.updateContainerData(a_parameters, a_applicationInfo, StandardTrovis5007_TV4.Containers.EKnownParameters.VOLUME, parameterCounter);
             return true;
         }
 
@@ -180,7 +180,7 @@ namespace IXRIRIO.Trovis5007_TV4
             }
 
             parameterCounter++;
-            CMediaFactory.updateMediumData(a_parameters, a_applicationInfo, StandardTrovis5007_TV4.Media.EMediumFlags.none, parameterCounter);
+            CMediaFactory.updateMediumData(a_parameters, a_applicationInfo, StandardTrovis5007_TV4.Media.EMediumFlags.NONE, parameterCounter);
             return true;
         }
 
@@ -193,7 +193,7 @@ namespace IXRIRIO.Trovis5007_TV4
             }
 
             parameterCounter++;
-            CMediaFactory.updateMediumData(a_parameters, a_applicationInfo, StandardTrovis5007_TV4.Media.EMediumFlags.referenceEndValue, parameterCounter);
+            CMediaFactory.updateMediumData(a_parameters, a_applicationInfo, StandardTrovis5007_TV4.Media.EMediumFlags.REFERENCE_END_VALUE_CHANGED, parameterCounter);
             return true;
         }
 
@@ -206,7 +206,7 @@ namespace IXRIRIO.Trovis5007_TV4
             }
 
             parameterCounter++;
-            CMediaFactory.updateMediumData(a_parameters, a_applicationInfo, StandardTrovis5007_TV4.Media.EMediumFlags.density, parameterCounter);
+            CMediaFactory.updateMediumData(a_parameters, a_applicationInfo, StandardTrovis5007_TV4.Media.EMediumFlags.MIXED_DENSITY_CHANGED, parameterCounter);
             return true;
         }
 
@@ -219,7 +219,7 @@ namespace IXRIRIO.Trovis5007_TV4
             }
 
             parameterCounter++;
-            CMediaFactory.updateMediumData(a_parameters, a_applicationInfo, StandardTrovis5007_TV4.Media.EMediumFlags.gasColumnCorrection, parameterCounter);
+            CMediaFactory.updateMediumData(a_parameters, a_applicationInfo, StandardTrovis5007_TV4.Media.EMediumFlags.GAS_COLUMN_CORRECTION_CHANGED, parameterCounter);
             return true;
         }
 
@@ -232,7 +232,7 @@ namespace IXRIRIO.Trovis5007_TV4
             }
 
             parameterCounter++;
-            CMediaFactory.updateMediumData(a_parameters, a_applicationInfo, StandardTrovis5007_TV4.Media.EMediumFlags.nominalCapacityType, parameterCounter);
+            CMediaFactory.updateMediumData(a_parameters, a_applicationInfo, StandardTrovis5007_TV4.Media.EMediumFlags.NOMINAL_CAPACITY_TYPE_CHANGED, parameterCounter);
             return true;
         }
 
@@ -248,7 +248,7 @@ namespace IXRIRIO.Trovis5007_TV4
             StandardTrovis5007_TV4.Containers.CContainerSystem containerSystem = CMediaFactory.createContainerSystemFromData(a_parameters, ref parameterCounter);
             // The medium is created with the density flag for the table, whereas
             // updateAllMediaData uses none.
-            StandardTrovis5007_TV4.Media.CMedium medium = CMediaFactory.createMediumFromData(a_parameters, ref parameterCounter, StandardTrovis5007_TV4.Media.EMediumFlags.density);
+            StandardTrovis5007_TV4.Media.CMedium medium = CMediaFactory.createMediumFromData(a_parameters, ref parameterCounter, StandardTrovis5007_TV4.Media.EMediumFlags.MIXED_DENSITY_CHANGED);
 
             // Order matters: the container needs the characteristic's grid points, and the medium
             // needs the initialised container.
@@ -283,7 +283,7 @@ namespace IXRIRIO.Trovis5007_TV4
             StandardTrovis5007_TV4.Containers.CContainer container = CMediaFactory.createContainerFromData(a_parameters, ref parameterCounter);
             StandardTrovis5007_TV4.Characteristics.CCharacteristic characteristic = CMediaFactory.createCharacteristicFromData(a_parameters, ref parameterCounter);
             StandardTrovis5007_TV4.Containers.CContainerSystem containerSystem = CMediaFactory.createContainerSystemFromData(a_parameters, ref parameterCounter);
-            StandardTrovis5007_TV4.Media.CMedium medium = CMediaFactory.createMediumFromData(a_parameters, ref parameterCounter, StandardTrovis5007_TV4.Media.EMediumFlags.none);
+            StandardTrovis5007_TV4.Media.CMedium medium = CMediaFactory.createMediumFromData(a_parameters, ref parameterCounter, StandardTrovis5007_TV4.Media.EMediumFlags.NONE);
 
             container.init(characteristic.gridPoints);
             // The characteristic is initialised with 1000 after the container, because it depends

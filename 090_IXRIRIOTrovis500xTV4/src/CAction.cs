@@ -42,7 +42,7 @@ namespace IXRIRIO.Trovis500x_TV4
             CContainer container = CMediaFactory.createContainerFromData(a_parameters, ref fileVersion);
             CCharacteristic characteristic = CMediaFactory.createCharacteristicFromData(a_parameters, ref fileVersion);
             CContainerSystem containerSystem = CMediaFactory.createContainerSystemFromData(a_parameters, ref fileVersion);
-            CMedium medium = CMediaFactory.createMediumFromData(a_parameters, ref fileVersion, EMediumFlags.None);
+            CMedium medium = CMediaFactory.createMediumFromData(a_parameters, ref fileVersion, EMediumFlags.NONE);
             // The container must be initialized with the grid points before medium.init receives
             // it.
             container.init(characteristic.gridPoints);
@@ -176,7 +176,7 @@ namespace IXRIRIO.Trovis500x_TV4
             
             // The 20 mA point is the last grid point's volume when the nominal capacity is Max;
             // otherwise it is the volume at the reference height, scaled by the shrink factor.
-            double l_fReferenceVolume = m_containerSystem.nominalCapacity == ENominalCapacity.Max ? m_characteristic.gridPoints[m_characteristic.gridPointCount - 1].volume : l_fVolumeNorm;
+            double l_fReferenceVolume = m_containerSystem.nominalCapacity == ENominalCapacity.MAX ? m_characteristic.gridPoints[m_characteristic.gridPointCount - 1].volume : l_fVolumeNorm;
             // Maps the volume linearly onto the 4–20 mA range: 0 gives 4 mA and the reference
             // volume gives 20 mA. Example: with a reference volume of 50 and a volume of 25, the
             // current is 25/50*16+4 = 12 mA. A zero reference volume yields infinity or NaN rather
@@ -348,7 +348,7 @@ namespace IXRIRIO.Trovis500x_TV4
                 // If the reference height equals a grid point, that point is tagged " (SCN)" and
                 // no extra row is added. This insertion never happens when the nominal capacity is
                 // Max.
-                if (m_containerSystem.nominalCapacity != ENominalCapacity.Max && i > 0
+                if (m_containerSystem.nominalCapacity != ENominalCapacity.MAX && i > 0
                     && m_characteristic.gridPoints[i - 1].level < referenceHeight && referenceHeight < m_characteristic.gridPoints[i].level)
                 {
                     // add item

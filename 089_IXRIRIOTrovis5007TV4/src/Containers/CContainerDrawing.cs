@@ -1,4 +1,3 @@
-using IXRIRIO.BaseToolResourceManager;
 using IXRIRIO.CoreObjects;
 using IXRIRIO.StandardTrovis5007_TV4;
 using IXRIRIO.StandardTrovis5007_TV4.Characteristics;
@@ -205,9 +204,9 @@ namespace IXRIRIO.Trovis5007_TV4.Containers
                 // GENERAL has no diameter arrow because its width varies with level.
                 switch (type)
                 {
-                    case EContainerType.VERTICAL:
-                    case EContainerType.HORIZONTAL:
-                    case EContainerType.SPHERE:
+                    case EContainerType.VERTICAL_CYLINDER:
+                    case EContainerType.HORIZONTAL_CYLINDER:
+                    case EContainerType.BALL:
                         {
                             // Behälterdurchmesser Beschriftung 
                             DrawingGroup drawingGroup2 = new DrawingGroup
@@ -250,7 +249,7 @@ namespace IXRIRIO.Trovis5007_TV4.Containers
             // for all others.
             double fResult = H;
 
-            if (type == EContainerType.HORIZONTAL)
+            if (type == EContainerType.HORIZONTAL_CYLINDER)
             {
                 if (L > H)
                     fResult = L;
@@ -280,10 +279,10 @@ namespace IXRIRIO.Trovis5007_TV4.Containers
 
             switch (type)
             {
-                case EContainerType.SPHERE:
+                case EContainerType.BALL:
                     geometry = new EllipseGeometry(a_center, fDrawD, fDrawD);
                     break;
-                case EContainerType.GENERAL:
+                case EContainerType.CHARACTERISTIC:
                     geometry = new PathGeometry();
                     PathFigure pathFigure = new PathFigure();
                     // The path starts at the bottom centre.
@@ -310,14 +309,14 @@ namespace IXRIRIO.Trovis5007_TV4.Containers
                     pathFigure.Segments.Add(new LineSegment(new Point(a_center.X, a_center.Y + fDrawH), true));
                     ((PathGeometry)geometry).Figures.Add(pathFigure);
                     break;
-                case EContainerType.VERTICAL:
-                case EContainerType.HORIZONTAL:
+                case EContainerType.VERTICAL_CYLINDER:
+                case EContainerType.HORIZONTAL_CYLINDER:
                     geometry = new PathGeometry();
                     // The figure is built upright along y and then turned by 90 - angle about the
                     // origin. An angle of 90 leaves it unrotated.
                     geometry.Transform = new RotateTransform(90-angle);
                     PathFigure pathFigure2 = new PathFigure();
-                    if (type == EContainerType.HORIZONTAL)
+                    if (type == EContainerType.HORIZONTAL_CYLINDER)
                     {
                         // For a horizontal tank, the length L replaces H as the extent along the
                         // path's axis.
@@ -361,7 +360,7 @@ namespace IXRIRIO.Trovis5007_TV4.Containers
             {
                 RectangleGeometry rectangle;
 
-                if (type == EContainerType.HORIZONTAL || type == EContainerType.SPHERE)
+                if (type == EContainerType.HORIZONTAL_CYLINDER || type == EContainerType.BALL)
                 {
                     // This rectangle runs from the top across the diameter down to Hmark. For
                     // example, fDrawD 45, Hmark 750 and D 1000 give 90 * 0.25 = 22.5 px.
@@ -456,7 +455,7 @@ namespace IXRIRIO.Trovis5007_TV4.Containers
             drawContainer.Hs = a_fMeasuringLineHeight;
 
             // Bezeichnung
-            drawContainer.bMCN = a_nominalCapacity == ENominalCapacity.MCN;
+            drawContainer.bMCN = a_nominalCapacity == ENominalCapacity.MAX;
             #endregion
 
             #region Stützstellen

@@ -40,7 +40,7 @@ namespace IXRIRIO.Trovis5007_TV4.Containers
 
             // Flat-bottomed vessels other than tank containers are drawn with full-length straight
             // sides and no curved ends.
-            if (a_tankInfo.bottomShape == EContainerBottomShape.flat && a_tankInfo.containerType != EContainerType.TANK_CONTAINER)
+            if (a_tankInfo.bottomShape == EContainerBottomShape.FLAT && a_tankInfo.containerType != EContainerType.HORIZONTAL_CYLINDER)
             {
                 lFlangingRadius = 0;
                 lFlangingEdgeRadius = 0;
@@ -141,7 +141,7 @@ namespace IXRIRIO.Trovis5007_TV4.Containers
             PathGeometry lPathGeometry = new PathGeometry();
             lPathGeometry.Figures.Add(figure);
             // Vertical tanks are drawn as horizontal ones and turned 90 degrees.
-            if (a_tankInfo.containerType == EContainerType.VERTICAL_TANK)
+            if (a_tankInfo.containerType == EContainerType.VERTICAL_CYLINDER)
             {
                 lPathGeometry.Transform = new RotateTransform(90);
             }
@@ -163,7 +163,7 @@ namespace IXRIRIO.Trovis5007_TV4.Containers
             RectangleGeometry lFillingGeometry;
             // Tank containers and rail cars fill across the diameter; other types fill along the
             // length, which the vertical rotation turns upright.
-            if (a_tankInfo.containerType == EContainerType.TANK_CONTAINER || a_tankInfo.containerType == EContainerType.RAIL_CAR)
+            if (a_tankInfo.containerType == EContainerType.HORIZONTAL_CYLINDER || a_tankInfo.containerType == EContainerType.HORIZONTAL_CYLINDER)
             {
                 // Example: diameter 200 with a filling limit of 80 gives a height of 160, measured
                 // up from the bottom edge.

@@ -1,4 +1,5 @@
 using IXRIRIO.Common;
+using IXRIRIO.Common.Controls.Mvvm;
 using IXRIRIO.CommonWPFControls;
 using IXRIRIO.CoreObjects;
 using IXRIRIO.PureBaseTools;
@@ -33,8 +34,8 @@ namespace IXRIRIO.Trovis5007_TV4.ViewModels
         {
             m_communication = (IEasyCommunicationAdapter)a_applicationInfo.getAdditionalValue("EasyCommunicationAdapter");
 
-            ClosingCommand = new CDelegateCommand(ClosingCommandAction);
-            LoadedCommand = new CDelegateCommand(LoadedCommandAction);
+            ClosingCommand = new CRelayCommand<object>(ClosingCommandAction);
+            LoadedCommand = new CRelayCommand<object>(LoadedCommandAction);
 
             MeasuringRangeWarningText = CMediaResources.languageStrings["strOverviewErrorCell"];
             InfoText = CMediaResources.languageStrings["strOverviewWarning"];

@@ -35,7 +35,7 @@ namespace IXRIRIO.Trovis5007_TV4.UserDatabase.ViewModels
         /// The header format string from the language resources takes the unit as {0}, so it must
         /// be refreshed on both a unit change and a language change.
         /// </summary>
-        public String OperationPressureColumnHeader => String.Format(CMediaResources.languageStrings.LanguageString("OperationPressureDataGridTextColumn.Header"), this.m_userDatabaseMediaInfoTrovisViewService.OperatingPressureUnit);
+        public String OperationPressureColumnHeader => String.Format(CMediaResources.languageStrings["OperationPressureDataGridTextColumn.Header"], this.m_userDatabaseMediaInfoTrovisViewService.OperatingPressureUnit);
 
         public ICollectionView UserDatabaseMediumInfoView { get; }
 

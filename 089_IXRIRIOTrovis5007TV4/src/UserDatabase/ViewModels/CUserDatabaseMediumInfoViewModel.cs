@@ -167,17 +167,17 @@ namespace IXRIRIO.Trovis5007_TV4.UserDatabase.ViewModels
             {
                 case EDensityCalculation.AUTOMATIC_AT_OPERATING_PRESSURE:
                 {
-                    this.TranslatedDensityCalculation = CMediaResources.languageStrings.LanguageString("EDensityCalculation.AUTOMATIC_AT_OPERATING_PRESSURE");
+                    this.TranslatedDensityCalculation = CMediaResources.languageStrings["EDensityCalculation.AUTOMATIC_AT_OPERATING_PRESSURE"];
                     break;
                 }
                 case EDensityCalculation.AUTOMATIC_WITH_PRESSURE_SENSOR:
                 {
-                    this.TranslatedDensityCalculation = CMediaResources.languageStrings.LanguageString("EDensityCalculation.AUTOMATIC_WITH_PRESSURE_SENSOR");
+                    this.TranslatedDensityCalculation = CMediaResources.languageStrings["EDensityCalculation.AUTOMATIC_WITH_PRESSURE_SENSOR"];
                     break;
                 }
                 case EDensityCalculation.MANUAL:
                 {
-                    this.TranslatedDensityCalculation = CMediaResources.languageStrings.LanguageString("EDensityCalculation.MANUAL");
+                    this.TranslatedDensityCalculation = CMediaResources.languageStrings["EDensityCalculation.MANUAL"];
                     break;
                 }
                 default:

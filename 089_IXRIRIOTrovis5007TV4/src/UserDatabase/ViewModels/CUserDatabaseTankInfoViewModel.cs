@@ -139,7 +139,7 @@ namespace IXRIRIO.Trovis5007_TV4.UserDatabase.ViewModels
 
             // A ball tank has no length or bottom shape, so both show "--" and the bottom shape
             // switch is skipped for it.
-            if (this.TankInfo.containerType == EContainerType.TYPE_BALL)
+            if (this.TankInfo.containerType == EContainerType.BALL)
             {
                 this.TranslatedBottomShape = "--";
                 this.DisplayLength = "--";
@@ -150,34 +150,34 @@ namespace IXRIRIO.Trovis5007_TV4.UserDatabase.ViewModels
 
                 switch (this.TankInfo.bottomShape)
                 {
-                    case EContainerBottomShape.GABLE:
+                    case EContainerBottomShape.BASKET_ARCH:
                     {
-                        this.TranslatedBottomShape = CMediaResources.languageStrings.LanguageString("strBottom2");
+                        this.TranslatedBottomShape = CMediaResources.languageStrings["strBottom2"];
                         break;
                     }
-                    case EContainerBottomShape.CIRCULAR:
+                    case EContainerBottomShape.DISHED_END:
                     {
-                        this.TranslatedBottomShape = CMediaResources.languageStrings.LanguageString("strBottom1");
+                        this.TranslatedBottomShape = CMediaResources.languageStrings["strBottom1"];
                         break;
                     }
                     case EContainerBottomShape.FLAT:
                     {
-                        this.TranslatedBottomShape = CMediaResources.languageStrings.LanguageString("strBottom0");
+                        this.TranslatedBottomShape = CMediaResources.languageStrings["strBottom0"];
                         break;
                     }
-                    case EContainerBottomShape.GABLE_REDUCED_CYLINDRICAL_ARROW:
+                    case EContainerBottomShape.VIA_RADIUS:
                     {
-                        this.TranslatedBottomShape = CMediaResources.languageStrings.LanguageString("strBottom4");
+                        this.TranslatedBottomShape = CMediaResources.languageStrings["strBottom4"];
                         break;
                     }
-                    case EContainerBottomShape.SHORT_ROUND:
+                    case EContainerBottomShape.VIA_RADIUS_FLANGING_RADIUS:
                     {
-                        this.TranslatedBottomShape = CMediaResources.languageStrings.LanguageString("strBottom3");
+                        this.TranslatedBottomShape = CMediaResources.languageStrings["strBottom3"];
                         break;
                     }
-                    case EContainerBottomShape.SHORT_ELLIPTICAL:
+                    case EContainerBottomShape.NONE:
                     {
-                        this.TranslatedBottomShape = CMediaResources.languageStrings.LanguageString("strBottom5");
+                        this.TranslatedBottomShape = CMediaResources.languageStrings["strBottom5"];
                         break;
                     }
                     // An unknown bottom shape throws, while an unknown container type below falls
@@ -191,24 +191,24 @@ namespace IXRIRIO.Trovis5007_TV4.UserDatabase.ViewModels
 
             switch (this.TankInfo.containerType)
             {
-                case EContainerType.TYPE_BALL:
+                case EContainerType.BALL:
                 {
-                    this.TranslatedContainerType = CMediaResources.languageStrings.LanguageString("strBallTank");
+                    this.TranslatedContainerType = CMediaResources.languageStrings["strBallTank"];
                     break;
                 }
-                case EContainerType.TYPE_HORIZONTAL:
+                case EContainerType.HORIZONTAL_CYLINDER:
                 {
-                    this.TranslatedContainerType = CMediaResources.languageStrings.LanguageString("strHorizontalTank");
+                    this.TranslatedContainerType = CMediaResources.languageStrings["strHorizontalTank"];
                     break;
                 }
-                case EContainerType.TYPE_VERTICAL:
+                case EContainerType.VERTICAL_CYLINDER:
                 {
-                    this.TranslatedContainerType = CMediaResources.languageStrings.LanguageString("strVerticalTank");
+                    this.TranslatedContainerType = CMediaResources.languageStrings["strVerticalTank"];
                     break;
                 }
                 default:
                 {
-                    this.TranslatedContainerType = CMediaResources.languageStrings.LanguageString("strDefaultTank");
+                    this.TranslatedContainerType = CMediaResources.languageStrings["strDefaultTank"];
                     break;
                 }
             }

@@ -51,9 +51,9 @@ namespace IXRIRIO.Trovis5007_TV4.UserDatabase.ViewModels
 			// both filters unchanged.
 			ResetFilterCommand = new CRelayCommand(() =>
 			{
-				if (DataMode == EUserDatabaseDataModes.MediaInfo)
+				if (DataMode == EUserDatabaseDataModes.Medium)
 					a_userDatabaseService.MediumInfoFilter = string.Empty;
-				else if (DataMode == EUserDatabaseDataModes.TanksInfo)
+				else if (DataMode == EUserDatabaseDataModes.Tank)
 					a_userDatabaseService.TanksInfoFilter = string.Empty;
 			});
 
@@ -189,10 +189,10 @@ namespace IXRIRIO.Trovis5007_TV4.UserDatabase.ViewModels
 				throw new ArgumentNullException(nameof(a_userDatabaseTrovisViewService));
 
 			if (m_userDatabaseTrovisViewService is IUserDatabaseMediaInfoTrovisViewService)
-				return EUserDatabaseDataModes.MediaInfo;
+				return EUserDatabaseDataModes.Medium;
 			if (m_userDatabaseTrovisViewService is IUserDatabaseTanksInfoTrovisViewService)
-				return EUserDatabaseDataModes.TanksInfo;
-			return EUserDatabaseDataModes.Undefined;
+				return EUserDatabaseDataModes.Tank;
+			return EUserDatabaseDataModes.Unknown;
 		}
 	}
 }

@@ -1,3 +1,4 @@
+using IXRIRIO.StandardTrovis5007_TV4;
 using IXRIRIO.StandardTrovis5007_TV4.UserDatabase;
 using System;
 using System.Windows.Data;

@@ -57,14 +57,14 @@ namespace IXRIRIO.Trovis5007_TV4.UserDatabase.Views.Behaviors
             // here before a view uses it.
             switch (this.DataMode)
             {
-                case StandardTrovis5007_TV4.UserDatabase.EUserDatabaseDataModes.MediaInfo:
+                case StandardTrovis5007_TV4.UserDatabase.EUserDatabaseDataModes.Medium:
                 {
                     // Reads UserDatabaseService at event time; if the binding has not supplied it
                     // yet, this line throws a NullReferenceException.
                     this.UserDatabaseService.MediumInfoFilter = vTextBox.Text;
                     break;
                 }
-                case StandardTrovis5007_TV4.UserDatabase.EUserDatabaseDataModes.TanksInfo:
+                case StandardTrovis5007_TV4.UserDatabase.EUserDatabaseDataModes.Tank:
                 {
                     this.UserDatabaseService.TanksInfoFilter = vTextBox.Text;
                     break;
