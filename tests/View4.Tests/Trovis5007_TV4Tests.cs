@@ -54,3 +54,72 @@ namespace View4.Tests
 		}
 	}
 }
+
+namespace View4.Tests
+{
+	using System.IO;
+	using System.Linq;
+	using IXRIRIO.StandardTrovis5007_TV4.UserDatabase;
+	using IXRIRIO.StandardTrovis5007_TV4.UserDatabase.Services;
+	using IXRIRIO.Trovis5007_TV4.UserDatabase.Services;
+	using IXRIRIO.TV4Interfaces;
+
+	public class Trovis5007_TV4UserDatabaseServiceTests
+	{
+		class CTestDialogService : IDialogService
+		{
+			public string error;
+			public void ShowError(string a_errorMessage, string a_errorHeader = null) { error = a_errorMessage; }
+			public void ShowInformation(string a_information, string a_informationHeader = null) { }
+			public ProviderMessageBoxResultEx ShowMessageBox(string a_message, string a_title = null, ProviderMessageBoxButtons a_buttons = ProviderMessageBoxButtons.OK, ProviderMessageBoxIcon a_icon = ProviderMessageBoxIcon.Information, ProviderMessageBoxDefaultButton a_defaultButton = ProviderMessageBoxDefaultButton.Button1) { return default(ProviderMessageBoxResultEx); }
+			public ProviderMessageBoxResultEx ShowMessageBox(string a_message, string a_title, string a_messageHeader, ProviderMessageBoxButtons a_buttons = ProviderMessageBoxButtons.OK, ProviderMessageBoxIcon a_icon = ProviderMessageBoxIcon.Information, ProviderMessageBoxDefaultButton a_defaultButton = ProviderMessageBoxDefaultButton.Button1) { return default(ProviderMessageBoxResultEx); }
+		}
+
+		static CUserDatabaseTankInfo tank(string a_label)
+		{
+			return new CUserDatabaseTankInfo { label = a_label, mediaId = "7", diameter = 2000, length = 5000, angle = 0, fillingLimit = 95 };
+		}
+
+		[Fact]
+		public void entriesAreEditedSavedAndLoadedAgain()
+		{
+			string fileName = Path.Combine(Path.GetTempPath(), "View4Tests_UserDatabaseService.xml");
+			try
+			{
+				CUserDatabaseService service = new CUserDatabaseService(new CTestDialogService());
+				Assert.True(service.AddTankInfo(tank("T1")));
+				Assert.False(service.AddTankInfo(tank("T1")));
+				Assert.True(service.AddTankInfo(tank("T2")));
+				Assert.False(service.ReplaceTankInfo(tank("T2"), tank("T1")));
+				Assert.True(service.ReplaceTankInfo(tank("T2"), tank("T3")));
+				Assert.True(service.DeleteTankInfo(tank("T1")));
+				Assert.True(service.IsUserDatabaseModified);
+
+				service.SaveUserDatabaseAs(fileName);
+
+				CUserDatabaseService loaded = new CUserDatabaseService(new CTestDialogService());
+				loaded.LoadUserDatabase(fileName);
+				Assert.Equal(new[] { "T3" }, loaded.TanksInfo.Select(item => item.label));
+				Assert.False(loaded.IsUserDatabaseModified);
+				Assert.Equal(fileName, loaded.UserDatabaseFileName);
+			}
+			finally
+			{
+				File.Delete(fileName);
+			}
+		}
+
+		[Fact]
+		public void unreadableFileIsReportedAndLeavesTheDatabase()
+		{
+			CTestDialogService dialogService = new CTestDialogService();
+			CUserDatabaseService service = new CUserDatabaseService(dialogService);
+			service.AddTankInfo(tank("T1"));
+
+			service.LoadUserDatabase(Path.Combine(Path.GetTempPath(), "View4Tests_missing.xml"));
+
+			Assert.NotNull(dialogService.error);
+			Assert.Single(service.TanksInfo);
+		}
+	}
+}
