@@ -63,6 +63,31 @@ namespace View4.Tests
 			Assert.Equal(1.0, container.getLevelForVolume(container.volume / 2), 5);
 		}
 
+		// The cylinder, a vehicle (40 t allowed, 30 t own weight, 10 t payload, nominal capacity
+		// MAX), and a medium of shrink factor 1 with the given fluid density (kg/m³).
+		static System.Collections.Generic.IList<ITreeItem> mediumParameters(int a_fluidDensity)
+		{
+			return CTestTreeItem.list(0,
+				(int)EKnownParameters.DIAMETER_HEIGHT, (int)EContainerType.VERTICAL_CYLINDER, (int)EContainerBottomShape.FLAT,
+				0, 0, 2000, 5000, 0, 0, 0, 0, 9000, 0,
+				1, 40000, 30000, 10000, 0,
+				"N2", 0, 100000, a_fluidDensity * 10000, 12500, 100000, 100000, 0, 0, 0, 0, 0, 0, 0, 0, 0, 0, 0, 0, 0, 0, 0, 0);
+		}
+
+		[Fact]
+		public void payloadOfVehicleLimitsTheFillingUpToThePermissibleLimit()
+		{
+			var light = mediumParameters(1000);
+			var heavy = mediumParameters(500);
+
+			CMediaFactory.updateMediumData(light, null, IXRIRIO.StandardTrovis5007_TV4.Media.EMediumFlags.NONE);
+			CMediaFactory.updateMediumData(heavy, null, IXRIRIO.StandardTrovis5007_TV4.Media.EMediumFlags.NONE);
+
+			// 100 * 10000 kg / (1000 kg/m³ * 5π m³) = 63.7 %; with 500 kg/m³ it is above the 90 % limit
+			Assert.Equal(64, light[27].intValue);
+			Assert.Equal(90, heavy[27].intValue);
+		}
+
 		static CUserDatabaseMediumInfo medium()
 		{
 			return new CUserDatabaseMediumInfo { manufacturer = "M", gas = "N2", mediaId = "7", containerDensity = 1.5, fluidDensity = 808.6, measuringLineDensity = 2, mixedDensity = 3, operatingPressure = 16, standardGasDensity = 1.25, shrinkFactor = 0.5 };
