@@ -12,6 +12,12 @@ namespace IXRIRIO.IGfWPF
 	/// pass-through of its values, and text measuring. The layout manager sizes and places the
 	/// axes; an axis lays out and draws its scales for the extent it was given.
 	/// </summary>
+	public enum TAxeScrollMode
+	{
+		__none,
+		Fixed
+	}
+
 	public abstract class CAxeBase : Control
 	{
 		public static readonly DependencyProperty keepScalesSmallProperty = DependencyProperty.Register("keepScalesSmall", typeof(bool),
@@ -80,6 +86,13 @@ namespace IXRIRIO.IGfWPF
 		public double currentMin { get { return axeCore.currentMin; } set { axeCore.currentMin = value; } }
 		public double currentRange { get { return axeCore.currentRange; } set { axeCore.currentRange = value; } }
 		public double minimumRange { get { return axeCore.minimumRange; } set { axeCore.minimumRange = value; } }
+		public double defaultMin { get { return axeCore.defaultMin; } set { axeCore.defaultMin = value; } }
+		public double defaultRange { get { return axeCore.defaultRange; } set { axeCore.defaultRange = value; } }
+
+		/// <summary>
+		/// Whether the window of the axis may be scrolled; the tool bar's x lock fixes the x axes.
+		/// </summary>
+		public TAxeScrollMode axeScrollMode { get; set; }
 
 		/// <summary>
 		/// The name with the unit in brackets, as written at the axis.

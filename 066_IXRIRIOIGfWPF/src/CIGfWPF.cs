@@ -32,7 +32,7 @@ namespace IXRIRIO.IGfWPF
 			grid.ColumnDefinitions.Add(new ColumnDefinition() { Width = GridLength.Auto });
 			grid.ColumnDefinitions.Add(m_legendColumn);
 
-			toolbar = new ToolBar();
+			toolbar = new CIGfToolBar(this);
 			Grid.SetColumnSpan(toolbar, 3);
 			grid.Children.Add(toolbar);
 
@@ -53,7 +53,7 @@ namespace IXRIRIO.IGfWPF
 			MouseDoubleClick += layoutManager_MouseDoubleClick;
 		}
 
-		public ToolBar toolbar { get; private set; }
+		public CIGfToolBar toolbar { get; private set; }
 
 		/// <summary>
 		/// The panel the graphs' legend items are put into.
@@ -121,6 +121,19 @@ namespace IXRIRIO.IGfWPF
 		{
 			get { return m_layoutManager.foregroundMainGraphPanel; }
 			set { m_layoutManager.foregroundMainGraphPanel = value; }
+		}
+
+		/// <summary>
+		/// The language of rm; setting it translates the legend items.
+		/// </summary>
+		public string language
+		{
+			get { return rm.currentLanguage; }
+			set
+			{
+				rm.setLanguage(value);
+				updateLanguage();
+			}
 		}
 
 		/// <summary>

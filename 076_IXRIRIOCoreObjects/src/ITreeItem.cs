@@ -341,6 +341,18 @@ namespace IXRIRIO.CoreObjects
 		/// Loaded from a file that holds what was read from the device.
 		/// </summary>
 		FILE_N_REMOTE_N_CONSISTENT = File | Device,
+		/// <summary>
+		/// Set back to the database default (the tree node's own value).
+		/// </summary>
+		TDS_NODE = Default,
+		/// <summary>
+		/// Read from the device over its interface.
+		/// </summary>
+		TDS_SERIAL_INTERFACE = Device,
+		/// <summary>
+		/// Loaded from a file in the GUI.
+		/// </summary>
+		GUI_o_CS = File,
 	}
 
 	/// <summary>
