@@ -42,7 +42,7 @@ namespace IXRIRIO.Trovis500x_TV4
             CContainer container = CMediaFactory.createContainerFromData(a_parameters, ref fileVersion);
             CCharacteristic characteristic = CMediaFactory.createCharacteristicFromData(a_parameters, ref fileVersion);
             CContainerSystem containerSystem = CMediaFactory.createContainerSystemFromData(a_parameters, ref fileVersion);
-            CMedium medium = CMediaFactory.createMediumFromData(a_parameters, ref fileVersion, EMediumFlags.None);
+            CMedium medium = CMediaFactory.createMediumFromData(a_parameters, ref fileVersion, EMediumFlags.NONE);
             // The container must be initialized with the grid points before medium.init receives
             // it.
             container.init(characteristic.gridPoints);
@@ -148,7 +148,7 @@ namespace IXRIRIO.Trovis500x_TV4
         {
             // Indexes UNITS by the enum's integer value, so the array order must match the enum.
             m_ctrlDataTableFillingCapacityGridViewColumnHeader.Content =
-                CMediaResources.languageStrings.get_LanguageString("strDataTableFillingCapacityGridViewColumnHeader") 
+                CMediaResources.languageStrings["strDataTableFillingCapacityGridViewColumnHeader"] 
                 + " [" + CTrovis500xConstants.UNITS[(int)m_medium.unit] + "]";
 
             // This is the default view, with one row per grid point.
@@ -176,7 +176,7 @@ namespace IXRIRIO.Trovis500x_TV4
             
             // The 20 mA point is the last grid point's volume when the nominal capacity is Max;
             // otherwise it is the volume at the reference height, scaled by the shrink factor.
-            double l_fReferenceVolume = m_containerSystem.nominalCapacity == ENominalCapacity.Max ? m_characteristic.gridPoints[m_characteristic.gridPointCount - 1].volume : l_fVolumeNorm;
+            double l_fReferenceVolume = m_containerSystem.nominalCapacity == ENominalCapacity.MAX ? m_characteristic.gridPoints[m_characteristic.gridPointCount - 1].volume : l_fVolumeNorm;
             // Maps the volume linearly onto the 4–20 mA range: 0 gives 4 mA and the reference
             // volume gives 20 mA. Example: with a reference volume of 50 and a volume of 25, the
             // current is 25/50*16+4 = 12 mA. A zero reference volume yields infinity or NaN rather
@@ -195,8 +195,8 @@ namespace IXRIRIO.Trovis500x_TV4
         {
             SaveFileDialog dlg = new SaveFileDialog();
             dlg.DefaultExt = ".txt";
-            dlg.FileName = CMediaResources.languageStrings.get_LanguageString("strFillLevelTableFile");
-            dlg.Filter = CMediaResources.languageStrings.get_LanguageString("strFillLevelTableFilters");
+            dlg.FileName = CMediaResources.languageStrings["strFillLevelTableFile"];
+            dlg.Filter = CMediaResources.languageStrings["strFillLevelTableFilters"];
 
             if (dlg.ShowDialog() == true)
             {
@@ -211,19 +211,19 @@ namespace IXRIRIO.Trovis500x_TV4
                     // instead.
                     if (fillLevelDataList.Count == m_characteristic.gridPointCount)
                     {
-                        l_strLine = StandardTrovis5007_TV4.CMediaResources.languageStrings.get_LanguageString("m_ctrlDataTableIDGridViewColumnHeader.Content.Text");
+                        l_strLine = StandardTrovis5007_TV4.CMediaResources.languageStrings["m_ctrlDataTableIDGridViewColumnHeader.Content.Text"];
                     }
                     else
                     {
                         l_strLine = "%";
                     }
-                    l_strLine += ";" + StandardTrovis5007_TV4.CMediaResources.languageStrings.get_LanguageString("m_ctrlDataTableHeightGridViewColumnHeader.Content.Text");
-                    l_strLine += ";" + StandardTrovis5007_TV4.CMediaResources.languageStrings.get_LanguageString("m_ctrlDataTableCapacityGridViewColumnHeader.Content.Text");
+                    l_strLine += ";" + StandardTrovis5007_TV4.CMediaResources.languageStrings["m_ctrlDataTableHeightGridViewColumnHeader.Content.Text"];
+                    l_strLine += ";" + StandardTrovis5007_TV4.CMediaResources.languageStrings["m_ctrlDataTableCapacityGridViewColumnHeader.Content.Text"];
                     // Writes the unit enum's name, whereas the window header in Window_Loaded uses
                     // the UNITS text looked up by the enum's integer value.
-                    l_strLine += ";" + CMediaResources.languageStrings.get_LanguageString("strDataTableFillingCapacityGridViewColumnHeader") + " [" + m_medium.unit + "]";
-                    l_strLine += ";" + StandardTrovis5007_TV4.CMediaResources.languageStrings.get_LanguageString("m_ctrlDataTableDP100GridViewColumnHeader.Content.Text");
-                    l_strLine += ";" + StandardTrovis5007_TV4.CMediaResources.languageStrings.get_LanguageString("m_ctrlDataTableCurrentGridViewColumnHeader.Content.Text");
+                    l_strLine += ";" + CMediaResources.languageStrings["strDataTableFillingCapacityGridViewColumnHeader"] + " [" + m_medium.unit + "]";
+                    l_strLine += ";" + StandardTrovis5007_TV4.CMediaResources.languageStrings["m_ctrlDataTableDP100GridViewColumnHeader.Content.Text"];
+                    l_strLine += ";" + StandardTrovis5007_TV4.CMediaResources.languageStrings["m_ctrlDataTableCurrentGridViewColumnHeader.Content.Text"];
                     outputFile.WriteLine(l_strLine);
 
                     foreach (CFillLevelDataRow row in fillLevelDataList)
@@ -251,7 +251,7 @@ namespace IXRIRIO.Trovis500x_TV4
         /// <param name="e">The <see cref="RoutedEventArgs" /> instance containing the event data.</param>
         private void m_ctrlVolumeFromHeight_Click(object sender, RoutedEventArgs e)
         {
-            this.m_ctrlDataTableIDGridViewColumnHeader.Content = StandardTrovis5007_TV4.CMediaResources.languageStrings.get_LanguageString("m_ctrlDataTableIDGridViewColumnHeader.Content.Text");
+            this.m_ctrlDataTableIDGridViewColumnHeader.Content = StandardTrovis5007_TV4.CMediaResources.languageStrings["m_ctrlDataTableIDGridViewColumnHeader.Content.Text"];
             loadVolumeFromHeight();
         }
 
@@ -348,7 +348,7 @@ namespace IXRIRIO.Trovis500x_TV4
                 // If the reference height equals a grid point, that point is tagged " (SCN)" and
                 // no extra row is added. This insertion never happens when the nominal capacity is
                 // Max.
-                if (m_containerSystem.nominalCapacity != ENominalCapacity.Max && i > 0
+                if (m_containerSystem.nominalCapacity != ENominalCapacity.MAX && i > 0
                     && m_characteristic.gridPoints[i - 1].level < referenceHeight && referenceHeight < m_characteristic.gridPoints[i].level)
                 {
                     // add item

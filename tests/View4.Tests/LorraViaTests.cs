@@ -68,10 +68,6 @@ namespace View4.Tests
         public LorraViaTests()
         {
             CBaseLanguageResourceManager.provider = new CWindowsBaseResourceManagerProvider();
-            // The add-on's language manager stands in CommonWPFControls, whose assembly attributes
-            // name WPF: an assembly load handler reading them (BetaVersionAttribute) fails without
-            // WPF, so the assembly is loaded here once, outside the export.
-            try { Assembly.Load("CommonWPFControls"); } catch (FileNotFoundException) { }
             Directory.CreateDirectory(m_strDir);
             Directory.CreateDirectory(Path.GetDirectoryName(m_strMappingFile));
             // Setpoint and tag come from the order data, the upper limit from the mapping file.

@@ -60,7 +60,7 @@ namespace IXRIRIO.View4.LorraVia.Model {
         yield break;
       }
 
-      yield return new StatusInfo(m_statusText ?? LorraViaResources.LanguageManager.getString(ExportState.ToString()), severity, m_statusGuid, this);
+      yield return new StatusInfo(m_statusText ?? LorraViaResources.Texts.getString(ExportState.ToString()), severity, m_statusGuid, this);
     }
 
     /// <summary>

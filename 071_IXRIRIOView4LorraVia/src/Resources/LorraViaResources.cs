@@ -1,3 +1,4 @@
+using IXRIRIO.BaseResourceManager;
 using IXRIRIO.CommonWPFControls;
 using IXRIRIO.TurboDataSet;
 
@@ -10,30 +11,44 @@ using System.Windows.Media.Imaging;
 namespace IXRIRIO.View4.LorraVia.Resources
 {
     /// <summary>
-    /// The add-on's texts (LorraViaLanguages.xml) and its icon.
+    /// The add-on's texts (LorraViaLanguages.xml next to the add-on) and its icon. The views use
+    /// LanguageManager; the export logic reads its texts through Texts, which follows every
+    /// language set on LanguageManager and needs no WPF.
     /// </summary>
     public static class LorraViaResources
     {
-        /// <summary>
-        /// Read from LorraViaLanguages.xml next to the add-on.
-        /// </summary>
-        public static CWPFLanguageResourceManager LanguageManager { get; } = createLanguageManager();
+        public static CWPFLanguageResourceManager LanguageManager => WPFHolder.LanguageManager;
 
-        public static ImageSource ExportDataIcon => ExportDataIconHolder.Icon;
+        public static ImageSource ExportDataIcon => WPFHolder.ExportDataIcon;
 
-        private static CWPFLanguageResourceManager createLanguageManager()
+        internal static CBaseLanguageResourceManager Texts { get; } = new CBaseLanguageResourceManager(LanguageTable);
+
+        private static CTurboDataTable LanguageTable
         {
-            var dataSet = new CTurboDataSet();
-            dataSet.readXml(Path.Combine(Path.GetDirectoryName(Assembly.GetExecutingAssembly().Location), "LorraViaLanguages.xml"));
-            return new CWPFLanguageResourceManager(dataSet.getTable(0));
+            get
+            {
+                var dataSet = new CTurboDataSet();
+                dataSet.readXml(Path.Combine(Path.GetDirectoryName(Assembly.GetExecutingAssembly().Location), "LorraViaLanguages.xml"));
+                return dataSet.getTable(0);
+            }
         }
 
         /// <summary>
-        /// Loads the icon on first use only.
+        /// Holds what needs WPF; created on first use only.
         /// </summary>
-        private static class ExportDataIconHolder
+        private static class WPFHolder
         {
-            public static readonly ImageSource Icon = new BitmapImage(new Uri("pack://application:,,,/LorraVia;component/Resources/ExportData.png"));
+            public static readonly CWPFLanguageResourceManager LanguageManager = createLanguageManager();
+
+            public static readonly ImageSource ExportDataIcon = new BitmapImage(new Uri("pack://application:,,,/LorraVia;component/Resources/ExportData.png"));
+
+            private static CWPFLanguageResourceManager createLanguageManager()
+            {
+                var languageManager = new CWPFLanguageResourceManager(LanguageTable);
+                languageManager.setLanguage(Texts.getLanguage());
+                languageManager.languageChangedEvent += (sender, e) => Texts.setLanguage(languageManager.getLanguage());
+                return languageManager;
+            }
         }
     }
 }

@@ -1,4 +1,3 @@
-using IXRIRIO.BaseToolResourceManager;
 using IXRIRIO.CoreObjects;
 using IXRIRIO.StandardTrovis5007_TV4;
 using IXRIRIO.StandardTrovis5007_TV4.Characteristics;
@@ -132,7 +131,7 @@ namespace IXRIRIO.Trovis5007_TV4.Containers
 
             // Prozent- und Literwerten
             Size size4 = getTextSize("20 mA =");
-            Size size20 = getTextSize(CMediaResources.languageStrings.get_LanguageString("strOverviewMCN") + "/R");
+            Size size20 = getTextSize(CMediaResources.languageStrings["strOverviewMCN"] + "/R");
             double fSizeHalfHeight = size20.Height / 2;
             // This left edge of the label column leaves room for "20 mA =" plus the widest name
             // text, each followed by a margin, to the left of the drawing area.
@@ -144,15 +143,15 @@ namespace IXRIRIO.Trovis5007_TV4.Containers
             {
                 //Beschriftung für  Litern und Turn down bezogen auf MCN
                 drawingGroup.Children.Add(textDrawing("20 mA =", new Point(fDrawingSizeLeft, -fDrawSize - fSizeHalfHeight), TextAlignment.Left));       
-                drawingGroup.Children.Add(textDrawing(CMediaResources.languageStrings.get_LanguageString("strOverviewMCN") + "/R", new Point(fDrawingSizeLeft + DEFAULT_MARGIN + size4.Width, -fDrawSize - fSizeHalfHeight), TextAlignment.Left));
+                drawingGroup.Children.Add(textDrawing(CMediaResources.languageStrings["strOverviewMCN"] + "/R", new Point(fDrawingSizeLeft + DEFAULT_MARGIN + size4.Width, -fDrawSize - fSizeHalfHeight), TextAlignment.Left));
                 drawingGroup.Children.Add(textDrawing(String.Format("{0} %  =", Math.Round(fillingLimit)), new Point(fDrawingSizeLeft, fDrawHs + fSizeHalfHeight), TextAlignment.Left));                       
-                drawingGroup.Children.Add(textDrawing(CMediaResources.languageStrings.get_LanguageString("strOverviewSCN"), new Point(fDrawingSizeLeft + DEFAULT_MARGIN + size4.Width, fDrawHs + fSizeHalfHeight), TextAlignment.Left));
+                drawingGroup.Children.Add(textDrawing(CMediaResources.languageStrings["strOverviewSCN"], new Point(fDrawingSizeLeft + DEFAULT_MARGIN + size4.Width, fDrawHs + fSizeHalfHeight), TextAlignment.Left));
             }
             else
             {
                 drawingGroup.Children.Add(textDrawing("20 mA =", new Point(fDrawingSizeLeft, fDrawHs + fSizeHalfHeight), TextAlignment.Left));
-                drawingGroup.Children.Add(textDrawing(CMediaResources.languageStrings.get_LanguageString("strOverviewMCN"), new Point(fDrawingSizeLeft + DEFAULT_MARGIN + size4.Width, -fDrawSize - fSizeHalfHeight), TextAlignment.Left));
-                drawingGroup.Children.Add(textDrawing(CMediaResources.languageStrings.get_LanguageString("strOverviewSCN") + "/R", new Point(fDrawingSizeLeft + DEFAULT_MARGIN + size4.Width, fDrawHs + fSizeHalfHeight), TextAlignment.Left));
+                drawingGroup.Children.Add(textDrawing(CMediaResources.languageStrings["strOverviewMCN"], new Point(fDrawingSizeLeft + DEFAULT_MARGIN + size4.Width, -fDrawSize - fSizeHalfHeight), TextAlignment.Left));
+                drawingGroup.Children.Add(textDrawing(CMediaResources.languageStrings["strOverviewSCN"] + "/R", new Point(fDrawingSizeLeft + DEFAULT_MARGIN + size4.Width, fDrawHs + fSizeHalfHeight), TextAlignment.Left));
             }
             // These single-point lines run from the left edge to x = 0 at the top, the permissible
             // level and the bottom.
@@ -188,7 +187,7 @@ namespace IXRIRIO.Trovis5007_TV4.Containers
                 double drawingSizeLeft = width / 2 - (size1.Width + DEFAULT_MARGIN + size2.Width / 2);
                 drawingGroup.Children.Add(lineDrawing(new Point(width / 2, -fDrawSize)));
                 drawingGroup.Children.Add(lineDrawing(new Point(drawingSizeLeft + DEFAULT_MARGIN, fDrawHs)));
-                String strTankGaugePipe = CMediaResources.languageStrings.get_LanguageString("strTankGaugePipe");
+                String strTankGaugePipe = CMediaResources.languageStrings["strTankGaugePipe"];
                 drawingGroup.Children.Add(textDrawing(strTankGaugePipe, new Point(-width/2, fDrawHs + getTextSize(strTankGaugePipe).Height / 2), TextAlignment.Left));
                 drawingGroup.Children.Add(lineDrawing(new Point(drawingSizeLeft + getTextSize(strTankGaugePipe).Height / 2, fDrawSize)));
                 drawingGroup.Children.Add(lineDrawing(new Point(-width / 2, fDrawSize + fDrawHmeasuringLine), new Point(width / 2, fDrawSize + fDrawHmeasuringLine)));
@@ -205,9 +204,9 @@ namespace IXRIRIO.Trovis5007_TV4.Containers
                 // GENERAL has no diameter arrow because its width varies with level.
                 switch (type)
                 {
-                    case EContainerType.VERTICAL:
-                    case EContainerType.HORIZONTAL:
-                    case EContainerType.SPHERE:
+                    case EContainerType.VERTICAL_CYLINDER:
+                    case EContainerType.HORIZONTAL_CYLINDER:
+                    case EContainerType.BALL:
                         {
                             // Behälterdurchmesser Beschriftung 
                             DrawingGroup drawingGroup2 = new DrawingGroup
@@ -250,7 +249,7 @@ namespace IXRIRIO.Trovis5007_TV4.Containers
             // for all others.
             double fResult = H;
 
-            if (type == EContainerType.HORIZONTAL)
+            if (type == EContainerType.HORIZONTAL_CYLINDER)
             {
                 if (L > H)
                     fResult = L;
@@ -280,10 +279,10 @@ namespace IXRIRIO.Trovis5007_TV4.Containers
 
             switch (type)
             {
-                case EContainerType.SPHERE:
+                case EContainerType.BALL:
                     geometry = new EllipseGeometry(a_center, fDrawD, fDrawD);
                     break;
-                case EContainerType.GENERAL:
+                case EContainerType.CHARACTERISTIC:
                     geometry = new PathGeometry();
                     PathFigure pathFigure = new PathFigure();
                     // The path starts at the bottom centre.
@@ -310,14 +309,14 @@ namespace IXRIRIO.Trovis5007_TV4.Containers
                     pathFigure.Segments.Add(new LineSegment(new Point(a_center.X, a_center.Y + fDrawH), true));
                     ((PathGeometry)geometry).Figures.Add(pathFigure);
                     break;
-                case EContainerType.VERTICAL:
-                case EContainerType.HORIZONTAL:
+                case EContainerType.VERTICAL_CYLINDER:
+                case EContainerType.HORIZONTAL_CYLINDER:
                     geometry = new PathGeometry();
                     // The figure is built upright along y and then turned by 90 - angle about the
                     // origin. An angle of 90 leaves it unrotated.
                     geometry.Transform = new RotateTransform(90-angle);
                     PathFigure pathFigure2 = new PathFigure();
-                    if (type == EContainerType.HORIZONTAL)
+                    if (type == EContainerType.HORIZONTAL_CYLINDER)
                     {
                         // For a horizontal tank, the length L replaces H as the extent along the
                         // path's axis.
@@ -361,7 +360,7 @@ namespace IXRIRIO.Trovis5007_TV4.Containers
             {
                 RectangleGeometry rectangle;
 
-                if (type == EContainerType.HORIZONTAL || type == EContainerType.SPHERE)
+                if (type == EContainerType.HORIZONTAL_CYLINDER || type == EContainerType.BALL)
                 {
                     // This rectangle runs from the top across the diameter down to Hmark. For
                     // example, fDrawD 45, Hmark 750 and D 1000 give 90 * 0.25 = 22.5 px.
@@ -456,7 +455,7 @@ namespace IXRIRIO.Trovis5007_TV4.Containers
             drawContainer.Hs = a_fMeasuringLineHeight;
 
             // Bezeichnung
-            drawContainer.bMCN = a_nominalCapacity == ENominalCapacity.MCN;
+            drawContainer.bMCN = a_nominalCapacity == ENominalCapacity.MAX;
             #endregion
 
             #region Stützstellen

@@ -24,7 +24,7 @@ namespace IXRIRIO.View4.LorraVia.Model.Activities {
       DataManagerService.OpenDatabaseConnection();
       try {
         if (DataManagerService.GetDataRecord(SerialNumber) == null) {
-          throw new InvalidOperationException(LorraViaResources.LanguageManager.getString("DataRecordNotFound").Replace("$SERIAL_NUMBER$", SerialNumber.ToString()));
+          throw new InvalidOperationException(LorraViaResources.Texts.getString("DataRecordNotFound").Replace("$SERIAL_NUMBER$", SerialNumber.ToString()));
         }
       }
       finally {
@@ -45,13 +45,13 @@ namespace IXRIRIO.View4.LorraVia.Model.Activities {
     protected override void doWork() {
       var dataRecord = DataRecord;
       if (dataRecord.ExportMappingFile == null) {
-        throw new InvalidOperationException(LorraViaResources.LanguageManager.getString("MissingMappingFile").Replace("$DEVICE_TYPE$", dataRecord.DeviceType));
+        throw new InvalidOperationException(LorraViaResources.Texts.getString("MissingMappingFile").Replace("$DEVICE_TYPE$", dataRecord.DeviceType));
       }
 
       if (!TrovisViewModuleService.IsCorrectModuleActive(dataRecord.TrovisViewModuleKey, dataRecord.TrovisViewModuleVersion)) {
         // A module loaded for this export that still does not fit would be loaded again and again.
         if (TrovisViewModuleService.IsModuleChangeActive) {
-          throw new InvalidOperationException(LorraViaResources.LanguageManager.getString("ModuleChangeFailed"));
+          throw new InvalidOperationException(LorraViaResources.Texts.getString("ModuleChangeFailed"));
         }
 
         var commandLineArguments = new LorraViaCommandLineArguments(dataRecord.SerialNumber, true);
@@ -77,7 +77,7 @@ namespace IXRIRIO.View4.LorraVia.Model.Activities {
     protected override void doWork() {
       DataRecord.InvalidateStatusInfo();
       if (DataRecord.HasError) {
-        throw new InvalidOperationException(LorraViaResources.LanguageManager.getString("DataRecordHasErrors"));
+        throw new InvalidOperationException(LorraViaResources.Texts.getString("DataRecordHasErrors"));
       }
     }
   }
@@ -121,7 +121,7 @@ namespace IXRIRIO.View4.LorraVia.Model.Activities {
 
       DataRecord.InvalidateStatusInfo();
       if (failed) {
-        throw new InvalidOperationException(LorraViaResources.LanguageManager.getString("ApplyDataFailed"));
+        throw new InvalidOperationException(LorraViaResources.Texts.getString("ApplyDataFailed"));
       }
     }
   }
@@ -149,7 +149,7 @@ namespace IXRIRIO.View4.LorraVia.Model.Activities {
           }));
 
           if (deviceValue != item.ExportValue) {
-            item.SetExportState(RenvirexExportDataRecordItemStates.ComparisonFailed, $"{LorraViaResources.LanguageManager.getString(nameof(RenvirexExportDataRecordItemStates.ComparisonFailed))} ({deviceValue})");
+            item.SetExportState(RenvirexExportDataRecordItemStates.ComparisonFailed, $"{LorraViaResources.Texts.getString(nameof(RenvirexExportDataRecordItemStates.ComparisonFailed))} ({deviceValue})");
           }
         }
         DataRecord.InvalidateStatusInfo();

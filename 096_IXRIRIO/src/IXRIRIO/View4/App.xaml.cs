@@ -15,6 +15,27 @@ namespace IXRIRIO.View4 {
             // library is activated before any window uses it.
             DockSite.ActivateProduct("SANDDOCK_LICENSE_KEY_PLACEHOLDER");
         }
+
+        /// <summary>
+        /// Reads the command line. With /s or /e the jobs it names run without a window, and the
+        /// program ends with them (exit code 1 when one failed).
+        /// </summary>
+        protected override void OnStartup(StartupEventArgs e) {
+            CProgramm.commandLine = new CCommandLineParser(e.Args);
+            // The kernel and the settings take the platform's files, registry and dialogs.
+            IXRIRIO.TrovisView4SettingsManager.CSettingsManager.provider = new IXRIRIO.TrovisView4SettingsManager.CWindowsSettingsManagerProvider();
+            IXRIRIO.TrovisView4Logic.CTV4ApplicationControlManager.provider = new IXRIRIO.TrovisView4Logic.CWindowsTrovisView4LogicProvider();
+            if (CProgramm.commandLine.forceSoftwareRendering) {
+                System.Windows.Media.RenderOptions.ProcessRenderMode = System.Windows.Interop.RenderMode.SoftwareOnly;
+            }
+            CCommandLineJobs.waitForProcessExit(CProgramm.commandLine);
+            if (CProgramm.commandLine.invisible) {
+                StartupUri = null;
+                ShutdownMode = ShutdownMode.OnExplicitShutdown;
+                System.Threading.Tasks.Task.Run(() => CCommandLineJobs.runInvisible(CProgramm.commandLine, (a_directory, a_projectData) => Dispatcher.Invoke(() => CMainWindow.print(a_directory, a_projectData, CProgramm.database, null)))).ContinueWith(a_task => Dispatcher.Invoke(() => Shutdown(a_task.Status == System.Threading.Tasks.TaskStatus.RanToCompletion && a_task.Result ? 0 : 1)));
+            }
+            base.OnStartup(e);
+        }
     }
 
     /// <summary>
