@@ -43,8 +43,8 @@ namespace IXRIRIO.View4.LorraVia.Services {
     #region Methods
 
     /// <summary>
-    /// Does nothing while another export runs. The application's message boxes answer themselves
-    /// during the export.
+    /// Does nothing while another export runs. During an export that the add-on started itself in
+    /// the module it loaded, the application's message boxes answer themselves.
     /// </summary>
     public Task ExportDeviceDataFromSapAsync(int a_serialNumber) {
       if (IsExportActive) {
@@ -54,7 +54,9 @@ namespace IXRIRIO.View4.LorraVia.Services {
       IsExportActive = true;
       return Task.Run(() => {
         try {
-          m_trovisViewModuleService.ActivateAutomatedMessageBoxProvider();
+          if (m_trovisViewModuleService.IsModuleChangeActive) {
+            m_trovisViewModuleService.ActivateAutomatedMessageBoxProvider();
+          }
           m_exportActivityGroup.reset();
           m_loadDataRecordActivity.SerialNumber = a_serialNumber;
           m_exportActivityGroup.execute();
