@@ -77,7 +77,7 @@ namespace View4.Tests
 		}
 
 		/// <summary>Starts a communication job and waits for its result.</summary>
-		private AsyncCommResult run(Action<asyncCommunicationDelegate> a_job)
+		internal static AsyncCommResult run(Action<asyncCommunicationDelegate> a_job)
 		{
 			AsyncCommResult result = AsyncCommResult.Error;
 			using (ManualResetEvent done = new ManualResetEvent(false))

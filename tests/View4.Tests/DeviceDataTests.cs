@@ -1,0 +1,91 @@
+using System;
+using System.IO;
+using System.Linq;
+using System.Reflection;
+using System.Threading;
+using IXRIRIO.BaseInterfacesAndTypes;
+using IXRIRIO.BaseResourceManager;
+using IXRIRIO.CoreDatabaseLogic;
+using IXRIRIO.CoreObjects;
+using IXRIRIO.CoreSCS;
+using IXRIRIO.TroDatabaseCompiler;
+using IXRIRIO.TrovisView4Logic;
+using IXRIRIO.TV4Interfaces;
+using Xunit;
+
+namespace View4.Tests
+{
+	/// <summary>
+	/// The device data the program ships (096_IXRIRIO/Databases and Settings): each module's definition
+	/// compiled as the build does, the kernel created on it for the module the settings install (as in
+	/// KernelTests), with DemoSCM2 as the device in place of the module's connection GUI.
+	/// </summary>
+	public class DeviceDataTests : IDisposable
+	{
+		private readonly string m_strDir = Path.Combine(Path.GetTempPath(), "devdata_" + Guid.NewGuid().ToString("N"));
+		private CTV4ApplicationControlManager m_acm;
+
+		public DeviceDataTests()
+		{
+			Directory.CreateDirectory(m_strDir);
+			CBaseLanguageResourceManager.provider = new CWindowsBaseResourceManagerProvider();
+			CTV4ApplicationControlManager.provider = new CWindowsTrovisView4LogicProvider();
+			CCoreSCS.provider = new CDemoCoreSCSProvider();
+		}
+
+		public void Dispose()
+		{
+			m_acm?.Dispose();
+			try { Directory.Delete(m_strDir, true); } catch (IOException) { } catch (UnauthorizedAccessException) { }
+		}
+
+		/// <summary>Compiles the shipped definition with the test's connection GUI and loads the module on it.</summary>
+		private void open(string a_strDatabase, string a_strModuleKey, string a_strSdcLibrary)
+		{
+			string strDefinition = Path.Combine(m_strDir, a_strDatabase + ".xml");
+			File.WriteAllText(strDefinition, File.ReadAllText(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "Program", "Databases", a_strDatabase + ".xml"))
+				.Replace("<Cell>" + a_strSdcLibrary + "</Cell>", "<Cell>View4.Tests</Cell>"));
+			CCompiler compiler = new CCompiler(CCompiler.TargetPlatform.TROVIS_VIEW);
+			compiler.loadXml(strDefinition);
+			compiler.generateSourceCode(Path.Combine(m_strDir, a_strDatabase + ".cs"), new[] { "TrovisView4Logic" }, "1.0.0.0");
+			compiler.compileToFile(false);
+			Type databaseType = Assembly.LoadFrom(Path.Combine(m_strDir, a_strDatabase + ".dll")).GetTypes().Single(t => t.Name == "CDatabase");
+
+			ITrovisView4DatabaseLoader loader = (ITrovisView4DatabaseLoader)Activator.CreateInstance(
+				typeof(KernelTests.CTestDatabaseLoader<>).MakeGenericType(databaseType), a_strModuleKey, "eng", -1, 0, 0);
+			loader.beginLoad();
+			Assert.True(loader.waitForLoadCompletedAsync().Wait(30000));
+			m_acm = loader.applicationControlManager;
+			Assert.Equal("TROVIS\\" + a_strModuleKey, m_acm.database.moduleFullKey);
+		}
+
+		private CBaseParameter parameter(int a_nId)
+		{
+			return (CBaseParameter)m_acm.database.currentParameterTable.parameters[a_nId];
+		}
+
+		/// <summary>Writes the parameter's new value to the device, changes it and reads the device's value back.</summary>
+		private void writeAndReadBack(int a_nId, string a_strValue, string a_strOther)
+		{
+			Guid guid = Guid.NewGuid();
+			Assert.Equal(AsyncCommResult.Succeeded, KernelTests.run(cb => m_acm.beginConnectToDevice(guid, cb, false, null)));
+			parameter(a_nId).setProcessed(a_strValue);
+			Assert.Equal(AsyncCommResult.Succeeded, KernelTests.run(cb => m_acm.beginWriteCompleteDevice(cb, null, false)));
+			parameter(a_nId).setProcessed(a_strOther);
+			Assert.Equal(AsyncCommResult.Succeeded, KernelTests.run(cb => m_acm.beginReadCompleteDevice(cb, null)));
+			Assert.Equal(a_strValue, parameter(a_nId).getProcessed());
+			Assert.Equal(AsyncCommResult.Succeeded, KernelTests.run(cb => m_acm.beginDisconnectFromDevice(guid, cb, null)));
+		}
+
+		[Fact]
+		public void trovis379x_readWriteAndDefaultOfTheSecondModule()
+		{
+			open("Trovis379xDatabase", "Trovis379x", "SdcSSP5GUI");
+			writeAndReadBack(3, "12.5", "1.0");
+
+			// The second module's regulation mode defaults to the first one's (CMain.getDefaultRegulationModeSecondModule).
+			parameter(1).setProcessed("Automatic");
+			Assert.Equal("2", parameter(2).defaultValue);
+		}
+	}
+}
