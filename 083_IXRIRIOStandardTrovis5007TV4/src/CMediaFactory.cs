@@ -5,7 +5,6 @@ using IXRIRIO.StandardTrovis5007_TV4.Containers;
 using IXRIRIO.StandardTrovis5007_TV4.Containers.ContainerEnds;
 using IXRIRIO.StandardTrovis5007_TV4.Media;
 using IXRIRIO.StandardTrovis5007_TV4.Lookup;
-using IXRIRIO.Tools;
 using System;
 using System.Linq;
 
@@ -327,7 +326,7 @@ namespace IXRIRIO.StandardTrovis5007_TV4
     }
 
 
-    public static CMedium createMediumFromData(IList<ITreeItem> a_parameters, ref int a_nOffset, EMediumFlags a_mediumFlags)
+    public static CMedium createMediumFromData(IList<ITreeItem> a_parameters, ref int a_nOffset, EMediumFlags a_mediumFlags = EMediumFlags.NONE)
     {
       CMedium medium = new CMedium
       {
@@ -386,7 +385,7 @@ namespace IXRIRIO.StandardTrovis5007_TV4
       a_nOffset++;
 
       // Any value other than SwitchedOff turns the correction on.
-      medium.isGasColumnCorrectionActive = Convert.ToBoolean(a_parameters[a_nOffset].intValue != (int)EGasColumnCorrection.SwitchedOff);
+      medium.isGasColumnCorrectionActive = Convert.ToBoolean(a_parameters[a_nOffset].intValue != (int)EGasColumnCorrection.Off);
       a_nOffset++;
 
       medium.maxCapacityNominal = a_parameters[a_nOffset].intValue;

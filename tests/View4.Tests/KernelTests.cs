@@ -24,8 +24,10 @@ namespace View4.Tests
 	public class KernelTests : IDisposable
 	{
 		private static readonly Lazy<Type> s_databaseType = new Lazy<Type>(compileDatabase);
+		internal static Type databaseType { get { return s_databaseType.Value; } }
 		private readonly string m_strDir = Path.Combine(Path.GetTempPath(), "kernel_" + Guid.NewGuid().ToString("N"));
 		private CTV4ApplicationControlManager m_acm;
+		private static string s_strUserInput;
 
 		private static Type compileDatabase()
 		{
@@ -43,9 +45,17 @@ namespace View4.Tests
 			Directory.CreateDirectory(m_strDir);
 			CBaseLanguageResourceManager.provider = new CWindowsBaseResourceManagerProvider();
 			CTV4ApplicationControlManager.provider = new CWindowsTrovisView4LogicProvider();
-			CCoreSCS.provider = new CDemoCoreSCSProvider();
-			// The main window's edit dialog: the user enters 7.0 %.
-			CTV4ValueParameter.editDelegate = (a_parameter, a_node, a_delayed) => { a_parameter.setProcessed("7.0"); return (CSimpleEditActionResult)true; };
+			CCoreSCS.provider = new CWindowsCoreSCSProvider();
+			// The main window's edit dialog: the user enters 7.0 %, or with nothing to enter accepts the value shown.
+			s_strUserInput = "7.0";
+			CTV4ValueParameter.editDelegate = (a_parameter, a_node, a_delayed) =>
+			{
+				if (s_strUserInput != null)
+				{
+					a_parameter.setProcessed(s_strUserInput);
+				}
+				return (CSimpleEditActionResult)true;
+			};
 			ITrovisView4DatabaseLoader loader = (ITrovisView4DatabaseLoader)Activator.CreateInstance(
 				typeof(CTestDatabaseLoader<>).MakeGenericType(s_databaseType.Value), "KernelModule", "eng", -1, 0, 0);
 			loader.beginLoad();
@@ -65,8 +75,12 @@ namespace View4.Tests
 			return m_acm.database.currentTreeTable.nodeDictionary[a_nId];
 		}
 
+		/// <summary>
+		/// A new file for a module: the kernel's newFile starts the program again with "/db module"
+		/// (followed through the code: it starts the WPF program), whose start is this load.
+		/// </summary>
 		[Fact]
-		public void loadedModule_hasItsTreeAndDefaults()
+		public void newFileForModule_hasItsTreeAndDefaults()
 		{
 			Assert.Equal("KernelModule", m_acm.database.moduleKey);
 			Assert.Equal("Test\\KernelModule", m_acm.database.moduleFullKey);
@@ -124,9 +138,28 @@ namespace View4.Tests
 		}
 
 		[Fact]
+		public void fileOfTheOtherVersion_isLoadedInItsVersion()
+		{
+			string strFile = Path.Combine(m_strDir, "v100.tro");
+			bool bDirectory, bSelection, bCommunication;
+			m_acm.convertVersion(100, out bDirectory, out bSelection, out bCommunication);
+			node(1).treeItemParameter.setProcessed("7.0");
+			m_acm.saveFileAs(strFile, (IBaseDirectoryTreeNode)m_acm.database.currentTreeTable.rootNode);
+			m_acm.convertVersion(200, out bDirectory, out bSelection, out bCommunication);
+			node(1).treeItemParameter.setProcessed("9.0");
+
+			m_acm.checkSaveRequiredCallback = () => true;
+			m_acm.checkReloadCallback = () => true;
+			Assert.True(m_acm.loadFile(strFile));
+			Assert.Equal(100, m_acm.database.versionTable.currentVersionNr);
+			Assert.Equal("7.0", node(1).treeItemParameter.getProcessed());
+		}
+
+		[Fact]
 		public void selectionToDefaultMinimumAndMaximum()
 		{
 			m_acm.currentSelectedTreeNodes.Add(node(1));
+			s_strUserInput = null;
 			m_acm.setCurrentSelectedTreeNodesToMax();
 			Assert.Equal("10.0", node(1).treeItemParameter.getProcessed());
 			m_acm.setCurrentSelectedTreeNodesToMin();
@@ -179,20 +212,39 @@ namespace View4.Tests
 			Assert.Equal("Automatic", node(5).treeItemParameter.getProcessed());
 			Assert.Equal(TParameterDataSource.Device, ((ITV4Parameter)node(1).treeItemParameter).parameterSource);
 
-			using (ManualResetEvent changed = new ManualResetEvent(false))
-			{
-				m_acm.isOnlineModeChangedEvent += (s, e) => changed.Set();
-				m_acm.goOnline();
-				Assert.True(changed.WaitOne(20000));
-				Assert.True(m_acm.isOnlineMode);
-				changed.Reset();
-				m_acm.goOffline();
-				Assert.True(changed.WaitOne(20000));
-				Assert.False(m_acm.isOnlineMode);
-			}
+			// online, the current directory's parameters are read cyclically
+			node(1).treeItemParameter.setProcessed("1.0");
+			m_acm.goOnline();
+			Assert.True(SpinWait.SpinUntil(() => m_acm.isOnlineMode, 20000));
+			Assert.True(SpinWait.SpinUntil(() => node(1).treeItemParameter.getProcessed() == "7.0", 20000));
+			// files stay as they are while online; an edit goes to the device at once
+			Assert.Throws<InvalidOperationException>(() => m_acm.saveFileAs(Path.Combine(m_strDir, "online.tro"), (IBaseDirectoryTreeNode)m_acm.database.currentTreeTable.rootNode));
+			m_acm.currentSelectedTreeNodes.Add(node(1));
+			s_strUserInput = null;
+			m_acm.setCurrentSelectedTreeNodesToMax();
+			m_acm.goOffline();
+			Assert.True(SpinWait.SpinUntil(() => !m_acm.isOnlineMode, 20000));
 
 			Assert.Equal(AsyncCommResult.Succeeded, run(cb => m_acm.beginDisconnectFromDevice(guid, cb, null)));
 			Assert.False(m_acm.isDeviceConnectionOpen);
+
+			// the maximum set online is in the device
+			node(1).treeItemParameter.setProcessed("1.0");
+			Assert.Equal(AsyncCommResult.Succeeded, run(cb => m_acm.beginConnectToDevice(guid, cb, false, null)));
+			Assert.Equal(AsyncCommResult.Succeeded, run(cb => m_acm.beginReadCompleteDevice(cb, null)));
+			Assert.Equal("10.0", node(1).treeItemParameter.getProcessed());
+			Assert.Equal(AsyncCommResult.Succeeded, run(cb => m_acm.beginDisconnectFromDevice(guid, cb, null)));
+		}
+
+		[Fact]
+		public void addOnsOfTheModule_getSettingsAndDatabase()
+		{
+			// Search is listed for all modules and disabled by this one; the recorder is the module's own.
+			CRecorderAddOn addOn = (CRecorderAddOn)Assert.Single(m_acm.addOns);
+			Assert.Equal("Right", addOn.otherSettings["Dock"]);
+			Assert.Same(m_acm.database, addOn.database);
+			Assert.Equal(new[] { 0, 1 }, m_acm.addOnUserLevelFilterDict[addOn]);
+			Assert.False(m_acm.addOnVersionFilterDict.ContainsKey(addOn));
 		}
 
 		/// <summary>Answers every question with OK or Yes.</summary>
@@ -228,6 +280,22 @@ namespace View4.Tests
 				return new CTestMessageBoxProvider();
 			}
 		}
+	}
+
+	/// <summary>Test add-on (the shipped ones are WPF windows): keeps what the kernel hands it.</summary>
+	public class CRecorderAddOn : ITV4AddOn
+	{
+		public IBaseDatabase database;
+		public Dictionary<string, string> otherSettings;
+
+		public IList<IAddOnWindow> addOnWindows { get { return null; } }
+		public IList<IAddOnMenuItem> addOnMenuItems { get { return null; } }
+		public IList<IAddOnToolBarItem> addOnToolBarItems { get { return null; } }
+		public IList<IAddOnListViewColumn> addOnListViewColumns { get { return null; } }
+		public void setDatabase(IBaseDatabase a_database) { database = a_database; }
+		public void setOtherSettings(Dictionary<string, string> a_otherSettings) { otherSettings = a_otherSettings; }
+		public void startAddOn() { }
+		public void startAddOnsCompleted() { }
 	}
 
 	/// <summary>
@@ -283,15 +351,6 @@ namespace View4.Tests
 			{
 				m_connection.disconnectFromServer();
 			}
-		}
-	}
-
-	/// <summary>Test stand-in for the platform's SCM factory (CWindowsCoreSCSProvider, not yet built): loads the named SCM type.</summary>
-	public class CDemoCoreSCSProvider : ICoreSCSPlatformProvider
-	{
-		public IXRIRIO.GenericSCM2.ISCM createNewSCMInstance(string a_strTypeName)
-		{
-			return (IXRIRIO.GenericSCM2.ISCM)Activator.CreateInstance(Type.GetType(a_strTypeName, true));
 		}
 	}
 }
