@@ -53,7 +53,12 @@ namespace IXRIRIO.View4
 		{
 			string strDatabaseName = CSettingsManager.getModuleDatabaseName(a_strModuleFullKey);
 			string strModuleDirectory = CSettingsManager.getModuleDirectory(a_strModuleFullKey, true);
+			// A compiled database ships in the module's folder or in the program's.
 			string strAssemblyPath = Path.Combine(strModuleDirectory, strDatabaseName + ".dll");
+			if (!File.Exists(strAssemblyPath))
+			{
+				strAssemblyPath = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, strDatabaseName + ".dll");
+			}
 			if (File.Exists(strAssemblyPath))
 			{
 				return Assembly.LoadFrom(strAssemblyPath);
