@@ -22,7 +22,13 @@ namespace IXRIRIO.TrovisCommonPositionerSIF.DynamicTestReport
 
             RS_OUT_OF_MEMORY = (FRC_DYNAMIC_TEST_OFFSET + 20),
 
-            RS_UNKNOWN = 255 /* error case, but send wrong error number from the table of c-code */
+            RS_UNKNOWN = 255, /* error case, but send wrong error number from the table of c-code */
+
+            // The test status as the report overview shows it.
+            TEST_NUL_INVALID = RS_NO_FUNCTION_PERFORMED,
+            TEST_VALID = RS_NO_ERROR,
+            TEST_PARTIAL_TESTED = 2,
+            TEST_ERROR = RS_UNKNOWN
         }
 
         public string errorText { get; set; }

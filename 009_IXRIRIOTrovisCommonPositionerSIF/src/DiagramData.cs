@@ -30,7 +30,7 @@ namespace IXRIRIO.TrovisCommonPositionerSIF.DynamicTestReport
         /// </summary>
         public CDataDescriptor descriptor { get; private set; }
 
-        public enum ParameterDefaultAssignement { Assigned, Unassigned };
+        public enum ParameterDefaultAssignement { Assigned, Unassigned, YAxis = Assigned };
         public ParameterDefaultAssignement defaultAssignement {get; set;}
 
         public bool isDefaultVisible { get; set; }

@@ -1,4 +1,5 @@
 using System.Collections.Generic;
+using System.Collections.ObjectModel;
 using IXRIRIO.PureBaseTools;
 using IXRIRIO.TV4Interfaces;
 
@@ -20,9 +21,13 @@ namespace IXRIRIO.TrovisCommonPositionerSIF.DynamicTestReport
         void requestWriteProtection(int a_nIndex);
     }
 
-    /// <summary>The view of the report SIF; its online thread calls back on the view's invoke object.</summary>
+    /// <summary>The view of the report SIF; its online thread calls back on the view's invoke object and has the view updated.</summary>
     public interface IReportSIF_GUI : IfSIF4GUI
     {
         IInvokeObject invokeObject { get; }
+        bool isVisible { get; }
+        void updateOverview(ObservableCollection<CReportData> a_reports);
+        void updateReportView();
+        void updateDiagramView(int[] a_tableOfCurrentReportIndex);
     }
 }

@@ -209,9 +209,9 @@ namespace IXRIRIO.TrovisCommonPositionerSIF.Histogram
                     {
                         for (int dataPoint = 0; dataPoint < histogramData.intervalCount; dataPoint++)
                         {
-                            // A cell that fails to parse is stored as 0, since TryParse leaves 0
-                            // in value.
-                            int.TryParse(table.getItem(dataPoint, dataSetCounter), out int value);
+                            // Column 0 holds the x values, so set n is column n + 1. A cell that
+                            // fails to parse is stored as 0, since TryParse leaves 0 in value.
+                            int.TryParse(table.getItem(dataSetCounter + 1, dataPoint), out int value);
                             archive.setData(archiveSetCounter, dataPoint, value, TParameterDataSource.GUI_o_CS);
                         }
                         dataSetCounter++;
@@ -543,7 +543,7 @@ namespace IXRIRIO.TrovisCommonPositionerSIF.Histogram
                             yAxeName = axeBound.yAxeCore.axeName
                         };
                         for (int i = 0; i < histogramData.intervalCount; i++)
-                            histogramExport.values[i] = new KeyValuePair<string, IBaseValueParameter>(((CPureFixedAxeCore)axeBound.xAxeCore).items[i], applicationInfo.getDatabase().currentParameterTable.parameters[histogramSet.firstObjectParameterIndex + i]);
+                            histogramExport.values[i] = new KeyValuePair<string, IBaseValueParameter>(((CPureFixedAxeCore)axeBound.xAxeCore).items[i], (IBaseValueParameter)applicationInfo.getDatabase().currentParameterTable.parameters[histogramSet.firstObjectParameterIndex + i]);
                         histograms.Add(histogramExport);
                     }
                 }
