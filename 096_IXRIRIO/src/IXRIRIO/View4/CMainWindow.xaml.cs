@@ -34,6 +34,7 @@ namespace IXRIRIO.View4
 		private CTV4ApplicationControlManager m_applicationControlManager;
 		private DispatcherTimer m_fireEventsTimer;
 		private CGUI_SIFWrapper m_shownSif;
+		private readonly Dictionary<DockableWindow, IAddOnWindow> m_addOnWindows = new Dictionary<DockableWindow, IAddOnWindow>();
 
 		public CMainWindow()
 		{
@@ -81,7 +82,11 @@ namespace IXRIRIO.View4
 			Title = m_applicationControlManager.database.applicationTitle ?? Title;
 			CCommandLineJobs.setUserLevel(m_applicationControlManager.database, strModuleFullKey, commandLine);
 
-			showOldNightlyDialog();
+			if (!showOldNightlyDialog())
+			{
+				Close();
+				return;
+			}
 			joinKernel();
 			startAddOns();
 
@@ -91,23 +96,23 @@ namespace IXRIRIO.View4
 
 		/// <summary>
 		/// A nightly build whose build date lies too long back is started only after its dialog has
-		/// counted down (or an update was started from it).
+		/// counted down (or an update was started from it); false when it is cancelled.
 		/// </summary>
-		private void showOldNightlyDialog()
+		private bool showOldNightlyDialog()
 		{
 			if (!BetaVersionAttribute.isNightlyBuildAppDomain())
 			{
-				return;
+				return true;
 			}
 			Version version = System.Reflection.Assembly.GetEntryAssembly().GetName().Version;
 			int nAgeInDays = (int)(DateTime.Now - new DateTime(2000, 1, 1).AddDays(version.Build)).TotalDays;
 			if (nAgeInDays <= OLD_NIGHTLY_DAYS)
 			{
-				return;
+				return true;
 			}
 			COldNightlyDlg dlg = new COldNightlyDlg() { Owner = this, waitTime = nAgeInDays - OLD_NIGHTLY_DAYS };
 			dlg.DataContext = new { buildConfig = "Nightly", ageInDays = nAgeInDays };
-			dlg.ShowDialog();
+			return dlg.ShowDialog() == true;
 		}
 
 		/// <summary>
@@ -117,14 +122,13 @@ namespace IXRIRIO.View4
 		private void joinKernel()
 		{
 			CTV4ApplicationControlManager acm = m_applicationControlManager;
-			acm.invokeObject = new CWPFInvokeWrapper(this);
-			acm.showHandledExceptionCallback = a_exception => CHandledExceptionDlg.show(a_exception);
-			acm.loadFileAskUserCallback = () =>
+			acm.showHandledExceptionCallback = a_exception => invoke(() => CHandledExceptionDlg.show(a_exception));
+			acm.loadFileAskUserCallback = () => invoke(() =>
 			{
 				OpenFileDialog dlg = new OpenFileDialog() { Filter = "TROVIS-VIEW (*.tro)|*.tro|*.*|*.*" };
 				return dlg.ShowDialog(this) == true && acm.loadFile(dlg.FileName);
-			};
-			acm.saveFileAsAskUserCallback = a_directory =>
+			});
+			acm.saveFileAsAskUserCallback = a_directory => invoke(() =>
 			{
 				SaveFileDialog dlg = new SaveFileDialog() { Filter = "TROVIS-VIEW (*.tro)|*.tro", FileName = acm.filenameManager.getFilename(acm.filenameManager.getFormatString()) };
 				if (dlg.ShowDialog(this) != true)
@@ -133,7 +137,7 @@ namespace IXRIRIO.View4
 				}
 				acm.saveFileAs(dlg.FileName, a_directory);
 				return true;
-			};
+			});
 			acm.saveFileAskUserCallback = a_directory =>
 			{
 				if (string.IsNullOrEmpty(acm.fileName))
@@ -143,24 +147,24 @@ namespace IXRIRIO.View4
 				acm.saveFileAs(acm.fileName, a_directory);
 				return true;
 			};
-			acm.checkSaveRequiredCallback = () =>
+			acm.checkSaveRequiredCallback = () => invoke(() =>
 			{
 				MessageBoxResultEx result = CMessageBox.Show(acm.fileName ?? Title, null, Title, MessageBoxButtons.YesNoCancel, MessageBoxIcon.Question, MessageBoxDefaultButton.Button1);
 				return result == MessageBoxResultEx.No || (result == MessageBoxResultEx.Yes && acm.saveFile(acm.database.currentTreeTable.rootNode as IBaseDirectoryTreeNode));
-			};
-			acm.checkReloadCallback = () => CMessageBox.Show(acm.fileName, null, Title, MessageBoxButtons.YesNo, MessageBoxIcon.Question, MessageBoxDefaultButton.Button2) == MessageBoxResultEx.Yes;
-			acm.inconsistentSaveDatasetCallback = () => CMessageBox.Show(acm.fileName ?? Title, null, Title, MessageBoxButtons.YesNo, MessageBoxIcon.Warning, MessageBoxDefaultButton.Button2) == MessageBoxResultEx.Yes;
-			acm.showExportCallback = () =>
+			});
+			acm.checkReloadCallback = () => invoke(() => CMessageBox.Show(acm.fileName, null, Title, MessageBoxButtons.YesNo, MessageBoxIcon.Question, MessageBoxDefaultButton.Button2) == MessageBoxResultEx.Yes);
+			acm.inconsistentSaveDatasetCallback = () => invoke(() => CMessageBox.Show(acm.fileName ?? Title, null, Title, MessageBoxButtons.YesNo, MessageBoxIcon.Warning, MessageBoxDefaultButton.Button2) == MessageBoxResultEx.Yes);
+			acm.showExportCallback = () => invoke(() =>
 			{
 				SaveFileDialog dlg = new SaveFileDialog() { Filter = "XML (*.xml)|*.xml" };
 				return dlg.ShowDialog(this) == true ? dlg.FileName : null;
-			};
+			});
 			acm.printDirectoryCallback = (a_directory, a_projectData) => invoke(() => print(a_directory, a_projectData, acm.database, this));
-			acm.getGUIElementRectCallback = a_strName =>
+			acm.getGUIElementRectCallback = a_strName => invoke(() =>
 			{
 				FrameworkElement element = findElement(a_strName);
 				return element == null ? (object)null : new Rect(element.PointToScreen(new Point(0, 0)), new Size(element.ActualWidth, element.ActualHeight));
-			};
+			});
 			acm.flashGUIElementsEvent += (s, a) => invoke(() =>
 			{
 				foreach (FrameworkElement element in a.flashGUIElements.Select(findElement).Where(el => el != null))
@@ -172,6 +176,14 @@ namespace IXRIRIO.View4
 			acm.fileNameChangedEvent += (s, a) => invoke(() => Title = acm.database.applicationTitle + " - " + acm.fileName);
 			acm.isOnlineModeChangedEvent += (s, a) => invoke(() => m_ctrlOnlineModeToolbarButton.IsChecked = acm.isOnlineMode);
 			acm.currentDirectoryChangedEvent += (s, a) => invoke(showCurrentDirectory);
+			// The layout goes back to each add-on window's own side.
+			acm.resetLayoutEvent += (s, a) => invoke(() =>
+			{
+				foreach (KeyValuePair<DockableWindow, IAddOnWindow> window in m_addOnWindows)
+				{
+					m_ctrlDockSite.Dock(window.Key, toDock(window.Value.defaultDock));
+				}
+			});
 			showCurrentDirectory();
 
 			m_fireEventsTimer = new DispatcherTimer(TimeSpan.FromMilliseconds(CTV4ApplicationControlManager.provider.onlineTimerPeriod), DispatcherPriority.Background, acm.fireEventsTick, Dispatcher);
@@ -189,6 +201,7 @@ namespace IXRIRIO.View4
 				{
 					DockableWindow window = new DockableWindow() { Title = addOnWindow.windowTitle, Guid = addOnWindow.guid, Content = addOnWindow.frameworkElement };
 					m_ctrlDockSite.Dock(window, toDock(addOnWindow.defaultDock));
+					m_addOnWindows.Add(window, addOnWindow);
 					addOnWindow.visiblityRequestedEvent += (s, a) => invoke(() => m_ctrlDockSite.Activate(window));
 				}
 				foreach (IAddOnMenuItem menuItem in (addOn.addOnMenuItems ?? new IAddOnMenuItem[0]).OrderBy(m => m.order))
@@ -286,9 +299,17 @@ namespace IXRIRIO.View4
 			new CPrintSetup(printData) { Owner = a_owner }.ShowDialog();
 		}
 
+		/// <summary>
+		/// The kernel calls from its logic thread; the window's work runs on the window's thread.
+		/// </summary>
 		private void invoke(Action a_action)
 		{
 			Dispatcher.Invoke(a_action);
+		}
+
+		private T invoke<T>(Func<T> a_function)
+		{
+			return Dispatcher.Invoke(a_function);
 		}
 
 		private IBaseDirectoryTreeNode rootDirectory
