@@ -30,7 +30,7 @@ namespace View4.Tests
 			Directory.CreateDirectory(m_strDir);
 			CBaseLanguageResourceManager.provider = new CWindowsBaseResourceManagerProvider();
 			CTV4ApplicationControlManager.provider = new CWindowsTrovisView4LogicProvider();
-			CCoreSCS.provider = new CDemoCoreSCSProvider();
+			CCoreSCS.provider = new CWindowsCoreSCSProvider();
 		}
 
 		public void Dispose()
