@@ -30,7 +30,7 @@ namespace View4.Tests
 			Directory.CreateDirectory(m_strDir);
 			CBaseLanguageResourceManager.provider = new CWindowsBaseResourceManagerProvider();
 			CTV4ApplicationControlManager.provider = new CWindowsTrovisView4LogicProvider();
-			CCoreSCS.provider = new CDemoCoreSCSProvider();
+			CCoreSCS.provider = new CWindowsCoreSCSProvider();
 		}
 
 		public void Dispose()
@@ -86,6 +86,30 @@ namespace View4.Tests
 			// The second module's regulation mode defaults to the first one's (CMain.getDefaultRegulationModeSecondModule).
 			parameter(1).setProcessed("Automatic");
 			Assert.Equal("2", parameter(2).defaultValue);
+		}
+
+		[Fact]
+		public void trovisPositioner_readWriteAndTravelUnitOfTheActuator()
+		{
+			open("TrovisPositionerDatabase", "TrovisPositioner", "SdcHARTGUI");
+			writeAndReadBack(3, "12.5", "1.0");
+
+			// The travel's unit follows the actuator (CRange.getRangeOption).
+			Assert.Equal("mm", parameter(2).unit);
+			parameter(1).setProcessed("Rotary");
+			Assert.Equal("°", parameter(2).unit);
+		}
+
+		/// <summary>Modules whose linked functions open the module's windows: their data is compiled, loaded, written and read.</summary>
+		[Theory]
+		[InlineData("Trovis5007Database", "Trovis5007")]
+		[InlineData("Trovis500xDatabase", "Trovis500x")]
+		[InlineData("Trovis5757_7Database", "Trovis5757_7")]
+		[InlineData("TrovisGSMDatabase", "TrovisGSM")]
+		public void controllerModule_readWrite(string a_strDatabase, string a_strModuleKey)
+		{
+			open(a_strDatabase, a_strModuleKey, "SdcSSP5GUI");
+			writeAndReadBack(3, "12.5", "1.0");
 		}
 	}
 }
