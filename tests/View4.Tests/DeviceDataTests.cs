@@ -11,6 +11,7 @@ using IXRIRIO.CoreSCS;
 using IXRIRIO.TroDatabaseCompiler;
 using IXRIRIO.TrovisView4Logic;
 using IXRIRIO.TV4Interfaces;
+using IXRIRIO.TurboDataSet;
 using Xunit;
 
 namespace View4.Tests
@@ -110,6 +111,26 @@ namespace View4.Tests
 		{
 			open(a_strDatabase, a_strModuleKey, "SdcSSP5GUI");
 			writeAndReadBack(3, "12.5", "1.0");
+		}
+
+		/// <summary>The program's family installs each shipped definition as a module with its settings and version file.</summary>
+		[Fact]
+		public void shippedFamily_installsEveryDefinition()
+		{
+			string strProgram = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "Program");
+			CTurboDataSet family = new CTurboDataSet();
+			family.readXml(Path.Combine(strProgram, "FamilyConfig_TROVIS.xml"));
+			CTurboDataTable modules = family.getTable("_Modules");
+
+			Assert.Equal(Directory.GetFiles(Path.Combine(strProgram, "Databases"), "*.xml").Select(Path.GetFileNameWithoutExtension).OrderBy(s => s),
+				modules.rows.Select(r => r["Database"]).OrderBy(s => s));
+			foreach (var row in modules.rows)
+			{
+				string strModuleDir = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, row["Directory"]);
+				Assert.True(File.Exists(Path.Combine(strModuleDir, "ModuleConfig_" + row["ModuleKey"] + ".xml")), row["ModuleKey"]);
+				Assert.True(File.Exists(Path.Combine(strModuleDir, row["Database"] + "_version.xml")), row["ModuleKey"]);
+				Assert.True(File.Exists(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "Languages", row["Database"] + "_eng.xml")), row["ModuleKey"]);
+			}
 		}
 	}
 }
