@@ -2,6 +2,9 @@ using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
+using System.Threading;
+using IXRIRIO.PureBaseTools;
+using IXRIRIO.StandardTrovisCommonSIF;
 using IXRIRIO.BaseResourceManager;
 using IXRIRIO.CoreObjects;
 using IXRIRIO.TrovisCommonPositionerSIF;
@@ -18,7 +21,7 @@ namespace View4.Tests
 		public TrovisCommonPositionerSIFTests()
 		{
 			CBaseLanguageResourceManager.provider = new CWindowsBaseResourceManagerProvider();
-			CBaseLanguageResourceManager.addLanguagePath(Path.GetDirectoryName(typeof(CStaticLanguage).Assembly.Location));
+			CBaseLanguageResourceManager.addLanguagePath(Path.GetDirectoryName(typeof(IXRIRIO.TrovisCommonPositionerSIF.CStaticLanguage).Assembly.Location));
 		}
 
 		static progressDelegate noProgress = (p, e, s) => { };
@@ -149,10 +152,8 @@ namespace View4.Tests
 			return host;
 		}
 
-		[Fact]
-		public void reportSifBuildsTheReportsAndTheirDiagramFromTheTestData()
+		static CFSTReportSIF createReportSif(CSifHost host)
 		{
-			CSifHost host = reportDevice();
 			CFSTReportSIF sif = new CFSTReportSIF();
 			sif.setCommunication(host.connection);
 			sif.create(CTestTreeItem.list("FST", "Full stroke test", "", 2, 2, "RepIdx", "RepData",
@@ -163,6 +164,14 @@ namespace View4.Tests
 				1, 20480, "WORD", "CourseData", "CourseRef",
 				0, 0, "t", "s", 0, 10, 1, "x", "%", 0, 100,
 				1, 0, 600, "WORD", "FF0000FF", 1, 1), host);
+			return sif;
+		}
+
+		[Fact]
+		public void reportSifBuildsTheReportsAndTheirDiagramFromTheTestData()
+		{
+			CSifHost host = reportDevice();
+			CFSTReportSIF sif = createReportSif(host);
 
 			Assert.Equal(7, sif.getReadItemCount());
 			Assert.False(sif.read(new List<ITreeItem>(), host, noProgress).hasError);
@@ -185,6 +194,70 @@ namespace View4.Tests
 			Assert.Equal(2, table.rowCount);
 			Assert.Equal("102", table.getItem(3, 1));
 			Assert.Equal("1", table.getItem(12, 1));
+		}
+
+		[Fact]
+		public void histogramSifReadsTheShownSetOnlineWhileItsViewIsVisible()
+		{
+			CSifHost host = histogramDevice();
+			CHistogramSIF sif = createHistogramSif(host);
+			// the third day: set 3 of the object, intervals 9 to 11
+			sif.setArchivIndex(1);
+			sif.setArchivSetIndex(2);
+			sif.SIFGui = CStub<IIGf_GUI_SIFBase>.create(new Dictionary<string, Func<object[], object>> { { "get_isVisible", a => true } });
+
+			sif.setOperatingMode(true);
+			try
+			{
+				DateTime end = DateTime.Now.AddSeconds(10);
+				while (sif.barGraphData.values.All(v => v.y == 0) && DateTime.Now < end)
+					Thread.Sleep(20);
+			}
+			finally
+			{
+				sif.setOperatingMode(false);
+			}
+
+			Assert.Equal(new[] { 10.0, 11.0, 12.0 }, sif.barGraphData.values.Select(v => v.y));
+			Assert.Contains("HistFirst=9", host.writes);
+			Assert.NotEmpty(host.clearedGroups);
+		}
+
+		[Fact]
+		public void reportSifReadsFlagsAndARequestedReportOnline()
+		{
+			CSifHost host = reportDevice();
+			CFSTReportSIF sif = createReportSif(host);
+			sif.SIFGui = CStub<IReportSIF_GUI>.create(new Dictionary<string, Func<object[], object>>
+			{
+				{ "get_isVisible", a => true },
+				{ "get_invokeObject", a => new CDirectExecuteInvokeWrapper() },
+			});
+
+			sif.setOperatingMode(true);
+			try
+			{
+				// the cyclic read brings the flags and the diagrams' reports
+				DateTime end = DateTime.Now.AddSeconds(10);
+				while (sif.reports[1].diagram == null && DateTime.Now < end)
+					Thread.Sleep(20);
+				Assert.True(sif.reports[0].getIsValid());
+				sif.setLastActiveReport(1);
+				sif.requestReadReport(1);
+				Assert.True(sif.readingReportData);
+				end = DateTime.Now.AddSeconds(10);
+				while (sif.readingReportData && DateTime.Now < end)
+					Thread.Sleep(20);
+			}
+			finally
+			{
+				sif.setOperatingMode(false);
+			}
+
+			Assert.False(sif.readingReportData);
+			Assert.Equal("102", sif.reports[1].getCurrentValueAsObject("paramDeltaP"));
+			Assert.Equal(20, sif.reports[1].diagram.courses[0].getRawData(1));
+			Assert.Equal(1, sif.currentReportIndex);
 		}
 	}
 }
