@@ -104,6 +104,7 @@ namespace View4.Tests
 
 			IList<IExportSingleHistogramData> histograms = sif.getExportInterface<IMultiHistogramExportData>().histograms;
 			Assert.Equal(8, histograms.Count);
+			Assert.Equal("Travel: Day 1", histograms[1].histogramName);
 			Assert.Equal("high", histograms[1].values[2].Key);
 			Assert.Equal(6, histograms[1].values[2].Value.intValue);
 			Assert.Equal("Travel", histograms[1].xAxeName);
