@@ -131,12 +131,13 @@ namespace View4.Tests
 			}
 		}
 
-		/// <summary>A parameter that keeps its raw text; its processed text is the raw text.</summary>
-		public static IBaseParameter parameter()
+		/// <summary>A value parameter that keeps its raw text; its processed text is the raw text.</summary>
+		public static IBaseValueParameter parameter(string a_strName = "P")
 		{
 			Dictionary<string, object> values = new Dictionary<string, object> { { "Value", "0" } };
-			return CStub<IBaseParameter>.create(new Dictionary<string, Func<object[], object>>
+			return CStub<IBaseValueParameter>.create(new Dictionary<string, Func<object[], object>>
 			{
+				{ "get_name", a => a_strName },
 				{ "get_Value", a => values["Value"] },
 				{ "set_Value", a => values["Value"] = a[0] },
 				{ "get_intValue", a => int.Parse((string)values["Value"]) },

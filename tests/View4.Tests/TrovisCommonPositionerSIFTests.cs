@@ -26,24 +26,6 @@ namespace View4.Tests
 
 		static progressDelegate noProgress = (p, e, s) => { };
 
-		/// <summary>A value parameter with a name, keeping its raw text; its processed text is the raw text.</summary>
-		static IBaseValueParameter parameter(string a_strName = "P")
-		{
-			Dictionary<string, object> values = new Dictionary<string, object> { { "Value", "0" } };
-			return CStub<IBaseValueParameter>.create(new Dictionary<string, Func<object[], object>>
-			{
-				{ "get_name", a => a_strName },
-				{ "get_Value", a => values["Value"] },
-				{ "set_Value", a => values["Value"] = a[0] },
-				{ "get_intValue", a => int.Parse((string)values["Value"]) },
-				{ "set_intValue", a => values["Value"] = a[0].ToString() },
-				{ "get_defaultValue", a => "0" },
-				{ "get_parameterSource", a => values.TryGetValue("parameterSource", out object s) ? s : TParameterDataSource.None },
-				{ "set_parameterSource", a => values["parameterSource"] = a[0] },
-				{ "getProcessed", a => values["Value"] },
-			});
-		}
-
 		/// <summary>The last value written to the named parameter before the current read.</summary>
 		static int lastWrite(CSifHost a_host, string a_strName) => int.Parse(a_host.writes.Last(w => w.StartsWith(a_strName + "=")).Split('=')[1]);
 
@@ -55,7 +37,7 @@ namespace View4.Tests
 		{
 			a_host.communicationParameters["HistogramObjectID"] = "5";
 			for (int i = 0; i < 24; i++)
-				a_host.parameters[5 << 16 | i] = parameter();
+				a_host.parameters[5 << 16 | i] = CSifHost.parameter();
 			CHistogramSIF sif = new CHistogramSIF();
 			sif.setCommunication(a_host.connection);
 			sif.create(CTestTreeItem.list("Travel", "TravelExp", 3, 8,
@@ -147,9 +129,9 @@ namespace View4.Tests
 			});
 			for (int k = 0; k < 10; k++)
 				for (int r = 0; r < 2; r++)
-					host.parameters[100 * (k + 1) + r] = parameter("Value" + k);
+					host.parameters[100 * (k + 1) + r] = CSifHost.parameter("Value" + k);
 			foreach (int nID in new[] { 2000, 2001, 2100, 2101, 2200, 2201, 3000, 3010, 3020, 3030, 4000, 4100, 20480, 20481, 20482, 24560, 600 })
-				host.parameters[nID] = parameter();
+				host.parameters[nID] = CSifHost.parameter();
 			return host;
 		}
 
