@@ -83,6 +83,7 @@ namespace View4.Tests
 		{
 			open("Trovis379xDatabase", "Trovis379x", "SdcSSP5GUI");
 			writeAndReadBack(3, "12.5", "1.0");
+			writeAndReadBack(4, "TV379", "TAG");
 
 			// The second module's regulation mode defaults to the first one's (CMain.getDefaultRegulationModeSecondModule).
 			parameter(1).setProcessed("Automatic");
