@@ -24,9 +24,9 @@ namespace IXRIRIO.TrovisCommonPositionerSIF.DynamicTestReport
     /// <para>Create parameters, in this order: export name, diagram title, report view layout file
     /// (a data set in the module directory, "" for none), report count, active report count, report
     /// index parameter, report data parameter, the three flags (each its parameter, one byte per
-    /// report, and the start ID of its parameters, one per report), write protection parameter, related reports parameter (one INT16 per diagram), diagram
-    /// count, samples per diagram, diagram index parameter, sampling rate ID, related report ID,
-    /// invalid raw sample value; then the report data descriptors and the config descriptors (each a
+    /// report, and the start ID of its parameters, one per report), write protection parameter,
+    /// related reports parameter (one INT16 per diagram), diagram count, samples per diagram,
+    /// diagram index parameter, sampling rate ID, related report ID, invalid raw sample value; then the report data descriptors and the config descriptors (each a
     /// count, then ID and type); the courses (a count, then start ID, type, samples parameter and
     /// reference parameter); the diagram view (view flags, presentation flags, x axis name, unit,
     /// min and max, a count of y axes with the same four each); the diagram parameters (a count,
