@@ -117,7 +117,7 @@ namespace IXRIRIO.HARTSCM2
             if (!expDevTypeParam.error.hasError)
             {
                 // Parses the decimal text of the expanded device type. Text that is not a number
-                // throws, and the worker thread's catch turns that into an Unknown error on the
+                // throws, and the worker thread's catch turns that into an OTHER_ERROR on the
                 // queued parameters.
                 int nExpDevType = Int32.Parse(expDevTypeParam.data);
                 // A non negative locked type rejects any other device, and that mismatch is

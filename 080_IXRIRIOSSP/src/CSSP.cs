@@ -539,7 +539,7 @@ namespace IXRIRIO.SSP
 
     /// <summary>
     /// Reads the given parameters. In loop mode it repeats until the progress delegate cancels, and
-    /// it uses FAST struct analysis instead of CONFIRMED. Unknown or unreadable parameters get an
+    /// it uses fast struct analysis instead of exact. Unknown or unreadable parameters get an
     /// error and are left out of the work list. Results and errors are written into the passed
     /// CReadWriteParameter objects.
     /// </summary>
@@ -1044,7 +1044,7 @@ namespace IXRIRIO.SSP
     #region privat functions - Reading and Writing
 
     /// <summary>
-    /// Builds one command list for all normal parameters, then one separate CONFIRMED list per
+    /// Builds one command list for all normal parameters, then one separate exact list per
     /// complex-write parameter, so each complex parameter's pre-writes run only around its own
     /// commands. Any exception, including a duplicate id in createParameterDict, marks the whole
     /// request as an optimize error and returns false.

@@ -72,7 +72,7 @@ namespace IXRIRIO.Communication.Modules
                 catch (Exception e)
                 {
                     m_baseSCM2.addLogLine("CReadThread | workerMain", "Exception catched! Message: " + e.Message);
-                    // An exception fills every parameter of the entry with SCM_ERROR so callers
+                    // An exception fills every parameter of the entry with OTHER_ERROR so callers
                     // see the failure instead of stale data.
                     if (m_currentReadQueueEntry != null)
                     {
