@@ -9,10 +9,8 @@ namespace IXRIRIO.CoreDatabaseLogic
 	/// A parameter whose values are the rows of a user table: the raw value is the row's value
 	/// column, the processed value its name column. The range string limits the rows offered.
 	/// </summary>
-	public class CComboParameter : CBaseParameter, IBaseComboParameter
+	public class CComboParameter : CStoredValueParameter, IBaseComboParameter
 	{
-		private string[] m_strValues;
-		private bool[] m_bInitialized;
 
 		[EditorBrowsable(EditorBrowsableState.Never)]
 		public CComboParameter(CBaseParameterTable a_parameterTable)
@@ -100,73 +98,6 @@ namespace IXRIRIO.CoreDatabaseLogic
 		#endregion
 
 		#region value
-		private void ensureStore()
-		{
-			if ((m_strValues == null) || (m_strValues.Length != dimension))
-			{
-				m_strValues = new string[dimension];
-				m_bInitialized = new bool[dimension];
-			}
-		}
-
-		public override string getRawValue(int a_nArrayIndex)
-		{
-			ensureStore();
-			return m_strValues[a_nArrayIndex] ?? defaultValue;
-		}
-
-		public override bool getIsParameterValueInitialized(int a_nArrayIndex)
-		{
-			ensureStore();
-			return m_bInitialized[a_nArrayIndex];
-		}
-
-		public override void setRawValue(string a_strRawValue, int a_nArrayIndex)
-		{
-			ensureStore();
-			if (m_bInitialized[a_nArrayIndex] && (m_strValues[a_nArrayIndex] == a_strRawValue))
-			{
-				onParameterValueNotChanged();
-				return;
-			}
-			if (!onBeforeParameterValueChanged())
-			{
-				return;
-			}
-			m_strValues[a_nArrayIndex] = a_strRawValue;
-			m_bInitialized[a_nArrayIndex] = true;
-			if (!modifiedFlag)
-			{
-				modifiedFlag = true;
-			}
-			checkValid(a_nArrayIndex);
-			onParameterValueChanged();
-		}
-
-		public override bool loadDefault(bool a_bForceDefault, bool a_bCheckValid)
-		{
-			if (!a_bForceDefault && keepUnchangedByLoadingDefaultFlag)
-			{
-				return false;
-			}
-			ensureStore();
-			bool bChanged = false;
-			string strDefault = defaultValue;
-			for (int i = 0; i < dimension; i++)
-			{
-				if (!m_bInitialized[i] || (m_strValues[i] != strDefault))
-				{
-					setRawValue(strDefault, i);
-					bChanged = true;
-				}
-			}
-			if (a_bCheckValid)
-			{
-				checkValid(-1);
-			}
-			return bChanged;
-		}
-
 		/// <summary>
 		/// A value that no row of the linked table (within the range) holds is invalid.
 		/// </summary>

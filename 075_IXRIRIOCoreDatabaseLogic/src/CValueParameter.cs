@@ -10,10 +10,8 @@ namespace IXRIRIO.CoreDatabaseLogic
 	/// A numeric parameter: the raw value is the number the device holds, the processed value is
 	/// the raw value times the conversion factor, written with the printf format of the database.
 	/// </summary>
-	public class CValueParameter : CBaseParameter, IBaseValueParameter
+	public class CValueParameter : CStoredValueParameter, IBaseValueParameter
 	{
-		private string[] m_strValues;
-		private bool[] m_bInitialized;
 
 		[EditorBrowsable(EditorBrowsableState.Never)]
 		public CValueParameter(CBaseParameterTable a_parameterTable)
@@ -67,77 +65,6 @@ namespace IXRIRIO.CoreDatabaseLogic
 		}
 
 		#region value
-		private void ensureStore()
-		{
-			if ((m_strValues == null) || (m_strValues.Length != dimension))
-			{
-				m_strValues = new string[dimension];
-				m_bInitialized = new bool[dimension];
-			}
-		}
-
-		public override string getRawValue(int a_nArrayIndex)
-		{
-			ensureStore();
-			return m_strValues[a_nArrayIndex] ?? defaultValue;
-		}
-
-		public override bool getIsParameterValueInitialized(int a_nArrayIndex)
-		{
-			ensureStore();
-			return m_bInitialized[a_nArrayIndex];
-		}
-
-		public override void setRawValue(string a_strRawValue, int a_nArrayIndex)
-		{
-			ensureStore();
-			if (m_bInitialized[a_nArrayIndex] && (m_strValues[a_nArrayIndex] == a_strRawValue))
-			{
-				onParameterValueNotChanged();
-				return;
-			}
-			if (!onBeforeParameterValueChanged())
-			{
-				return;
-			}
-			m_strValues[a_nArrayIndex] = a_strRawValue;
-			m_bInitialized[a_nArrayIndex] = true;
-			if (!modifiedFlag)
-			{
-				modifiedFlag = true;
-			}
-			checkValid(a_nArrayIndex);
-			onParameterValueChanged();
-		}
-
-		/// <summary>
-		/// Sets every array position to the default; returns whether a value changed. A parameter
-		/// kept unchanged by loading defaults keeps its value unless forced.
-		/// </summary>
-		public override bool loadDefault(bool a_bForceDefault, bool a_bCheckValid)
-		{
-			if (!a_bForceDefault && keepUnchangedByLoadingDefaultFlag)
-			{
-				return false;
-			}
-			ensureStore();
-			bool bChanged = false;
-			string strDefault = defaultValue;
-			for (int i = 0; i < dimension; i++)
-			{
-				if (!m_bInitialized[i] || (m_strValues[i] != strDefault))
-				{
-					setRawValue(strDefault, i);
-					bChanged = true;
-				}
-			}
-			if (a_bCheckValid)
-			{
-				checkValid(-1);
-			}
-			return bChanged;
-		}
-
 		/// <summary>
 		/// A value outside minValue..maxValue is invalid; a_nChangedArrayIndex -1 checks all
 		/// positions.
