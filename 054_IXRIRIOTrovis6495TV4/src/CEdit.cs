@@ -464,7 +464,7 @@ namespace IXRIRIO.Trovis6495_TV4
     public static CSimpleActionResult PostReadFirmwareversionOderBuildnummer(IList<ITreeItem> a_Data, IApplicationInfo a_ApplicationInfo, IList<IDelayedOperation> a_delayedOperations)
     {
       #region Firmware Version differenciate minor and hotfix
-      uint current_version_nr = a_ApplicationInfo.getDatabase().versionTable.currentVersionNr;
+      int current_version_nr = a_ApplicationInfo.getDatabase().versionTable.currentVersionNr;
       // Databases below version number 120 keep the version text as it was read.
       if (current_version_nr < 120)
       {

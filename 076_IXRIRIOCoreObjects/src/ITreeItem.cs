@@ -260,6 +260,8 @@ namespace IXRIRIO.CoreObjects
 		/// The object's value will not be changed automatically, e.g. by the <see cref="IBaseBinder">binder</see>.
 		/// </summary>
 		Locked = 0x00000010,
+		// The name the device modules' edit functions use: a disabled item cannot be edited.
+		TIF_DISABLED = Locked,
 		/// <summary>
 		/// The object's value has been read from a physical device.
 		/// </summary>
