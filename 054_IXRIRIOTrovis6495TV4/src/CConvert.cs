@@ -41,8 +41,8 @@ namespace IXRIRIO.Trovis6495_TV4
     }
 
     /// <summary>
-    /// Inverse of ConvertOperatingAOToProcessed. Voltage ranges give (p - 25) / 125, so 100 gives
-    /// 0.6 and 0 gives -0.2. Other ranges give p / 100.
+    /// Inverse of ConvertOperatingAOToProcessed. Voltage ranges give (p + 25) / 125, so 100 gives
+    /// 1.0 and 0 gives 0.2. Other ranges give p / 100.
     /// </summary>
     public static string ConvertOperatingAOToRaw(IList<ITreeItem> a_data, IApplicationInfo a_applicationInfo)
     {
@@ -55,7 +55,7 @@ namespace IXRIRIO.Trovis6495_TV4
       if (iOutputRange == (int)CMain.TRangeSOAM.VOLTAGE_0_10_V || iOutputRange == (int)CMain.TRangeSOAM.VOLTAGE_MINUS_10_0_1_V)
       {
         //Voltage signals (-10 - 10V)
-        dSignalRaw = (dSignalConfiguredAdvanced - 25) / 125;
+        dSignalRaw = (dSignalConfiguredAdvanced + 25) / 125;
       }
       else
       {

@@ -102,6 +102,21 @@ namespace View4.Tests
 			Assert.Equal("°", parameter(2).unit);
 		}
 
+		[Fact]
+		public void trovis6495_readWriteThroughTheConversionAndRangeOfTheInputUnit()
+		{
+			open("Trovis6495Database", "Trovis6495", "SdcSSP5GUI");
+			// The output goes to the device through CConvert.ConvertOperatingAO, for a current and a voltage range.
+			writeAndReadBack(8, "50.0", "1.0");
+			parameter(7).setProcessed("0..10 V");
+			writeAndReadBack(8, "50.0", "1.0");
+
+			// The input unit's range follows the input signal (CRange.RangeInputUnit).
+			Assert.Equal("", parameter(5).rangeString);
+			parameter(2).setProcessed("Pt100");
+			Assert.Equal("1..2", parameter(5).rangeString);
+		}
+
 		/// <summary>Modules whose linked functions open the module's windows: their data is compiled, loaded, written and read.</summary>
 		[Theory]
 		[InlineData("Trovis5007Database", "Trovis5007")]
