@@ -115,6 +115,11 @@ namespace View4.Tests
 			Assert.Equal("", parameter(5).rangeString);
 			parameter(2).setProcessed("Pt100");
 			Assert.Equal("1..2", parameter(5).rangeString);
+
+			// For interface input the input signal's post-edit (CEdit.PostEditInputType) locks the unit.
+			parameter(2).setProcessed("Interface");
+			parameter(2).postEdit(new IDelayedOperation[0]);
+			Assert.Equal(TTreeItemFlags.TIF_DISABLED, parameter(5).treeItemFlags & TTreeItemFlags.TIF_DISABLED);
 		}
 
 		/// <summary>Modules whose linked functions open the module's windows: their data is compiled, loaded, written and read.</summary>
