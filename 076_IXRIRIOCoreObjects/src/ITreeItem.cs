@@ -192,7 +192,11 @@ namespace IXRIRIO.CoreObjects
 		/// <summary>
 		/// The parameter's dialog requires a value.
 		/// </summary>
-		CmgRequired = 0x0800
+		CmgRequired = 0x0800,
+		// The names of the first 5006 versions: shown, greyed out, marked.
+		PARAMETERFLAG_VISIBLE = Visible,
+		PARAMETERFLAG_DISABLED = Locked,
+		PARAMETERFLAG_WARNING = Invalid
 	}
 
 	/// <summary>
@@ -268,6 +272,9 @@ namespace IXRIRIO.CoreObjects
 		/// The object's value has been written from a physical device to memory.
 		/// </summary>
 		Write = 0x00000040,
+		// The names of the first 5006 versions: shown, greyed out.
+		TREEITEMFLAG_VISIBLE = Visible,
+		TREEITEMFLAG_DISABLED = Locked,
 		// The names that the emulator IO add-on gives the same rights: every IO shown, inputs
 		// written, outputs read, outputs without an input locked.
 		MessWertArchivNichtLoeschen = Visible,

@@ -23,4 +23,16 @@ public class CEdit
       nExponent = 0;
     a_fRangePower10 = Math.Pow(10.0, nExponent);
   }
+
+  /// <summary>
+  /// Splits an error text into the message box's text, its first line, and the description, the
+  /// lines after it; a text of one line has an empty description.
+  /// </summary>
+  public static void splitMessageBoxText(string a_strText, out string a_strFirst, out string a_strSecond)
+  {
+    string strText = a_strText ?? "";
+    int nBreak = strText.IndexOf('\n');
+    a_strFirst = (nBreak < 0 ? strText : strText.Substring(0, nBreak)).TrimEnd('\r');
+    a_strSecond = nBreak < 0 ? "" : strText.Substring(nBreak + 1).Trim();
+  }
 }

@@ -4,11 +4,9 @@ using System.Windows;
 using System.Globalization;
 
 using IXRIRIO.BaseResourceManager;
-using IXRIRIO.ElementsDB;
 using IXRIRIO.CoreObjects;
 using IXRIRIO.TV4Interfaces;
 
-using TrovisCommonTools;
 
 namespace IXRIRIO.Trovis5006_TV4
 {
@@ -607,6 +605,14 @@ namespace IXRIRIO.Trovis5006_TV4
             }
 
             return (btest);
+        }
+
+        /// <summary>
+        /// The operating modes that measure a filling level: standard, truck and stilling well.
+        /// </summary>
+        internal static bool isOperatingModeFillingLevel(TOperatingMode a_mode)
+        {
+            return a_mode == TOperatingMode.MODE_FILLING_LEVEL || a_mode == TOperatingMode.MODE_FILLING_LEVEL_TRUCK || a_mode == TOperatingMode.MODE_FILLING_LEVEL_STILLING_WELL;
         }
     }
 }

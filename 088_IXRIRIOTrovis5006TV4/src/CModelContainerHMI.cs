@@ -22,6 +22,7 @@ namespace IXRIRIO.Trovis5006_TV4
         BOTTOM_KORB = 2,
         BOTTOM_R_r = 3,
         BOTTOM_R = 4,
+        BOTTOM_FLAT = BOTTOM_EBEN,
     }
 
     // Define container angle of measuring probe
@@ -84,6 +85,14 @@ namespace IXRIRIO.Trovis5006_TV4
         UNIT_L_min,
         UNIT_Cubic_ft_min,
         UNIT_lbs_min,
+        UNIT_BAR_GR,
+    }
+
+    // Define flow rate unit: per hour, then per minute
+    enum TMediumNUnits
+    {
+        NUNIT_N_M3_H = 0,
+        NUNIT_N_M3_MIN = 1,
     }
 
     // Define fixed operating mode
@@ -94,6 +103,11 @@ namespace IXRIRIO.Trovis5006_TV4
         MODE_FLOW_RATE_COUNTER = 2,
         MODE_PRESSURE_DIFF = 3,
         MODE_FILLING_LEVEL_TRUCK = 4,
+        MODE_FILLING_LEVEL_STILLING_WELL = 5,
+        MODE_INTERFACE_MEASUREMENT_DELTA = 6,
+        MODE_INTERFACE_MEASUREMENT_ABSOLUTE = 7,
+        // the standard filling level, as the first versions name it
+        MODE_NONE = MODE_FILLING_LEVEL,
         /// <summary>
         /// Set apart from the running modes 0 to 4 by its explicit value of 170.
         /// </summary>

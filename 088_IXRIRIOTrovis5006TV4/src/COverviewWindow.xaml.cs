@@ -10,7 +10,6 @@ using IXRIRIO.CommonWPFControls;
 
 using IXRIRIO.TV4Interfaces;
 
-using IXRIRIO.DataSet;
 using System.Collections.Generic;
 using System.Collections.ObjectModel;
 using System.Windows.Media;
