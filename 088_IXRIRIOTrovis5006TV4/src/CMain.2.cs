@@ -356,7 +356,7 @@ namespace IXRIRIO.Trovis5006_TV4
 
         /// <summary>
         /// This is the inverse of ConvertSFactorToProcessed: with scaling 1, 1000 becomes 1 - 0.01
-        /// = 0.99. The result is still formatted with "0.", so a raw value like 0.99 shows as "1".
+        /// = 0.99. The raw factor is always formatted with 5 decimals.
         /// </summary>
         public static string ConvertSFactorToRaw(IList<ITreeItem> a_params, IApplicationInfo a_applicationInfo)
         {
@@ -371,7 +371,7 @@ namespace IXRIRIO.Trovis5006_TV4
             string ret = "";
             if (scaling == 1)
             {
-                ret = sf.ToString("0.", CultureInfo.InvariantCulture);
+                ret = sf.ToString("0.00000", CultureInfo.InvariantCulture);
             }
             else
             {
