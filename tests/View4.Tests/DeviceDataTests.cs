@@ -102,6 +102,20 @@ namespace View4.Tests
 			Assert.Equal("°", parameter(2).unit);
 		}
 
+		[Fact]
+		public void trovis5006_readWriteAndSFactorShownInSolids()
+		{
+			open("Trovis5006Database", "Trovis5006", "SdcSSP5GUI");
+			writeAndReadBack(3, "12.5", "1.0");
+
+			// The S factor shows through its conversion (CMain.ConvertSFactor) as the raw factor, or in solids.
+			parameter(5).setProcessed("0.99");
+			Assert.Equal("0.99000", parameter(5).getProcessed());
+			parameter(6).setProcessed("Solids in per cent");
+			Assert.Equal("1000", parameter(5).getProcessed());
+			writeAndReadBack(5, "2000", "1000");
+		}
+
 		/// <summary>Modules whose linked functions open the module's windows: their data is compiled, loaded, written and read.</summary>
 		[Theory]
 		[InlineData("Trovis5007Database", "Trovis5007")]
