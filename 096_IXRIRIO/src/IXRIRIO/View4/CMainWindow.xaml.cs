@@ -122,6 +122,10 @@ namespace IXRIRIO.View4
 		private void joinKernel()
 		{
 			CTV4ApplicationControlManager acm = m_applicationControlManager;
+			// The kernel's parameter edits go through the window's edit dialog.
+			CTV4ValueParameter.editDelegate = (a_parameter, a_treeNode, a_delayedOperations) => CEditParameterDlg.edit(this, a_parameter, a_treeNode);
+			CTV4StringParameter.editDelegate = (a_parameter, a_treeNode, a_delayedOperations) => CEditParameterDlg.edit(this, a_parameter, a_treeNode);
+			CTV4ComboParameter.editDelegate = (a_parameter, a_treeNode, a_delayedOperations) => CEditParameterDlg.editCombo(this, a_parameter, a_treeNode);
 			acm.showHandledExceptionCallback = a_exception => invoke(() => CHandledExceptionDlg.show(a_exception));
 			acm.loadFileAskUserCallback = () => invoke(() =>
 			{
