@@ -74,10 +74,26 @@ namespace IXRIRIO.View4
 			}
 			CProgramm.moduleFullKey = strModuleFullKey;
 
-			ITrovisView4DatabaseLoader loader = CView4DatabaseLoader.create(strModuleFullKey, strLanguage, nVersionIndex, false);
-			loader.beginLoad();
-			await loader.waitForLoadCompletedAsync();
-			m_applicationControlManager = loader.applicationControlManager;
+			// The splash screen stands while the module's database loads, unless /nosplash is given.
+			Window splashWindow = commandLine.noSplash ? null : new Window() { WindowStyle = WindowStyle.None, ResizeMode = ResizeMode.NoResize, ShowInTaskbar = false, Topmost = true, WindowStartupLocation = WindowStartupLocation.CenterScreen, Width = 400, Height = 250, Content = new IXRIRIO.Common.Controls.CSplashScreen() };
+			try
+			{
+				if (splashWindow != null)
+				{
+					splashWindow.Show();
+				}
+				ITrovisView4DatabaseLoader loader = CView4DatabaseLoader.create(strModuleFullKey, strLanguage, nVersionIndex, false);
+				loader.beginLoad();
+				await loader.waitForLoadCompletedAsync();
+				m_applicationControlManager = loader.applicationControlManager;
+			}
+			finally
+			{
+				if (splashWindow != null)
+				{
+					splashWindow.Close();
+				}
+			}
 			CProgramm.applicationControlManager = m_applicationControlManager;
 			Title = m_applicationControlManager.database.applicationTitle ?? Title;
 			CCommandLineJobs.setUserLevel(m_applicationControlManager.database, strModuleFullKey, commandLine);
