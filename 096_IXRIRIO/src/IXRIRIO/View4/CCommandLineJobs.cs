@@ -95,6 +95,8 @@ namespace IXRIRIO.View4
 			CProgramm.moduleFullKey = strModuleFullKey;
 			CProgramm.applicationControlManager = loader.applicationControlManager;
 			CProgramm.applicationControlManager.printDirectoryCallback = a_printDirectory;
+			// Without a window the kernel's handled exceptions go to the program's message boxes (hidden with /im).
+			CProgramm.applicationControlManager.showHandledExceptionCallback = CProgramm.database.messageBoxProvider.Show;
 			try
 			{
 				return setUserLevel(CProgramm.database, strModuleFullKey, a_commandLine) && new CCommandLineJobs(CProgramm.applicationControlManager, a_commandLine).run();
