@@ -92,9 +92,9 @@ namespace IXRIRIO.SdcHARTGUI
                 m_expandedDeviceCodesDict.Add(deviceID, device);
             }
 
-            // The target type is read the same way, with a two-character prefix before the hex
-            // digits.
-            UInt16 deviceType = UInt16.Parse(((IClientConnection)m_remoteClientConnection).getCommunicationParameter("ExpandedDeviceType").Substring(2), System.Globalization.NumberStyles.HexNumber);
+            // The target type, the device type the HART link is locked to, is read the same way,
+            // with a two-character prefix before the hex digits.
+            UInt16 deviceType = UInt16.Parse(((IClientConnection)m_remoteClientConnection).getCommunicationParameter("LockedExpandedDeviceType").Substring(2), System.Globalization.NumberStyles.HexNumber);
             m_nTargetDeviceType = deviceType;
 
             if (string.IsNullOrEmpty(address))
