@@ -153,9 +153,11 @@ namespace IXRIRIO.View4
 		}
 
 		/// <summary>
-		/// Starts a device job and waits until the kernel calls back with its result.
+		/// Starts a device job and waits until the kernel calls back with its result; on the
+		/// kernel's own thread (the main window's) the wait pumps its invokes, as the kernel's own
+		/// synchronous commands do, so that the call back can arrive.
 		/// </summary>
-		private static AsyncCommResult communicate(Action<asyncCommunicationDelegate> a_begin)
+		private AsyncCommResult communicate(Action<asyncCommunicationDelegate> a_begin)
 		{
 			AsyncCommResult result = AsyncCommResult.Error;
 			using (ManualResetEvent done = new ManualResetEvent(false))
@@ -165,7 +167,10 @@ namespace IXRIRIO.View4
 					result = a_result;
 					done.Set();
 				});
-				done.WaitOne();
+				while (!done.WaitOne(10))
+				{
+					m_applicationControlManager.invokeObject.pumpInvokes();
+				}
 			}
 			return result;
 		}

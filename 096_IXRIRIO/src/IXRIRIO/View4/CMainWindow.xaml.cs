@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using System.Threading.Tasks;
 using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Threading;
@@ -82,7 +81,7 @@ namespace IXRIRIO.View4
 				{
 					splashWindow.Show();
 				}
-				ITrovisView4DatabaseLoader loader = CView4DatabaseLoader.create(strModuleFullKey, strLanguage, nVersionIndex, false);
+				ITrovisView4DatabaseLoader loader = CView4DatabaseLoader.create(strModuleFullKey, strLanguage, nVersionIndex, false, new CWPFInvokeWrapper(this));
 				loader.beginLoad();
 				await loader.waitForLoadCompletedAsync();
 				m_applicationControlManager = loader.applicationControlManager;
@@ -106,8 +105,8 @@ namespace IXRIRIO.View4
 			joinKernel();
 			startAddOns();
 
-			CCommandLineJobs jobs = new CCommandLineJobs(m_applicationControlManager, commandLine);
-			await Task.Run(() => jobs.run());
+			// The jobs run on the kernel's thread, this window's.
+			new CCommandLineJobs(m_applicationControlManager, commandLine).run();
 		}
 
 		/// <summary>

@@ -2,6 +2,7 @@ using System;
 using System.IO;
 using System.Linq;
 using System.Reflection;
+using IXRIRIO.PureBaseTools;
 using IXRIRIO.TroDatabaseCompiler;
 using IXRIRIO.TrovisView4Logic;
 using IXRIRIO.TrovisView4SettingsManager;
@@ -17,11 +18,22 @@ namespace IXRIRIO.View4
 		where TDatabase : CTV4BaseDatabase, new()
 	{
 		private readonly bool m_bInvisibleMessages;
+		private readonly IInvokeObject m_invokeObject;
 
-		public CView4DatabaseLoader(string a_strModuleKey, string a_strLanguage, int a_nVersionIndex, int a_nSdcProtocolIndex, int a_nUserLevel, bool a_bInvisibleMessages)
+		public CView4DatabaseLoader(string a_strModuleKey, string a_strLanguage, int a_nVersionIndex, int a_nSdcProtocolIndex, int a_nUserLevel, bool a_bInvisibleMessages, IInvokeObject a_invokeObject)
 			: base(a_strModuleKey, a_strLanguage, a_nVersionIndex, a_nSdcProtocolIndex, a_nUserLevel)
 		{
 			m_bInvisibleMessages = a_bInvisibleMessages;
+			m_invokeObject = a_invokeObject;
+		}
+
+		/// <summary>
+		/// With a window the kernel runs on the window's thread (it calls the window's callbacks
+		/// through its invoke object), without one on the loader's own logic thread.
+		/// </summary>
+		protected override IInvokeObject createLogicInvokeObject()
+		{
+			return m_invokeObject ?? base.createLogicInvokeObject();
 		}
 
 		protected override IMessageBoxProvider createMessageboxProvider()
@@ -37,11 +49,11 @@ namespace IXRIRIO.View4
 		/// class CDatabase of the module's compiled database, named as its database in the
 		/// settings.
 		/// </summary>
-		public static ITrovisView4DatabaseLoader create(string a_strModuleFullKey, string a_strLanguage, int a_nVersionIndex, bool a_bInvisibleMessages)
+		public static ITrovisView4DatabaseLoader create(string a_strModuleFullKey, string a_strLanguage, int a_nVersionIndex, bool a_bInvisibleMessages, IInvokeObject a_invokeObject = null)
 		{
 			Type databaseType = loadDatabaseAssembly(a_strModuleFullKey).GetTypes().Single(t => t.Name == "CDatabase");
 			Type loaderType = typeof(CView4DatabaseLoader<>).MakeGenericType(databaseType);
-			return (ITrovisView4DatabaseLoader)Activator.CreateInstance(loaderType, a_strModuleFullKey.Split('\\')[1], a_strLanguage, a_nVersionIndex, 0, 0, a_bInvisibleMessages);
+			return (ITrovisView4DatabaseLoader)Activator.CreateInstance(loaderType, a_strModuleFullKey.Split('\\')[1], a_strLanguage, a_nVersionIndex, 0, 0, a_bInvisibleMessages, a_invokeObject);
 		}
 
 		/// <summary>
