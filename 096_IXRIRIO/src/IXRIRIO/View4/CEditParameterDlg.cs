@@ -96,8 +96,8 @@ namespace IXRIRIO.View4
 		}
 
 		/// <summary>
-		/// The kernel edits on its logic thread: the dialog runs on the window's, the value is set
-		/// on the caller's.
+		/// The dialog runs on the window's thread, the value is set on the kernel's (the same one
+		/// when the window hands the kernel its invoke object).
 		/// </summary>
 		private static IEditActionResult edit(Window a_owner, IBaseParameter a_parameter, string a_strRange, string[] a_strChoices)
 		{
