@@ -32,7 +32,7 @@ namespace IXRIRIO.View4 {
             if (CProgramm.commandLine.invisible) {
                 StartupUri = null;
                 ShutdownMode = ShutdownMode.OnExplicitShutdown;
-                System.Threading.Tasks.Task.Run(() => CCommandLineJobs.runInvisible(CProgramm.commandLine, (a_directory, a_projectData) => Dispatcher.Invoke(() => CMainWindow.print(a_directory, a_projectData, CProgramm.database, null)))).ContinueWith(a_task => Dispatcher.Invoke(() => Shutdown(a_task.Status == System.Threading.Tasks.TaskStatus.RanToCompletion && a_task.Result ? 0 : 1)));
+                System.Threading.Tasks.Task.Run(() => CCommandLineJobs.runInvisible(CProgramm.commandLine, (a_directory, a_projectData) => Dispatcher.Invoke(() => CMainWindow.print(a_directory, a_projectData, CProgramm.database, null)), new IXRIRIO.CommonWPFControls.CWPFInvokeWrapper(this))).ContinueWith(a_task => Dispatcher.Invoke(() => Shutdown(a_task.Status == System.Threading.Tasks.TaskStatus.RanToCompletion && a_task.Result ? 0 : 1)));
             }
             base.OnStartup(e);
         }

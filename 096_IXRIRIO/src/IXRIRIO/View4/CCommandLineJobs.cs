@@ -5,6 +5,7 @@ using System.Linq;
 using System.Threading;
 using IXRIRIO.CoreDatabaseLogic;
 using IXRIRIO.CoreObjects;
+using IXRIRIO.PureBaseTools;
 using IXRIRIO.TrovisView4Logic;
 using IXRIRIO.TrovisView4SettingsManager;
 using IXRIRIO.TV4Interfaces;
@@ -76,11 +77,12 @@ namespace IXRIRIO.View4
 		}
 
 		/// <summary>
-		/// The run without a window (/s, /e): the kernel for the module named by /db, then the
-		/// jobs; printing goes to the given printer call. False when no installed module has that
-		/// name or a job failed.
+		/// The run without a window (/s, /e): the kernel for the module named by /db (on the thread
+		/// of the given invoke object, the program's, else on the loader's own), then the jobs on
+		/// the kernel's thread; printing goes to the given printer call. False when no installed
+		/// module has that name or a job failed.
 		/// </summary>
-		public static bool runInvisible(CCommandLineParser a_commandLine, CTV4ApplicationControlManager.printDirectoryDelegate a_printDirectory)
+		public static bool runInvisible(CCommandLineParser a_commandLine, CTV4ApplicationControlManager.printDirectoryDelegate a_printDirectory, IInvokeObject a_invokeObject = null)
 		{
 			string strModuleFullKey = a_commandLine.moduleKey == null ? null : CTV4ApplicationControlManager.getFullModuleKey(a_commandLine.moduleKey);
 			if (strModuleFullKey == null)
@@ -88,7 +90,7 @@ namespace IXRIRIO.View4
 				return false;
 			}
 			string strLanguage = a_commandLine.language ?? CWindowsSettingsManagerProvider.languageDefault ?? "eng";
-			ITrovisView4DatabaseLoader loader = CView4DatabaseLoader.create(strModuleFullKey, strLanguage, CView4DatabaseLoader.getVersionIndex(strModuleFullKey, strLanguage, a_commandLine.version), a_commandLine.invisibleMessages);
+			ITrovisView4DatabaseLoader loader = CView4DatabaseLoader.create(strModuleFullKey, strLanguage, CView4DatabaseLoader.getVersionIndex(strModuleFullKey, strLanguage, a_commandLine.version), a_commandLine.invisibleMessages, a_invokeObject);
 			loader.beginLoad();
 			// A failed load leaves the kernel unset: its task hands on the fault.
 			loader.waitForLoadCompletedAsync().Wait();
@@ -99,7 +101,7 @@ namespace IXRIRIO.View4
 			CProgramm.applicationControlManager.showHandledExceptionCallback = CProgramm.database.messageBoxProvider.Show;
 			try
 			{
-				return setUserLevel(CProgramm.database, strModuleFullKey, a_commandLine) && new CCommandLineJobs(CProgramm.applicationControlManager, a_commandLine).run();
+				return (bool)CProgramm.applicationControlManager.invokeObject.invoke(new Func<bool>(() => setUserLevel(CProgramm.database, strModuleFullKey, a_commandLine) && new CCommandLineJobs(CProgramm.applicationControlManager, a_commandLine).run()));
 			}
 			finally
 			{
