@@ -78,9 +78,9 @@ namespace IXRIRIO.View4
 
 		/// <summary>
 		/// The run without a window (/s, /e): the kernel for the module named by /db (on the thread
-		/// of the given invoke object, the program's, else on the loader's own), then the jobs on
-		/// the kernel's thread; printing goes to the given printer call. False when no installed
-		/// module has that name or a job failed.
+		/// of the given invoke object, the program's, where the jobs then run too; else on the
+		/// loader's own, with the jobs on the caller's); printing goes to the given printer call.
+		/// False when no installed module has that name or a job failed.
 		/// </summary>
 		public static bool runInvisible(CCommandLineParser a_commandLine, CTV4ApplicationControlManager.printDirectoryDelegate a_printDirectory, IInvokeObject a_invokeObject = null)
 		{
@@ -101,7 +101,9 @@ namespace IXRIRIO.View4
 			CProgramm.applicationControlManager.showHandledExceptionCallback = CProgramm.database.messageBoxProvider.Show;
 			try
 			{
-				return (bool)CProgramm.applicationControlManager.invokeObject.invoke(new Func<bool>(() => setUserLevel(CProgramm.database, strModuleFullKey, a_commandLine) && new CCommandLineJobs(CProgramm.applicationControlManager, a_commandLine).run()));
+				Func<bool> jobs = () => setUserLevel(CProgramm.database, strModuleFullKey, a_commandLine) && new CCommandLineJobs(CProgramm.applicationControlManager, a_commandLine).run();
+				// The loader's own logic thread cannot be pumped while a job waits there for the device.
+				return a_invokeObject == null ? jobs() : (bool)a_invokeObject.invoke(jobs);
 			}
 			finally
 			{
