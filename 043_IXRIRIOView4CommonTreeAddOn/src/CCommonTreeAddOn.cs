@@ -11,6 +11,18 @@ namespace IXRIRIO.View4.CommonTreeAddOn
 	/// </summary>
 	public class CCommonTreeAddOn : ITV4AddOn
 	{
+        public CCommonTreeAddOn() : this(new CCommonTreeControl())
+        {
+        }
+
+        /// <summary>
+        /// For an add-on that shows another tree in the same way (the user tree).
+        /// </summary>
+        protected CCommonTreeAddOn(CCommonBaseTreeControl a_treeControl)
+        {
+            m_treeControl = a_treeControl;
+        }
+
         /// <summary>
         /// see <see cref="IXRIRIO.TV4Interfaces.ITV4AddOn.addOnWindows"/>
         /// </summary>
@@ -93,7 +105,7 @@ namespace IXRIRIO.View4.CommonTreeAddOn
 	    /// Created together with the add-on, so the window list has a control even before
 	    /// setDatabase is called.
 	    /// </summary>
-	    private CCommonTreeControl m_treeControl = new CCommonTreeControl();
+	    private CCommonBaseTreeControl m_treeControl;
 	}
 
 }
