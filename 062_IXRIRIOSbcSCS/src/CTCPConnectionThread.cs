@@ -28,14 +28,23 @@ namespace IXRIRIO.SbcSCS
 			{ 2, typeof(CSetLanguageCommand) },
 			{ 3, typeof(CPingCommand) },
 			{ 4, typeof(CSetScmTypeNameCommand) },
+			{ 5, typeof(CGetModuleNameCommand) },
 			{ 6, typeof(CGetPossibleConnectionsCommand) },
 			{ 7, typeof(CSetConnectionCommand) },
 			{ 8, typeof(CSetCommunicationParametersCommand) },
+			{ 9, typeof(CGetCommunicationParameterCommand) },
+			{ 10, typeof(CGetCommunicationParameterNamesCommand) },
 			{ 11, typeof(CConnectToDeviceCommand) },
 			{ 12, typeof(CIsDeviceConnectedCommand) },
 			{ 13, typeof(CDisconnectFromDeviceCommand) },
+			{ 20, typeof(CAddGroupCommand) },
+			{ 21, typeof(CClearGroupCommand) },
+			{ 22, typeof(CClearAllGroupsCommand) },
+			{ 23, typeof(CReadGroupAsyncCommand) },
+			{ 24, typeof(CReadGroupCyclicRegisterCommand) },
 			{ 25, typeof(CGetGroupUpdateCommand) },
 			{ 26, typeof(CWriteGroupAsyncCommand) },
+			{ 27, typeof(CAbortAsyncGroupActionCommand) },
 		};
 
 		/// <summary>
