@@ -2,6 +2,8 @@ using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
+using System.Windows.Controls;
+using System.Windows.Data;
 using IXRIRIO.CoreObjects;
 using IXRIRIO.TroFileManager;
 using IXRIRIO.TV4Interfaces;
@@ -20,6 +22,12 @@ namespace IXRIRIO.View4.FileCompareAddOn
 		private List<Dictionary<int, string>> m_fileValues = new List<Dictionary<int, string>>();
 		private bool m_bCompareEachOther;
 		private List<ITV4TreeNode> m_hookedNodes = new List<ITV4TreeNode>();
+		private const string INDEXER_NAME = "IXRIRIO.View4.FileCompareAddOn.CTroFileComparer";
+		/// <summary>
+		/// The list view column (a GridViewColumn), kept as an object so that the comparison
+		/// itself needs no WPF.
+		/// </summary>
+		private object m_column;
 
 		internal CTroFileComparer(IBaseDatabase a_database)
 		{
@@ -117,6 +125,11 @@ namespace IXRIRIO.View4.FileCompareAddOn
 
 		private void fireEvents()
 		{
+			if (m_column != null)
+			{
+				updateColumn();
+			}
+			refreshColumnContentEvent?.Invoke(this, EventArgs.Empty);
 			IApplicationRemoteControl applicationRemoteControl = m_database.getAdditionalValue("ApplicationRemoteControl") as IApplicationRemoteControl;
 			if (applicationRemoteControl != null)
 			{
@@ -147,6 +160,60 @@ namespace IXRIRIO.View4.FileCompareAddOn
 			}
 			int nID = a_treeNode.treeItemParameter.id;
 			return string.Join(" | ", m_fileValues.Select(values => values.ContainsKey(nID) ? values[nID] : "---"));
+		}
+
+		public object getColumnValue(ITV4TreeNode a_treeNode)
+		{
+			return getColumnExportValue(a_treeNode);
+		}
+
+		public string bindingIndexerName
+		{
+			get { return INDEXER_NAME; }
+		}
+
+		/// <summary>
+		/// Beside the value column.
+		/// </summary>
+		public int insertIndex
+		{
+			get { return 2; }
+		}
+
+		public int order
+		{
+			get { return 0; }
+		}
+
+		/// <summary>
+		/// The column of the compared values, made when the list first asks for it; its header
+		/// names the compared files, and it has no width while nothing is compared.
+		/// </summary>
+		public object column
+		{
+			get
+			{
+				if (m_column == null)
+				{
+					m_column = createColumn();
+					updateColumn();
+				}
+				return m_column;
+			}
+		}
+
+		public event EventHandler refreshColumnContentEvent;
+
+		private static object createColumn()
+		{
+			return new GridViewColumn() { DisplayMemberBinding = new Binding("addOnColumns[" + INDEXER_NAME + "]") };
+		}
+
+		private void updateColumn()
+		{
+			GridViewColumn gridViewColumn = (GridViewColumn)m_column;
+			gridViewColumn.Header = columnExportName;
+			gridViewColumn.Width = includeInExport ? double.NaN : 0;
 		}
 
 		#endregion

@@ -62,12 +62,21 @@ namespace IXRIRIO.TV4Interfaces
 
 	/// <summary>
 	/// A column that an add-on adds to the parameter list; the export of a directory takes it over
-	/// when it asks for it.
+	/// when it asks for it. The list puts the column (a GridViewColumn) before its fixed column
+	/// insertIndex, columns of one index in their order; each row answers
+	/// addOnColumns[bindingIndexerName] with getColumnValue of its node, anew on
+	/// refreshColumnContentEvent.
 	/// </summary>
 	public interface IAddOnListViewColumn
 	{
 		bool includeInExport { get; }
 		string columnExportName { get; }
 		string getColumnExportValue(ITV4TreeNode a_treeNode);
+		object column { get; }
+		string bindingIndexerName { get; }
+		int insertIndex { get; }
+		int order { get; }
+		object getColumnValue(ITV4TreeNode a_treeNode);
+		event EventHandler refreshColumnContentEvent;
 	}
 }
