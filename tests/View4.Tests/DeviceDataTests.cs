@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using System.Reflection;
@@ -12,6 +13,8 @@ using IXRIRIO.TroDatabaseCompiler;
 using IXRIRIO.TrovisView4Logic;
 using IXRIRIO.TV4Interfaces;
 using IXRIRIO.TurboDataSet;
+using IXRIRIO.View4;
+using IXRIRIO.View4.FileCompareAddOn;
 using Xunit;
 
 namespace View4.Tests
@@ -40,12 +43,20 @@ namespace View4.Tests
 			try { Directory.Delete(m_strDir, true); } catch (IOException) { } catch (UnauthorizedAccessException) { }
 		}
 
-		/// <summary>Compiles the shipped definition with the test's connection GUI and loads the module on it.</summary>
-		private void open(string a_strDatabase, string a_strModuleKey, string a_strSdcLibrary)
+		/// <summary>
+		/// Compiles the shipped definition with the test's connection GUI and loads the module on it;
+		/// a_astrReplacements are pairs of a text of the definition and the text that takes its place.
+		/// </summary>
+		private void open(string a_strDatabase, string a_strModuleKey, string a_strSdcLibrary, params string[] a_astrReplacements)
 		{
 			string strDefinition = Path.Combine(m_strDir, a_strDatabase + ".xml");
-			File.WriteAllText(strDefinition, File.ReadAllText(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "Program", "Databases", a_strDatabase + ".xml"))
-				.Replace("<Cell>" + a_strSdcLibrary + "</Cell>", "<Cell>View4.Tests</Cell>"));
+			string strText = File.ReadAllText(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "Program", "Databases", a_strDatabase + ".xml"))
+				.Replace("<Cell>" + a_strSdcLibrary + "</Cell>", "<Cell>View4.Tests</Cell>");
+			for (int i = 0; i < a_astrReplacements.Length; i += 2)
+			{
+				strText = strText.Replace(a_astrReplacements[i], a_astrReplacements[i + 1]);
+			}
+			File.WriteAllText(strDefinition, strText);
 			CCompiler compiler = new CCompiler(CCompiler.TargetPlatform.TROVIS_VIEW);
 			compiler.loadXml(strDefinition);
 			compiler.generateSourceCode(Path.Combine(m_strDir, a_strDatabase + ".cs"), new[] { "TrovisView4Logic" }, "1.0.0.0");
@@ -136,6 +147,52 @@ namespace View4.Tests
 			writeAndReadBack(5, "2000", "1000");
 		}
 
+		/// <summary>
+		/// The main window's parameter list of the tank directory: the shown nodes' names, values and
+		/// units, and the file compare column's value of a file saved before the diameter changed; the
+		/// service level's directory (Diagnosis) is not listed for the user.
+		/// </summary>
+		[Fact]
+		public void trovis5006_parameterListOfTheTankWithTheComparedFile()
+		{
+			open("Trovis5006Database", "Trovis5006", "SdcSSP5GUI");
+			IBaseDirectoryTreeNode root = (IBaseDirectoryTreeNode)m_acm.database.currentTreeTable.rootNode;
+			string strFile = Path.Combine(m_strDir, "saved.tro");
+			string strSavedDiameter = parameter(8).Value;
+			m_acm.saveFileAs(strFile, root);
+			parameter(8).setProcessed("3.000");
+			CTroFileComparer comparer = new CTroFileComparer(m_acm.database);
+			comparer.loadCompareFiles(new[] { strFile }, false);
+
+			List<CParameterListRow> rows = CParameterListRow.createRows((IBaseDirectoryTreeNode)m_acm.database.currentTreeTable.nodeDictionary[7], new IAddOnListViewColumn[] { comparer });
+
+			Assert.Equal(new[] { "Bottom", "Diameter", "Length", "Angle", "Locked size", "Radius R", "Radius r" }, rows.Select(r => r.name));
+			Assert.Equal(new[] { "3.000", "m" }, new[] { rows[1].value, rows[1].unit });
+			Assert.Equal(strSavedDiameter, rows[1].addOnColumns[comparer.bindingIndexerName]);
+			Assert.Equal(parameter(9).Value, rows[2].addOnColumns[comparer.bindingIndexerName]);
+			Assert.Equal(new[] { "Operating mode", "Container volume", "Filling level", "Tag", "S factor", "S factor scaling", "Tank" },
+				CParameterListRow.createRows(root, new IAddOnListViewColumn[0]).Select(r => r.name));
+		}
+
+		/// <summary>
+		/// The module's menu as the main window shows it runs its entries through the kernel: the
+		/// tank save gets the tank's parameters (a recording function stands in for its dialog).
+		/// </summary>
+		[Fact]
+		public void trovis5006_menuEntriesRunTheirFunctions()
+		{
+			open("Trovis5006Database", "Trovis5006", "SdcSSP5GUI",
+				"<Cell>IXRIRIO.Trovis5006_TV4.CAction.DB_Tank_Save</Cell><Cell>@Trovis5006_TV4.dll</Cell>", "<Cell>View4TestFunctions.CMenuFunctionRecorder.record</Cell><Cell>@View4.Tests.dll</Cell>");
+			List<CModuleMenuEntry> entries = CModuleMenuEntry.createEntries(m_acm.database.currentMenuTable);
+			Assert.Equal(new[] { "Load tank", "Save tank" }, entries.Select(e => e.name));
+			Assert.DoesNotContain(entries, e => e.isSeparator || e.isButton);
+
+			parameter(8).setProcessed("3.000");
+			m_acm.executeMENUEntryFunction(entries[1].index);
+
+			Assert.Equal(new[] { 4, 3, 7, 8, 9, 10, 12, 13 }.Select(id => parameter(id).Value), View4TestFunctions.CMenuFunctionRecorder.values);
+		}
+
 		/// <summary>Modules whose linked functions open the module's windows: their data is compiled, loaded, written and read.</summary>
 		[Theory]
 		[InlineData("Trovis5007Database", "Trovis5007")]
@@ -166,6 +223,22 @@ namespace View4.Tests
 				Assert.True(File.Exists(Path.Combine(strModuleDir, row["Database"] + "_version.xml")), row["ModuleKey"]);
 				Assert.True(File.Exists(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "Languages", row["Database"] + "_eng.xml")), row["ModuleKey"]);
 			}
+		}
+	}
+}
+
+// Outside View4.Tests: in the compiled database's code "View4" would name the program's namespace IXRIRIO.View4.
+namespace View4TestFunctions
+{
+	/// <summary>A module's menu function that keeps the values of the parameters it is given.</summary>
+	public static class CMenuFunctionRecorder
+	{
+		public static string[] values;
+
+		public static CSimpleEditActionResult record(IList<ITreeItem> a_params, IApplicationInfo a_applicationInfo, IList<IDelayedOperation> a_delayedOperations)
+		{
+			values = a_params.Select(p => p.Value).ToArray();
+			return true;
 		}
 	}
 }

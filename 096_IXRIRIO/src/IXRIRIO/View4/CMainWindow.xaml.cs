@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Windows;
 using System.Windows.Controls;
+using System.Windows.Input;
 using System.Windows.Threading;
 using Divelements.SandDock;
 using IXRIRIO.CommonWPFControls;
@@ -21,7 +22,8 @@ namespace IXRIRIO.View4
 	/// <summary>
 	/// The program's window: it loads the kernel for the module named on the command line (or
 	/// chosen in the module chooser), docks the add-ons' windows, shows their menu and tool bar
-	/// items and runs the command line's jobs.
+	/// items, the module's own menu and the current directory's parameter list (or its SIF) and
+	/// runs the command line's jobs.
 	/// </summary>
 	public partial class CMainWindow : Window
 	{
@@ -34,6 +36,13 @@ namespace IXRIRIO.View4
 		private DispatcherTimer m_fireEventsTimer;
 		private CGUI_SIFWrapper m_shownSif;
 		private readonly Dictionary<DockableWindow, IAddOnWindow> m_addOnWindows = new Dictionary<DockableWindow, IAddOnWindow>();
+		private List<IAddOnListViewColumn> m_addOnColumns = new List<IAddOnListViewColumn>();
+		private List<CParameterListRow> m_rows = new List<CParameterListRow>();
+		/// <summary>
+		/// Set while the list's selection and the kernel's selected nodes are made equal, so that
+		/// neither change is handed back.
+		/// </summary>
+		private bool m_bSyncingSelection;
 
 		public CMainWindow()
 		{
@@ -184,6 +193,17 @@ namespace IXRIRIO.View4
 				FrameworkElement element = findElement(a_strName);
 				return element == null ? (object)null : new Rect(element.PointToScreen(new Point(0, 0)), new Size(element.ActualWidth, element.ActualHeight));
 			});
+			acm.getTreeNodeRectCallback = a_treeNode => invoke(() =>
+			{
+				ListViewItem row = findRow(a_treeNode);
+				return row == null || !row.IsVisible ? (object)null : new Rect(row.PointToScreen(new Point(0, 0)), new Size(row.ActualWidth, row.ActualHeight));
+			});
+			acm.ensureVisibilityOfTreeNodeCallback = a_treeNode => invoke(() => showTreeNode(a_treeNode, false));
+			acm.focusTreeNodeCallback = a_treeNode => invoke(() => showTreeNode(a_treeNode, true));
+			// The user tree's drop handlers take the nodes as the data's first format and answer
+			// with a copy.
+			acm.doDragNDropCallback = (a_source, a_nodes, a_operation) => invoke(() =>
+				DragDrop.DoDragDrop(a_source as DependencyObject ?? this, new DataObject(typeof(List<IBaseTreeNode>), new List<IBaseTreeNode>(a_nodes)), DragDropEffects.Copy | DragDropEffects.Move));
 			acm.flashGUIElementsEvent += (s, a) => invoke(() =>
 			{
 				foreach (FrameworkElement element in a.flashGUIElements.Select(findElement).Where(el => el != null))
@@ -195,6 +215,12 @@ namespace IXRIRIO.View4
 			acm.fileNameChangedEvent += (s, a) => invoke(() => Title = acm.database.applicationTitle + " - " + acm.fileName);
 			acm.isOnlineModeChangedEvent += (s, a) => invoke(() => m_ctrlOnlineModeToolbarButton.IsChecked = acm.isOnlineMode);
 			acm.currentDirectoryChangedEvent += (s, a) => invoke(showCurrentDirectory);
+			acm.currentSelectedTreeNodesChangedEvent += (s, a) => invoke(selectRowsOfSelectedTreeNodes);
+			acm.parametersRebuildAndTreeVisualsEvent += (s, a) => invoke(() => m_rows.ForEach(row => row.refresh()));
+			acm.allChangedEvent += (s, a) => invoke(showParameterList);
+			// The module's menu table is the version's, its entries' visibility the user level's.
+			acm.versionChangedEvent += (s, a) => invoke(showModuleMenu);
+			acm.database.userLevelChangedEvent += (s, a) => invoke(showModuleMenu);
 			// The layout goes back to each add-on window's own side.
 			acm.resetLayoutEvent += (s, a) => invoke(() =>
 			{
@@ -204,6 +230,7 @@ namespace IXRIRIO.View4
 				}
 			});
 			showCurrentDirectory();
+			showModuleMenu();
 
 			m_fireEventsTimer = new DispatcherTimer(TimeSpan.FromMilliseconds(CTV4ApplicationControlManager.provider.onlineTimerPeriod), DispatcherPriority.Background, acm.fireEventsTick, Dispatcher);
 			m_fireEventsTimer.Start();
@@ -239,6 +266,16 @@ namespace IXRIRIO.View4
 					insertItem(toolBar, toolBarItem.toolBarItem, toolBarItem.nextName, toolBarItem.nextOffset);
 				}
 			}
+			// The add-ons' list columns go before the fixed column of their insertIndex, moved on by
+			// the add-on columns put in before them.
+			GridView gridView = (GridView)m_ctrlParameterList.View;
+			m_addOnColumns = CParameterListRow.getAddOnColumns(m_applicationControlManager.addOns);
+			for (int i = 0; i < m_addOnColumns.Count; i++)
+			{
+				gridView.Columns.Insert(Math.Min(m_addOnColumns[i].insertIndex + i, gridView.Columns.Count), (GridViewColumn)m_addOnColumns[i].column);
+				m_addOnColumns[i].refreshColumnContentEvent += (s, a) => invoke(showParameterList);
+			}
+			showParameterList();
 			foreach (ITV4AddOn addOn in m_applicationControlManager.addOns)
 			{
 				addOn.startAddOn();
@@ -285,6 +322,11 @@ namespace IXRIRIO.View4
 			ITV4DirectoryTreeNode directoryNode = m_applicationControlManager.currentDirectory;
 			CTV4Directory directory = directoryNode == null ? null : directoryNode.treeItemDirectory as CTV4Directory;
 			CGUI_SIFWrapper sif = directory != null && directory.hasSIF ? directory.sif as CGUI_SIFWrapper : null;
+			// The parameter list stands where no SIF is shown; selected nodes that another
+			// directory's list does not hold are no longer selected.
+			showParameterList();
+			setSelectedTreeNodes();
+			m_ctrlParameterList.Visibility = sif == null ? Visibility.Visible : Visibility.Collapsed;
 			if (sif == m_shownSif)
 			{
 				return;
@@ -298,6 +340,235 @@ namespace IXRIRIO.View4
 			{
 				sif.show(m_ctrlSIFContent);
 			}
+		}
+
+		/// <summary>
+		/// Lists the current directory's shown nodes with the add-ons' columns and selects the rows
+		/// of the kernel's selected nodes.
+		/// </summary>
+		private void showParameterList()
+		{
+			ITV4DirectoryTreeNode directory = m_applicationControlManager.currentDirectory;
+			m_bSyncingSelection = true;
+			try
+			{
+				m_rows = directory == null ? new List<CParameterListRow>() : CParameterListRow.createRows(directory, m_addOnColumns);
+				m_ctrlParameterList.ItemsSource = m_rows;
+			}
+			finally
+			{
+				m_bSyncingSelection = false;
+			}
+			selectRowsOfSelectedTreeNodes();
+		}
+
+		private void selectRowsOfSelectedTreeNodes()
+		{
+			if (m_bSyncingSelection)
+			{
+				return;
+			}
+			m_bSyncingSelection = true;
+			try
+			{
+				IList<IBaseTreeNode> selectedNodes = m_applicationControlManager.currentSelectedTreeNodes;
+				m_ctrlParameterList.SelectedItems.Clear();
+				foreach (CParameterListRow row in m_rows.Where(r => selectedNodes.Contains(r.treeNode)))
+				{
+					m_ctrlParameterList.SelectedItems.Add(row);
+				}
+			}
+			finally
+			{
+				m_bSyncingSelection = false;
+			}
+		}
+
+		/// <summary>
+		/// The kernel's selected nodes become the nodes of the selected rows.
+		/// </summary>
+		private void setSelectedTreeNodes()
+		{
+			List<IBaseTreeNode> nodes = m_ctrlParameterList.SelectedItems.Cast<CParameterListRow>().Select(row => row.treeNode).ToList();
+			IList<IBaseTreeNode> selectedNodes = m_applicationControlManager.currentSelectedTreeNodes;
+			if (m_bSyncingSelection || selectedNodes.SequenceEqual(nodes))
+			{
+				return;
+			}
+			m_bSyncingSelection = true;
+			try
+			{
+				selectedNodes.Clear();
+				foreach (IBaseTreeNode node in nodes)
+				{
+					selectedNodes.Add(node);
+				}
+			}
+			finally
+			{
+				m_bSyncingSelection = false;
+			}
+		}
+
+		private ListViewItem findRow(IBaseTreeNode a_treeNode)
+		{
+			CParameterListRow row = m_rows.FirstOrDefault(r => r.treeNode == a_treeNode);
+			return row == null ? null : m_ctrlParameterList.ItemContainerGenerator.ContainerFromItem(row) as ListViewItem;
+		}
+
+		/// <summary>
+		/// Opens the node's directory where it is not the current one and scrolls to the node's
+		/// row; with a_bFocus the row is selected and takes the keyboard focus (the kernel's
+		/// navigation makes several nodes visible after it selected them).
+		/// </summary>
+		private void showTreeNode(IBaseTreeNode a_treeNode, bool a_bFocus)
+		{
+			IBaseDirectoryTreeNode directory = a_treeNode.parentDirectoryTreeNode;
+			if (directory == null || !m_applicationControlManager.openDirectory(directory))
+			{
+				return;
+			}
+			CParameterListRow row = m_rows.FirstOrDefault(r => r.treeNode == a_treeNode);
+			if (row == null)
+			{
+				return;
+			}
+			m_ctrlParameterList.ScrollIntoView(row);
+			if (a_bFocus)
+			{
+				m_ctrlParameterList.SelectedItem = row;
+				m_ctrlParameterList.UpdateLayout();
+				findRow(a_treeNode)?.Focus();
+			}
+		}
+
+		private void m_ctrlParameterList_SelectionChanged(object sender, SelectionChangedEventArgs e)
+		{
+			setSelectedTreeNodes();
+		}
+
+		private void m_ctrlParameterList_MouseDoubleClick(object sender, MouseButtonEventArgs e)
+		{
+			if (ItemsControl.ContainerFromElement(m_ctrlParameterList, e.OriginalSource as DependencyObject) is ListViewItem)
+			{
+				m_applicationControlManager.editCurrentSelectedTreeNodes();
+			}
+		}
+
+		private void m_ctrlParameterList_KeyDown(object sender, KeyEventArgs e)
+		{
+			if (e.Key == Key.Enter)
+			{
+				m_applicationControlManager.editCurrentSelectedTreeNodes();
+				e.Handled = true;
+			}
+		}
+
+		/// <summary>
+		/// The kernel's context menu of the selected nodes, each entry running the kernel call it
+		/// names; the add-ons may add to it. Without entries it does not open.
+		/// </summary>
+		private void m_ctrlParameterList_ContextMenuOpening(object sender, ContextMenuEventArgs e)
+		{
+			ContextMenu contextMenu = m_ctrlParameterList.ContextMenu;
+			contextMenu.Items.Clear();
+			if (m_applicationControlManager == null)
+			{
+				e.Handled = true;
+				return;
+			}
+			IList<IBaseTreeNode> selectedNodes = m_applicationControlManager.currentSelectedTreeNodes;
+			foreach (CTV4ContextMenuItem menuItem in m_applicationControlManager.createListViewContextMenuItems(selectedNodes, m_applicationControlManager.isOnlineMode))
+			{
+				Control element = createContextMenuEntry(menuItem.contextMenuType, selectedNodes.FirstOrDefault() as IBaseDirectoryTreeNode);
+				if (element == null)
+				{
+					continue;
+				}
+				element.IsEnabled = menuItem.enabled;
+				contextMenu.Items.Add(element);
+			}
+			CContextMenuPopupEventArgs popupEventArgs = new CContextMenuPopupEventArgs(contextMenu, TContextMenuPopupSource.LIST_VIEW_ITEM);
+			m_applicationControlManager.onContextMenuPopup(this, popupEventArgs);
+			e.Handled = popupEventArgs.cancelPopup || contextMenu.Items.Count == 0;
+		}
+
+		/// <summary>
+		/// The entry of the kernel's entry type; a single selected directory gets the directory's
+		/// entries. Null for the subdirectory's copy and paste, which no kernel call serves.
+		/// </summary>
+		private Control createContextMenuEntry(CTV4ContextMenuItem.TContextMenuEntryType a_type, IBaseDirectoryTreeNode a_directory)
+		{
+			CTV4ApplicationControlManager acm = m_applicationControlManager;
+			switch (a_type)
+			{
+				case CTV4ContextMenuItem.TContextMenuEntryType.SeparatorMenu:
+					return new Separator();
+				case CTV4ContextMenuItem.TContextMenuEntryType.ZoomMenu:
+					return createMenuItem("_Edit...", acm.editCurrentSelectedTreeNodes);
+				case CTV4ContextMenuItem.TContextMenuEntryType.ZoomExecMenu:
+					return createMenuItem("E_xecute", acm.editCurrentSelectedTreeNodes);
+				case CTV4ContextMenuItem.TContextMenuEntryType.ReadMenu:
+					return createMenuItem("_Read", () => acm.beginReadCurrentSelectedTreeNodes(null, null));
+				case CTV4ContextMenuItem.TContextMenuEntryType.WriteMenu:
+					return createMenuItem("_Write", () => acm.beginWriteCurrentSelectedTreeNodes(null, null));
+				case CTV4ContextMenuItem.TContextMenuEntryType.SetDefaultValueMenu:
+					return createMenuItem("Set to _default", acm.setCurrentSelectedTreeNodesToDefault);
+				case CTV4ContextMenuItem.TContextMenuEntryType.SetDefaultMinimum:
+					return createMenuItem("Set to m_inimum", acm.setCurrentSelectedTreeNodesToMin);
+				case CTV4ContextMenuItem.TContextMenuEntryType.SetDefaultMaximum:
+					return createMenuItem("Set to m_aximum", acm.setCurrentSelectedTreeNodesToMax);
+				case CTV4ContextMenuItem.TContextMenuEntryType.ReadAllMenu:
+					return createMenuItem("Read _all", () => acm.beginReadCompleteDevice(null, null));
+				case CTV4ContextMenuItem.TContextMenuEntryType.WriteAllMenu:
+					return createMenuItem("Write a_ll", () => acm.beginWriteCompleteDevice(null, null, false));
+				case CTV4ContextMenuItem.TContextMenuEntryType.SaveEditMenu:
+					return createMenuItem("_Save...", () => acm.saveFileAs(a_directory));
+				case CTV4ContextMenuItem.TContextMenuEntryType.SaveEditAllMenu:
+					return createMenuItem("Sa_ve all...", () => acm.saveFileAs(rootDirectory));
+				case CTV4ContextMenuItem.TContextMenuEntryType.ReloadMemOpenMenu:
+					return createMenuItem("Re_load defaults", acm.loadDefaults);
+				default:
+					return null;
+			}
+		}
+
+		private static MenuItem createMenuItem(object a_header, Action a_action)
+		{
+			MenuItem menuItem = new MenuItem() { Header = a_header };
+			menuItem.Click += (s, a) => a_action();
+			return menuItem;
+		}
+
+		/// <summary>
+		/// The module's menu entries of the current version: its menu, separators as separators,
+		/// and button entries on its tool bar; each entry runs the kernel's
+		/// executeMENUEntryFunction.
+		/// </summary>
+		private void showModuleMenu()
+		{
+			m_ctrlModuleMenuItem.Items.Clear();
+			m_ctrlModuleToolBar.Items.Clear();
+			foreach (CModuleMenuEntry entry in CModuleMenuEntry.createEntries(m_applicationControlManager.database.currentMenuTable))
+			{
+				int nIndex = entry.index;
+				if (entry.isSeparator)
+				{
+					m_ctrlModuleMenuItem.Items.Add(new Separator());
+				}
+				else if (entry.isButton)
+				{
+					Button button = new Button() { Content = entry.name };
+					button.Click += (s, a) => m_applicationControlManager.executeMENUEntryFunction(nIndex);
+					m_ctrlModuleToolBar.Items.Add(button);
+				}
+				else
+				{
+					m_ctrlModuleMenuItem.Items.Add(createMenuItem(entry.name, () => m_applicationControlManager.executeMENUEntryFunction(nIndex)));
+				}
+			}
+			m_ctrlModuleMenuItem.Visibility = m_ctrlModuleMenuItem.HasItems ? Visibility.Visible : Visibility.Collapsed;
+			m_ctrlModuleToolBar.Visibility = m_ctrlModuleToolBar.HasItems ? Visibility.Visible : Visibility.Collapsed;
 		}
 
 		/// <summary>
