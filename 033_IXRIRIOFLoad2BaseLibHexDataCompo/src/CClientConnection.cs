@@ -7,9 +7,10 @@ namespace IXRIRIO.FLoad2BaseLib
 {
   /// <summary>
   /// Opens the device communication that a connection names. A connection
-  /// "ReflectionLoad:[assembly]:[type]" creates that IClientDeviceCommunication type, given the
-  /// connection string if it takes one, as the serial connections do. Bootloader drivers for other
-  /// connections are not part of this code base.
+  /// "ReflectionLoad:[assembly]:[type]", alone or as a ";" field after the port as the serial
+  /// connections name it (e.g. "COM1;ReflectionLoad:[assembly]:[type]"), creates that
+  /// IClientDeviceCommunication type, given the connection string if it takes one. Bootloader
+  /// drivers for other connections are not part of this code base.
   /// </summary>
   public static class CClientConnection
   {
@@ -17,12 +18,14 @@ namespace IXRIRIO.FLoad2BaseLib
 
     public static IClientDeviceCommunication open (string a_strConnection)
     {
-      if (a_strConnection == null || !a_strConnection.StartsWith (REFLECTION_LOAD_PREFIX))
+      string strReflectionLoad = a_strConnection?.Split (';').FirstOrDefault (a_strField => a_strField.StartsWith (REFLECTION_LOAD_PREFIX));
+
+      if (strReflectionLoad == null)
       {
         throw new NotSupportedException ("There is no bootloader driver for the connection \"" + a_strConnection + "\"!");
       }
 
-      string[] connectionParts = a_strConnection.Split (':');
+      string[] connectionParts = strReflectionLoad.Split (':');
       Type type = Assembly.Load (connectionParts[1]).GetTypes ().FirstOrDefault (a_type => a_type.Name == connectionParts[2]);
 
       if (type == null)

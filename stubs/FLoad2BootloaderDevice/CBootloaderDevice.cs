@@ -1,6 +1,6 @@
 // Stand-in for the device being flashed: a plain bootloader that answers the SSP and Renrozo
 // bootloader parameters from what it is sent (it stores the blocks written and returns them when
-// read back). Connected through the connection "ReflectionLoad:FLoad2BootloaderDevice:CBootloaderDevice".
+// read back). Connected through the connection "ReflectionLoad:FLoad2BootloaderDevice:CBootloaderDevice", alone or after the port.
 using System;
 using System.Collections.Generic;
 using System.Globalization;
