@@ -8,6 +8,10 @@ using IXRIRIO.BaseResourceManager;
 using IXRIRIO.CoreDatabaseLogic;
 using IXRIRIO.CoreObjects;
 using IXRIRIO.CoreSCS;
+using IXRIRIO.FLoad2BaseLib;
+using IXRIRIO.FLoad2BaseLib.HexDataComponents;
+using IXRIRIO.FLoad2BootloaderDevice;
+using IXRIRIO.FLoad2Logic;
 using IXRIRIO.TroDatabaseCompiler;
 using IXRIRIO.TrovisView4Logic;
 using IXRIRIO.TV4Interfaces;
@@ -88,6 +92,37 @@ namespace View4.Tests
 			// The second module's regulation mode defaults to the first one's (CMain.getDefaultRegulationModeSecondModule).
 			parameter(1).setProcessed("Automatic");
 			Assert.Equal("2", parameter(2).defaultValue);
+		}
+
+		/// <summary>
+		/// The 379x firmware catalogue beside the module, read as the update wizard's first page reads it
+		/// (CNormalUpdatePage): its firmware parameter, the update offered for that parameter's value, and
+		/// each update's file loaded through FLoad2Logic for the SSP bootloader, within the device's flash.
+		/// </summary>
+		[Fact]
+		public void trovis379x_firmwareCatalogueOffersTheUpdatesForTheFirmwareParameter()
+		{
+			open("Trovis379xDatabase", "Trovis379x", "SdcSSP5GUI");
+			string strModuleDirectory = (string)m_acm.database.getAdditionalValue("ModuleDirectory");
+			CTurboDataSet catalogue = new CTurboDataSet();
+			catalogue.readXml(Path.Combine(strModuleDirectory, "FirmwareUpdates.xml"), false);
+			CTurboDataTable settings = catalogue.getTable("SETTINGS");
+			CTurboDataTable updates = catalogue.getTable("FIRMWARE_UPDATES");
+			IBaseParameter firmware = m_acm.database.currentParameterTable.parameters[int.Parse(settings.getItem("Value", settings.findRowIndex("ID", "FirmwareParameter")).Substring(1))];
+
+			int nRow = Assert.Single(updates.findRowIndexes("Version", firmware.Value.Trim()));
+			Assert.Equal(firmware.getProcessed(), updates.getItem("DisplayCurrentVersion", nRow));
+			CBootloaderDevice device = new CBootloaderDevice();
+			for (int i = 0; i < updates.rowCount; i++)
+			{
+				using (CFLoad2ControlManager manager = new CFLoad2ControlManager() { initialConnection = "FAKE1" })
+				{
+					manager.loadFirmwareFiles(new[] { Path.Combine(strModuleDirectory, updates.getItem("File", i)) });
+					Assert.True(CBootloaderProtocol.isSSP(manager.currentProtocol));
+					CRange range = Assert.Single(manager.loadedFirmwareFiles).range;
+					Assert.True(range.startAddress >= device.startAddress && range.endAddress <= device.endAddress);
+				}
+			}
 		}
 
 		[Fact]

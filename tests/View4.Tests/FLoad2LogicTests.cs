@@ -56,24 +56,32 @@ namespace View4.Tests
             Assert.Equal(new[] { "changing", "changed:CSspBootloaderManager", "changing", "changed:CRenrozoDeviceManager" }, events);
         }
 
+        /// <summary>
+        /// The update page's steps (CUpdateFirmwarePage): the shipped file loaded, the device's
+        /// connection of the form the wizard admits (the port, the stand-in named after it), the
+        /// reboot into the bootloader, the update once it is there and its status at the end; a
+        /// port without a driver is refused.
+        /// </summary>
         [Fact]
-        public void updateAsTheAddOnRunsItReportsTheResult()
+        public void updatePageStepsFlashTheDeviceOnTheWizardsConnection()
         {
-            byte[] firmware = new byte[] { 10, 20, 30, 40 };
-            m_manager.loadFirmwareFiles(new[] { writeSam("fw.sam", "ssp5.1", firmware) });
+            m_manager.loadFirmwareFiles(new[] { Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "Trovis379x", "Trovis379x_101.sam") });
             IBaseDeviceManager deviceManager = m_manager.currentDeviceManager;
-            CFirmwareUpdateFinishedEventArgs result = null;
+            deviceManager.ignoreWrongBootloaders = true;
             ManualResetEvent finished = new ManualResetEvent(false);
-            m_manager.FirmwareUpdateFinished += (s, e) => { result = e; finished.Set(); };
             deviceManager.deviceChangedEvent += (s, e) => { if (deviceManager.isBootloaderConnected) deviceManager.startFirmwareUpdate(); };
+            deviceManager.firmwareUpdateFinishedEvent += (s, e) => finished.Set();
 
-            deviceManager.changeCommunication("ReflectionLoad:FLoad2BootloaderDevice:CBootloaderDevice");
-            CBootloaderDevice device = (CBootloaderDevice)((CSspBootloaderManager)deviceManager).clientDeviceCommunication;
+            deviceManager.changeCommunication("COM1;ReflectionLoad:FLoad2BootloaderDevice:CBootloaderDevice");
+            CBootloaderDevice device = (CBootloaderDevice)((CBaseDeviceManager)deviceManager).clientDeviceCommunication;
+            device.isInBootloader = false;
             deviceManager.startDeviceRebooting();
 
             Assert.True(finished.WaitOne(20000));
-            Assert.True(result.wasSuccessful);
-            Assert.Equal(firmware, device.read(0x8000, 4));
+            Assert.Equal(EDeviceFunctionErrorEnum.NO_ERROR, deviceManager.getDeviceFunctionStatus().errorEnum);
+            CHexDataBlock block = Assert.Single(m_manager.loadedFirmwareFiles[0].hexDataBlocks);
+            Assert.Equal(block.data, device.read(block.startAddress, block.data.Length));
+            Assert.Throws<NotSupportedException>(() => deviceManager.changeCommunication("USB1"));
         }
 
         [Fact]
