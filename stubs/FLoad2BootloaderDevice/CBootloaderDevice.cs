@@ -1,6 +1,7 @@
 // Stand-in for the device being flashed: a plain bootloader that answers the SSP and Renrozo
 // bootloader parameters from what it is sent (it stores the blocks written and returns them when
-// read back). Connected through the connection "ReflectionLoad:FLoad2BootloaderDevice:CBootloaderDevice", alone or after the port.
+// read back). Connected through the connection "ReflectionLoad:FLoad2BootloaderDevice:CBootloaderDevice", alone or after the port;
+// the serial devices' bootloader (stubs/SerialDevice) is one on a flash kept across the connections.
 using System;
 using System.Collections.Generic;
 using System.Globalization;
@@ -64,6 +65,17 @@ namespace IXRIRIO.FLoad2BootloaderDevice
             m_memory = new byte[a_nEndAddress - a_nStartAddress + 1];
             m_written = new bool[m_memory.Length];
             erase();
+        }
+
+        /// <summary>
+        /// A bootloader on the flash of another: what one writes, the other reads.
+        /// </summary>
+        protected CBootloaderDevice(CBootloaderDevice a_flash)
+        {
+            startAddress = a_flash.startAddress;
+            endAddress = a_flash.endAddress;
+            m_memory = a_flash.m_memory;
+            m_written = a_flash.m_written;
         }
 
         public byte[] read(uint a_nAddress, int a_nLength)

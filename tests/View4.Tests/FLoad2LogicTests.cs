@@ -9,10 +9,12 @@ using IXRIRIO.FLoad2BootloaderDevice;
 using IXRIRIO.FLoad2Logic;
 using IXRIRIO.FLoad2RenrozoLib;
 using IXRIRIO.FLoad2SspLib;
+using SerialDevice;
 using Xunit;
 
 namespace View4.Tests
 {
+    [Collection("SerialDevices")]
     public class FLoad2LogicTests : IDisposable
     {
         private readonly string m_strFolder = Path.Combine(Path.GetTempPath(), "fload2logic_" + Guid.NewGuid().ToString("N"));
@@ -57,10 +59,10 @@ namespace View4.Tests
         }
 
         /// <summary>
-        /// The update page's steps (CUpdateFirmwarePage): the shipped file loaded, the device's
-        /// connection of the form the wizard admits (the port, the stand-in named after it), the
-        /// reboot into the bootloader, the update once it is there and its status at the end; a
-        /// port without a driver is refused.
+        /// The update page's steps (CUpdateFirmwarePage): the shipped file loaded, the device's own
+        /// connection as the kernel opens it and the wizard admits it (the port, the serial device
+        /// named after it), the reboot into that device's bootloader, the update once it is there and
+        /// its status at the end; a port without a driver is refused.
         /// </summary>
         [Fact]
         public void updatePageStepsFlashTheDeviceOnTheWizardsConnection()
@@ -72,15 +74,13 @@ namespace View4.Tests
             deviceManager.deviceChangedEvent += (s, e) => { if (deviceManager.isBootloaderConnected) deviceManager.startFirmwareUpdate(); };
             deviceManager.firmwareUpdateFinishedEvent += (s, e) => finished.Set();
 
-            deviceManager.changeCommunication("COM1;ReflectionLoad:FLoad2BootloaderDevice:CBootloaderDevice");
-            CBootloaderDevice device = (CBootloaderDevice)((CBaseDeviceManager)deviceManager).clientDeviceCommunication;
-            device.isInBootloader = false;
+            deviceManager.changeCommunication("COM1;ReflectionLoad:SerialDevice:CSSPDeviceConnection");
             deviceManager.startDeviceRebooting();
 
             Assert.True(finished.WaitOne(20000));
             Assert.Equal(EDeviceFunctionErrorEnum.NO_ERROR, deviceManager.getDeviceFunctionStatus().errorEnum);
             CHexDataBlock block = Assert.Single(m_manager.loadedFirmwareFiles[0].hexDataBlocks);
-            Assert.Equal(block.data, device.read(block.startAddress, block.data.Length));
+            Assert.Equal(block.data, CDeviceBootloader.flash.read(block.startAddress, block.data.Length));
             Assert.Throws<NotSupportedException>(() => deviceManager.changeCommunication("USB1"));
         }
 
