@@ -7,9 +7,11 @@ namespace IXRIRIO.FLoad2BaseLib
 {
   /// <summary>
   /// Opens the device communication that a connection names. A connection
-  /// "ReflectionLoad:[assembly]:[type]" creates that IClientDeviceCommunication type, given the
-  /// connection string if it takes one, as the serial connections do. Bootloader drivers for other
-  /// connections are not part of this code base.
+  /// "ReflectionLoad:[assembly]:[type]", alone or as a ";" field after the port as the serial
+  /// connections name it (e.g. "COM1;ReflectionLoad:[assembly]:[type]"), creates that type if it is an
+  /// IClientDeviceCommunication, else the IClientDeviceCommunication type that its assembly holds (the
+  /// bootloader of the device a serial connection leads to), given the connection string if it takes
+  /// one. Bootloader drivers for other connections are not part of this code base.
   /// </summary>
   public static class CClientConnection
   {
@@ -17,17 +19,25 @@ namespace IXRIRIO.FLoad2BaseLib
 
     public static IClientDeviceCommunication open (string a_strConnection)
     {
-      if (a_strConnection == null || !a_strConnection.StartsWith (REFLECTION_LOAD_PREFIX))
+      string strReflectionLoad = a_strConnection?.Split (';').FirstOrDefault (a_strField => a_strField.StartsWith (REFLECTION_LOAD_PREFIX));
+
+      if (strReflectionLoad == null)
       {
         throw new NotSupportedException ("There is no bootloader driver for the connection \"" + a_strConnection + "\"!");
       }
 
-      string[] connectionParts = a_strConnection.Split (':');
+      string[] connectionParts = strReflectionLoad.Split (':');
       Type type = Assembly.Load (connectionParts[1]).GetTypes ().FirstOrDefault (a_type => a_type.Name == connectionParts[2]);
 
       if (type == null)
       {
         throw new TypeLoadException ("The connection type \"" + connectionParts[2] + "\" was not found!");
+      }
+
+      if (!typeof (IClientDeviceCommunication).IsAssignableFrom (type))
+      {
+        type = type.Assembly.GetTypes ().FirstOrDefault (a_type => typeof (IClientDeviceCommunication).IsAssignableFrom (a_type))
+          ?? throw new NotSupportedException ("There is no bootloader driver for the connection \"" + a_strConnection + "\"!");
       }
 
       if (type.GetConstructor (new Type[] { typeof (string) }) != null)
