@@ -1643,7 +1643,16 @@ namespace IXRIRIO.TroDatabaseCompiler
 			// name. The lookup first tries the given assembly. It then tries the
 			// "Standard"-prefixed variant, with "IXRIRIO." in the type name replaced by
 			// "IXRIRIO.Standard".
-			mi=getFunctionClassType(a_strFunctionName,assembly)?.GetMethod(a_strFunctionName.Substring(a_strFunctionName.LastIndexOf('.')+1));
+			try
+			{
+				mi=getFunctionClassType(a_strFunctionName,assembly)?.GetMethod(a_strFunctionName.Substring(a_strFunctionName.LastIndexOf('.')+1));
+			}
+			catch (TypeLoadException)
+			{
+				// A class whose members need an assembly this runtime lacks (WPF under Mono) cannot
+				// be looked into; its methods count as missing (a call to one throws when it runs).
+				return null;
+			}
 			if (mi!=null)
 			{
 				return mi;
