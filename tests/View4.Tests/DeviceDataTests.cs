@@ -9,6 +9,7 @@ using IXRIRIO.CoreDatabaseLogic;
 using IXRIRIO.CoreObjects;
 using IXRIRIO.CoreSCS;
 using IXRIRIO.TroDatabaseCompiler;
+using IXRIRIO.TrovisCommonTools3;
 using IXRIRIO.TrovisView4Logic;
 using IXRIRIO.TV4Interfaces;
 using IXRIRIO.TurboDataSet;
@@ -65,15 +66,20 @@ namespace View4.Tests
 			return (CBaseParameter)m_acm.database.currentParameterTable.parameters[a_nId];
 		}
 
-		/// <summary>Writes the parameter's new value to the device, changes it and reads the device's value back.</summary>
+		/// <summary>
+		/// Writes the parameter's new value to the device, changes it and reads the device's value back.
+		/// Only the parameter's node is written and read: a complete write first runs the directories'
+		/// checks before download, which open the modules' windows.
+		/// </summary>
 		private void writeAndReadBack(int a_nId, string a_strValue, string a_strOther)
 		{
 			Guid guid = Guid.NewGuid();
 			Assert.Equal(AsyncCommResult.Succeeded, KernelTests.run(cb => m_acm.beginConnectToDevice(guid, cb, false, null)));
 			parameter(a_nId).setProcessed(a_strValue);
-			Assert.Equal(AsyncCommResult.Succeeded, KernelTests.run(cb => m_acm.beginWriteCompleteDevice(cb, null, false)));
+			IBaseTreeNode node = m_acm.database.currentTreeTable.nodeDictionary.Values.First(n => n.treeItemType == TTreeItemTypes.Parameter && n.treeItemParameter == parameter(a_nId));
+			Assert.Equal(AsyncCommResult.Succeeded, KernelTests.run(cb => m_acm.beginWriteTreeNodes(new[] { node }, false, false, false, false, cb, false, null)));
 			parameter(a_nId).setProcessed(a_strOther);
-			Assert.Equal(AsyncCommResult.Succeeded, KernelTests.run(cb => m_acm.beginReadCompleteDevice(cb, null)));
+			Assert.Equal(AsyncCommResult.Succeeded, KernelTests.run(cb => m_acm.beginReadTreeNodes(new[] { node }, false, false, false, false, cb, null)));
 			Assert.Equal(a_strValue, parameter(a_nId).getProcessed());
 			Assert.Equal(AsyncCommResult.Succeeded, KernelTests.run(cb => m_acm.beginDisconnectFromDevice(guid, cb, null)));
 		}
@@ -165,6 +171,73 @@ namespace View4.Tests
 				Assert.True(File.Exists(Path.Combine(strModuleDir, "ModuleConfig_" + row["ModuleKey"] + ".xml")), row["ModuleKey"]);
 				Assert.True(File.Exists(Path.Combine(strModuleDir, row["Database"] + "_version.xml")), row["ModuleKey"]);
 				Assert.True(File.Exists(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "Languages", row["Database"] + "_eng.xml")), row["ModuleKey"]);
+			}
+		}
+
+		// The database functions the shipped definitions link (issue 23): one linked function per
+		// module family evaluated through its link, and every listed function called by a link.
+
+		/// <summary>The permissible height's post-edit (CMain.updateContainerDataByPermissibleHeight) gives the permissible volume and filling limit of the tank.</summary>
+		[Fact]
+		public void trovis5007_permissibleHeightPostEditComputesTheTank()
+		{
+			open("Trovis5007Database", "Trovis5007", "SdcSSP5GUI");
+			// offline (50), a standing cylinder of 2 m diameter (10) and 5 m height (11), permissible height 2.5 m (14)
+			parameter(10).Value = "2000";
+			parameter(11).Value = "5000";
+			parameter(14).Value = "2.5";
+			parameter(14).postEdit(new IDelayedOperation[0]);
+
+			Assert.Equal(5 * Math.PI, parameter(12).doubleValue, 6);
+			Assert.Equal(2.5 * Math.PI, parameter(15).doubleValue, 6);
+			Assert.Equal(5000, parameter(16).doubleValue, 6);
+		}
+
+		/// <summary>The manual input's range (CRange.RangeInputManual) offers the outputs that serve controller 1.</summary>
+		[Fact]
+		public void trovis6495_manualInputRangeFollowsTheOutputAssignments()
+		{
+			open("Trovis6495Database", "Trovis6495", "SdcSSP5GUI");
+			Assert.Equal("0;6", parameter(18).rangeString);
+			// output 2 serves controller 1, output 3 controller 2
+			parameter(11).Value = "1";
+			parameter(12).Value = "22";
+			Assert.Equal("0;2;6", parameter(18).rangeString);
+		}
+
+		/// <summary>The travel limit's range (TrovisCommonTools3's CKTRangeInvalidFlag.checkKTRangeWithFlag) is the linked range, or the value alone once the item is flagged.</summary>
+		[Fact]
+		public void trovisPositioner_travelLimitRangeCollapsesWhenFlagged()
+		{
+			open("TrovisPositionerDatabase", "TrovisPositioner", "SdcHARTGUI");
+			Assert.Equal(1000, parameter(8).maxValue);
+			parameter(8).Value = "250";
+			parameter(8).setKTFlag(true);
+			Assert.Equal(250, parameter(8).minValue);
+			Assert.Equal(250, parameter(8).maxValue);
+		}
+
+		/// <summary>
+		/// Every function a shipped definition lists is called by a link. Left: the 5757-7's two edit
+		/// functions, which have the form of a tree permission (a bool from the items alone) that the
+		/// compiler does not call as an edit, and the 5007's level for the permissible volume, whose
+		/// place (the permissible height's default) is evaluated while the module loads and would run
+		/// the module's WPF resource manager there.
+		/// </summary>
+		[Fact]
+		public void shippedDefinitions_linkEveryListedFunction()
+		{
+			string[] unlinked = { "IXRIRIO.Trovis5757_7_TV4.CEdit.EditBinaryOutput", "IXRIRIO.Trovis5757_7_TV4.CEdit.EditTravelTime", "IXRIRIO.Trovis5007_TV4.CMain.determinePermissibleContainerLevelForVolume" };
+			foreach (string strFile in Directory.GetFiles(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "Program", "Databases"), "*.xml"))
+			{
+				CTurboDataSet definition = new CTurboDataSet();
+				definition.readXml(strFile);
+				var tables = Enumerable.Range(0, definition.getTableCount()).Select(i => definition.getTable(i)).ToList();
+				string strLinks = string.Join("\n", tables.Where(t => !t.name.StartsWith("_FUNCTION")).SelectMany(t => Enumerable.Range(0, t.getRowCount()).SelectMany(t.getRow)));
+				foreach (var row in tables.Where(t => t.name.StartsWith("_FUNCTION")).SelectMany(t => t.rows).Where(r => !unlinked.Contains(r["Name"])))
+				{
+					Assert.True(strLinks.Contains("=" + row["ID"] + "("), Path.GetFileName(strFile) + ": " + row["Name"]);
+				}
 			}
 		}
 	}
