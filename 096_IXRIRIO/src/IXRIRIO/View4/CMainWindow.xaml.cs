@@ -204,6 +204,8 @@ namespace IXRIRIO.View4
 			// with a copy.
 			acm.doDragNDropCallback = (a_source, a_nodes, a_operation) => invoke(() =>
 				DragDrop.DoDragDrop(a_source as DependencyObject ?? this, new DataObject(typeof(List<IBaseTreeNode>), new List<IBaseTreeNode>(a_nodes)), DragDropEffects.Copy | DragDropEffects.Move));
+			// The tree and the search bring the window with the parameter list to the front.
+			acm.registerCommand("View4.OpenMainWindow", new Action(() => invoke(() => Activate())));
 			acm.flashGUIElementsEvent += (s, a) => invoke(() =>
 			{
 				foreach (FrameworkElement element in a.flashGUIElements.Select(findElement).Where(el => el != null))
