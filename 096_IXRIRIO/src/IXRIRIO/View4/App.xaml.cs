@@ -1,4 +1,6 @@
 using Divelements.SandDock;
+using IXRIRIO.BaseTools;
+using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Windows;
@@ -14,6 +16,10 @@ namespace IXRIRIO.View4 {
             // Runs in the constructor, before StartupUri opens the main window, so the docking
             // library is activated before any window uses it.
             DockSite.ActivateProduct("SANDDOCK_LICENSE_KEY_PLACEHOLDER");
+            // The program's unhandled exceptions go to the crash dialog. One from the window's
+            // thread is handled there and WPF goes on; any other ends the process as the dialog closes.
+            DispatcherUnhandledException += (s, a) => { new CUnhandeldExceptionForm(a.Exception, true).ShowDialog(); a.Handled = true; };
+            AppDomain.CurrentDomain.UnhandledException += (s, a) => new CUnhandeldExceptionForm((Exception)a.ExceptionObject).ShowDialog();
         }
 
         /// <summary>
