@@ -6,7 +6,7 @@ using IXRIRIO.GenericSCM2;
 namespace IXRIRIO.CoreSCS
 {
 	// implements the standard direct connection to a device
-	public class CDirectConnectionWrapper : IRemoteClientConnection, ILogging
+	public class CDirectConnectionWrapper : IRemoteClientConnection, ILogging, IDisposable
 	{
 		/// <summary>
 		/// Static, so constructing another wrapper replaces the core used by all existing wrappers.

@@ -1,12 +1,17 @@
 using System;
 using System.Collections.Generic;
 using System.IO;
+using System.Reflection;
+using System.Runtime.Serialization;
 using System.Threading;
 using IXRIRIO.BaseInterfaces;
 using IXRIRIO.BaseInterfacesAndTypes;
 using IXRIRIO.CommunicationTools;
 using IXRIRIO.CoreSCS;
+using IXRIRIO.DemoSCM2;
 using IXRIRIO.SbcSCS;
+using IXRIRIO.SdcBaseGUI;
+using IXRIRIO.SdcCeTECGUI;
 using IXRIRIO.SbcSCSClient;
 using IXRIRIO.SSP;
 using SerialDevice;
@@ -23,6 +28,42 @@ namespace View4.Tests
 	[Collection("SerialDevices")]
 	public class SdcBaseGUITests
 	{
+		/// <summary>DemoSCM2 as the device module, telling when the core releases it.</summary>
+		public class CReleasedDemoSCM2 : CDemoSCM2, IDisposable
+		{
+			public static bool released;
+
+			void IDisposable.Dispose()
+			{
+				released = true;
+				base.Dispose();
+			}
+		}
+
+		[Fact]
+		public void disposeReleasesTheInProcessConnectionAndItsScm()
+		{
+			// the GUI's assembly loads CommonWPFControls, whose attributes need WPF
+			BaseToolsTests.runInOwnDomain(disposeGUI);
+		}
+
+		private static void disposeGUI()
+		{
+			// as the static constructor of CSdcBaseGUI sets it
+			CCoreSCS.provider = new CWindowsCoreSCSProvider();
+			// the connection that showServerDialog opens for the in-process server
+			CDirectConnectionWrapper connection = new CDirectConnectionWrapper(2);
+			connection.connectToServer(null);
+			connection.setScmTypeName(typeof(CReleasedDemoSCM2).AssemblyQualifiedName);
+			// the GUI's constructor loads its texts through WPF, which Mono lacks: the GUI is taken
+			// without it, holding that connection
+			CSdcBaseGUI gui = (CSdcBaseGUI)FormatterServices.GetUninitializedObject(typeof(CSdcCeTECGUI));
+			typeof(CSdcBaseGUI).GetField("m_remoteClientConnection", BindingFlags.NonPublic | BindingFlags.Instance).SetValue(gui, connection);
+
+			gui.Dispose();
+			Assert.True(CReleasedDemoSCM2.released);
+		}
+
 		[Fact]
 		public void serverListsItsDevicesAndConnectsTheChosenOne()
 		{
