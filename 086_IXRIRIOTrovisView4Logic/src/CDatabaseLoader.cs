@@ -84,6 +84,7 @@ namespace IXRIRIO.TrovisView4Logic
             database.languageFilePath = "Languages";
             database.moduleDirectory = CSettingsManager.getModuleDirectory(database.moduleFullKey, false);
             database.language = m_strLanguage;
+            database.applicationTitle = new CVersionXMLParser(database.moduleFullKey, m_strLanguage).translatedModuleName;
             database.messageBoxProvider = createMessageboxProvider();
             // A negative version index selects the last version in the table, e.g. with 5 versions
             // it becomes 4.

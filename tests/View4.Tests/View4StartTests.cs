@@ -126,6 +126,8 @@ namespace View4.Tests
 
 			Assert.True(CCommandLineJobs.runInvisible(new CCommandLineParser(new[] { "/db", "KernelModule", "/export", strExport, "/s", "/im" }), null));
 			Assert.Equal("Test\\KernelModule", CProgramm.moduleFullKey);
+			// the window's title and every print's: the module's name as its settings give it
+			Assert.Equal("Kernel test device", CProgramm.database.applicationTitle);
 			CTurboDataSet export = new CTurboDataSet();
 			export.readXml(strExport);
 			CTurboDataTable table = export.getTable("PARAMETER");
