@@ -6,11 +6,13 @@ using System.Printing;
 using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Documents;
+using System.Windows.Media;
 using IXRIRIO.BaseResourceManager;
 using IXRIRIO.CoreObjects;
 using IXRIRIO.PrUtils;
 using IXRIRIO.TroDatabasePrinter;
 using IXRIRIO.TroFileManager;
+using IXRIRIO.TrovisView4Logic;
 
 namespace IXRIRIO.TV4DatabasePrinter
 {
@@ -181,6 +183,11 @@ namespace IXRIRIO.TV4DatabasePrinter
 						page.newLine(8);
 						page.TitleLeftUnderlined(node.treeItemDirectory.name);
 						page.newLine();
+						CTV4Directory directory = node.treeItemDirectory as CTV4Directory;
+						if (ChkGrafiken && directory != null && directory.hasSIF)
+						{
+							page = printGraphic(page, (CWPF_SIFWrapper)directory.sifGUI);
+						}
 						break;
 					case PrItemTypes.SEPARATOR_ENDE:
 						page.Trennzeile();
@@ -217,6 +224,29 @@ namespace IXRIRIO.TV4DatabasePrinter
 				((System.Windows.Markup.IAddChild)content).AddChild(fullPageList[i].fixedPage);
 				FixedDocument.Pages.Add(content);
 			}
+		}
+
+		/// <summary>
+		/// The directory's SIF graphic at its smallest print size, narrowed to the room of the page,
+		/// on a new page when it does not fit below the title.
+		/// </summary>
+		private CPrFixedPage printGraphic(CPrFixedPage a_page, CWPF_SIFWrapper a_sif)
+		{
+			Size size = a_sif.getMinPrintSize();
+			if (size.Width <= 0 || size.Height <= 0)
+			{
+				return a_page;
+			}
+			DrawingGroup drawing = new DrawingGroup();
+			using (DrawingContext context = drawing.Open())
+			{
+				a_sif.print(context, new Rect(size));
+			}
+			CPrFixedPage page = a_page.RestY < size.Height * Math.Min(1.0, a_page.RestX / size.Width) ? newPage() : a_page;
+			double fScale = Math.Min(1.0, Math.Min(page.RestX / size.Width, page.RestY / size.Height));
+			page.AddImage(new Image() { Source = new DrawingImage(drawing), Width = size.Width * fScale, Height = size.Height * fScale });
+			page.newLine();
+			return page;
 		}
 
 		private CPrFixedPage pageWithRoom(CPrFixedPage a_page)

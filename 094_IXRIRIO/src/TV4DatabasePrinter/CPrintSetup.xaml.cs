@@ -518,6 +518,16 @@ namespace IXRIRIO.TV4DatabasePrinter
             {
 
                 m_PrintingEnabled = true;
+                // The range chosen sets the pages printed; all pages run from the first to the
+                // last (0).
+                int iFrom = 0, iTo = 0;
+                if( ToBool( m_ctrlRbRange.IsChecked ) )
+                {
+                    int.TryParse( m_ctrlTV4Print_TbFrom.Text, out iFrom );
+                    int.TryParse( m_ctrlTV4Print_TbTo.Text, out iTo );
+                }
+                m_PrintDaten.iPrintFromPage = iFrom;
+                m_PrintDaten.iPrintToPage = iTo;
                 int iFromPage = m_PrintDaten.iPrintFromPage;
                 int iToPage = m_PrintDaten.iPrintToPage;
                 int iMaxSeiten;
