@@ -1,6 +1,9 @@
 using System;
 using System.IO;
+using System.Linq;
 using IXRIRIO.BaseLayoutEngine.DataModel;
+using IXRIRIO.CommonAddOn.LinksTable;
+using IXRIRIO.TrovisView4SettingsManager;
 using IXRIRIO.TurboDataSet;
 using IXRIRIO.TWizard.DataModel;
 using Xunit;
@@ -67,6 +70,31 @@ namespace View4.Tests
             Assert.Equal("PAGE_Start", reloaded.mainTable.startPage.link.name);
             Assert.Equal("&2", reloaded.linksTable.linksDict["Setpoint"].link.rawLink);
             Assert.Equal("&1", load(saved, "Other").linksTable.linksDict["Setpoint"].link.rawLink);
+        }
+
+        /// <summary>
+        /// The shipped TROVIS 379x module enables the wizard: its settings give the wizard's folder
+        /// and file in the module's folder (the add-on's own type is WPF; the tests' family settings
+        /// put the recorder in its place), and the definition loads for the module's family, its
+        /// links naming parameters and tree nodes of the module's database.
+        /// </summary>
+        [Fact]
+        public void moduleSettings_nameAWizardOfTheModule()
+        {
+            const string MODULE = "TROVIS\\Trovis379x";
+            CAddOnDesc wizard = CSettingsManager.getInstalledAddOns(MODULE).Single(a => a.name == "TWizard");
+            CTurboDataSet dataset = new CTurboDataSet();
+            dataset.readXml(Path.Combine(CSettingsManager.getModuleDirectory(MODULE, false), wizard.otherSettings["WizardDir"], wizard.otherSettings["WizardFile"]));
+            CTWizardDataModel dataModel = load(dataset, "TROVIS");
+            Assert.IsType<CUserPageTable>(dataModel.mainTable.startPage.link);
+
+            CTurboDataSet database = new CTurboDataSet();
+            database.readXml(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "Program", "Databases", "Trovis379xDatabase.xml"));
+            Assert.NotEmpty(dataModel.linksTable.linksDict);
+            foreach (CLinksTableEntry entry in dataModel.linksTable.linksDict.Values)
+            {
+                Assert.True(database.getTable(entry.link.isTreeLink ? "_TREE" : "_PARAMETER").findRowIndex("ID", entry.link.linkID.ToString()) >= 0, entry.link.rawLink);
+            }
         }
 
         [Fact]
