@@ -2,12 +2,15 @@ using System;
 using System.IO;
 using System.Linq;
 using System.Reflection;
+using System.Reflection.Metadata;
+using System.Reflection.PortableExecutable;
 using System.Threading;
 using IXRIRIO.BaseInterfacesAndTypes;
 using IXRIRIO.BaseResourceManager;
 using IXRIRIO.CoreDatabaseLogic;
 using IXRIRIO.CoreObjects;
 using IXRIRIO.CoreSCS;
+using IXRIRIO.StandardTrovisCommonSIF;
 using IXRIRIO.TroDatabaseCompiler;
 using IXRIRIO.TrovisView4Logic;
 using IXRIRIO.TV4Interfaces;
@@ -30,7 +33,7 @@ namespace View4.Tests
 		{
 			Directory.CreateDirectory(m_strDir);
 			CBaseLanguageResourceManager.provider = new CWindowsBaseResourceManagerProvider();
-			CTV4ApplicationControlManager.provider = new CWindowsTrovisView4LogicProvider();
+			CTV4ApplicationControlManager.provider = new CMonoTrovisView4LogicProvider();
 			CCoreSCS.provider = new CWindowsCoreSCSProvider();
 		}
 
@@ -166,6 +169,134 @@ namespace View4.Tests
 				Assert.True(File.Exists(Path.Combine(strModuleDir, row["Database"] + "_version.xml")), row["ModuleKey"]);
 				Assert.True(File.Exists(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "Languages", row["Database"] + "_eng.xml")), row["ModuleKey"]);
 			}
+		}
+
+		// ---- Shipped SIF directories: each creates its data core and names its GUI ----
+
+		/// <summary>
+		/// The GUI type named by a SIF: a class of that name in the assembly that implements IfSIF4GUI,
+		/// as CWPF_SIFWrapper and CMultiSIF_WPFGUI look it up.
+		/// </summary>
+		private static void assertSifGui(string a_strAssembly, string a_strGuiTypeName)
+		{
+			Assert.True(CMonoTrovisView4LogicProvider.findClass(a_strAssembly, a_strGuiTypeName, "IfSIF4GUI") != null, a_strGuiTypeName + " in " + a_strAssembly);
+		}
+
+		/// <summary>Every SIF directory of the module has its data core and names a GUI; a multi SIF's components too.</summary>
+		[Theory]
+		[InlineData("TrovisPositionerDatabase", "TrovisPositioner", "SdcHARTGUI")]
+		[InlineData("Trovis5007Database", "Trovis5007", "SdcSSP5GUI")]
+		[InlineData("Trovis379xDatabase", "Trovis379x", "SdcSSP5GUI")]
+		public void shippedSifDirectory_createsItsDataCoreAndNamesItsGui(string a_strDatabase, string a_strModuleKey, string a_strSdcLibrary)
+		{
+			open(a_strDatabase, a_strModuleKey, a_strSdcLibrary);
+			CTV4Directory[] directories = m_acm.database.directoryTable.directories.Values.Cast<CTV4Directory>().Where(d => d.hasSIF).ToArray();
+			Assert.NotEmpty(directories);
+			foreach (CTV4Directory directory in directories)
+			{
+				string[] classNames = directory.SIFClassName.Split(';');
+				Assert.Equal(2, classNames.Length);
+				object dataCore = typeof(CSIFWrapper).GetField("m_IfSIFDataCore", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(directory.sif);
+				Assert.Equal(classNames[0], dataCore.GetType().Name);
+				assertSifGui(directory.SIFAssemblyName, classNames[1]);
+				foreach (CMultiSIFComponentsInfo component in (dataCore as CMultiSIF)?.sifComponentsInformation ?? new CMultiSIFComponentsInfo[0])
+				{
+					Assert.Equal(component.sifDataCoreTypeName, component.sifDataCore.GetType().Name);
+					assertSifGui(component.sifAssemblyName, component.sifGuiTypeName);
+				}
+			}
+		}
+}
+
+	/// <summary>
+	/// The program's platform provider as DeviceDataTests run it under Mono, where WPF does not exist: an
+	/// assembly with WPF views would not load its types (and one that names a WPF attribute breaks the
+	/// kernel's later look at the loaded assemblies), so a SIF's classes are looked up in the assembly
+	/// files' metadata (System.Reflection.Metadata) by the program's rule: a class of that name
+	/// implementing IfSIF4DataCore in the named assembly, else in the one with the "Standard" prefix;
+	/// only the data core's assembly is loaded. The SIF's wrapper is the kernel's own, without the WPF GUI.
+	/// </summary>
+	public class CMonoTrovisView4LogicProvider : CWindowsTrovisView4LogicProvider, ITrovisView4LogicProvider
+	{
+		/// <summary>
+		/// The full name of the class a_strClass of the assembly when it or a base class implements the
+		/// interface of that name, else null.
+		/// </summary>
+		internal static string findClass(string a_strAssembly, string a_strClass, string a_strInterface)
+		{
+			string strFile = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, Path.GetFileNameWithoutExtension(a_strAssembly) + ".dll");
+			if (!File.Exists(strFile))
+				return null;
+			using (PEReader pe = new PEReader(File.OpenRead(strFile)))
+			{
+				MetadataReader md = pe.GetMetadataReader();
+				foreach (TypeDefinitionHandle handle in md.TypeDefinitions)
+				{
+					TypeDefinition type = md.GetTypeDefinition(handle);
+					if (md.GetString(type.Name) == a_strClass && (type.Attributes & TypeAttributes.Interface) == 0)
+						return implements(md, type, a_strInterface) ? md.GetString(type.Namespace) + "." + a_strClass : null;
+				}
+			}
+			return null;
+		}
+
+		private static bool implements(MetadataReader a_md, TypeDefinition a_type, string a_strInterface)
+		{
+			foreach (InterfaceImplementationHandle handle in a_type.GetInterfaceImplementations())
+			{
+				if (typeName(a_md, a_md.GetInterfaceImplementation(handle).Interface)[1] == a_strInterface)
+					return true;
+			}
+			if (a_type.BaseType.IsNil)
+				return false;
+			EntityHandle baseType = a_type.BaseType;
+			if (baseType.Kind == HandleKind.TypeSpecification)
+			{
+				// a generic base: GENERICINST, CLASS, then the generic type's TypeDefOrRef coded index
+				BlobReader blob = a_md.GetBlobReader(a_md.GetTypeSpecification((TypeSpecificationHandle)baseType).Signature);
+				blob.ReadByte();
+				blob.ReadByte();
+				baseType = blob.ReadTypeHandle();
+			}
+			if (baseType.Kind == HandleKind.TypeDefinition)
+				return implements(a_md, a_md.GetTypeDefinition((TypeDefinitionHandle)baseType), a_strInterface);
+			TypeReference reference = a_md.GetTypeReference((TypeReferenceHandle)baseType);
+			if (reference.ResolutionScope.Kind != HandleKind.AssemblyReference)
+				return false;
+			string strAssembly = a_md.GetString(a_md.GetAssemblyReference((AssemblyReferenceHandle)reference.ResolutionScope).Name);
+			return findClass(strAssembly, a_md.GetString(reference.Name), a_strInterface) != null;
+		}
+
+		/// <summary>Namespace and name of a type handle of the metadata.</summary>
+		private static string[] typeName(MetadataReader a_md, EntityHandle a_handle)
+		{
+			if (a_handle.Kind == HandleKind.TypeDefinition)
+			{
+				TypeDefinition definition = a_md.GetTypeDefinition((TypeDefinitionHandle)a_handle);
+				return new[] { a_md.GetString(definition.Namespace), a_md.GetString(definition.Name) };
+			}
+			if (a_handle.Kind == HandleKind.TypeReference)
+			{
+				TypeReference reference = a_md.GetTypeReference((TypeReferenceHandle)a_handle);
+				return new[] { a_md.GetString(reference.Namespace), a_md.GetString(reference.Name) };
+			}
+			return new[] { "", "" };
+		}
+
+		IfSIF4DataCore ITrovisView4LogicProvider.createSIFDataCore(string a_strCoreTypeName, string a_strAssemblyName)
+		{
+			foreach (string strAssembly in new[] { a_strAssemblyName, "Standard" + a_strAssemblyName })
+			{
+				string strType = findClass(strAssembly, a_strCoreTypeName, "IfSIF4DataCore");
+				if (strType != null)
+					return (IfSIF4DataCore)Activator.CreateInstance(Assembly.Load(Path.GetFileNameWithoutExtension(strAssembly)).GetType(strType, true));
+			}
+			throw new Exception("Das SIF " + a_strCoreTypeName + " in " + a_strAssemblyName + " konnte nicht gefunden werden.");
+		}
+
+		CSIFWrapper ITrovisView4LogicProvider.createSIFWrapper(IBaseDirectory a_directory, IApplicationInfo a_appInfo)
+		{
+			return new CSIFWrapper(a_directory, a_appInfo);
 		}
 	}
 }
