@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using System.Reflection;
@@ -15,6 +16,7 @@ using IXRIRIO.TroDatabaseCompiler;
 using IXRIRIO.TrovisView4Logic;
 using IXRIRIO.TV4Interfaces;
 using IXRIRIO.TurboDataSet;
+using SerialDevice;
 using Xunit;
 
 namespace View4.Tests
@@ -182,11 +184,16 @@ namespace View4.Tests
 			Assert.True(CMonoTrovisView4LogicProvider.findClass(a_strAssembly, a_strGuiTypeName, "IfSIF4GUI") != null, a_strGuiTypeName + " in " + a_strAssembly);
 		}
 
-		/// <summary>Every SIF directory of the module has its data core and names a GUI; a multi SIF's components too.</summary>
+		/// <summary>Every SIF directory of the module has its data core, takes its items and names a GUI; a multi SIF's components too.</summary>
 		[Theory]
 		[InlineData("TrovisPositionerDatabase", "TrovisPositioner", "SdcHARTGUI")]
 		[InlineData("Trovis5007Database", "Trovis5007", "SdcSSP5GUI")]
+		[InlineData("Trovis500xDatabase", "Trovis500x", "SdcSSP5GUI")]
 		[InlineData("Trovis379xDatabase", "Trovis379x", "SdcSSP5GUI")]
+		[InlineData("Trovis5006Database", "Trovis5006", "SdcSSP5GUI")]
+		[InlineData("Trovis5757_7Database", "Trovis5757_7", "SdcSSP5GUI")]
+		[InlineData("Trovis6495Database", "Trovis6495", "SdcSSP5GUI")]
+		[InlineData("TrovisGSMDatabase", "TrovisGSM", "SdcSSP5GUI")]
 		public void shippedSifDirectory_createsItsDataCoreAndNamesItsGui(string a_strDatabase, string a_strModuleKey, string a_strSdcLibrary)
 		{
 			open(a_strDatabase, a_strModuleKey, a_strSdcLibrary);
@@ -198,6 +205,8 @@ namespace View4.Tests
 				Assert.Equal(2, classNames.Length);
 				object dataCore = typeof(CSIFWrapper).GetField("m_IfSIFDataCore", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(directory.sif);
 				Assert.Equal(classNames[0], dataCore.GetType().Name);
+				// the items it is handed, as the kernel hands them when it connects
+				directory.sif.updateToSIF();
 				assertSifGui(directory.SIFAssemblyName, classNames[1]);
 				foreach (CMultiSIFComponentsInfo component in (dataCore as CMultiSIF)?.sifComponentsInformation ?? new CMultiSIFComponentsInfo[0])
 				{
@@ -205,6 +214,72 @@ namespace View4.Tests
 					assertSifGui(component.sifAssemblyName, component.sifGuiTypeName);
 				}
 			}
+		}
+
+		/// <summary>
+		/// The positioner's diagnosis reads its stroke test reports as the kernel reads a SIF (the
+		/// directory's SIF given the link, then read): over the SSP link from an SSP device, whose file
+		/// gives the items the reports read; each report's index is written before its data is read.
+		/// </summary>
+		[Fact]
+		public void positionerReportSifs_readTheirItemsThroughTheSspLink()
+		{
+			open("TrovisPositionerDatabase", "TrovisPositioner", "SdcHARTGUI");
+			CDeviceTestTools.useLanguageFilesOf(typeof(IXRIRIO.SSP.CSSP));
+			CSSPDevice device = new CSSPDevice();
+			CSSPDeviceConnection.device = device;
+			CTurboDataSet file = new CTurboDataSet("DEVICE");
+			CTurboDataTable types = CDeviceTestTools.table("PARAM_TYPE", new[] { "ID", "Type", "Conversion" });
+			CTurboDataTable commands = CDeviceTestTools.table("COMMANDS", new[] { "ID", "CommandRead", "CommandWrite", "CmdType", "Details", "ReadTimeout", "WriteTimeout" });
+			file.addTable(types);
+			file.addTable(commands);
+			byte nAddress = 0;
+			// report k of the FST holds 10 (k + 1), of the PST 20 (k + 1), each an Intel WORD; the first report is valid
+			foreach (var report in new[] { new { name = "FST", values = 10, factor = 10 }, new { name = "PST", values = 7, factor = 20 } })
+			{
+				foreach (var item in new[] {
+					new { id = report.name + "ReportIndex", type = "INTEL WORD", value = new byte[] { 0, 0 } },
+					new { id = report.name + "ReportData", type = "BYTEARRAY:" + 2 * report.values, value = Enumerable.Range(1, report.values).SelectMany(k => new[] { (byte)(report.factor * k), (byte)0 }).ToArray() },
+					new { id = report.name + "Valid", type = "BYTEARRAY:1", value = new byte[] { 1 } },
+					new { id = report.name + "WriteProtected", type = "BYTEARRAY:1", value = new byte[] { 0 } },
+					new { id = report.name + "Reference", type = "BYTEARRAY:1", value = new byte[] { 0 } },
+					new { id = report.name + "Related", type = "BYTEARRAY:2", value = new byte[] { 0xFF, 0xFF } } })
+				{
+					byte[] address = { 0, 7, 0, 1, ++nAddress, 0 };
+					device.setValue(address, item.value);
+					types.addRow(new[] { item.id, item.type, "" });
+					file.addTable(CDeviceTestTools.table("STRUCT_" + item.id, new[] { "ID", "Parameter" }, new[] { "0", item.id }));
+					string strCommand = string.Join(",", address);
+					commands.addRow(new[] { item.id, strCommand, strCommand, "RW", "STRUCT_" + item.id, "500", "500" });
+				}
+			}
+			string strFile = Path.Combine(m_strDir, "device.xml");
+			file.saveXml(strFile);
+
+			CTV4Directory diagnosis = m_acm.database.directoryTable.directories.Values.Cast<CTV4Directory>().Single(d => d.hasSIF);
+			CDirectConnectionWrapper link = new CDirectConnectionWrapper();
+			try
+			{
+				link.connectToServer(null);
+				link.setScmTypeName("SSP");
+				link.connection = "COM1;ReflectionLoad:SerialDevice:CSSPDeviceConnection";
+				link.setCommunicationParameters(new SortedList<string, string> { { "databasefilename", strFile } });
+				link.connectToDevice();
+				diagnosis.sif.setCommunication(link);
+				diagnosis.sif.updateToSIF();
+				TParameterErrorInfo error = diagnosis.sif.read((a_nProgress, a_error, a_strText) => { });
+				Assert.False(error.hasError, error.errorText);
+				link.disconnectFromDevice();
+			}
+			finally
+			{
+				link.disconnectFromServer();
+			}
+
+			// the FST's values are the parameters from 1100 on, its valid flag 1114; the PST's from 1200 on
+			Assert.Equal(new[] { "10", "20", "30" }, new[] { 1100, 1101, 1102 }.Select(n => parameter(n).getProcessed()));
+			Assert.Equal("1", parameter(1114).Value);
+			Assert.Equal(new[] { "20", "140" }, new[] { 1200, 1206 }.Select(n => parameter(n).getProcessed()));
 		}
 }
 
