@@ -281,7 +281,7 @@ namespace View4.Tests
 			Assert.Equal("1", parameter(1114).Value);
 			Assert.Equal(new[] { "20", "140" }, new[] { 1200, 1206 }.Select(n => parameter(n).getProcessed()));
 		}
-}
+	}
 
 	/// <summary>
 	/// The program's platform provider as DeviceDataTests run it under Mono, where WPF does not exist: an
@@ -319,7 +319,7 @@ namespace View4.Tests
 		{
 			foreach (InterfaceImplementationHandle handle in a_type.GetInterfaceImplementations())
 			{
-				if (typeName(a_md, a_md.GetInterfaceImplementation(handle).Interface)[1] == a_strInterface)
+				if (typeName(a_md, a_md.GetInterfaceImplementation(handle).Interface) == a_strInterface)
 					return true;
 			}
 			if (a_type.BaseType.IsNil)
@@ -342,20 +342,14 @@ namespace View4.Tests
 			return findClass(strAssembly, a_md.GetString(reference.Name), a_strInterface) != null;
 		}
 
-		/// <summary>Namespace and name of a type handle of the metadata.</summary>
-		private static string[] typeName(MetadataReader a_md, EntityHandle a_handle)
+		/// <summary>The name of a type handle of the metadata.</summary>
+		private static string typeName(MetadataReader a_md, EntityHandle a_handle)
 		{
 			if (a_handle.Kind == HandleKind.TypeDefinition)
-			{
-				TypeDefinition definition = a_md.GetTypeDefinition((TypeDefinitionHandle)a_handle);
-				return new[] { a_md.GetString(definition.Namespace), a_md.GetString(definition.Name) };
-			}
+				return a_md.GetString(a_md.GetTypeDefinition((TypeDefinitionHandle)a_handle).Name);
 			if (a_handle.Kind == HandleKind.TypeReference)
-			{
-				TypeReference reference = a_md.GetTypeReference((TypeReferenceHandle)a_handle);
-				return new[] { a_md.GetString(reference.Namespace), a_md.GetString(reference.Name) };
-			}
-			return new[] { "", "" };
+				return a_md.GetString(a_md.GetTypeReference((TypeReferenceHandle)a_handle).Name);
+			return "";
 		}
 
 		IfSIF4DataCore ITrovisView4LogicProvider.createSIFDataCore(string a_strCoreTypeName, string a_strAssemblyName)
