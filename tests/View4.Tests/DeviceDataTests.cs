@@ -7,12 +7,15 @@ using System.Reflection.Metadata;
 using System.Reflection.PortableExecutable;
 using System.Threading;
 using IXRIRIO.BaseInterfacesAndTypes;
+using IXRIRIO.BaseLayoutEngine.DataModel;
 using IXRIRIO.BaseResourceManager;
 using IXRIRIO.CoreDatabaseLogic;
 using IXRIRIO.CoreObjects;
 using IXRIRIO.CoreSCS;
 using IXRIRIO.StandardTrovisCommonSIF;
+using IXRIRIO.TermResolver;
 using IXRIRIO.TroDatabaseCompiler;
+using IXRIRIO.TrovisCommonPositionerSIF.DynamicTestReport;
 using IXRIRIO.TrovisView4Logic;
 using IXRIRIO.TV4Interfaces;
 using IXRIRIO.TurboDataSet;
@@ -184,6 +187,12 @@ namespace View4.Tests
 			Assert.True(CMonoTrovisView4LogicProvider.findClass(a_strAssembly, a_strGuiTypeName, "IfSIF4GUI") != null, a_strGuiTypeName + " in " + a_strAssembly);
 		}
 
+		/// <summary>The data core of the directory's SIF (the kernel's wrapper keeps it to itself).</summary>
+		private static object sifDataCore(CTV4Directory a_directory)
+		{
+			return typeof(CSIFWrapper).GetField("m_IfSIFDataCore", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(a_directory.sif);
+		}
+
 		/// <summary>Every SIF directory of the module has its data core, takes its items and names a GUI; a multi SIF's components too.</summary>
 		[Theory]
 		[InlineData("TrovisPositionerDatabase", "TrovisPositioner", "SdcHARTGUI")]
@@ -203,7 +212,7 @@ namespace View4.Tests
 			{
 				string[] classNames = directory.SIFClassName.Split(';');
 				Assert.Equal(2, classNames.Length);
-				object dataCore = typeof(CSIFWrapper).GetField("m_IfSIFDataCore", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(directory.sif);
+				object dataCore = sifDataCore(directory);
 				Assert.Equal(classNames[0], dataCore.GetType().Name);
 				// the items it is handed, as the kernel hands them when it connects
 				directory.sif.updateToSIF();
@@ -280,6 +289,11 @@ namespace View4.Tests
 			Assert.Equal(new[] { "10", "20", "30" }, new[] { 1100, 1101, 1102 }.Select(n => parameter(n).getProcessed()));
 			Assert.Equal("1", parameter(1114).Value);
 			Assert.Equal(new[] { "20", "140" }, new[] { 1200, 1206 }.Select(n => parameter(n).getProcessed()));
+
+			// the full stroke test's report view, as its layout file gives it, shows the report read
+			CReportSif fst = (CReportSif)((CMultiSIF)sifDataCore(diagnosis)).sifComponentsInformation.First().sifDataCore;
+			string strDeltaP = ((CLString)fst.ReportViewDataModel.mainTable.layoutEntries[2].Value.entryValue).rawValue;
+			Assert.Equal("Delta p: 30", new CBaseValueResolver(fst.ReportViewDataModel.rm, fst.ReportViewLinkResolver).parseText(strDeltaP, true));
 		}
 	}
 
