@@ -176,7 +176,7 @@ namespace View4.Tests
 			}
 		}
 
-		// ---- Shipped SIF directories: each creates its data core and names its GUI ----
+		// ---- The shipped SIF directories: their data cores, items and GUIs ----
 
 		/// <summary>
 		/// The GUI type named by a SIF: a class of that name in the assembly that implements IfSIF4GUI,
