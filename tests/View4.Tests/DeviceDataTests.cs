@@ -3,8 +3,11 @@ using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using System.Reflection;
+using System.Reflection.Metadata;
+using System.Reflection.PortableExecutable;
 using System.Threading;
 using IXRIRIO.BaseInterfacesAndTypes;
+using IXRIRIO.BaseLayoutEngine.DataModel;
 using IXRIRIO.BaseResourceManager;
 using IXRIRIO.CoreDatabaseLogic;
 using IXRIRIO.CoreObjects;
@@ -13,13 +16,17 @@ using IXRIRIO.FLoad2BaseLib;
 using IXRIRIO.FLoad2BaseLib.HexDataComponents;
 using IXRIRIO.FLoad2BootloaderDevice;
 using IXRIRIO.FLoad2Logic;
+using IXRIRIO.StandardTrovisCommonSIF;
+using IXRIRIO.TermResolver;
 using IXRIRIO.TroDatabaseCompiler;
+using IXRIRIO.TrovisCommonPositionerSIF.DynamicTestReport;
 using IXRIRIO.TrovisCommonTools3;
 using IXRIRIO.TrovisView4Logic;
 using IXRIRIO.TV4Interfaces;
 using IXRIRIO.TurboDataSet;
 using IXRIRIO.View4;
 using IXRIRIO.View4.FileCompareAddOn;
+using SerialDevice;
 using Xunit;
 
 namespace View4.Tests
@@ -38,7 +45,7 @@ namespace View4.Tests
 		{
 			Directory.CreateDirectory(m_strDir);
 			CBaseLanguageResourceManager.provider = new CWindowsBaseResourceManagerProvider();
-			CTV4ApplicationControlManager.provider = new CWindowsTrovisView4LogicProvider();
+			CTV4ApplicationControlManager.provider = new CMonoTrovisView4LogicProvider();
 			CCoreSCS.provider = new CWindowsCoreSCSProvider();
 		}
 
@@ -64,9 +71,11 @@ namespace View4.Tests
 			File.WriteAllText(strDefinition, strText);
 			CCompiler compiler = new CCompiler(CCompiler.TargetPlatform.TROVIS_VIEW);
 			compiler.loadXml(strDefinition);
-			compiler.generateSourceCode(Path.Combine(m_strDir, a_strDatabase + ".cs"), new[] { "TrovisView4Logic" }, "1.0.0.0");
+			// a definition the test changes gets an assembly name of its own: LoadFrom gives back a loaded assembly of the same name
+			string strAssembly = a_strDatabase + (a_astrReplacements.Length > 0 ? "_" + Path.GetFileName(m_strDir) : "");
+			compiler.generateSourceCode(Path.Combine(m_strDir, strAssembly + ".cs"), new[] { "TrovisView4Logic" }, "1.0.0.0");
 			compiler.compileToFile(false);
-			Type databaseType = Assembly.LoadFrom(Path.Combine(m_strDir, a_strDatabase + ".dll")).GetTypes().Single(t => t.Name == "CDatabase");
+			Type databaseType = Assembly.LoadFrom(Path.Combine(m_strDir, strAssembly + ".dll")).GetTypes().Single(t => t.Name == "CDatabase");
 
 			ITrovisView4DatabaseLoader loader = (ITrovisView4DatabaseLoader)Activator.CreateInstance(
 				typeof(KernelTests.CTestDatabaseLoader<>).MakeGenericType(databaseType), a_strModuleKey, "eng", -1, 0, 0);
@@ -211,7 +220,7 @@ namespace View4.Tests
 			Assert.Equal(new[] { "3.000", "m" }, new[] { rows[1].value, rows[1].unit });
 			Assert.Equal(strSavedDiameter, rows[1].addOnColumns[comparer.bindingIndexerName]);
 			Assert.Equal(parameter(9).Value, rows[2].addOnColumns[comparer.bindingIndexerName]);
-			Assert.Equal(new[] { "Operating mode", "Container volume", "Filling level", "Tag", "S factor", "S factor scaling", "Tank" },
+			Assert.Equal(new[] { "Operating mode", "Container volume", "Filling level", "Tag", "S factor", "S factor scaling", "Tank", "Container", "Medium", "Display" },
 				CParameterListRow.createRows(root, new IAddOnListViewColumn[0]).Select(r => r.name));
 		}
 
@@ -225,7 +234,7 @@ namespace View4.Tests
 			open("Trovis5006Database", "Trovis5006", "SdcSSP5GUI",
 				"<Cell>IXRIRIO.Trovis5006_TV4.CAction.DB_Tank_Save</Cell><Cell>@Trovis5006_TV4.dll</Cell>", "<Cell>View4TestFunctions.CMenuFunctionRecorder.record</Cell><Cell>@View4.Tests.dll</Cell>");
 			List<CModuleMenuEntry> entries = CModuleMenuEntry.createEntries(m_acm.database.currentMenuTable);
-			Assert.Equal(new[] { "Load tank", "Save tank" }, entries.Select(e => e.name));
+			Assert.Equal(new[] { "Load tank", "Save tank", "Load gas", "Save gas", "Fill level table", "Zero and span adjustment", "Reset medium", "Test medium" }, entries.Select(e => e.name));
 			Assert.DoesNotContain(entries, e => e.isSeparator || e.isButton);
 
 			parameter(8).setProcessed("3.000");
@@ -331,6 +340,212 @@ namespace View4.Tests
 					Assert.True(strLinks.Contains("=" + row["ID"] + "("), Path.GetFileName(strFile) + ": " + row["Name"]);
 				}
 			}
+		}
+
+		// ---- The shipped SIF directories: their data cores, items and GUIs ----
+
+		/// <summary>
+		/// The GUI type named by a SIF: a class of that name in the assembly that implements IfSIF4GUI,
+		/// as CWPF_SIFWrapper and CMultiSIF_WPFGUI look it up.
+		/// </summary>
+		private static void assertSifGui(string a_strAssembly, string a_strGuiTypeName)
+		{
+			Assert.True(CMonoTrovisView4LogicProvider.findClass(a_strAssembly, a_strGuiTypeName, "IfSIF4GUI") != null, a_strGuiTypeName + " in " + a_strAssembly);
+		}
+
+		/// <summary>The data core of the directory's SIF (the kernel's wrapper keeps it to itself).</summary>
+		private static object sifDataCore(CTV4Directory a_directory)
+		{
+			return typeof(CSIFWrapper).GetField("m_IfSIFDataCore", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(a_directory.sif);
+		}
+
+		/// <summary>Every SIF directory of the module has its data core, takes its items and names a GUI; a multi SIF's components too.</summary>
+		[Theory]
+		[InlineData("TrovisPositionerDatabase", "TrovisPositioner", "SdcHARTGUI")]
+		[InlineData("Trovis5007Database", "Trovis5007", "SdcSSP5GUI")]
+		[InlineData("Trovis500xDatabase", "Trovis500x", "SdcSSP5GUI")]
+		[InlineData("Trovis379xDatabase", "Trovis379x", "SdcSSP5GUI")]
+		[InlineData("Trovis5006Database", "Trovis5006", "SdcSSP5GUI")]
+		[InlineData("Trovis5757_7Database", "Trovis5757_7", "SdcSSP5GUI")]
+		[InlineData("Trovis6495Database", "Trovis6495", "SdcSSP5GUI")]
+		[InlineData("TrovisGSMDatabase", "TrovisGSM", "SdcSSP5GUI")]
+		public void shippedSifDirectory_createsItsDataCoreAndNamesItsGui(string a_strDatabase, string a_strModuleKey, string a_strSdcLibrary)
+		{
+			open(a_strDatabase, a_strModuleKey, a_strSdcLibrary);
+			CTV4Directory[] directories = m_acm.database.directoryTable.directories.Values.Cast<CTV4Directory>().Where(d => d.hasSIF).ToArray();
+			Assert.NotEmpty(directories);
+			foreach (CTV4Directory directory in directories)
+			{
+				string[] classNames = directory.SIFClassName.Split(';');
+				Assert.Equal(2, classNames.Length);
+				object dataCore = sifDataCore(directory);
+				Assert.Equal(classNames[0], dataCore.GetType().Name);
+				// the items it is handed, as the kernel hands them when it connects
+				directory.sif.updateToSIF();
+				assertSifGui(directory.SIFAssemblyName, classNames[1]);
+				foreach (CMultiSIFComponentsInfo component in (dataCore as CMultiSIF)?.sifComponentsInformation ?? new CMultiSIFComponentsInfo[0])
+				{
+					Assert.Equal(component.sifDataCoreTypeName, component.sifDataCore.GetType().Name);
+					assertSifGui(component.sifAssemblyName, component.sifGuiTypeName);
+				}
+			}
+		}
+
+		/// <summary>
+		/// The positioner's diagnosis reads its stroke test reports as the kernel reads a SIF (the
+		/// directory's SIF given the link, then read): over the SSP link from an SSP device, whose file
+		/// gives the items the reports read; each report's index is written before its data is read.
+		/// </summary>
+		[Fact]
+		public void positionerReportSifs_readTheirItemsThroughTheSspLink()
+		{
+			open("TrovisPositionerDatabase", "TrovisPositioner", "SdcHARTGUI");
+			CDeviceTestTools.useLanguageFilesOf(typeof(IXRIRIO.SSP.CSSP));
+			CSSPDevice device = new CSSPDevice();
+			CSSPDeviceConnection.device = device;
+			CTurboDataSet file = new CTurboDataSet("DEVICE");
+			CTurboDataTable types = CDeviceTestTools.table("PARAM_TYPE", new[] { "ID", "Type", "Conversion" });
+			CTurboDataTable commands = CDeviceTestTools.table("COMMANDS", new[] { "ID", "CommandRead", "CommandWrite", "CmdType", "Details", "ReadTimeout", "WriteTimeout" });
+			file.addTable(types);
+			file.addTable(commands);
+			byte nAddress = 0;
+			// report k of the FST holds 10 (k + 1), of the PST 20 (k + 1), each an Intel WORD; the first report is valid
+			foreach (var report in new[] { new { name = "FST", values = 10, factor = 10 }, new { name = "PST", values = 7, factor = 20 } })
+			{
+				foreach (var item in new[] {
+					new { id = report.name + "ReportIndex", type = "INTEL WORD", value = new byte[] { 0, 0 } },
+					new { id = report.name + "ReportData", type = "BYTEARRAY:" + 2 * report.values, value = Enumerable.Range(1, report.values).SelectMany(k => new[] { (byte)(report.factor * k), (byte)0 }).ToArray() },
+					new { id = report.name + "Valid", type = "BYTEARRAY:1", value = new byte[] { 1 } },
+					new { id = report.name + "WriteProtected", type = "BYTEARRAY:1", value = new byte[] { 0 } },
+					new { id = report.name + "Reference", type = "BYTEARRAY:1", value = new byte[] { 0 } },
+					new { id = report.name + "Related", type = "BYTEARRAY:2", value = new byte[] { 0xFF, 0xFF } } })
+				{
+					byte[] address = { 0, 7, 0, 1, ++nAddress, 0 };
+					device.setValue(address, item.value);
+					types.addRow(new[] { item.id, item.type, "" });
+					file.addTable(CDeviceTestTools.table("STRUCT_" + item.id, new[] { "ID", "Parameter" }, new[] { "0", item.id }));
+					string strCommand = string.Join(",", address);
+					commands.addRow(new[] { item.id, strCommand, strCommand, "RW", "STRUCT_" + item.id, "500", "500" });
+				}
+			}
+			string strFile = Path.Combine(m_strDir, "device.xml");
+			file.saveXml(strFile);
+
+			CTV4Directory diagnosis = m_acm.database.directoryTable.directories.Values.Cast<CTV4Directory>().Single(d => d.hasSIF);
+			CDirectConnectionWrapper link = new CDirectConnectionWrapper();
+			try
+			{
+				link.connectToServer(null);
+				link.setScmTypeName("SSP");
+				link.connection = "COM1;ReflectionLoad:SerialDevice:CSSPDeviceConnection";
+				link.setCommunicationParameters(new SortedList<string, string> { { "databasefilename", strFile } });
+				link.connectToDevice();
+				diagnosis.sif.setCommunication(link);
+				diagnosis.sif.updateToSIF();
+				TParameterErrorInfo error = diagnosis.sif.read((a_nProgress, a_error, a_strText) => { });
+				Assert.False(error.hasError, error.errorText);
+				link.disconnectFromDevice();
+			}
+			finally
+			{
+				link.disconnectFromServer();
+			}
+
+			// the FST's values are the parameters from 1100 on, its valid flag 1114; the PST's from 1200 on
+			Assert.Equal(new[] { "10", "20", "30" }, new[] { 1100, 1101, 1102 }.Select(n => parameter(n).getProcessed()));
+			Assert.Equal("1", parameter(1114).Value);
+			Assert.Equal(new[] { "20", "140" }, new[] { 1200, 1206 }.Select(n => parameter(n).getProcessed()));
+
+			// the full stroke test's report view, as its layout file gives it, shows the report read
+			CReportSif fst = (CReportSif)((CMultiSIF)sifDataCore(diagnosis)).sifComponentsInformation.First().sifDataCore;
+			string strDeltaP = ((CLString)fst.ReportViewDataModel.mainTable.layoutEntries[2].Value.entryValue).rawValue;
+			Assert.Equal("Delta p: 30", new CBaseValueResolver(fst.ReportViewDataModel.rm, fst.ReportViewLinkResolver).parseText(strDeltaP, true));
+		}
+	}
+
+	/// <summary>
+	/// The program's platform provider as DeviceDataTests run it under Mono, where WPF does not exist: an
+	/// assembly with WPF views would not load its types (and one that names a WPF attribute breaks the
+	/// kernel's later look at the loaded assemblies), so a SIF's classes are looked up in the assembly
+	/// files' metadata (System.Reflection.Metadata) by the program's rule: a class of that name
+	/// implementing IfSIF4DataCore in the named assembly, else in the one with the "Standard" prefix;
+	/// only the data core's assembly is loaded. The SIF's wrapper is the kernel's own, without the WPF GUI.
+	/// </summary>
+	public class CMonoTrovisView4LogicProvider : CWindowsTrovisView4LogicProvider, ITrovisView4LogicProvider
+	{
+		/// <summary>
+		/// The full name of the class a_strClass of the assembly when it or a base class implements the
+		/// interface of that name, else null.
+		/// </summary>
+		internal static string findClass(string a_strAssembly, string a_strClass, string a_strInterface)
+		{
+			string strFile = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, Path.GetFileNameWithoutExtension(a_strAssembly) + ".dll");
+			if (!File.Exists(strFile))
+				return null;
+			using (PEReader pe = new PEReader(File.OpenRead(strFile)))
+			{
+				MetadataReader md = pe.GetMetadataReader();
+				foreach (TypeDefinitionHandle handle in md.TypeDefinitions)
+				{
+					TypeDefinition type = md.GetTypeDefinition(handle);
+					if (md.GetString(type.Name) == a_strClass && (type.Attributes & TypeAttributes.Interface) == 0)
+						return implements(md, type, a_strInterface) ? md.GetString(type.Namespace) + "." + a_strClass : null;
+				}
+			}
+			return null;
+		}
+
+		private static bool implements(MetadataReader a_md, TypeDefinition a_type, string a_strInterface)
+		{
+			foreach (InterfaceImplementationHandle handle in a_type.GetInterfaceImplementations())
+			{
+				if (typeName(a_md, a_md.GetInterfaceImplementation(handle).Interface) == a_strInterface)
+					return true;
+			}
+			if (a_type.BaseType.IsNil)
+				return false;
+			EntityHandle baseType = a_type.BaseType;
+			if (baseType.Kind == HandleKind.TypeSpecification)
+			{
+				// a generic base: GENERICINST, CLASS, then the generic type's TypeDefOrRef coded index
+				BlobReader blob = a_md.GetBlobReader(a_md.GetTypeSpecification((TypeSpecificationHandle)baseType).Signature);
+				blob.ReadByte();
+				blob.ReadByte();
+				baseType = blob.ReadTypeHandle();
+			}
+			if (baseType.Kind == HandleKind.TypeDefinition)
+				return implements(a_md, a_md.GetTypeDefinition((TypeDefinitionHandle)baseType), a_strInterface);
+			TypeReference reference = a_md.GetTypeReference((TypeReferenceHandle)baseType);
+			if (reference.ResolutionScope.Kind != HandleKind.AssemblyReference)
+				return false;
+			string strAssembly = a_md.GetString(a_md.GetAssemblyReference((AssemblyReferenceHandle)reference.ResolutionScope).Name);
+			return findClass(strAssembly, a_md.GetString(reference.Name), a_strInterface) != null;
+		}
+
+		/// <summary>The name of a type handle of the metadata.</summary>
+		private static string typeName(MetadataReader a_md, EntityHandle a_handle)
+		{
+			if (a_handle.Kind == HandleKind.TypeDefinition)
+				return a_md.GetString(a_md.GetTypeDefinition((TypeDefinitionHandle)a_handle).Name);
+			if (a_handle.Kind == HandleKind.TypeReference)
+				return a_md.GetString(a_md.GetTypeReference((TypeReferenceHandle)a_handle).Name);
+			return "";
+		}
+
+		IfSIF4DataCore ITrovisView4LogicProvider.createSIFDataCore(string a_strCoreTypeName, string a_strAssemblyName)
+		{
+			foreach (string strAssembly in new[] { a_strAssemblyName, "Standard" + a_strAssemblyName })
+			{
+				string strType = findClass(strAssembly, a_strCoreTypeName, "IfSIF4DataCore");
+				if (strType != null)
+					return (IfSIF4DataCore)Activator.CreateInstance(Assembly.Load(Path.GetFileNameWithoutExtension(strAssembly)).GetType(strType, true));
+			}
+			throw new Exception("Das SIF " + a_strCoreTypeName + " in " + a_strAssemblyName + " konnte nicht gefunden werden.");
+		}
+
+		CSIFWrapper ITrovisView4LogicProvider.createSIFWrapper(IBaseDirectory a_directory, IApplicationInfo a_appInfo)
+		{
+			return new CSIFWrapper(a_directory, a_appInfo);
 		}
 	}
 }
