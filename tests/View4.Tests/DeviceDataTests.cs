@@ -231,6 +231,22 @@ namespace View4.Tests
 		[Fact]
 		public void trovis5006_menuEntriesRunTheirFunctions()
 		{
+			// Compiling a definition that names this assembly as a function library leaves
+			// CommonWPFControls loaded, whose attributes need WPF (missing under Mono) when the
+			// settings manager reads them: the test runs in a domain of its own.
+			BaseToolsTests.runInOwnDomain(runMenuEntries);
+		}
+
+		private static void runMenuEntries()
+		{
+			using (DeviceDataTests test = new DeviceDataTests())
+			{
+				test.menuEntriesRunTheirFunctions();
+			}
+		}
+
+		private void menuEntriesRunTheirFunctions()
+		{
 			open("Trovis5006Database", "Trovis5006", "SdcSSP5GUI",
 				"<Cell>IXRIRIO.Trovis5006_TV4.CAction.DB_Tank_Save</Cell><Cell>@Trovis5006_TV4.dll</Cell>", "<Cell>View4TestFunctions.CMenuFunctionRecorder.record</Cell><Cell>@View4.Tests.dll</Cell>");
 			List<CModuleMenuEntry> entries = CModuleMenuEntry.createEntries(m_acm.database.currentMenuTable);
