@@ -392,14 +392,11 @@ namespace View4.Tests
 		}
 
 		/// <summary>
-		/// The positioner's diagnosis reads its stroke test reports as the kernel reads a SIF (the
-		/// directory's SIF given the link, then read): over the SSP link from an SSP device, whose file
-		/// gives the items the reports read; each report's index is written before its data is read.
+		/// An SSP device holding each item (communication ID, SSP type, value) at an address of its own,
+		/// and the device file that names them; the SSP link's connection leads to this device.
 		/// </summary>
-		[Fact]
-		public void positionerReportSifs_readTheirItemsThroughTheSspLink()
+		private string sspDevice(IEnumerable<(string id, string type, byte[] value)> a_items)
 		{
-			open("TrovisPositionerDatabase", "TrovisPositioner", "SdcHARTGUI");
 			CDeviceTestTools.useLanguageFilesOf(typeof(IXRIRIO.SSP.CSSP));
 			CSSPDevice device = new CSSPDevice();
 			CSSPDeviceConnection.device = device;
@@ -409,40 +406,37 @@ namespace View4.Tests
 			file.addTable(types);
 			file.addTable(commands);
 			byte nAddress = 0;
-			// report k of the FST holds 10 (k + 1), of the PST 20 (k + 1), each an Intel WORD; the first report is valid
-			foreach (var report in new[] { new { name = "FST", values = 10, factor = 10 }, new { name = "PST", values = 7, factor = 20 } })
+			foreach (var item in a_items)
 			{
-				foreach (var item in new[] {
-					new { id = report.name + "ReportIndex", type = "INTEL WORD", value = new byte[] { 0, 0 } },
-					new { id = report.name + "ReportData", type = "BYTEARRAY:" + 2 * report.values, value = Enumerable.Range(1, report.values).SelectMany(k => new[] { (byte)(report.factor * k), (byte)0 }).ToArray() },
-					new { id = report.name + "Valid", type = "BYTEARRAY:1", value = new byte[] { 1 } },
-					new { id = report.name + "WriteProtected", type = "BYTEARRAY:1", value = new byte[] { 0 } },
-					new { id = report.name + "Reference", type = "BYTEARRAY:1", value = new byte[] { 0 } },
-					new { id = report.name + "Related", type = "BYTEARRAY:2", value = new byte[] { 0xFF, 0xFF } } })
-				{
-					byte[] address = { 0, 7, 0, 1, ++nAddress, 0 };
-					device.setValue(address, item.value);
-					types.addRow(new[] { item.id, item.type, "" });
-					file.addTable(CDeviceTestTools.table("STRUCT_" + item.id, new[] { "ID", "Parameter" }, new[] { "0", item.id }));
-					string strCommand = string.Join(",", address);
-					commands.addRow(new[] { item.id, strCommand, strCommand, "RW", "STRUCT_" + item.id, "500", "500" });
-				}
+				byte[] address = { 0, 7, 0, 1, ++nAddress, 0 };
+				device.setValue(address, item.value);
+				types.addRow(new[] { item.id, item.type, "" });
+				file.addTable(CDeviceTestTools.table("STRUCT_" + item.id, new[] { "ID", "Parameter" }, new[] { "0", item.id }));
+				string strCommand = string.Join(",", address);
+				commands.addRow(new[] { item.id, strCommand, strCommand, "RW", "STRUCT_" + item.id, "500", "500" });
 			}
 			string strFile = Path.Combine(m_strDir, "device.xml");
 			file.saveXml(strFile);
+			return strFile;
+		}
 
-			CTV4Directory diagnosis = m_acm.database.directoryTable.directories.Values.Cast<CTV4Directory>().Single(d => d.hasSIF);
+		/// <summary>
+		/// Reads the directory's SIF as the kernel reads a SIF (the SIF given the link and its items,
+		/// then read): over the SSP link from the device of the file.
+		/// </summary>
+		private static void readSifOverSsp(CTV4Directory a_directory, string a_strFile)
+		{
 			CDirectConnectionWrapper link = new CDirectConnectionWrapper();
 			try
 			{
 				link.connectToServer(null);
 				link.setScmTypeName("SSP");
 				link.connection = "COM1;ReflectionLoad:SerialDevice:CSSPDeviceConnection";
-				link.setCommunicationParameters(new SortedList<string, string> { { "databasefilename", strFile } });
+				link.setCommunicationParameters(new SortedList<string, string> { { "databasefilename", a_strFile } });
 				link.connectToDevice();
-				diagnosis.sif.setCommunication(link);
-				diagnosis.sif.updateToSIF();
-				TParameterErrorInfo error = diagnosis.sif.read((a_nProgress, a_error, a_strText) => { });
+				a_directory.sif.setCommunication(link);
+				a_directory.sif.updateToSIF();
+				TParameterErrorInfo error = a_directory.sif.read((a_nProgress, a_error, a_strText) => { });
 				Assert.False(error.hasError, error.errorText);
 				link.disconnectFromDevice();
 			}
@@ -450,6 +444,26 @@ namespace View4.Tests
 			{
 				link.disconnectFromServer();
 			}
+		}
+
+		/// <summary>
+		/// The positioner's diagnosis reads its stroke test reports over the SSP link from an SSP device,
+		/// whose file gives the items the reports read; each report's index is written before its data is read.
+		/// </summary>
+		[Fact]
+		public void positionerReportSifs_readTheirItemsThroughTheSspLink()
+		{
+			open("TrovisPositionerDatabase", "TrovisPositioner", "SdcHARTGUI");
+			// report k of the FST holds 10 (k + 1), of the PST 20 (k + 1), each an Intel WORD; the first report is valid
+			string strFile = sspDevice(new[] { new { name = "FST", values = 10, factor = 10 }, new { name = "PST", values = 7, factor = 20 } }.SelectMany(report => new[] {
+				(report.name + "ReportIndex", "INTEL WORD", new byte[] { 0, 0 }),
+				(report.name + "ReportData", "BYTEARRAY:" + 2 * report.values, Enumerable.Range(1, report.values).SelectMany(k => new[] { (byte)(report.factor * k), (byte)0 }).ToArray()),
+				(report.name + "Valid", "BYTEARRAY:1", new byte[] { 1 }),
+				(report.name + "WriteProtected", "BYTEARRAY:1", new byte[] { 0 }),
+				(report.name + "Reference", "BYTEARRAY:1", new byte[] { 0 }),
+				(report.name + "Related", "BYTEARRAY:2", new byte[] { 0xFF, 0xFF }) }));
+			CTV4Directory diagnosis = m_acm.database.directoryTable.directories.Values.Cast<CTV4Directory>().Single(d => d.hasSIF);
+			readSifOverSsp(diagnosis, strFile);
 
 			// the FST's values are the parameters from 1100 on, its valid flag 1114; the PST's from 1200 on
 			Assert.Equal(new[] { "10", "20", "30" }, new[] { 1100, 1101, 1102 }.Select(n => parameter(n).getProcessed()));
@@ -460,6 +474,29 @@ namespace View4.Tests
 			CReportSif fst = (CReportSif)((CMultiSIF)sifDataCore(diagnosis)).sifComponentsInformation.First().sifDataCore;
 			string strDeltaP = ((CLString)fst.ReportViewDataModel.mainTable.layoutEntries[2].Value.entryValue).rawValue;
 			Assert.Equal("Delta p: 30", new CBaseValueResolver(fst.ReportViewDataModel.rm, fst.ReportViewLinkResolver).parseText(strDeltaP, true));
+		}
+
+		/// <summary>
+		/// The 5006 container's fill level curve (a line/XY self-read SIF) reads the heights and volumes
+		/// of the fill level table over the SSP link and draws the volumes over the heights.
+		/// </summary>
+		[Fact]
+		public void trovis5006_fillLevelCurveReadsTheTableThroughTheSspLink()
+		{
+			open("Trovis5006Database", "Trovis5006", "SdcSSP5GUI");
+			// point k lies at k * 100 mm and holds k * 10 in 0.1 m³, Intel WORDs
+			Func<int, IEnumerable<byte>> word = n => new[] { (byte)n, (byte)(n >> 8) };
+			string strFile = sspDevice(new[] {
+				("FillLevelTableFirst", "INTEL WORD", new byte[] { 0, 0 }),
+				("FillLevelTableLast", "INTEL WORD", new byte[] { 0, 0 }),
+				("FillLevelTableHeights", "BYTEARRAY:32", Enumerable.Range(1, 16).SelectMany(k => word(k * 100)).ToArray()),
+				("FillLevelTableVolumes", "BYTEARRAY:32", Enumerable.Range(1, 16).SelectMany(k => word(k * 10)).ToArray()) });
+			CTV4Directory curve = m_acm.database.directoryTable.directories.Values.Cast<CTV4Directory>().Single(d => d.SIFClassName.StartsWith("CLineXYSelfReadSIF"));
+			readSifOverSsp(curve, strFile);
+
+			CPointLineGraphInfo graph = ((CLineXYSelfReadSIF)sifDataCore(curve)).graphInfos.Single();
+			Assert.Equal(Enumerable.Range(1, 16).Select(k => k / 10.0), graph.dataCore.graphPoints.Select(p => Math.Round(p.x, 3)));
+			Assert.Equal(Enumerable.Range(1, 16).Select(k => (double)k), graph.dataCore.graphPoints.Select(p => Math.Round(p.y, 3)));
 		}
 	}
 

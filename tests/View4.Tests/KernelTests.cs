@@ -340,7 +340,12 @@ namespace View4.Tests
 			}
 		}
 
-		public string getCommunicationParameter(string a_strParameterName) { return m_connection.getCommunicationParameter(a_strParameterName); }
+		/// <summary>Without a connected server empty, as the SDC GUIs' base gives it.</summary>
+		public string getCommunicationParameter(string a_strParameterName)
+		{
+			return m_connection != null && m_connection.isServerConnected ? m_connection.getCommunicationParameter(a_strParameterName) : "";
+		}
+
 		public IList<string> getCommunicationParameterNames() { return m_connection.getCommunicationParameterNames(); }
 		public string getParameterErrorEnumText(RWParameterErrorEnum a_error) { return a_error.ToString(); }
 		public string getParameterErrorText(CReadWriteParameter a_readWriteParameter) { return a_readWriteParameter.error.errorText; }
