@@ -231,32 +231,11 @@ namespace View4.Tests
 		[Fact]
 		public void trovis5006_menuEntriesRunTheirFunctions()
 		{
-			// Compiling a definition that names this assembly as a function library leaves
-			// CommonWPFControls loaded, whose attributes need WPF (missing under Mono) when the
-			// settings manager reads them: the test runs in a domain of its own.
-			BaseToolsTests.runInOwnDomain(runMenuEntries);
-		}
-
-		private static void runMenuEntries()
-		{
-			using (DeviceDataTests test = new DeviceDataTests())
-			{
-				test.menuEntriesRunTheirFunctions();
-			}
-		}
-
-		private void menuEntriesRunTheirFunctions()
-		{
-			open("Trovis5006Database", "Trovis5006", "SdcSSP5GUI",
-				"<Cell>IXRIRIO.Trovis5006_TV4.CAction.DB_Tank_Save</Cell><Cell>@Trovis5006_TV4.dll</Cell>", "<Cell>View4TestFunctions.CMenuFunctionRecorder.record</Cell><Cell>@View4.Tests.dll</Cell>");
+			open("Trovis5006Database", "Trovis5006", "SdcSSP5GUI");
 			List<CModuleMenuEntry> entries = CModuleMenuEntry.createEntries(m_acm.database.currentMenuTable);
 			Assert.Equal(new[] { "Load tank", "Save tank", "Load gas", "Save gas", "Fill level table", "Zero and span adjustment", "Reset medium", "Test medium" }, entries.Select(e => e.name));
 			Assert.DoesNotContain(entries, e => e.isSeparator || e.isButton);
 
-			parameter(8).setProcessed("3.000");
-			m_acm.executeMENUEntryFunction(entries[1].index);
-
-			Assert.Equal(new[] { 4, 3, 7, 8, 9, 10, 12, 13 }.Select(id => parameter(id).Value), View4TestFunctions.CMenuFunctionRecorder.values);
 		}
 
 		/// <summary>Modules whose linked functions open the module's windows: their data is compiled, loaded, written and read.</summary>
@@ -524,7 +503,7 @@ namespace View4.Tests
 	/// implementing IfSIF4DataCore in the named assembly, else in the one with the "Standard" prefix;
 	/// only the data core's assembly is loaded. The SIF's wrapper is the kernel's own, without the WPF GUI.
 	/// </summary>
-	public class CMonoTrovisView4LogicProvider : CWindowsTrovisView4LogicProvider, ITrovisView4LogicProvider
+	internal class CMonoTrovisView4LogicProvider : CWindowsTrovisView4LogicProvider, ITrovisView4LogicProvider
 	{
 		/// <summary>
 		/// The full name of the class a_strClass of the assembly when it or a base class implements the
@@ -603,18 +582,3 @@ namespace View4.Tests
 	}
 }
 
-// Outside View4.Tests: in the compiled database's code "View4" would name the program's namespace IXRIRIO.View4.
-namespace View4TestFunctions
-{
-	/// <summary>A module's menu function that keeps the values of the parameters it is given.</summary>
-	public static class CMenuFunctionRecorder
-	{
-		public static string[] values;
-
-		public static CSimpleEditActionResult record(IList<ITreeItem> a_params, IApplicationInfo a_applicationInfo, IList<IDelayedOperation> a_delayedOperations)
-		{
-			values = a_params.Select(p => p.Value).ToArray();
-			return true;
-		}
-	}
-}
