@@ -225,17 +225,27 @@ namespace View4.Tests
 		}
 
 		/// <summary>
-		/// The module's menu as the main window shows it runs its entries through the kernel: the
-		/// tank save gets the tank's parameters (a recording function stands in for its dialog).
+		/// The module's menu as the main window shows it, run through the kernel: the 5007's entries
+		/// open the module's windows, so the test's copy gives the first entry the container update
+		/// (CMain.updateContainerData) with the arguments of its post-edit link.
 		/// </summary>
 		[Fact]
-		public void trovis5006_menuEntriesRunTheirFunctions()
+		public void trovis5007_menuEntryRunsItsFunction()
 		{
-			open("Trovis5006Database", "Trovis5006", "SdcSSP5GUI");
+			// the container (5-17), a characteristic of 2 points, its points (18-21); the menu entry's are all media data (to 49)
+			Func<int, int, string> items = (a_nFirst, a_nLast) => string.Join(",", Enumerable.Range(a_nFirst, a_nLast - a_nFirst + 1).Select(id => "&amp;" + id));
+			open("Trovis5007Database", "Trovis5007", "SdcSSP5GUI",
+				"<Cell>=5(" + items(5, 17) + ",2," + items(18, 49) + ")</Cell>", "<Cell>=3(&amp;50," + items(5, 17) + ",2," + items(18, 21) + ")</Cell>");
 			List<CModuleMenuEntry> entries = CModuleMenuEntry.createEntries(m_acm.database.currentMenuTable);
-			Assert.Equal(new[] { "Load tank", "Save tank", "Load gas", "Save gas", "Fill level table", "Zero and span adjustment", "Reset medium", "Test medium" }, entries.Select(e => e.name));
+			Assert.Equal(2, entries.Count);
 			Assert.DoesNotContain(entries, e => e.isSeparator || e.isButton);
 
+			// offline (50), a standing cylinder of 2 m diameter (10) and 5 m height (11)
+			parameter(10).Value = "2000";
+			parameter(11).Value = "5000";
+			m_acm.executeMENUEntryFunction(entries[0].index);
+
+			Assert.Equal(5 * Math.PI, parameter(12).doubleValue, 6);
 		}
 
 		/// <summary>Modules whose linked functions open the module's windows: their data is compiled, loaded, written and read.</summary>
