@@ -33,7 +33,7 @@ namespace View4.Tests
 		/// The server host: the first connection accepted within 10 s gets its thread on a client
 		/// connection of the core.
 		/// </summary>
-		private sealed class CTestServer : IDisposable
+		internal sealed class CTestServer : IDisposable
 		{
 			private readonly CGenericServer m_server = new CGenericServer();
 			private readonly Thread m_accept;

@@ -74,32 +74,12 @@ namespace View4.Tests
 			CSSPDevice device = new CSSPDevice();
 			CSSPDeviceConnection.device = device;
 
-			int nPort = SbcFramingTests.freePort();
-			CGenericServer server = new CGenericServer();
-			server.startServer(nPort, true, "SCS test server");
-			CCoreSCS core = new CCoreSCS();
 			string strDatabase = CDeviceTestTools.writeDatabase("0,5,0,1,3,0", "0,9,0,1,1,0");
-			CTCPConnectionThread served = null;
-			Thread accept = new Thread(() =>
-			{
-				DateTime end = DateTime.Now.AddSeconds(10);
-				while (served == null && DateTime.Now < end)
-				{
-					IfSbc sbc = server.getServerConnection(false);
-					if (sbc == null)
-					{
-						Thread.Sleep(20);
-						continue;
-					}
-					served = new CTCPConnectionThread(sbc, core.createNewClientConnection(), false);
-					served.startThread();
-				}
-			});
-			accept.Start();
 			CTCPClientConnection client = new CTCPClientConnection();
+			using (SbcSCSTests.CTestServer server = new SbcSCSTests.CTestServer(false))
 			try
 			{
-				client.connectToServer(new object[] { "127.0.0.1", nPort, 0 });
+				client.connectToServer(new object[] { "127.0.0.1", server.port, 0 });
 				client.setScmTypeName("SSP");
 
 				// the server's SSP module lists the serial ports of its machine
@@ -118,13 +98,6 @@ namespace View4.Tests
 			}
 			finally
 			{
-				accept.Join();
-				if (served != null)
-				{
-					served.stopThread();
-					served.waitForTerminate();
-				}
-				server.stopServer();
 				File.Delete(strDatabase);
 			}
 		}
