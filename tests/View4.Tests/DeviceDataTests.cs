@@ -452,8 +452,9 @@ namespace View4.Tests
 		}
 
 		/// <summary>
-		/// The positioner's diagnosis reads its stroke test reports over the SSP link from an SSP device,
-		/// whose file gives the items the reports read; each report's index is written before its data is read.
+		/// The positioner's diagnosis reads its stroke test reports and its histogram over the SSP link from
+		/// an SSP device, whose file gives the items they read; each report's index (each histogram set's
+		/// object and indices) is written before its data is read.
 		/// </summary>
 		[Fact]
 		public void positionerReportSifs_readTheirItemsThroughTheSspLink()
@@ -466,7 +467,12 @@ namespace View4.Tests
 				(report.name + "Valid", "BYTEARRAY:1", new byte[] { 1 }),
 				(report.name + "WriteProtected", "BYTEARRAY:1", new byte[] { 0 }),
 				(report.name + "Reference", "BYTEARRAY:1", new byte[] { 0 }),
-				(report.name + "Related", "BYTEARRAY:2", new byte[] { 0xFF, 0xFF }) }));
+				(report.name + "Related", "BYTEARRAY:2", new byte[] { 0xFF, 0xFF }) }).Concat(new[] {
+				// each set of the histogram: interval k holds 5 (k + 1), an Intel WORD
+				("HistogramObjectID", "INTEL WORD", new byte[] { 0, 0 }),
+				("HistogramFirstIndex", "INTEL WORD", new byte[] { 0, 0 }),
+				("HistogramLastIndex", "INTEL WORD", new byte[] { 0, 0 }),
+				("HistogramReadValues", "BYTEARRAY:10", Enumerable.Range(1, 5).SelectMany(k => new[] { (byte)(5 * k), (byte)0 }).ToArray()) }));
 			CTV4Directory diagnosis = m_acm.database.directoryTable.directories.Values.Cast<CTV4Directory>().Single(d => d.hasSIF);
 			readSifOverSsp(diagnosis, strFile);
 
@@ -474,6 +480,8 @@ namespace View4.Tests
 			Assert.Equal(new[] { "10", "20", "30" }, new[] { 1100, 1101, 1102 }.Select(n => parameter(n).getProcessed()));
 			Assert.Equal("1", parameter(1114).Value);
 			Assert.Equal(new[] { "20", "140" }, new[] { 1200, 1206 }.Select(n => parameter(n).getProcessed()));
+			// the histogram's 8 sets of 5 intervals are the parameters of its object (1) from 1 << 16 on, each set read
+			Assert.Equal(new[] { "5", "25", "5", "25" }, new[] { 0, 4, 35, 39 }.Select(n => parameter(1 << 16 | n).getProcessed()));
 
 			// the full stroke test's report view, as its layout file gives it, shows the report read
 			CReportSif fst = (CReportSif)((CMultiSIF)sifDataCore(diagnosis)).sifComponentsInformation.First().sifDataCore;

@@ -58,12 +58,14 @@ namespace View4.Tests
 
 	/// <summary>
 	/// Test helper: the kernel side of a SIF (application info with its remote control and
-	/// operating mode) and a device connection that answers each read from a_device, writing the
-	/// "$[Write:name=value]$" steps of an ID into writes.
+	/// operating mode, its database with the rows of its protocol table) and a device connection
+	/// that answers each read from a_device, writing the "$[Write:name=value]$" steps of an ID into
+	/// writes.
 	/// </summary>
 	class CSifHost : IApplicationInfo
 	{
 		public readonly Dictionary<string, string> communicationParameters = new Dictionary<string, string>();
+		public readonly Dictionary<string, string> protocolTableParameters = new Dictionary<string, string>();
 		public readonly List<string> writes = new List<string>();
 		public readonly List<string> clearedGroups = new List<string>();
 		public readonly Dictionary<int, IBaseParameter> parameters = new Dictionary<int, IBaseParameter>();
@@ -107,7 +109,9 @@ namespace View4.Tests
 				{ "getAsyncGroupState", a => { a[1] = RWParameterErrorEnum.NO_ERROR; a[2] = (byte)100; return null; } },
 			});
 			IBaseParameterTable table = CStub<IBaseParameterTable>.create(new Dictionary<string, Func<object[], object>> { { "get_parameters", a => parameters } });
-			database = CStub<IBaseDatabase>.create(new Dictionary<string, Func<object[], object>> { { "get_currentParameterTable", a => table } });
+			IBaseSdcTable protocolTable = CStub<IBaseSdcTable>.create(new Dictionary<string, Func<object[], object>> { { "getCommunicationParameterValue", a => protocolTableParameters.TryGetValue((string)a[0], out string v) ? v : null } });
+			IBaseMainTable mainTable = CStub<IBaseMainTable>.create(new Dictionary<string, Func<object[], object>> { { "get_currentSdcProtocolTable", a => protocolTable } });
+			database = CStub<IBaseDatabase>.create(new Dictionary<string, Func<object[], object>> { { "get_currentParameterTable", a => table }, { "get_currentMainTable", a => mainTable } });
 		}
 
 		public IClientConnection connection { get; private set; }

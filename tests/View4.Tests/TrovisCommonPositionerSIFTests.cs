@@ -35,7 +35,7 @@ namespace View4.Tests
 		/// </summary>
 		static CHistogramSIF createHistogramSif(CSifHost a_host)
 		{
-			a_host.communicationParameters["HistogramObjectID"] = "5";
+			a_host.protocolTableParameters["HistogramObjectID"] = "5";
 			for (int i = 0; i < 24; i++)
 				a_host.parameters[5 << 16 | i] = CSifHost.parameter();
 			CHistogramSIF sif = new CHistogramSIF();

@@ -9,7 +9,8 @@ namespace IXRIRIO.TrovisCommonPositionerSIF.Histogram
 {
     /// <summary>
     /// The histograms of one positioner as the database holds them: one object (its ID is the
-    /// communication parameter "HistogramObjectID") with index0Count sets of index1Count intervals,
+    /// communication parameter "HistogramObjectID" of the database's current protocol table, read
+    /// when the SIF is created, before the module connects) with index0Count sets of index1Count intervals,
     /// set s starting at index s * index1Count. The sets fill the archives in their order
     /// (lifetime, days, weeks, months, years), e.g. 8 sets give a lifetime archive of 1 set and a
     /// days archive of 7.
@@ -26,7 +27,7 @@ namespace IXRIRIO.TrovisCommonPositionerSIF.Histogram
         public CHistogramData(int a_nIndex0Count, int a_nIndex1Count, IBaseDatabase a_database, IApplicationControlManagerBase a_applicationRemoteControl)
         {
             intervalCount = a_nIndex1Count;
-            int nObjectID = int.Parse(a_applicationRemoteControl.getCommunicationParamameter("HistogramObjectID"), CultureInfo.InvariantCulture);
+            int nObjectID = int.Parse(a_database.currentMainTable.currentSdcProtocolTable.getCommunicationParameterValue("HistogramObjectID"), CultureInfo.InvariantCulture);
             int nSet = 0;
             for (int nArchive = 0; nArchive < ARCHIVE_SIZES.Length && nSet < a_nIndex0Count; nArchive++)
             {
