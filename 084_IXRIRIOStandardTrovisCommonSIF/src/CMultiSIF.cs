@@ -93,11 +93,31 @@ namespace IXRIRIO.StandardTrovisCommonSIF
             }
         }
 
+        /// <summary>
+        /// The component's data core: the class in the named assembly's counterpart with the
+        /// "Standard" prefix (where the data cores of a GUI assembly are, as the kernel finds a
+        /// directory's), else in the named assembly.
+        /// </summary>
         private static CBaseSIFDataCore createDataCore(CMultiSIFComponentsInfo a_info)
         {
-            Assembly assembly = Assembly.Load(Path.GetFileNameWithoutExtension(a_info.sifAssemblyName));
-            Type type = assembly.GetTypes().First(t => t.Name == a_info.sifDataCoreTypeName);
+            string strAssembly = Path.GetFileNameWithoutExtension(a_info.sifAssemblyName);
+            Type type = findType("Standard" + strAssembly, a_info.sifDataCoreTypeName) ?? findType(strAssembly, a_info.sifDataCoreTypeName);
             return (CBaseSIFDataCore)Activator.CreateInstance(type);
+        }
+
+        /// <summary>The class of that name in the assembly; null where there is no such assembly or class.</summary>
+        private static Type findType(string a_strAssembly, string a_strType)
+        {
+            Assembly assembly;
+            try
+            {
+                assembly = Assembly.Load(a_strAssembly);
+            }
+            catch (FileNotFoundException)
+            {
+                return null;
+            }
+            return assembly.GetTypes().FirstOrDefault(t => t.Name == a_strType);
         }
 
         private void component_PropertyChanged(object sender, PropertyChangedEventArgs e)
