@@ -388,6 +388,7 @@ namespace View4.Tests
 				// the items it is handed, as the kernel hands them when it connects
 				directory.sif.updateToSIF();
 				assertSifGui(directory.SIFAssemblyName, classNames[1]);
+				Assert.True(!(dataCore is CMultiSIF multiSif) || multiSif.sifComponentsInformation.Any(), a_strDatabase + ": a multi SIF without components");
 				foreach (CMultiSIFComponentsInfo component in (dataCore as CMultiSIF)?.sifComponentsInformation ?? new CMultiSIFComponentsInfo[0])
 				{
 					Assert.Equal(component.sifDataCoreTypeName, component.sifDataCore.GetType().Name);
@@ -398,9 +399,11 @@ namespace View4.Tests
 
 		/// <summary>
 		/// An SSP device holding each item (communication ID, SSP type, value) at an address of its own,
-		/// and the device file that names them; the SSP link's connection leads to this device.
+		/// and the device file that names them, with the further items whose commands are given (an index
+		/// the link keeps, $[Virtual]$, or an address that holds such an index); the SSP link's connection
+		/// leads to this device.
 		/// </summary>
-		private string sspDevice(IEnumerable<(string id, string type, byte[] value)> a_items)
+		private string sspDevice(IEnumerable<(string id, string type, byte[] value)> a_items, params (string id, string type, string command)[] a_commandItems)
 		{
 			CDeviceTestTools.useLanguageFilesOf(typeof(IXRIRIO.SSP.CSSP));
 			CSSPDevice device = new CSSPDevice();
@@ -411,13 +414,17 @@ namespace View4.Tests
 			file.addTable(types);
 			file.addTable(commands);
 			byte nAddress = 0;
-			foreach (var item in a_items)
+			foreach (var item in a_items.Select(i => (i.id, i.type, i.value, command: (string)null)).Concat(a_commandItems.Select(i => (i.id, i.type, value: (byte[])null, i.command))))
 			{
-				byte[] address = { 0, 7, 0, 1, ++nAddress, 0 };
-				device.setValue(address, item.value);
+				string strCommand = item.command;
+				if (strCommand == null)
+				{
+					byte[] address = { 0, 7, 0, 1, ++nAddress, 0 };
+					device.setValue(address, item.value);
+					strCommand = string.Join(",", address);
+				}
 				types.addRow(new[] { item.id, item.type, "" });
 				file.addTable(CDeviceTestTools.table("STRUCT_" + item.id, new[] { "ID", "Parameter" }, new[] { "0", item.id }));
-				string strCommand = string.Join(",", address);
 				commands.addRow(new[] { item.id, strCommand, strCommand, "RW", "STRUCT_" + item.id, "500", "500" });
 			}
 			string strFile = Path.Combine(m_strDir, "device.xml");
@@ -479,6 +486,37 @@ namespace View4.Tests
 			CReportSif fst = (CReportSif)((CMultiSIF)sifDataCore(diagnosis)).sifComponentsInformation.First().sifDataCore;
 			string strDeltaP = ((CLString)fst.ReportViewDataModel.mainTable.layoutEntries[2].Value.entryValue).rawValue;
 			Assert.Equal("Delta p: 30", new CBaseValueResolver(fst.ReportViewDataModel.rm, fst.ReportViewLinkResolver).parseText(strDeltaP, true));
+		}
+
+		/// <summary>
+		/// The 6495's diagnosis (a multi SIF) holds the event log: it reads the ring over the SSP link, each
+		/// field's range of entries from the address its first index selects, with the read limit of the
+		/// module's protocol table, and puts the entries, newest first, into the log's parameters.
+		/// </summary>
+		[Fact]
+		public void trovis6495_diagnosisReadsItsEventLogThroughTheSspLink()
+		{
+			open("Trovis6495Database", "Trovis6495", "SdcSSP5GUI");
+			// three entries logged: entry k has the code 10 k (WORD) and the time stamp 900 + 10 k (DWORD), Intel; the device time is 1000
+			Func<int, IEnumerable<byte>> word = n => new[] { (byte)n, (byte)(n >> 8) };
+			string strFile = sspDevice(new[] {
+				("EventLoggingTotalCounter", "INTEL WORD", word(3).ToArray()),
+				("EventLoggingDeviceTime", "INTEL DWORD", BitConverter.GetBytes(1000)) },
+				("EventLoggingObjectID", "INTEL WORD", "$[Virtual]$"),
+				("EventLoggingFirstIndex", "INTEL WORD", "$[Virtual]$"),
+				("EventLoggingLastIndex", "INTEL WORD", "$[Virtual]$"),
+				("EventLoggingReadValues", "BYTEARRAY", "0,7,0,2,$[EventLoggingFirstIndex]$,$[EventLoggingLastIndex]$"));
+			CSSPDeviceConnection.device.setValue(new byte[] { 0, 7, 0, 2 }.Concat(word(1000)).Concat(word(1002)).ToArray(), new[] { 10, 20, 30 }.SelectMany(word).ToArray());
+			CSSPDeviceConnection.device.setValue(new byte[] { 0, 7, 0, 2 }.Concat(word(1100)).Concat(word(1102)).ToArray(), new[] { 910, 920, 930 }.SelectMany(BitConverter.GetBytes).ToArray());
+			// the module's communication parameters reach the link with the connection
+			Guid guid = Guid.NewGuid();
+			Assert.Equal(AsyncCommResult.Succeeded, KernelTests.run(cb => m_acm.beginConnectToDevice(guid, cb, false, null)));
+			CTV4Directory diagnosis = m_acm.database.directoryTable.directories.Values.Cast<CTV4Directory>().Single(d => d.hasSIF);
+			readSifOverSsp(diagnosis, strFile);
+			Assert.Equal(AsyncCommResult.Succeeded, KernelTests.run(cb => m_acm.beginDisconnectFromDevice(guid, cb, null)));
+
+			Assert.Equal(new[] { "30", "20", "10" }, new[] { 1000, 1001, 1002 }.Select(n => parameter(n).getProcessed()));
+			Assert.Equal(new[] { "930", "920", "910" }, new[] { 1100, 1101, 1102 }.Select(n => parameter(n).getProcessed()));
 		}
 
 		/// <summary>
