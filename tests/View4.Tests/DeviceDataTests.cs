@@ -55,6 +55,21 @@ namespace View4.Tests
 			try { Directory.Delete(m_strDir, true); } catch (IOException) { } catch (UnauthorizedAccessException) { }
 		}
 
+		/// <summary>The links to the items a_nFirst to a_nLast, as a definition's cell holds them.</summary>
+		private static string links(int a_nFirst, int a_nLast)
+		{
+			return string.Join(",", Enumerable.Range(a_nFirst, a_nLast - a_nFirst + 1).Select(id => "&amp;" + id));
+		}
+
+		/// <summary>
+		/// The 5007's permissible height defaults to the level of the permissible volume
+		/// (CMain.determinePermissibleContainerLevelForVolume), which the kernel evaluates while the
+		/// module loads; the function first builds the module's resource manager (CStaticLanguage), a
+		/// WPF class that Mono cannot load. The test's copies give the item a constant default in its
+		/// place, as they give the connection GUI the test's own.
+		/// </summary>
+		private static readonly string s_strPermissibleHeightDefault = "<Cell>=1(" + links(5, 17) + ",2," + links(18, 21) + ",&amp;15)</Cell>";
+
 		/// <summary>
 		/// Compiles the shipped definition with the test's connection GUI and loads the module on it;
 		/// a_astrReplacements are pairs of a text of the definition and the text that takes its place.
@@ -63,7 +78,8 @@ namespace View4.Tests
 		{
 			string strDefinition = Path.Combine(m_strDir, a_strDatabase + ".xml");
 			string strText = File.ReadAllText(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "Program", "Databases", a_strDatabase + ".xml"))
-				.Replace("<Cell>" + a_strSdcLibrary + "</Cell>", "<Cell>View4.Tests</Cell>");
+				.Replace("<Cell>" + a_strSdcLibrary + "</Cell>", "<Cell>View4.Tests</Cell>")
+				.Replace(s_strPermissibleHeightDefault, "<Cell>0</Cell>");
 			for (int i = 0; i < a_astrReplacements.Length; i += 2)
 			{
 				strText = strText.Replace(a_astrReplacements[i], a_astrReplacements[i + 1]);
@@ -233,9 +249,8 @@ namespace View4.Tests
 		public void trovis5007_menuEntryRunsItsFunction()
 		{
 			// the container (5-17), a characteristic of 2 points, its points (18-21); the menu entry's are all media data (to 49)
-			Func<int, int, string> items = (a_nFirst, a_nLast) => string.Join(",", Enumerable.Range(a_nFirst, a_nLast - a_nFirst + 1).Select(id => "&amp;" + id));
 			open("Trovis5007Database", "Trovis5007", "SdcSSP5GUI",
-				"<Cell>=5(" + items(5, 17) + ",2," + items(18, 49) + ")</Cell>", "<Cell>=3(&amp;50," + items(5, 17) + ",2," + items(18, 21) + ")</Cell>");
+				"<Cell>=5(" + links(5, 17) + ",2," + links(18, 49) + ")</Cell>", "<Cell>=3(&amp;50," + links(5, 17) + ",2," + links(18, 21) + ")</Cell>");
 			List<CModuleMenuEntry> entries = CModuleMenuEntry.createEntries(m_acm.database.currentMenuTable);
 			Assert.Equal(2, entries.Count);
 			Assert.DoesNotContain(entries, e => e.isSeparator || e.isButton);
@@ -326,14 +341,12 @@ namespace View4.Tests
 		/// <summary>
 		/// Every function a shipped definition lists is called by a link. Left: the 5757-7's two edit
 		/// functions, which have the form of a tree permission (a bool from the items alone) that the
-		/// compiler does not call as an edit, and the 5007's level for the permissible volume, whose
-		/// place (the permissible height's default) is evaluated while the module loads and would run
-		/// the module's WPF resource manager there.
+		/// compiler does not call as an edit.
 		/// </summary>
 		[Fact]
 		public void shippedDefinitions_linkEveryListedFunction()
 		{
-			string[] unlinked = { "IXRIRIO.Trovis5757_7_TV4.CEdit.EditBinaryOutput", "IXRIRIO.Trovis5757_7_TV4.CEdit.EditTravelTime", "IXRIRIO.Trovis5007_TV4.CMain.determinePermissibleContainerLevelForVolume" };
+			string[] unlinked = { "IXRIRIO.Trovis5757_7_TV4.CEdit.EditBinaryOutput", "IXRIRIO.Trovis5757_7_TV4.CEdit.EditTravelTime" };
 			foreach (string strFile in Directory.GetFiles(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "Program", "Databases"), "*.xml"))
 			{
 				CTurboDataSet definition = new CTurboDataSet();
