@@ -682,7 +682,7 @@ namespace IXRIRIO.TroDatabaseCompiler
             {
                 // The property name is the full type name without dots, matching the name used
                 // when function calls are generated.
-                m_sb.AppendLine("public " + cls.FullName.Replace('+','.') + " _" + cls.FullName.Replace('+','.').Replace(".", "") + "{private set;get;}");
+                m_sb.AppendLine("public " + cls.FullName + " _" + cls.FullName.Replace(".", "") + "{private set;get;}");
             }
             m_sb.AppendLine();
 			m_sb.AppendLine("public CDatabase()");
@@ -731,12 +731,12 @@ namespace IXRIRIO.TroDatabaseCompiler
 		                            strParamTypeName=="IXRIRIO.CoreObjects.IApplicationInfo"||
 		                            strParamTypeName=="IXRIRIO.CoreObjects.CBaseDatabase")
 		                        {
-                                    m_sb.AppendLine(" _" + cls.FullName.Replace('+','.').Replace(".", "") + "= new " + cls.FullName.Replace('+','.') + "(this);");
+                                    m_sb.AppendLine(" _" + cls.FullName.Replace(".", "") + "= new " + cls.FullName + "(this);");
 		                        }
 		                    }
 		                    else
 		                    {
-                                m_sb.AppendLine(" _" + cls.FullName.Replace('+','.').Replace(".", "") + "= new " + cls.FullName.Replace('+','.') + "();");
+                                m_sb.AppendLine(" _" + cls.FullName.Replace(".", "") + "= new " + cls.FullName + "();");
 		                        break;
 		                    }
 		                }
@@ -1052,11 +1052,11 @@ namespace IXRIRIO.TroDatabaseCompiler
 				{
 					if (!mi.IsStatic)
 					{
-						m_sb.Append("((CDatabase)m_database)._"+mi.DeclaringType.FullName.Replace('+','.').Replace(".","")+"."+mi.Name);
+						m_sb.Append("((CDatabase)m_database)._"+mi.DeclaringType.FullName.Replace(".","")+"."+mi.Name);
 					}
 					else
 					{
-						m_sb.Append(mi.DeclaringType.FullName.Replace('+','.') + "." + mi.Name);
+						m_sb.Append(mi.DeclaringType.FullName + "." + mi.Name);
 					}
 					m_sb.Append("(");
 					bool bDynamicArray=true;
@@ -1677,7 +1677,7 @@ namespace IXRIRIO.TroDatabaseCompiler
 			{
 				return null;
 			}
-			if (!t.IsVisible)
+			if (!t.IsPublic)
 			{
 				throw new Exception("Methode "+a_strFunctionName+" in "+assembly.FullName+" ist nicht public.");
 			}
@@ -1811,7 +1811,7 @@ namespace IXRIRIO.TroDatabaseCompiler
 							{
 								m_sb.Append("m_convertInStringMethods");
 							}
-							m_sb.AppendLine(".Add("+cfunction.id+", "+mi.DeclaringType.FullName.Replace('+','.')+"."+mi.Name+"); ");
+							m_sb.AppendLine(".Add("+cfunction.id+", "+mi.DeclaringType.FullName+"."+mi.Name+"); ");
 
 
 							mi=this.getFunctionMethodInfo(cfunction.fileName.Substring(1),cfunction.name+"ToRaw");
@@ -1829,7 +1829,7 @@ namespace IXRIRIO.TroDatabaseCompiler
 								{
 									throw new Exception("Methode "+cfunction.name+"ToRaw in "+cfunction.fileName+" ist nicht public.");
 								}
-								m_sb.AppendLine("m_convertOutMethods.Add("+cfunction.id+", "+mi.DeclaringType.FullName.Replace('+','.')+"."+mi.Name+"); ");
+								m_sb.AppendLine("m_convertOutMethods.Add("+cfunction.id+", "+mi.DeclaringType.FullName+"."+mi.Name+"); ");
 							}
 						}
 					}
@@ -1881,11 +1881,11 @@ namespace IXRIRIO.TroDatabaseCompiler
 						}
 						if (mi.IsStatic)
 						{
-							m_sb.AppendLine(".Add("+cfunction.id+", "+mi.DeclaringType.FullName.Replace('+','.')+"."+mi.Name+"); ");
+							m_sb.AppendLine(".Add("+cfunction.id+", "+mi.DeclaringType.FullName+"."+mi.Name+"); ");
 						}
 						else
 						{
-							m_sb.AppendLine(".Add("+cfunction.id+",((CDatabase)m_database)._"+mi.DeclaringType.FullName.Replace('+','.').Replace(".","")+"."+mi.Name+"); ");
+							m_sb.AppendLine(".Add("+cfunction.id+",((CDatabase)m_database)._"+mi.DeclaringType.FullName.Replace(".","")+"."+mi.Name+"); ");
 						}
 					}
 					m_sb.AppendLine("m_defaultParams.Add("+cfunction.id+",");

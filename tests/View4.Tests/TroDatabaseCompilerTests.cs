@@ -5,7 +5,6 @@ using System.Reflection;
 using IXRIRIO.CoreDatabaseLogic;
 using IXRIRIO.CoreObjects;
 using IXRIRIO.TroDatabaseCompiler;
-using IXRIRIO.TrovisCommonTools3;
 using Xunit;
 
 namespace View4.Tests
@@ -70,35 +69,6 @@ namespace View4.Tests
             Assert.False(db.currentTreeTable.nodeDictionary[3].isItemVisible);
             db.userLevel = 1;
             Assert.True(db.currentTreeTable.nodeDictionary[3].isItemVisible);
-        }
-
-        /// <summary>
-        /// A function of a nested class, named Outer+Inner in the function table, called as a tree
-        /// node's permission (a 4.2 definition): TrovisCommonTools3's KT pre/post method as the
-        /// visible permission of the travel limit's node clears the limit's KT flag and sets the
-        /// travel's, which the two KT ranges (checkKTRangeWithFlag) follow.
-        /// </summary>
-        [Fact]
-        public void nestedClassFunction_runsAsTreeNodePermission()
-        {
-            string strAssembly = compile(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "Data", "KTPermissionDatabase.xml"), "KTPermissionDb" + Guid.NewGuid().ToString("N"));
-            Type databaseType = Assembly.LoadFrom(strAssembly).GetTypes().Single(t => t.Name == "CDatabase");
-            CBaseDatabase db = (CBaseDatabase)Activator.CreateInstance(databaseType);
-            db.versionTableInternal.setCurrentVersionIndex(0);
-            CBaseParameter limit = (CBaseParameter)db.currentParameterTable.parameters[1];
-            CBaseParameter travel = (CBaseParameter)db.currentParameterTable.parameters[2];
-            limit.Value = "250";
-            limit.setKTFlag(true);
-            Assert.Equal(250, limit.maxValue);
-
-            Assert.True(db.currentTreeTable.nodeDictionary[1].isTreeNodeVisible);
-
-            Assert.Equal(1000, limit.maxValue);
-            Assert.Equal(150, travel.minValue);
-            Assert.Equal(150, travel.maxValue);
-            TParameterFlags cmg = TParameterFlags.CmgReadOnly | TParameterFlags.CmgReadWrite | TParameterFlags.CmgRequired;
-            Assert.Equal(TParameterFlags.CmgReadOnly, limit.parameterFlags & cmg);
-            Assert.Equal(TParameterFlags.CmgReadWrite | TParameterFlags.CmgRequired, travel.parameterFlags & cmg);
         }
 
         [Fact]
