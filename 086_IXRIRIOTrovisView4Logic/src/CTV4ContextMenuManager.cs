@@ -301,7 +301,7 @@ namespace IXRIRIO.TrovisView4Logic {
             menuExec            = new CTV4ContextMenuItem(false, CTV4ContextMenuItem.TContextMenuEntryType.ZoomExecMenu);
             menuReadSingle      = new CTV4ContextMenuItem(false, CTV4ContextMenuItem.TContextMenuEntryType.ReadMenu);
             menuWriteSingle     = new CTV4ContextMenuItem(false, CTV4ContextMenuItem.TContextMenuEntryType.WriteMenu);
-            menuSepDefault      = new CTV4ContextMenuItem(true, CTV4ContextMenuItem.TContextMenuEntryType.ReadAllMenu);
+            menuSepDefault      = new CTV4ContextMenuItem(true, CTV4ContextMenuItem.TContextMenuEntryType.SeparatorMenu);
             menuSetDefaultValue = new CTV4ContextMenuItem(false, CTV4ContextMenuItem.TContextMenuEntryType.SetDefaultValueMenu);
             menuSetDefaultMinimum = new CTV4ContextMenuItem(false, CTV4ContextMenuItem.TContextMenuEntryType.SetDefaultMinimum); 
             menuSetDefaultMaximum = new CTV4ContextMenuItem(false, CTV4ContextMenuItem.TContextMenuEntryType.SetDefaultMaximum);

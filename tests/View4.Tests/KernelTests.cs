@@ -168,6 +168,15 @@ namespace View4.Tests
 			Assert.Equal("5.0", node(1).treeItemParameter.getProcessed());
 		}
 
+		/// <summary>The list's context menu of a parameter, as the main window asks for it: a separator stands before the default entries.</summary>
+		[Fact]
+		public void parameterContextMenu_separatesTheDefaultEntries()
+		{
+			m_acm.currentSelectedTreeNodes.Add(node(1));
+			List<CTV4ContextMenuItem.TContextMenuEntryType> types = m_acm.createListViewContextMenuItems(m_acm.currentSelectedTreeNodes, false).Select(a_item => a_item.contextMenuType).ToList();
+			Assert.Equal(CTV4ContextMenuItem.TContextMenuEntryType.SeparatorMenu, types[types.IndexOf(CTV4ContextMenuItem.TContextMenuEntryType.SetDefaultValueMenu) - 1]);
+		}
+
 		[Fact]
 		public void navigateToDirectory_backAndForward()
 		{
