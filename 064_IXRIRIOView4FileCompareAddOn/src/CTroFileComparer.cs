@@ -154,7 +154,7 @@ namespace IXRIRIO.View4.FileCompareAddOn
 		/// </summary>
 		public string getColumnExportValue(ITV4TreeNode a_treeNode)
 		{
-			if (a_treeNode.treeItemParameter == null)
+			if (a_treeNode.treeItemType != TTreeItemTypes.Parameter)
 			{
 				return "";
 			}

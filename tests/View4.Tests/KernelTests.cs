@@ -11,6 +11,8 @@ using IXRIRIO.CoreSCS;
 using IXRIRIO.TroDatabaseCompiler;
 using IXRIRIO.TrovisView4Logic;
 using IXRIRIO.TV4Interfaces;
+using IXRIRIO.View4;
+using IXRIRIO.View4.FileCompareAddOn;
 using Xunit;
 
 namespace View4.Tests
@@ -175,6 +177,20 @@ namespace View4.Tests
 			m_acm.currentSelectedTreeNodes.Add(node(1));
 			List<CTV4ContextMenuItem.TContextMenuEntryType> types = m_acm.createListViewContextMenuItems(m_acm.currentSelectedTreeNodes, false).Select(a_item => a_item.contextMenuType).ToList();
 			Assert.Equal(CTV4ContextMenuItem.TContextMenuEntryType.SeparatorMenu, types[types.IndexOf(CTV4ContextMenuItem.TContextMenuEntryType.SetDefaultValueMenu) - 1]);
+		}
+
+		/// <summary>The main window's list of the root, which holds a separator, while a saved file is compared.</summary>
+		[Fact]
+		public void comparedFile_listsTheSeparatorWithoutValue()
+		{
+			IBaseDirectoryTreeNode root = (IBaseDirectoryTreeNode)m_acm.database.currentTreeTable.rootNode;
+			string strFile = Path.Combine(m_strDir, "saved.tro");
+			m_acm.saveFileAs(strFile, root);
+			CTroFileComparer comparer = new CTroFileComparer(m_acm.database);
+			comparer.loadCompareFiles(new[] { strFile }, false);
+
+			List<CParameterListRow> rows = CParameterListRow.createRows(root, new IAddOnListViewColumn[] { comparer });
+			Assert.Equal("", rows.Single(r => r.treeNode.treeItemType == TTreeItemTypes.Separator).addOnColumns[comparer.bindingIndexerName]);
 		}
 
 		[Fact]
