@@ -8,6 +8,7 @@ using IXRIRIO.BaseResourceManager;
 using IXRIRIO.CommunicationTools;
 using IXRIRIO.CommunicationUtils.Exceptions;
 using IXRIRIO.CoreSCS;
+using IXRIRIO.RenrozoScm2;
 using IXRIRIO.SbcSCS;
 using IXRIRIO.SbcSCSClient;
 using IXRIRIO.SSP;
@@ -153,6 +154,27 @@ namespace View4.Tests
 			finally
 			{
 				File.Delete(strDatabase);
+			}
+		}
+
+		/// <summary>
+		/// A read that the server's device module refuses (Renrozo's has no read thread before it is
+		/// connected) leaves the group in the core; the client's clear after the failure removes it
+		/// there, so the same read fails again for the same reason, not for a group already there.
+		/// </summary>
+		[Fact]
+		public void groupWhoseReadFailed_isClearedInTheCoreAndReadAgain()
+		{
+			CCoreSCS.provider = new CWindowsCoreSCSProvider();
+			CTCPClientConnection client = new CTCPClientConnection();
+			using (CTestServer server = new CTestServer(false))
+			{
+				client.connectToServer(new object[] { "127.0.0.1", server.port, 0 });
+				client.setScmTypeName(typeof(CRenrozoScm2).AssemblyQualifiedName);
+
+				Assert.Throws<NullReferenceException>(() => client.readGroupAsync("read", new[] { new CReadWriteParameter { id = "VALUE" } }));
+				Assert.Throws<NullReferenceException>(() => client.readGroupAsync("read", new[] { new CReadWriteParameter { id = "VALUE" } }));
+				client.disconnectFromServer();
 			}
 		}
 

@@ -20,10 +20,14 @@ namespace IXRIRIO.SbcSCS.TCPCommands
 				throw new ArgumentException("There is no group:" + groupName, "strGroupName");
 			}
 
-			// The core knows the group only once the client has read, written or registered it.
-			if (this.m_tcpConnection.groupsDict[groupName].groupAction != GroupAction.NOTHING)
+			// The core knows the group once the client has read, written or registered it, also when
+			// the device refused that call; a group the core never got is only dropped here.
+			try
 			{
 				((IClientDeviceCommunication)this.m_tcpConnection.clientConnnection).clearGroup(groupName);
+			}
+			catch (ArgumentException) when (this.m_tcpConnection.groupsDict[groupName].groupAction == GroupAction.NOTHING)
+			{
 			}
 			this.m_tcpConnection.groupsDict.Remove(groupName);
 		}
