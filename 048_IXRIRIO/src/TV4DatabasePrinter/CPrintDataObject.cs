@@ -228,11 +228,16 @@ namespace IXRIRIO.TV4DatabasePrinter
 
 		/// <summary>
 		/// The directory's SIF graphic at its smallest print size, narrowed to the room of the page,
-		/// on a new page when it does not fit below the title.
+		/// on a new page when it does not fit below the title; a SIF that asks for no width takes the
+		/// width of the page.
 		/// </summary>
 		private CPrFixedPage printGraphic(CPrFixedPage a_page, CWPF_SIFWrapper a_sif)
 		{
 			Size size = a_sif.getMinPrintSize();
+			if (size.Width == 0)
+			{
+				size.Width = a_page.RestX;
+			}
 			if (size.Width <= 0 || size.Height <= 0)
 			{
 				return a_page;
