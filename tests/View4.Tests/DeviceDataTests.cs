@@ -241,6 +241,27 @@ namespace View4.Tests
 		}
 
 		/// <summary>
+		/// The 5006 converts from version 3.10 to 3.00 and back as the command line's /converttoversion
+		/// asks the kernel, text line 5 (82) carried over; a version the module lacks (2.10) is
+		/// refused. The module's conversion (CMain.ConvertVersion) first builds its resource manager
+		/// (CStaticLanguage), a WPF class that Mono cannot load: the test's copy leaves its link out.
+		/// </summary>
+		[Fact]
+		public void trovis5006_convertsBetweenItsVersionsFromTheCommandLine()
+		{
+			open("Trovis5006Database", "Trovis5006", "SdcSSP5GUI", "<Row><Cell>CONVERSION</Cell><Cell>=12(&amp;1," + links(73, 89) + ",&amp;5)</Cell></Row>", "");
+			parameter(82).setProcessed("TEXT5");
+			foreach (int nVersion in new[] { 300, 310 })
+			{
+				Assert.True(new CCommandLineJobs(m_acm, new CCommandLineParser(new[] { "/converttoversion", nVersion.ToString() })).run());
+				Assert.Equal(nVersion, m_acm.database.versionTable.currentVersionNr);
+				Assert.Equal("TEXT5", parameter(82).getProcessed());
+			}
+			Assert.False(new CCommandLineJobs(m_acm, new CCommandLineParser(new[] { "/converttoversion", "210" })).run());
+			Assert.Equal(310, m_acm.database.versionTable.currentVersionNr);
+		}
+
+		/// <summary>
 		/// The module's menu as the main window shows it, run through the kernel: the 5007's entries
 		/// open the module's windows, so the test's copy gives the first entry the container update
 		/// (CMain.updateContainerData) with the arguments of its post-edit link.
