@@ -95,6 +95,9 @@ namespace IXRIRIO.TrovisView4Logic
             ((CTV4VersionTable)database.versionTable).setCurrentVersionIndex(m_nVersionIndex);
             database.currentMainTable.sdcCurrentProtocolIndex = m_nSdcProtocolIndex;
 
+            // Creates the dedicated logic thread. From here on, work marshalled through
+            // invokeObject runs on that thread, the add-ons' creation in init too.
+            m_applicationControlManager.invokeObject = createLogicInvokeObject();
             m_applicationControlManager.init(database);
             m_applicationControlManager.communicationManager.startupCommunication();
 
@@ -108,9 +111,6 @@ namespace IXRIRIO.TrovisView4Logic
             // set user level of trovis
             database.userLevel = m_nUserLevel;
 
-            // Creates the dedicated logic thread. From here on, work marshalled through
-            // invokeObject runs on that thread.
-            m_applicationControlManager.invokeObject = createLogicInvokeObject();
             m_applicationControlManager.updateLanguage();
             m_applicationControlManager.setCurrentDirectory(m_applicationControlManager.database.currentTreeTable.rootNode as ITV4DirectoryTreeNode);
 

@@ -196,8 +196,9 @@ namespace IXRIRIO.TrovisView4Logic
                 directory.sif.create();
             }
             m_Database.popTV4Action();
-            // Add-ons get the database only after defaults and SIFs exist.
-            loadAddOns(m_Database.moduleFullKey);
+            // Add-ons get the database only after defaults and SIFs exist. They build the
+            // program's windows and menu items, so they are created on invokeObject's thread.
+            invokeObject.invoke(new Action(() => loadAddOns(m_Database.moduleFullKey)));
 
             filenameManager.init(this);
             m_Database.isCommunicationAbortedDelegate = () => { return communicationManager.communicationThread.stopCommunication; };

@@ -282,17 +282,22 @@ namespace View4.Tests
 		}
 	}
 
-	/// <summary>Test add-on (the shipped ones are WPF windows): keeps what the kernel hands it.</summary>
+	/// <summary>
+	/// Test add-on (the shipped ones are WPF windows): keeps what the kernel hands it and the
+	/// threads that create it and give it the database.
+	/// </summary>
 	public class CRecorderAddOn : ITV4AddOn
 	{
 		public IBaseDatabase database;
 		public Dictionary<string, string> otherSettings;
+		public readonly Thread createThread = Thread.CurrentThread;
+		public Thread setDatabaseThread;
 
 		public IList<IAddOnWindow> addOnWindows { get { return null; } }
 		public IList<IAddOnMenuItem> addOnMenuItems { get { return null; } }
 		public IList<IAddOnToolBarItem> addOnToolBarItems { get { return null; } }
 		public IList<IAddOnListViewColumn> addOnListViewColumns { get { return null; } }
-		public void setDatabase(IBaseDatabase a_database) { database = a_database; }
+		public void setDatabase(IBaseDatabase a_database) { database = a_database; setDatabaseThread = Thread.CurrentThread; }
 		public void setOtherSettings(Dictionary<string, string> a_otherSettings) { otherSettings = a_otherSettings; }
 		public void startAddOn() { }
 		public void startAddOnsCompleted() { }

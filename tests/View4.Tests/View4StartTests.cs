@@ -4,6 +4,7 @@ using System.Threading;
 using IXRIRIO.BaseResourceManager;
 using IXRIRIO.CoreObjects;
 using IXRIRIO.CoreSCS;
+using IXRIRIO.PureBaseTools;
 using IXRIRIO.TrovisView4Logic;
 using IXRIRIO.TurboDataSet;
 using IXRIRIO.TV4Interfaces;
@@ -134,6 +135,33 @@ namespace View4.Tests
 			Assert.Equal("5.0", table.getItem("ProcessedValue", table.findRowIndex("ID#", "1")));
 
 			Assert.False(CCommandLineJobs.runInvisible(new CCommandLineParser(new[] { "/db", "NoSuchModule", "/s" }), null));
+		}
+
+		/// <summary>
+		/// The add-ons build the window's docked windows, menu and tool bar items: the program's
+		/// loader creates them and hands them the database on the thread whose invoke object it
+		/// is given (the window's, or App's without a window).
+		/// </summary>
+		[Fact]
+		public void loader_startsTheAddOnsOnTheProgramsThread()
+		{
+			CBaseLanguageResourceManager.provider = new CWindowsBaseResourceManagerProvider();
+			CTV4ApplicationControlManager.provider = new CWindowsTrovisView4LogicProvider();
+			CCoreSCS.provider = new CWindowsCoreSCSProvider();
+			CDispatcher dispatcher = new CDispatcher();
+			Thread programThread = new Thread(() => { for (;;) { dispatcher.dispatch(); dispatcher.waitForDispatch(); } }) { IsBackground = true };
+			programThread.Start();
+			IInvokeObject invokeObject = null;
+			dispatcher.send(a_state => invokeObject = new CSyncronisationContextInvokeWrapper(new CDispatcherSynchronisationContext(dispatcher)), null);
+
+			ITrovisView4DatabaseLoader loader = CView4DatabaseLoader.create("Test\\KernelModule", "eng", -1, true, invokeObject);
+			loader.beginLoad();
+			Assert.True(loader.waitForLoadCompletedAsync().Wait(30000));
+			m_acm = loader.applicationControlManager;
+
+			CRecorderAddOn addOn = (CRecorderAddOn)Assert.Single(m_acm.addOns);
+			Assert.Same(programThread, addOn.createThread);
+			Assert.Same(programThread, addOn.setDatabaseThread);
 		}
 
 		[Fact]
