@@ -1,8 +1,10 @@
 // Stand-in for an SSP device: answers SSP frames from its own memory of values.
 using System;
 using System.Collections.Generic;
+using System.IO;
 using System.Linq;
 using IXRIRIO.BasicSerialComm;
+using IXRIRIO.CommunicationDatabase.SSP;
 
 namespace SerialDevice
 {
@@ -11,6 +13,8 @@ namespace SerialDevice
 	/// type 1) answers the value; a write (2) or write with execute (3) stores the data that follows
 	/// the longest known address. Frames with a wrong length or CRC, or for another device, get no
 	/// answer; an unknown address gets an error answer (command byte 0, status "unknown command").
+	/// It holds the items that the SSP device files shipped beside it (*_SSP.xml in its folder and
+	/// below) name, zero until written.
 	/// </summary>
 	public class CSSPDevice
 	{
@@ -32,6 +36,14 @@ namespace SerialDevice
 			setInt32(new byte[] { 215, 5 }, 5);
 			setInt32(new byte[] { 212 }, serialNumber);
 			setInt32(new byte[] { 210 }, 9600);
+
+			foreach (string strFile in Directory.GetFiles(Path.GetDirectoryName(typeof(CSSPDevice).Assembly.Location), "*_SSP.xml", SearchOption.AllDirectories))
+			{
+				CCELSSPCommunicationDatabaseManager database = new CCELSSPCommunicationDatabaseManager();
+				database.loadXML(strFile);
+				foreach (var command in database.commandsDict.Values.Where(c => c.isReadable))
+					setValue(command.readCommand.command, new byte[command.Struct.size.totalBytes]);
+			}
 		}
 
 		public void setValue(byte[] a_address, byte[] a_value)

@@ -34,12 +34,15 @@ namespace View4.Tests
 	/// <summary>
 	/// The device data the program ships (096_IXRIRIO/Databases and Settings): each module's definition
 	/// compiled as the build does, the kernel created on it for the module the settings install (as in
-	/// KernelTests), with DemoSCM2 as the device in place of the module's connection GUI.
+	/// KernelTests), with DemoSCM2 as the device in place of the module's connection GUI, or the SSP
+	/// link to the serial device stand-in as the module's connection GUI connects.
 	/// </summary>
 	public class DeviceDataTests : IDisposable
 	{
 		private readonly string m_strDir = Path.Combine(Path.GetTempPath(), "devdata_" + Guid.NewGuid().ToString("N"));
 		private CTV4ApplicationControlManager m_acm;
+		/// <summary>The user level the module loads at: the user's, unless a test sets another.</summary>
+		private int m_nUserLevel;
 
 		public DeviceDataTests()
 		{
@@ -94,7 +97,7 @@ namespace View4.Tests
 			Type databaseType = Assembly.LoadFrom(Path.Combine(m_strDir, strAssembly + ".dll")).GetTypes().Single(t => t.Name == "CDatabase");
 
 			ITrovisView4DatabaseLoader loader = (ITrovisView4DatabaseLoader)Activator.CreateInstance(
-				typeof(KernelTests.CTestDatabaseLoader<>).MakeGenericType(databaseType), a_strModuleKey, "eng", -1, 0, 0);
+				typeof(KernelTests.CTestDatabaseLoader<>).MakeGenericType(databaseType), a_strModuleKey, "eng", -1, 0, m_nUserLevel);
 			loader.beginLoad();
 			Assert.True(loader.waitForLoadCompletedAsync().Wait(30000));
 			m_acm = loader.applicationControlManager;
@@ -561,6 +564,67 @@ namespace View4.Tests
 			CPointLineGraphInfo graph = ((CLineXYSelfReadSIF)sifDataCore(curve)).graphInfos.Single();
 			Assert.Equal(Enumerable.Range(1, 16).Select(k => k / 10.0), graph.dataCore.graphPoints.Select(p => Math.Round(p.x, 3)));
 			Assert.Equal(Enumerable.Range(1, 16).Select(k => (double)k), graph.dataCore.graphPoints.Select(p => Math.Round(p.y, 3)));
+		}
+
+		/// <summary>
+		/// The 5006 connected as its connection GUI connects (the SSP link on the in-process server, the
+		/// port leading to the serial device stand-in, the program's folder searched for the device file
+		/// that the module's protocol table names): the whole device is written with the test's values
+		/// and read back, at the service level, so with the Diagnosis' event log (empty on the stand-in)
+		/// and the fill level curve, whose table the test writes over the same link.
+		/// </summary>
+		[Fact]
+		public void trovis5006_writesAndReadsTheWholeDeviceOverItsOwnLink()
+		{
+			CDeviceTestTools.useLanguageFilesOf(typeof(IXRIRIO.SSP.CSSP));
+			CSSPDeviceConnection.device = new CSSPDevice();
+			Action<IRemoteClientConnection> demoSetup = CDemoSdcGUI.setupConnection;
+			IRemoteClientConnection link = null;
+			CDemoSdcGUI.setupConnection = a_connection =>
+			{
+				link = a_connection;
+				a_connection.setScmTypeName("SSP");
+				a_connection.connection = "COM1;ReflectionLoad:SerialDevice:CSSPDeviceConnection";
+				a_connection.setCommunicationParameters(new SortedList<string, string> { { "additionalCommDBSearchPath", AppDomain.CurrentDomain.BaseDirectory } });
+			};
+			try
+			{
+				m_nUserLevel = 1;
+				// the test's copy drops the root's check before download (CMain.CheckBeforeDownload_210), which opens the module's overview window
+				open("Trovis5006Database", "Trovis5006", "SdcSSP5GUI", "<Cell>=5()</Cell>", "<Cell></Cell>");
+				string[] values = { "2", "4711", "125", "TV5006", "0.5", "1", "3", "12.5", "40", "45", "1", "7.5", "0.75" };
+				for (int i = 0; i < values.Length; i++)
+				{
+					parameter(i + 1).Value = values[i];
+				}
+				Assert.Equal(AsyncCommResult.Succeeded, KernelTests.run(cb => m_acm.beginWriteCompleteDevice(cb, null, false)));
+				// the fill level table: point k at k * 100 mm holds k * 10 in 0.1 m³, Intel WORDs
+				Func<int, string> points = a_nFactor => BitConverter.ToString(Enumerable.Range(1, 16).SelectMany(k => BitConverter.GetBytes((ushort)(k * a_nFactor))).ToArray()).Replace("-", "");
+				CReadWriteParameter[] table = {
+					new CReadWriteParameter { id = "FillLevelTableHeights", data = points(100) },
+					new CReadWriteParameter { id = "FillLevelTableVolumes", data = points(10) } };
+				Guid guid = Guid.NewGuid();
+				Assert.Equal(AsyncCommResult.Succeeded, KernelTests.run(cb => m_acm.beginConnectToDevice(guid, cb, false, null)));
+				link.writeGroupAsync("table", table);
+				CDeviceTestTools.waitFor(table);
+				link.clearGroup("table");
+				Assert.Equal(AsyncCommResult.Succeeded, KernelTests.run(cb => m_acm.beginDisconnectFromDevice(guid, cb, null)));
+				for (int i = 0; i < values.Length; i++)
+				{
+					parameter(i + 1).Value = parameter(i + 1).defaultValue;
+				}
+
+				Assert.Equal(AsyncCommResult.Succeeded, KernelTests.run(cb => m_acm.beginReadCompleteDevice(cb, null)));
+				Assert.Equal(values, Enumerable.Range(1, values.Length).Select(n => parameter(n).Value));
+				CTV4Directory curve = m_acm.database.directoryTable.directories.Values.Cast<CTV4Directory>().Single(d => d.SIFClassName.StartsWith("CLineXYSelfReadSIF"));
+				CPointLineGraphInfo graph = ((CLineXYSelfReadSIF)sifDataCore(curve)).graphInfos.Single();
+				Assert.Equal(Enumerable.Range(1, 16).Select(k => k / 10.0), graph.dataCore.graphPoints.Select(p => Math.Round(p.x, 3)));
+				Assert.Equal(Enumerable.Range(1, 16).Select(k => (double)k), graph.dataCore.graphPoints.Select(p => Math.Round(p.y, 3)));
+			}
+			finally
+			{
+				CDemoSdcGUI.setupConnection = demoSetup;
+			}
 		}
 	}
 

@@ -305,6 +305,12 @@ namespace View4.Tests
 	/// </summary>
 	public class CDemoSdcGUI : ISdcBaseGUI, IDisposable
 	{
+		/// <summary>
+		/// What the GUI sets up on the connection it opens: DemoSCM2 as the device module, unless a
+		/// test connects as a shipped connection GUI does.
+		/// </summary>
+		internal static Action<IRemoteClientConnection> setupConnection = a_connection => a_connection.setScmTypeName("IXRIRIO.DemoSCM2.CDemoSCM2, DemoSCM2");
+
 		private IRemoteClientConnection m_connection;
 
 		public bool hasAddressingDialog { get { return false; } }
@@ -325,7 +331,7 @@ namespace View4.Tests
 		{
 			m_connection = new CDirectConnectionWrapper(2);
 			m_connection.connectToServer(null);
-			m_connection.setScmTypeName("IXRIRIO.DemoSCM2.CDemoSCM2, DemoSCM2");
+			setupConnection(m_connection);
 		}
 
 		public void showConnectionDialog() { }

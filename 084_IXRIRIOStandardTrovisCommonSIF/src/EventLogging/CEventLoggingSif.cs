@@ -590,11 +590,9 @@ namespace IXRIRIO.StandardTrovisCommonSIF.EventLogging
         {
             int nTotalCounter;
 
-            // A failed parse leaves 0, so a failed read and a counter of 0 or less both yield
-            // null. The caller treats null as a read error.
-            int.TryParse(readItem(m_eventLoggingConfiguration.totalCounterObjectID).data, out nTotalCounter);
-
-            if (nTotalCounter > 0)
+            // A failed read and a negative counter yield null, which the caller treats as a read
+            // error. A counter of 0 is an empty log.
+            if (int.TryParse(readItem(m_eventLoggingConfiguration.totalCounterObjectID).data, out nTotalCounter) && nTotalCounter >= 0)
                 return nTotalCounter;
 
             return null;
