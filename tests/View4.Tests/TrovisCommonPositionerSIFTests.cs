@@ -193,7 +193,7 @@ namespace View4.Tests
 			try
 			{
 				DateTime end = DateTime.Now.AddSeconds(10);
-				while (sif.barGraphData.values.All(v => v.y == 0) && DateTime.Now < end)
+				while (sif.barGraphData.values.ToArray().All(v => v.y == 0) && DateTime.Now < end)
 					Thread.Sleep(20);
 			}
 			finally
