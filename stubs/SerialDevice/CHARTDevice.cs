@@ -8,14 +8,20 @@ namespace SerialDevice
 {
 	/// <summary>
 	/// A HART field device at one polling address and one long address. Command 0 answers its
-	/// identity. For any other command, a request with data stores the data under the command
-	/// number and echoes it; a request without data answers what is stored. A command with nothing
-	/// stored answers response code 64 (not implemented). Frames with a wrong check byte or for
-	/// another address get no answer.
+	/// identity. Its items are reached by commands 128 and 129, whose request data starts with the
+	/// item's address (object, index) and its size in bytes: 128 answers that many bytes of the item,
+	/// zeros until it is written; 129 stores the bytes that follow and echoes the request. For any
+	/// other command, a request with data stores the data under the command number and echoes it; a
+	/// request without data answers what is stored. A command with nothing stored answers response
+	/// code 64 (not implemented). Frames with a wrong check byte or for another address get no answer.
 	/// </summary>
 	public class CHARTDevice
 	{
+		private const byte READ_ITEM = 128;
+		private const byte WRITE_ITEM = 129;
+
 		private readonly Dictionary<byte, byte[]> m_commandData = new Dictionary<byte, byte[]>();
+		private readonly Dictionary<int, byte[]> m_items = new Dictionary<int, byte[]>();
 
 		public byte pollingAddress { get; set; } = 0;
 		public ushort expandedDeviceType { get; set; } = 0x1A2B;
@@ -86,6 +92,22 @@ namespace SerialDevice
 			byte[] reply;
 			if (nCommand == 0)
 				reply = identity();
+			else if (nCommand == READ_ITEM && data.Length == 3)
+			{
+				reply = new byte[data[2]];
+				lock (m_items)
+				{
+					byte[] value;
+					if (m_items.TryGetValue((data[0] << 8) | data[1], out value))
+						Array.Copy(value, reply, Math.Min(value.Length, reply.Length));
+				}
+			}
+			else if (nCommand == WRITE_ITEM && data.Length >= 3 && data.Length == 3 + data[2])
+			{
+				lock (m_items)
+					m_items[(data[0] << 8) | data[1]] = data.Skip(3).ToArray();
+				reply = data;
+			}
 			else if (data.Length > 0)
 			{
 				setCommandData(nCommand, data);

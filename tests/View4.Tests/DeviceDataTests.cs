@@ -34,7 +34,8 @@ namespace View4.Tests
 	/// <summary>
 	/// The device data the program ships (096_IXRIRIO/Databases and Settings): each module's definition
 	/// compiled as the build does, the kernel created on it for the module the settings install (as in
-	/// KernelTests), with DemoSCM2 as the device in place of the module's connection GUI.
+	/// KernelTests), with DemoSCM2 as the device in place of the module's connection GUI, or connected
+	/// as that GUI connects (CMonoTrovisView4LogicProvider).
 	/// </summary>
 	public class DeviceDataTests : IDisposable
 	{
@@ -71,15 +72,19 @@ namespace View4.Tests
 		private static readonly string s_strPermissibleHeightDefault = "<Cell>=1(" + links(5, 17) + ",2," + links(18, 21) + ",&amp;15)</Cell>";
 
 		/// <summary>
-		/// Compiles the shipped definition with the test's connection GUI and loads the module on it;
+		/// Compiles the shipped definition with the test's connection GUI in place of a_strSdcLibrary
+		/// (null: the module's own, as the provider gives it) and loads the module on it;
 		/// a_astrReplacements are pairs of a text of the definition and the text that takes its place.
 		/// </summary>
 		private void open(string a_strDatabase, string a_strModuleKey, string a_strSdcLibrary, params string[] a_astrReplacements)
 		{
 			string strDefinition = Path.Combine(m_strDir, a_strDatabase + ".xml");
 			string strText = File.ReadAllText(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "Program", "Databases", a_strDatabase + ".xml"))
-				.Replace("<Cell>" + a_strSdcLibrary + "</Cell>", "<Cell>View4.Tests</Cell>")
 				.Replace(s_strPermissibleHeightDefault, "<Cell>0</Cell>");
+			if (a_strSdcLibrary != null)
+			{
+				strText = strText.Replace("<Cell>" + a_strSdcLibrary + "</Cell>", "<Cell>View4.Tests</Cell>");
+			}
 			for (int i = 0; i < a_astrReplacements.Length; i += 2)
 			{
 				strText = strText.Replace(a_astrReplacements[i], a_astrReplacements[i + 1]);
@@ -87,8 +92,8 @@ namespace View4.Tests
 			File.WriteAllText(strDefinition, strText);
 			CCompiler compiler = new CCompiler(CCompiler.TargetPlatform.TROVIS_VIEW);
 			compiler.loadXml(strDefinition);
-			// a definition the test changes gets an assembly name of its own: LoadFrom gives back a loaded assembly of the same name
-			string strAssembly = a_strDatabase + (a_astrReplacements.Length > 0 ? "_" + Path.GetFileName(m_strDir) : "");
+			// a definition the test changes, or whose own connection GUI it keeps, gets an assembly name of its own: LoadFrom gives back a loaded assembly of the same name
+			string strAssembly = a_strDatabase + (a_astrReplacements.Length > 0 || a_strSdcLibrary == null ? "_" + Path.GetFileName(m_strDir) : "");
 			compiler.generateSourceCode(Path.Combine(m_strDir, strAssembly + ".cs"), new[] { "TrovisView4Logic" }, "1.0.0.0");
 			compiler.compileToFile(false);
 			Type databaseType = Assembly.LoadFrom(Path.Combine(m_strDir, strAssembly + ".dll")).GetTypes().Single(t => t.Name == "CDatabase");
@@ -562,6 +567,51 @@ namespace View4.Tests
 			Assert.Equal(Enumerable.Range(1, 16).Select(k => k / 10.0), graph.dataCore.graphPoints.Select(p => Math.Round(p.x, 3)));
 			Assert.Equal(Enumerable.Range(1, 16).Select(k => (double)k), graph.dataCore.graphPoints.Select(p => Math.Round(p.y, 3)));
 		}
+
+		/// <summary>
+		/// The positioner connected as SdcHARTGUI connects, over the HART link with the device file that
+		/// its protocol table names, on a HART device that holds zeros until written: Device > Write
+		/// writes its parameters, its diagnosis' items are written over the link, and Device > Read reads
+		/// all of them back, the diagnosis' stroke test report and one histogram set too.
+		/// </summary>
+		[Fact]
+		public void trovisPositioner_writesAndReadsItsDeviceOverItsHartLink()
+		{
+			CDeviceTestTools.useLanguageFilesOf(typeof(IXRIRIO.HART.CHART));
+			CHARTDeviceConnection.device = new CHARTDevice();
+			open("TrovisPositionerDatabase", "TrovisPositioner", null);
+			// the diagnosis is read from the service level on
+			m_acm.database.userLevel = 1;
+			Guid guid = Guid.NewGuid();
+			Assert.Equal(AsyncCommResult.Succeeded, KernelTests.run(cb => m_acm.beginConnectToDevice(guid, cb, false, null)));
+			Assert.Equal(AsyncCommResult.Succeeded, KernelTests.run(cb => m_acm.beginReadCompleteDevice(cb, null)));
+			Assert.Equal("0.0", parameter(3).getProcessed());
+
+			string[] values = { "Rotary", "123.4", "56.7", "POS42" };
+			for (int i = 0; i < values.Length; i++)
+				parameter(i + 1).setProcessed(values[i]);
+			Assert.Equal(AsyncCommResult.Succeeded, KernelTests.run(cb => m_acm.beginWriteCompleteDevice(cb, null, false)));
+			// the first full stroke test report holds 7 (k + 1) in its value k, valid; set 2 of the histogram 3 (k + 1) in its interval k, Intel WORDs
+			CReadWriteParameter[] items = {
+				new CReadWriteParameter() { id = "$[Write:FSTReportIndex=0]$FSTReportData", data = string.Concat(Enumerable.Range(1, 10).Select(k => (7 * k).ToString("X2") + "00")) },
+				new CReadWriteParameter() { id = "FSTValid", data = "01" },
+				new CReadWriteParameter() { id = "$[Write:HistogramObjectID=1]$$[Write:HistogramFirstIndex=10]$$[Write:HistogramLastIndex=14]$HistogramReadValues", data = string.Concat(Enumerable.Range(1, 5).Select(k => (3 * k).ToString("X2") + "00")) } };
+			IRemoteClientConnection connection = ((CMonoTrovisView4LogicProvider)CTV4ApplicationControlManager.provider).sdcGUI.remoteClientConnection;
+			connection.writeGroupAsync("items", items);
+			CDeviceTestTools.waitFor(items);
+			connection.clearGroup("items");
+			Assert.All(items, item => Assert.False(item.error.hasError, item.error.errorText));
+
+			string[] others = { "Linear", "1.0", "1.0", "TAG" };
+			for (int i = 0; i < values.Length; i++)
+				parameter(i + 1).setProcessed(others[i]);
+			Assert.Equal(AsyncCommResult.Succeeded, KernelTests.run(cb => m_acm.beginReadCompleteDevice(cb, null)));
+			Assert.Equal(values, new[] { 1, 2, 3, 4 }.Select(n => parameter(n).getProcessed()));
+			Assert.Equal(new[] { "7", "14", "70" }, new[] { 1100, 1101, 1109 }.Select(n => parameter(n).getProcessed()));
+			Assert.Equal("1", parameter(1114).Value);
+			Assert.Equal(new[] { "0", "3", "15", "0" }, new[] { 9, 10, 14, 15 }.Select(n => parameter(1 << 16 | n).getProcessed()));
+			Assert.Equal(AsyncCommResult.Succeeded, KernelTests.run(cb => m_acm.beginDisconnectFromDevice(guid, cb, null)));
+		}
 	}
 
 	/// <summary>
@@ -631,6 +681,19 @@ namespace View4.Tests
 			if (a_handle.Kind == HandleKind.TypeReference)
 				return a_md.GetString(a_md.GetTypeReference((TypeReferenceHandle)a_handle).Name);
 			return "";
+		}
+
+		/// <summary>The connection GUI that the kernel created last.</summary>
+		internal ISdcBaseGUI sdcGUI { get; private set; }
+
+		/// <summary>
+		/// The shipped connection GUIs are WPF dialogs: in SdcHARTGUI's place the test's, connected as
+		/// it connects (the in-process server's HART module), on the HART device stand-in.
+		/// </summary>
+		ISdcBaseGUI ITrovisView4LogicProvider.createCommunicationInterface(string a_strLibrary)
+		{
+			sdcGUI = a_strLibrary == "SdcHARTGUI" ? new CDemoSdcGUI("HART", "COM1;ReflectionLoad:SerialDevice:CHARTDeviceConnection") : createCommunicationInterface(a_strLibrary);
+			return sdcGUI;
 		}
 
 		IfSIF4DataCore ITrovisView4LogicProvider.createSIFDataCore(string a_strCoreTypeName, string a_strAssemblyName)

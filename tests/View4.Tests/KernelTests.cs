@@ -301,11 +301,28 @@ namespace View4.Tests
 	/// <summary>
 	/// Test stand-in for a connection GUI (the SDC library the test database names): the shipped
 	/// ones are WPF dialogs; this one opens CoreSCS in-process, as CSdcBaseGUI does for a local
-	/// server, with DemoSCM2 as the device module.
+	/// server, with DemoSCM2 as the device module, or with the module and port that a shipped GUI
+	/// sets up after connecting (its setupConnection).
 	/// </summary>
 	public class CDemoSdcGUI : ISdcBaseGUI, IDisposable
 	{
 		private IRemoteClientConnection m_connection;
+		private readonly string m_strScmTypeName = "IXRIRIO.DemoSCM2.CDemoSCM2, DemoSCM2";
+		private readonly string m_strConnection;
+
+		public CDemoSdcGUI()
+		{
+		}
+
+		/// <summary>
+		/// As a shipped GUI sets up its connection: the SCM and port, and the program's folder as the
+		/// folder the device files are looked for in.
+		/// </summary>
+		public CDemoSdcGUI(string a_strScmTypeName, string a_strConnection)
+		{
+			m_strScmTypeName = a_strScmTypeName;
+			m_strConnection = a_strConnection;
+		}
 
 		public bool hasAddressingDialog { get { return false; } }
 		public bool hasConnectionDialog { get { return false; } }
@@ -325,7 +342,12 @@ namespace View4.Tests
 		{
 			m_connection = new CDirectConnectionWrapper(2);
 			m_connection.connectToServer(null);
-			m_connection.setScmTypeName("IXRIRIO.DemoSCM2.CDemoSCM2, DemoSCM2");
+			m_connection.setScmTypeName(m_strScmTypeName);
+			if (m_strConnection != null)
+			{
+				m_connection.connection = m_strConnection;
+				m_connection.setCommunicationParameters(new SortedList<string, string>() { { "additionalCommDBSearchPath", Path.GetDirectoryName(Assembly.GetExecutingAssembly().Location) } });
+			}
 		}
 
 		public void showConnectionDialog() { }
