@@ -34,8 +34,8 @@ namespace View4.Tests
 	/// <summary>
 	/// The device data the program ships (096_IXRIRIO/Databases and Settings): each module's definition
 	/// compiled as the build does, the kernel created on it for the module the settings install (as in
-	/// KernelTests), with DemoSCM2 as the device in place of the module's connection GUI, or the SSP
-	/// link to the serial device stand-in as the module's connection GUI connects.
+	/// KernelTests), with DemoSCM2 as the device in place of the module's connection GUI, or connected
+	/// as that GUI connects (CMonoTrovisView4LogicProvider).
 	/// </summary>
 	public class DeviceDataTests : IDisposable
 	{
@@ -74,15 +74,19 @@ namespace View4.Tests
 		private static readonly string s_strPermissibleHeightDefault = "<Cell>=1(" + links(5, 17) + ",2," + links(18, 21) + ",&amp;15)</Cell>";
 
 		/// <summary>
-		/// Compiles the shipped definition with the test's connection GUI and loads the module on it;
+		/// Compiles the shipped definition with the test's connection GUI in place of a_strSdcLibrary
+		/// (null: the module's own, as the provider gives it) and loads the module on it;
 		/// a_astrReplacements are pairs of a text of the definition and the text that takes its place.
 		/// </summary>
 		private void open(string a_strDatabase, string a_strModuleKey, string a_strSdcLibrary, params string[] a_astrReplacements)
 		{
 			string strDefinition = Path.Combine(m_strDir, a_strDatabase + ".xml");
 			string strText = File.ReadAllText(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "Program", "Databases", a_strDatabase + ".xml"))
-				.Replace("<Cell>" + a_strSdcLibrary + "</Cell>", "<Cell>View4.Tests</Cell>")
 				.Replace(s_strPermissibleHeightDefault, "<Cell>0</Cell>");
+			if (a_strSdcLibrary != null)
+			{
+				strText = strText.Replace("<Cell>" + a_strSdcLibrary + "</Cell>", "<Cell>View4.Tests</Cell>");
+			}
 			for (int i = 0; i < a_astrReplacements.Length; i += 2)
 			{
 				strText = strText.Replace(a_astrReplacements[i], a_astrReplacements[i + 1]);
@@ -90,8 +94,8 @@ namespace View4.Tests
 			File.WriteAllText(strDefinition, strText);
 			CCompiler compiler = new CCompiler(CCompiler.TargetPlatform.TROVIS_VIEW);
 			compiler.loadXml(strDefinition);
-			// a definition the test changes gets an assembly name of its own: LoadFrom gives back a loaded assembly of the same name
-			string strAssembly = a_strDatabase + (a_astrReplacements.Length > 0 ? "_" + Path.GetFileName(m_strDir) : "");
+			// a definition the test changes, or whose own connection GUI it keeps, gets an assembly name of its own: LoadFrom gives back a loaded assembly of the same name
+			string strAssembly = a_strDatabase + (a_astrReplacements.Length > 0 || a_strSdcLibrary == null ? "_" + Path.GetFileName(m_strDir) : "");
 			compiler.generateSourceCode(Path.Combine(m_strDir, strAssembly + ".cs"), new[] { "TrovisView4Logic" }, "1.0.0.0");
 			compiler.compileToFile(false);
 			Type databaseType = Assembly.LoadFrom(Path.Combine(m_strDir, strAssembly + ".dll")).GetTypes().Single(t => t.Name == "CDatabase");
@@ -599,53 +603,83 @@ namespace View4.Tests
 		{
 			CDeviceTestTools.useLanguageFilesOf(typeof(IXRIRIO.SSP.CSSP));
 			CSSPDeviceConnection.device = new CSSPDevice();
-			Action<IRemoteClientConnection> demoSetup = CDemoSdcGUI.setupConnection;
-			IRemoteClientConnection link = null;
-			CDemoSdcGUI.setupConnection = a_connection =>
+			m_nUserLevel = 1;
+			// the test's copy drops the root's check before download (CMain.CheckBeforeDownload_210), which opens the module's overview window
+			open("Trovis5006Database", "Trovis5006", null, "<Cell>=5()</Cell>", "<Cell></Cell>");
+			string[] values = { "2", "4711", "125", "TV5006", "0.5", "1", "3", "12.5", "40", "45", "1", "7.5", "0.75" };
+			for (int i = 0; i < values.Length; i++)
 			{
-				link = a_connection;
-				a_connection.setScmTypeName("SSP");
-				a_connection.connection = "COM1;ReflectionLoad:SerialDevice:CSSPDeviceConnection";
-				a_connection.setCommunicationParameters(new SortedList<string, string> { { "additionalCommDBSearchPath", AppDomain.CurrentDomain.BaseDirectory } });
-			};
-			try
+				parameter(i + 1).Value = values[i];
+			}
+			Assert.Equal(AsyncCommResult.Succeeded, KernelTests.run(cb => m_acm.beginWriteCompleteDevice(cb, null, false)));
+			// the fill level table: point k at k * 100 mm holds k * 10 in 0.1 m³, Intel WORDs
+			Func<int, string> points = a_nFactor => BitConverter.ToString(Enumerable.Range(1, 16).SelectMany(k => BitConverter.GetBytes((ushort)(k * a_nFactor))).ToArray()).Replace("-", "");
+			CReadWriteParameter[] table = {
+				new CReadWriteParameter { id = "FillLevelTableHeights", data = points(100) },
+				new CReadWriteParameter { id = "FillLevelTableVolumes", data = points(10) } };
+			IRemoteClientConnection link = ((CMonoTrovisView4LogicProvider)CTV4ApplicationControlManager.provider).sdcGUI.remoteClientConnection;
+			Guid guid = Guid.NewGuid();
+			Assert.Equal(AsyncCommResult.Succeeded, KernelTests.run(cb => m_acm.beginConnectToDevice(guid, cb, false, null)));
+			link.writeGroupAsync("table", table);
+			CDeviceTestTools.waitFor(table);
+			link.clearGroup("table");
+			Assert.Equal(AsyncCommResult.Succeeded, KernelTests.run(cb => m_acm.beginDisconnectFromDevice(guid, cb, null)));
+			for (int i = 0; i < values.Length; i++)
 			{
-				m_nUserLevel = 1;
-				// the test's copy drops the root's check before download (CMain.CheckBeforeDownload_210), which opens the module's overview window
-				open("Trovis5006Database", "Trovis5006", "SdcSSP5GUI", "<Cell>=5()</Cell>", "<Cell></Cell>");
-				string[] values = { "2", "4711", "125", "TV5006", "0.5", "1", "3", "12.5", "40", "45", "1", "7.5", "0.75" };
-				for (int i = 0; i < values.Length; i++)
-				{
-					parameter(i + 1).Value = values[i];
-				}
-				Assert.Equal(AsyncCommResult.Succeeded, KernelTests.run(cb => m_acm.beginWriteCompleteDevice(cb, null, false)));
-				// the fill level table: point k at k * 100 mm holds k * 10 in 0.1 m³, Intel WORDs
-				Func<int, string> points = a_nFactor => BitConverter.ToString(Enumerable.Range(1, 16).SelectMany(k => BitConverter.GetBytes((ushort)(k * a_nFactor))).ToArray()).Replace("-", "");
-				CReadWriteParameter[] table = {
-					new CReadWriteParameter { id = "FillLevelTableHeights", data = points(100) },
-					new CReadWriteParameter { id = "FillLevelTableVolumes", data = points(10) } };
-				Guid guid = Guid.NewGuid();
-				Assert.Equal(AsyncCommResult.Succeeded, KernelTests.run(cb => m_acm.beginConnectToDevice(guid, cb, false, null)));
-				link.writeGroupAsync("table", table);
-				CDeviceTestTools.waitFor(table);
-				link.clearGroup("table");
-				Assert.Equal(AsyncCommResult.Succeeded, KernelTests.run(cb => m_acm.beginDisconnectFromDevice(guid, cb, null)));
-				for (int i = 0; i < values.Length; i++)
-				{
-					parameter(i + 1).Value = parameter(i + 1).defaultValue;
-				}
+				parameter(i + 1).Value = parameter(i + 1).defaultValue;
+			}
 
-				Assert.Equal(AsyncCommResult.Succeeded, KernelTests.run(cb => m_acm.beginReadCompleteDevice(cb, null)));
-				Assert.Equal(values, Enumerable.Range(1, values.Length).Select(n => parameter(n).Value));
-				CTV4Directory curve = m_acm.database.directoryTable.directories.Values.Cast<CTV4Directory>().Single(d => d.SIFClassName.StartsWith("CLineXYSelfReadSIF"));
-				CPointLineGraphInfo graph = ((CLineXYSelfReadSIF)sifDataCore(curve)).graphInfos.Single();
-				Assert.Equal(Enumerable.Range(1, 16).Select(k => k / 10.0), graph.dataCore.graphPoints.Select(p => Math.Round(p.x, 3)));
-				Assert.Equal(Enumerable.Range(1, 16).Select(k => (double)k), graph.dataCore.graphPoints.Select(p => Math.Round(p.y, 3)));
-			}
-			finally
-			{
-				CDemoSdcGUI.setupConnection = demoSetup;
-			}
+			Assert.Equal(AsyncCommResult.Succeeded, KernelTests.run(cb => m_acm.beginReadCompleteDevice(cb, null)));
+			Assert.Equal(values, Enumerable.Range(1, values.Length).Select(n => parameter(n).Value));
+			CTV4Directory curve = m_acm.database.directoryTable.directories.Values.Cast<CTV4Directory>().Single(d => d.SIFClassName.StartsWith("CLineXYSelfReadSIF"));
+			CPointLineGraphInfo graph = ((CLineXYSelfReadSIF)sifDataCore(curve)).graphInfos.Single();
+			Assert.Equal(Enumerable.Range(1, 16).Select(k => k / 10.0), graph.dataCore.graphPoints.Select(p => Math.Round(p.x, 3)));
+			Assert.Equal(Enumerable.Range(1, 16).Select(k => (double)k), graph.dataCore.graphPoints.Select(p => Math.Round(p.y, 3)));
+		}
+
+		/// <summary>
+		/// The positioner connected as SdcHARTGUI connects, over the HART link with the device file that
+		/// its protocol table names, on a HART device that holds zeros until written: Device > Write
+		/// writes its parameters, its diagnosis' items are written over the link, and Device > Read reads
+		/// all of them back, the diagnosis' stroke test report and one histogram set too.
+		/// </summary>
+		[Fact]
+		public void trovisPositioner_writesAndReadsItsDeviceOverItsHartLink()
+		{
+			CDeviceTestTools.useLanguageFilesOf(typeof(IXRIRIO.HART.CHART));
+			CHARTDeviceConnection.device = new CHARTDevice();
+			open("TrovisPositionerDatabase", "TrovisPositioner", null);
+			// the diagnosis is read from the service level on
+			m_acm.database.userLevel = 1;
+			Guid guid = Guid.NewGuid();
+			Assert.Equal(AsyncCommResult.Succeeded, KernelTests.run(cb => m_acm.beginConnectToDevice(guid, cb, false, null)));
+			Assert.Equal(AsyncCommResult.Succeeded, KernelTests.run(cb => m_acm.beginReadCompleteDevice(cb, null)));
+			Assert.Equal("0.0", parameter(3).getProcessed());
+
+			string[] values = { "Rotary", "123.4", "56.7", "POS42" };
+			for (int i = 0; i < values.Length; i++)
+				parameter(i + 1).setProcessed(values[i]);
+			Assert.Equal(AsyncCommResult.Succeeded, KernelTests.run(cb => m_acm.beginWriteCompleteDevice(cb, null, false)));
+			// the first full stroke test report holds 7 (k + 1) in its value k, valid; set 2 of the histogram 3 (k + 1) in its interval k, Intel WORDs
+			CReadWriteParameter[] items = {
+				new CReadWriteParameter() { id = "$[Write:FSTReportIndex=0]$FSTReportData", data = string.Concat(Enumerable.Range(1, 10).Select(k => (7 * k).ToString("X2") + "00")) },
+				new CReadWriteParameter() { id = "FSTValid", data = "01" },
+				new CReadWriteParameter() { id = "$[Write:HistogramObjectID=1]$$[Write:HistogramFirstIndex=10]$$[Write:HistogramLastIndex=14]$HistogramReadValues", data = string.Concat(Enumerable.Range(1, 5).Select(k => (3 * k).ToString("X2") + "00")) } };
+			IRemoteClientConnection connection = ((CMonoTrovisView4LogicProvider)CTV4ApplicationControlManager.provider).sdcGUI.remoteClientConnection;
+			connection.writeGroupAsync("items", items);
+			CDeviceTestTools.waitFor(items);
+			connection.clearGroup("items");
+			Assert.All(items, item => Assert.False(item.error.hasError, item.error.errorText));
+
+			string[] others = { "Linear", "1.0", "1.0", "TAG" };
+			for (int i = 0; i < values.Length; i++)
+				parameter(i + 1).setProcessed(others[i]);
+			Assert.Equal(AsyncCommResult.Succeeded, KernelTests.run(cb => m_acm.beginReadCompleteDevice(cb, null)));
+			Assert.Equal(values, new[] { 1, 2, 3, 4 }.Select(n => parameter(n).getProcessed()));
+			Assert.Equal(new[] { "7", "14", "70" }, new[] { 1100, 1101, 1109 }.Select(n => parameter(n).getProcessed()));
+			Assert.Equal("1", parameter(1114).Value);
+			Assert.Equal(new[] { "0", "3", "15", "0" }, new[] { 9, 10, 14, 15 }.Select(n => parameter(1 << 16 | n).getProcessed()));
+			Assert.Equal(AsyncCommResult.Succeeded, KernelTests.run(cb => m_acm.beginDisconnectFromDevice(guid, cb, null)));
 		}
 	}
 
@@ -716,6 +750,22 @@ namespace View4.Tests
 			if (a_handle.Kind == HandleKind.TypeReference)
 				return a_md.GetString(a_md.GetTypeReference((TypeReferenceHandle)a_handle).Name);
 			return "";
+		}
+
+		/// <summary>The connection GUI that the kernel created last.</summary>
+		internal ISdcBaseGUI sdcGUI { get; private set; }
+
+		/// <summary>
+		/// The shipped connection GUIs are WPF dialogs: in SdcHARTGUI's and SdcSSP5GUI's place the
+		/// test's, connected as they connect (the in-process server's HART or SSP module), on the device
+		/// stand-in.
+		/// </summary>
+		ISdcBaseGUI ITrovisView4LogicProvider.createCommunicationInterface(string a_strLibrary)
+		{
+			sdcGUI = a_strLibrary == "SdcHARTGUI" ? new CDemoSdcGUI("HART", "COM1;ReflectionLoad:SerialDevice:CHARTDeviceConnection")
+				: a_strLibrary == "SdcSSP5GUI" ? new CDemoSdcGUI("SSP", "COM1;ReflectionLoad:SerialDevice:CSSPDeviceConnection")
+				: createCommunicationInterface(a_strLibrary);
+			return sdcGUI;
 		}
 
 		IfSIF4DataCore ITrovisView4LogicProvider.createSIFDataCore(string a_strCoreTypeName, string a_strAssemblyName)
