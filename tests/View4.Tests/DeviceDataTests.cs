@@ -583,12 +583,31 @@ namespace View4.Tests
 				("FillLevelTableLast", "INTEL WORD", new byte[] { 0, 0 }),
 				("FillLevelTableHeights", "BYTEARRAY:32", Enumerable.Range(1, 16).SelectMany(k => word(k * 100)).ToArray()),
 				("FillLevelTableVolumes", "BYTEARRAY:32", Enumerable.Range(1, 16).SelectMany(k => word(k * 10)).ToArray()) });
-			CTV4Directory curve = m_acm.database.directoryTable.directories.Values.Cast<CTV4Directory>().Single(d => d.SIFClassName.StartsWith("CLineXYSelfReadSIF"));
-			readSifOverSsp(curve, strFile);
+			readSifOverSsp(fillLevelCurve(), strFile);
+			assertFillLevelCurveOfTheTestTable();
+		}
 
-			CPointLineGraphInfo graph = ((CLineXYSelfReadSIF)sifDataCore(curve)).graphInfos.Single();
+		/// <summary>The 5006's fill level curve directory.</summary>
+		private CTV4Directory fillLevelCurve()
+		{
+			return m_acm.database.directoryTable.directories.Values.Cast<CTV4Directory>().Single(d => d.SIFClassName.StartsWith("CLineXYSelfReadSIF"));
+		}
+
+		/// <summary>The curve holds the tests' table: point k at k * 100 mm with k * 10 in 0.1 m³.</summary>
+		private void assertFillLevelCurveOfTheTestTable()
+		{
+			CPointLineGraphInfo graph = ((CLineXYSelfReadSIF)sifDataCore(fillLevelCurve())).graphInfos.Single();
 			Assert.Equal(Enumerable.Range(1, 16).Select(k => k / 10.0), graph.dataCore.graphPoints.Select(p => Math.Round(p.x, 3)));
 			Assert.Equal(Enumerable.Range(1, 16).Select(k => (double)k), graph.dataCore.graphPoints.Select(p => Math.Round(p.y, 3)));
+		}
+
+		/// <summary>Writes the items over the link of the connection GUI the module opened, as one group.</summary>
+		private static void writeOverTheModulesLink(CReadWriteParameter[] a_items)
+		{
+			IRemoteClientConnection link = ((CMonoTrovisView4LogicProvider)CTV4ApplicationControlManager.provider).sdcGUI.remoteClientConnection;
+			link.writeGroupAsync("items", a_items);
+			CDeviceTestTools.waitFor(a_items);
+			link.clearGroup("items");
 		}
 
 		/// <summary>
@@ -617,12 +636,9 @@ namespace View4.Tests
 			CReadWriteParameter[] table = {
 				new CReadWriteParameter { id = "FillLevelTableHeights", data = points(100) },
 				new CReadWriteParameter { id = "FillLevelTableVolumes", data = points(10) } };
-			IRemoteClientConnection link = ((CMonoTrovisView4LogicProvider)CTV4ApplicationControlManager.provider).sdcGUI.remoteClientConnection;
 			Guid guid = Guid.NewGuid();
 			Assert.Equal(AsyncCommResult.Succeeded, KernelTests.run(cb => m_acm.beginConnectToDevice(guid, cb, false, null)));
-			link.writeGroupAsync("table", table);
-			CDeviceTestTools.waitFor(table);
-			link.clearGroup("table");
+			writeOverTheModulesLink(table);
 			Assert.Equal(AsyncCommResult.Succeeded, KernelTests.run(cb => m_acm.beginDisconnectFromDevice(guid, cb, null)));
 			for (int i = 0; i < values.Length; i++)
 			{
@@ -631,10 +647,7 @@ namespace View4.Tests
 
 			Assert.Equal(AsyncCommResult.Succeeded, KernelTests.run(cb => m_acm.beginReadCompleteDevice(cb, null)));
 			Assert.Equal(values, Enumerable.Range(1, values.Length).Select(n => parameter(n).Value));
-			CTV4Directory curve = m_acm.database.directoryTable.directories.Values.Cast<CTV4Directory>().Single(d => d.SIFClassName.StartsWith("CLineXYSelfReadSIF"));
-			CPointLineGraphInfo graph = ((CLineXYSelfReadSIF)sifDataCore(curve)).graphInfos.Single();
-			Assert.Equal(Enumerable.Range(1, 16).Select(k => k / 10.0), graph.dataCore.graphPoints.Select(p => Math.Round(p.x, 3)));
-			Assert.Equal(Enumerable.Range(1, 16).Select(k => (double)k), graph.dataCore.graphPoints.Select(p => Math.Round(p.y, 3)));
+			assertFillLevelCurveOfTheTestTable();
 		}
 
 		/// <summary>
@@ -665,10 +678,7 @@ namespace View4.Tests
 				new CReadWriteParameter() { id = "$[Write:FSTReportIndex=0]$FSTReportData", data = string.Concat(Enumerable.Range(1, 10).Select(k => (7 * k).ToString("X2") + "00")) },
 				new CReadWriteParameter() { id = "FSTValid", data = "01" },
 				new CReadWriteParameter() { id = "$[Write:HistogramObjectID=1]$$[Write:HistogramFirstIndex=10]$$[Write:HistogramLastIndex=14]$HistogramReadValues", data = string.Concat(Enumerable.Range(1, 5).Select(k => (3 * k).ToString("X2") + "00")) } };
-			IRemoteClientConnection connection = ((CMonoTrovisView4LogicProvider)CTV4ApplicationControlManager.provider).sdcGUI.remoteClientConnection;
-			connection.writeGroupAsync("items", items);
-			CDeviceTestTools.waitFor(items);
-			connection.clearGroup("items");
+			writeOverTheModulesLink(items);
 			Assert.All(items, item => Assert.False(item.error.hasError, item.error.errorText));
 
 			string[] others = { "Linear", "1.0", "1.0", "TAG" };
