@@ -182,6 +182,10 @@ namespace IXRIRIO.View4
 			});
 			acm.checkReloadCallback = () => invoke(() => CMessageBox.Show(acm.fileName, null, Title, MessageBoxButtons.YesNo, MessageBoxIcon.Question, MessageBoxDefaultButton.Button2) == MessageBoxResultEx.Yes);
 			acm.inconsistentSaveDatasetCallback = () => invoke(() => CMessageBox.Show(acm.fileName ?? Title, null, Title, MessageBoxButtons.YesNo, MessageBoxIcon.Warning, MessageBoxDefaultButton.Button2) == MessageBoxResultEx.Yes);
+			// The kernel asks before it writes the root directory alone and before it writes a value
+			// flagged invalid; both start cancelled, Yes lets the write go on.
+			acm.communicationManager.actionWriteDeviceConfirmedEvent += (s, a) => a.Cancel &= invoke(() => CMessageBox.Show(acm.fileName ?? Title, null, Title, MessageBoxButtons.YesNo, MessageBoxIcon.Question, MessageBoxDefaultButton.Button2)) != MessageBoxResultEx.Yes;
+			acm.communicationManager.invalidWriteParametersEvent += (s, a) => a.Cancel &= invoke(() => CMessageBox.Show(acm.fileName ?? Title, null, Title, MessageBoxButtons.YesNo, MessageBoxIcon.Warning, MessageBoxDefaultButton.Button2)) != MessageBoxResultEx.Yes;
 			acm.showExportCallback = () => invoke(() =>
 			{
 				SaveFileDialog dlg = new SaveFileDialog() { Filter = "XML (*.xml)|*.xml" };
