@@ -102,6 +102,7 @@ namespace IXRIRIO.BasicSerialComm
         //*** ClearCommunication ***
         public override bool clearCommunication()
         {
+            m_receiveQueue.Clear();
             if (m_tcpClient == null)
                 return true;
 
