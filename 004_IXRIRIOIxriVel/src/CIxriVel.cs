@@ -272,7 +272,7 @@ namespace IXRIRIO.IxriVel
             }
 
             // do the dirty work in CZalneLix
-            ZalneLix.readParametersFromDevice(parameterList, false, new ProgressDelegate(progressDelegate));
+            ZalneLix.readParametersFromDevice(parameterList, false, progressDelegate);
 
             return;
         }
@@ -303,11 +303,11 @@ namespace IXRIRIO.IxriVel
             if (ZalneLix.isCommandToUpdate(parameterList))
             {
                 // do the dirty work in CZalneLix
-                ZalneLix.writeParametersToDevice(parameterList, new ProgressDelegate(progressDelegate));
+                ZalneLix.writeParametersToDevice(parameterList, progressDelegate);
             }
             else
             {
-                ZalneLix.writeParametersToDeviceWithOptimization(parameterList, new ProgressDelegate(progressDelegate));
+                ZalneLix.writeParametersToDeviceWithOptimization(parameterList, progressDelegate);
             }
 
             return;
