@@ -131,9 +131,9 @@ namespace IXRIRIO.CommonWPFControls
 
             // make an absolute path out of the directory and the file
             a_strDirectory = Path.GetDirectoryName(Path.GetFullPath(Path.Combine(a_strDirectory, a_strFileName)));
-            // Only the file name is the cache key, so equal names in different directories share
-            // one entry.
-            a_strFileName = Path.GetFileName(a_strFileName);
+            // The full path is the cache key, so equal names in different directories have
+            // separate entries.
+            a_strFileName = Path.Combine(a_strDirectory, Path.GetFileName(a_strFileName));
 
             // test if file is in cache and if information is correct
             if (m_imageCacheDict.ContainsKey(a_strFileName.ToLowerInvariant()) && m_imageCacheDict[a_strFileName.ToLowerInvariant()] == null)
