@@ -45,8 +45,7 @@ namespace IXRIRIO.CommunicationTools
                     switch (m_Status)
                     {
                         case TServerStatus.canSendAfterNODataReceived:
-                            sendResponse(m_dataToSend);
-                            m_dataToSend = null;
+                            sendResponse(Interlocked.Exchange(ref m_dataToSend, null));
                             break;
 
                         case TServerStatus.canSendAfterDataReceived:
