@@ -131,7 +131,7 @@ namespace IXRIRIO.CommunicationTools
 
         public void sendData(byte[] a_Data)
         {
-            while (m_dataToSend != null)
+            while (m_dataToSend != null && isRunning)
             {
                 System.Threading.Thread.Sleep(20);
             }
