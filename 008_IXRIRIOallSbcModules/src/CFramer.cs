@@ -260,7 +260,7 @@ namespace IXRIRIO.allSbcModules {
                     if ((DateTime.Now - startTime).TotalMilliseconds > timeout * 2) {
                         m_OtherRoutingFramer.closeAll();
                         this.closeAll();
-                        throw new CConnectionLostException(this);
+                        return;
                     }
                 }
                 m_OtherRoutingFramer.m_bServerWaitingOpen[a_nStream] = false;
@@ -592,7 +592,7 @@ namespace IXRIRIO.allSbcModules {
                 lock (this.m_WriteFormatter) {
                     m_WriteFormatter.streamType = a_nStream.ToString();
 
-                    if (m_strSharedSecret[a_nStream] != "") {
+                    if (a_bUseSharedSecret && m_strSharedSecret[a_nStream] != "") {
                         CByteArray ba = m_WriteData[a_nStream].getByteArray();
                         ba.add(UTF8Encoding.UTF8.GetBytes(m_strSharedSecret[a_nStream]));
                         m_md5Hash.Initialize();
