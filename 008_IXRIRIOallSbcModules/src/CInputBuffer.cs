@@ -129,6 +129,10 @@ namespace IXRIRIO.allSbcModules{
         if (m_currentDataCollection != null && m_currentDataCollection.Count == m_nCurrentPos && m_Queue.Count == 0) {
           return;
         }
+        if (m_currentDataCollection == null || m_currentDataCollection.Count == m_nCurrentPos) {
+          m_currentDataCollection = (CDataNodeCollection)m_Queue.Dequeue();
+          m_nCurrentPos = 0;
+        }
 
         if (m_currentDataCollection != null && m_ackManager != null) {
           m_ackManager.readPackage(m_nStream);
