@@ -115,6 +115,14 @@ namespace IXRIRIO.allSbcModules
       
       m_bCanSend[a_nStream] = false;
       m_bSending = true;
+
+      lock (m_StreamDesc) {
+        if (m_StreamDesc.ContainsKey(a_nStream)) {
+          TStreamDesc streamDesc = (TStreamDesc)m_StreamDesc[a_nStream];
+          streamDesc.times.Add(DateTime.Now);
+          streamDesc.sizes.Add(a_nSize);
+        }
+      }
     }
 
     public void dataSended(int a_nStream){
@@ -142,6 +150,7 @@ namespace IXRIRIO.allSbcModules
         l_ret[i] = 0;
       }
 
+      lock (m_StreamDesc) {
       foreach (DictionaryEntry desc in m_StreamDesc){
         TStreamDesc streamDesc = (TStreamDesc)desc.Value;
         int nStream = (int)desc.Key;
@@ -159,6 +168,7 @@ namespace IXRIRIO.allSbcModules
 
         l_ret[nStream] = l_ret[nStream] / streamDesc.nPriority;
 
+      }
       }
       return l_ret;
     }
