@@ -1,6 +1,5 @@
 using System;
 using System.Collections.Generic;
-using System.Globalization;
 
 namespace IXRIRIO.TrovisCommonPositionerSIF.DynamicTestReport
 {
@@ -63,10 +62,10 @@ namespace IXRIRIO.TrovisCommonPositionerSIF.DynamicTestReport
         private static int extractDataToINT32(string a_strData, bool a_bSwap) => (!a_bSwap ? Convert.ToInt32(a_strData, 16) : Convert.ToInt32(a_strData.Substring(6, 2) + a_strData.Substring(4, 2) + a_strData.Substring(2, 2) + a_strData.Substring(0, 2), 16));
         private static uint extractDataToDWORD(string a_strData, bool a_bSwap) => !a_bSwap ? Convert.ToUInt32(a_strData, 16) : Convert.ToUInt32(a_strData.Substring(6, 2) + a_strData.Substring(4, 2) + a_strData.Substring(2, 2) + a_strData.Substring(0, 2), 16);
         /// <summary>
-        /// The float variant parses its text as a decimal number in the current culture, not as
-        /// hex.
+        /// The float variant reads its hex text like DWORD and takes the result as the bits of the
+        /// float.
         /// </summary>
-        private static float extractDataToFLOAT32(string a_strData, bool a_bSwap) => (!a_bSwap) ? Convert.ToSingle(a_strData, CultureInfo.CurrentCulture) : Convert.ToSingle(a_strData.Substring(6, 2) + a_strData.Substring(4, 2) + a_strData.Substring(2, 2) + a_strData.Substring(0, 2), CultureInfo.CurrentCulture);
+        private static float extractDataToFLOAT32(string a_strData, bool a_bSwap) => BitConverter.ToSingle(BitConverter.GetBytes(extractDataToDWORD(a_strData, a_bSwap)), 0);
 
 
         public string extractData(string a_strData, bool a_bSwap = true)
