@@ -71,73 +71,79 @@ namespace IXRIRIO.HARTMonitor
 
         public void onTimeout()
         {
-            if (!m_bWorking)
+            CHARTMonitorThread monitorThread = m_monitorThread;
+            if (!m_bWorking || monitorThread == null)
                 return;
 
             // The dialog is created on the monitor thread after start() returns, so events
             // arriving before it exists are dropped.
-            if (m_monitorThread.monitorDlg == null)
+            if (monitorThread.monitorDlg == null)
                 return;
 
-            m_monitorThread.monitorDlg.addTimeout( CPerformanceCounter.getAbsoluteUS());
+            monitorThread.monitorDlg.addTimeout( CPerformanceCounter.getAbsoluteUS());
         }
 
         public void onError( string a_strError)
         {
-            if (!m_bWorking)
+            CHARTMonitorThread monitorThread = m_monitorThread;
+            if (!m_bWorking || monitorThread == null)
                 return;
 
-            if (m_monitorThread.monitorDlg == null)
+            if (monitorThread.monitorDlg == null)
                 return;
 
-            m_monitorThread.monitorDlg.addError(a_strError, CPerformanceCounter.getAbsoluteUS());
+            monitorThread.monitorDlg.addError(a_strError, CPerformanceCounter.getAbsoluteUS());
         }
 
         public void onNoiseData( byte[] a_nNoiseData )
         {
-            if (!m_bWorking)
+            CHARTMonitorThread monitorThread = m_monitorThread;
+            if (!m_bWorking || monitorThread == null)
                 return;
 
-            if (m_monitorThread.monitorDlg == null)
+            if (monitorThread.monitorDlg == null)
                 return;
 
             // Noise has no known start or end, so both time stamps are the same moment of arrival.
-            m_monitorThread.monitorDlg.addNoise(new CMonitorDataset( a_nNoiseData  , CPerformanceCounter.getAbsoluteUS(), CPerformanceCounter.getAbsoluteUS() , null));
+            monitorThread.monitorDlg.addNoise(new CMonitorDataset( a_nNoiseData  , CPerformanceCounter.getAbsoluteUS(), CPerformanceCounter.getAbsoluteUS() , null));
         }
 
         public void onSendData( byte [] a_CommandBytes, long a_nSendStart, long a_nSendEnd
                               , CCommunicationCommand<CHartReadCommand, CHartWriteCommand> a_Command )
         {
-            if (!m_bWorking)
+            CHARTMonitorThread monitorThread = m_monitorThread;
+            if (!m_bWorking || monitorThread == null)
                 return;
 
-            if (m_monitorThread.monitorDlg == null)
+            if (monitorThread.monitorDlg == null)
                 return;
 
             // Only sent frames carry their command; received frames and noise pass null.
-            m_monitorThread.monitorDlg.addSendData(new CMonitorDataset( a_CommandBytes, a_nSendStart, a_nSendEnd, a_Command ));
+            monitorThread.monitorDlg.addSendData(new CMonitorDataset( a_CommandBytes, a_nSendStart, a_nSendEnd, a_Command ));
         }
 
         public void onReceivedData(   byte[] a_ResponseBytes, long a_nReceiveStart, long a_nReceiveEnd )
         {
-            if (!m_bWorking)
+            CHARTMonitorThread monitorThread = m_monitorThread;
+            if (!m_bWorking || monitorThread == null)
                 return;
 
-            if (m_monitorThread.monitorDlg == null)
+            if (monitorThread.monitorDlg == null)
                 return;
 
-            m_monitorThread.monitorDlg.addReceivedData( new CMonitorDataset( a_ResponseBytes, a_nReceiveStart, a_nReceiveEnd, null));
+            monitorThread.monitorDlg.addReceivedData( new CMonitorDataset( a_ResponseBytes, a_nReceiveStart, a_nReceiveEnd, null));
         }
 
         public void updateHARTSettings(IHARTSettings a_HARTObject)
         {
-            if (!m_bWorking)
+            CHARTMonitorThread monitorThread = m_monitorThread;
+            if (!m_bWorking || monitorThread == null)
                 return;
 
-            if (m_monitorThread.monitorDlg == null)
+            if (monitorThread.monitorDlg == null)
                 return;
 
-            m_monitorThread.monitorDlg.updateHARTSettings(a_HARTObject);
+            monitorThread.monitorDlg.updateHARTSettings(a_HARTObject);
         }
         #endregion  IHARTMonitor Members
 
