@@ -104,7 +104,9 @@ namespace IXRIRIO.ResourceManager
 				// Controls, Items and DropDownItems are all reached without naming them. This is
 				// how menu and toolbar items get visited from their owning control.
 				if (lPrinfo.PropertyType.GetInterface("IList") != null &&
-					lPrinfo.CanRead)
+					lPrinfo.CanRead &&
+					!(a_Control is ListView && ((ListView) a_Control).VirtualMode &&
+					  lPrinfo.Name != "Controls"))
 				{
 					// nimm die Liste
 					IList lList = (IList) lPrinfo.GetValue(a_Control, null);
