@@ -99,7 +99,7 @@ namespace IXRIRIO.CommunicationDatabase
             }
 
             // Sorted by CEL key, so parameters of the same sub-device lie next to each other when
-            // packing. A parameter requested twice makes Add throw on the duplicate key.
+            // packing. A parameter requested twice is kept only once.
             SortedList<int, string> celOptDict = new SortedList<int, string>();
             List<string> remaindNames = new List<string>();
 
@@ -107,7 +107,7 @@ namespace IXRIRIO.CommunicationDatabase
             {
                 if (m_celOptNameDict.ContainsKey(paramName))
                 {
-                    celOptDict.Add(m_celOptNameDict[paramName], paramName);
+                    celOptDict[m_celOptNameDict[paramName]] = paramName;
                 }
                 else
                 {
@@ -147,8 +147,8 @@ namespace IXRIRIO.CommunicationDatabase
         private IEnumerable<IEnumerable<int>> getStructsFromParameters(SortedList<int,string> a_celOptDict)
         {
             List<int> currentParamList = new List<int>();
-            // The first group is created up front, so the result holds an empty group if the very
-            // first parameter already exceeds a limit.
+            // The first group is created up front; a parameter that alone exceeds a limit still
+            // goes into the current group when that group is empty.
             List<IEnumerable<int>> paramLists = new List<IEnumerable<int>>() { currentParamList };
             int currentStructSize = 0;
             int currentCommandSize = 0;
@@ -171,7 +171,7 @@ namespace IXRIRIO.CommunicationDatabase
                 int pAccesTime = m_celDataAccessTimeDict[celParamKey];
                 // Struct and command sizes use >= while access time uses >, so a group may exactly
                 // reach maxDataAccessTime but must stay below the size limits.
-                if (currentStructSize + pSize >= maxCELStructSize || currentCommandSize >= maxCELCommandSize || currentDataAccessTime + pAccesTime > maxDataAccessTime)
+                if (currentParamList.Count > 0 && (currentStructSize + pSize >= maxCELStructSize || currentCommandSize >= maxCELCommandSize || currentDataAccessTime + pAccesTime > maxDataAccessTime))
                 {
                     currentParamList = new List<int>();
                     paramLists.Add(currentParamList);
