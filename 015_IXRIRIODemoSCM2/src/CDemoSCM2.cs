@@ -598,8 +598,8 @@ namespace IXRIRIO.DemoSCM2
           break;
 
         default:
-          // Unknown ids throw. Nothing in writeAsync catches the exception, so the items after it
-          // in the list are not processed.
+          // Unknown ids throw. writeAsync catches the exception and marks the item with its
+          // message, so the items after it in the list are still processed.
           throw new Exception("Unknown item");
       }
     }
@@ -926,8 +926,8 @@ namespace IXRIRIO.DemoSCM2
           break;
 
         default:
-          // Unknown ids throw. Nothing in readAsync or cyclicThread catches the exception, so the
-          // items after it are not read.
+          // Unknown ids throw. readAsync and cyclicThread catch the exception and mark the item with
+          // its message, so the items after it are still read.
           throw new Exception("Unknown item.");
       }
     }
@@ -958,13 +958,19 @@ namespace IXRIRIO.DemoSCM2
       {
         // The 20 ms pause per item mimics device latency, so 10 items take about 200 ms.
         Thread.Sleep(20);
-        string strData;
-        readItem(id.id, out strData);
-        id.data = strData;
-        // Every item that is read is marked NO_ERROR, because the simulated device never reports a
-        // per-item failure.
-        id.error = TParameterErrorInfo.NO_ERROR;
-        id.timeStamp = CPerformanceCounter.getAbsoluteMS();
+        try
+        {
+          string strData;
+          readItem(id.id, out strData);
+          id.data = strData;
+          // Every item that is read is marked NO_ERROR; only an item that throws gets an error.
+          id.error = TParameterErrorInfo.NO_ERROR;
+          id.timeStamp = CPerformanceCounter.getAbsoluteMS();
+        }
+        catch (Exception e)
+        {
+          id.error = new TParameterErrorInfo { errorEnum = RWParameterErrorEnum.OTHER_ERROR, errorText = e.Message };
+        }
 
         if (progressDelegate != null)
         {
@@ -1002,9 +1008,16 @@ namespace IXRIRIO.DemoSCM2
       foreach (CReadWriteParameter id in ParameterList)
       {
         Thread.Sleep(20);
-        writeItem(id.id, id.data);
-        id.error = TParameterErrorInfo.NO_ERROR;
-        id.timeStamp = CPerformanceCounter.getAbsoluteMS();
+        try
+        {
+          writeItem(id.id, id.data);
+          id.error = TParameterErrorInfo.NO_ERROR;
+          id.timeStamp = CPerformanceCounter.getAbsoluteMS();
+        }
+        catch (Exception e)
+        {
+          id.error = new TParameterErrorInfo { errorEnum = RWParameterErrorEnum.OTHER_ERROR, errorText = e.Message };
+        }
 
         if (progressDelegate != null)
         {
@@ -1042,11 +1055,18 @@ namespace IXRIRIO.DemoSCM2
             // Each item waits 20 ms to mimic bus latency. A list of 10 items therefore takes at
             // least about 220 ms per pass, counting the 20 ms before the pass.
             Thread.Sleep(20);
-            string strData;
-            readItem(id.id, out strData);
-            id.data = strData;
-            id.error = TParameterErrorInfo.NO_ERROR;
-            id.timeStamp = CPerformanceCounter.getAbsoluteMS();
+            try
+            {
+              string strData;
+              readItem(id.id, out strData);
+              id.data = strData;
+              id.error = TParameterErrorInfo.NO_ERROR;
+              id.timeStamp = CPerformanceCounter.getAbsoluteMS();
+            }
+            catch (Exception e)
+            {
+              id.error = new TParameterErrorInfo { errorEnum = RWParameterErrorEnum.OTHER_ERROR, errorText = e.Message };
+            }
             // This stops the pass early when readParametersCyclic has swapped in a new list, so
             // stale parameters are not read to the end.
             if (m_bCyclicListChanged)
