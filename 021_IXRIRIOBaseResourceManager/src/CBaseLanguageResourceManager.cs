@@ -475,7 +475,7 @@ namespace IXRIRIO.BaseResourceManager
 		public CultureInfo[] getAvailableLanguages()
 		{
 			// Only three-letter column names count as languages, which skips "ID". A name not
-			// known to CISOSupport adds a null entry.
+			// known to CISOSupport is skipped as well.
 			ArrayList ar = new ArrayList();
 			
 			//erste Spalte ist IDENTIFIER
@@ -485,7 +485,9 @@ namespace IXRIRIO.BaseResourceManager
 				if (strColumnName.Length != 3) 
 					continue;
 
-				ar.Add(CISOSupport.getFromISO(strColumnName));
+				CultureInfo ci = CISOSupport.getFromISO(strColumnName);
+				if (ci != null)
+					ar.Add(ci);
 			}
 
 			return (CultureInfo[])ar.ToArray(typeof(CultureInfo));
