@@ -224,13 +224,14 @@ namespace IXRIRIO.FLoad2RenrozoLib.DeviceFunctions
 			m_statusInfo.name = executedActionDescription;
 			m_statusInfo.progress = 100;
 
-			if(functionFinishedEvent != null)
+			DeviceFunctionFinishedEventHandler finishedHandler = functionFinishedEvent;
+			if(finishedHandler != null)
 			{
 				// The event fires on a pool thread. Handlers get a snapshot of the status and may
 				// run after the next run() has started.
 				ThreadPool.QueueUserWorkItem((a_obj) =>
 					{
-						functionFinishedEvent(
+						finishedHandler(
 							this,
 							new CDeviceFunctionFinishedEventArgs(
 								getStatusCopy()));
