@@ -96,8 +96,8 @@ namespace IXRIRIO.ScriptingAddOn
                     File.CreateText(scriptFileDesc.filename).Close();
                 }
 
-                // The shell opens the file with the program associated with its extension.
-                ProcessStartInfo info = new ProcessStartInfo(scriptFileDesc.filename)
+                // The file is opened in the text editor so it is edited rather than run.
+                ProcessStartInfo info = new ProcessStartInfo("notepad.exe", "\"" + scriptFileDesc.filename + "\"")
                 {
                     UseShellExecute = true
                 };
