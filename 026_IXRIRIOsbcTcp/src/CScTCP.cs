@@ -255,15 +255,15 @@ namespace IXRIRIO.sbcTcp
         string strHost = a_strAddress.Substring(0, a_strAddress.IndexOf(':'));
         try
         {
-          // A string that is not an IP address falls back to DNS, and only the first address found
-          // is used.
+          // A string that is not an IP address falls back to DNS, and only the first IPv4 address
+          // found is used.
           m_clientThread.address = new IPEndPoint(IPAddress.Parse(strHost), nPort);
         }
         catch (FormatException)
         {
           try
           {
-            m_clientThread.address = new IPEndPoint(Dns.GetHostEntry(strHost).AddressList[0], nPort);
+            m_clientThread.address = new IPEndPoint(Array.Find(Dns.GetHostEntry(strHost).AddressList, delegate(IPAddress a) { return a.AddressFamily == AddressFamily.InterNetwork; }), nPort);
           }
           catch (Exception)
           {
