@@ -151,7 +151,9 @@ namespace IXRIRIO.sbcTcp
     {
       base.stopThread();
       // Closing the listener breaks a blocking Accept so the thread can end.
-      m_main.serverSocket.Close();
+      Socket listener = m_main.serverSocket;
+      if (listener != null)
+        listener.Close();
     }
   }
 }
