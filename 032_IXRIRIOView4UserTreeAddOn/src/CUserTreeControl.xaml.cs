@@ -445,9 +445,11 @@ namespace IXRIRIO.View4.UserTreeAddOn {
             }
         }
         private bool dropTargetIsInSource(ITV4DirectoryTreeNode a_dropTargetNode, ITV4DirectoryTreeNode a_dropSourceNode) {
-            // This walks up from the target to the root and compares each ancestor with the
-            // source. The target itself is never compared, so a drop onto the source folder is not
-            // caught here.
+            // This compares the target itself, then walks up from the target to the root and
+            // compares each ancestor with the source.
+            if(a_dropTargetNode == a_dropSourceNode) {
+                return true;
+            }
             while(a_dropTargetNode.parentTreeNode != null) {
                 a_dropTargetNode = a_dropTargetNode.parentDirectoryTreeNode as ITV4DirectoryTreeNode;
                 if(a_dropTargetNode == a_dropSourceNode) {
