@@ -103,6 +103,7 @@ namespace IXRIRIO.TrovisGSM_TV4
         // packet is only sent after the previous write has reported back.
         ++m_nCommand;
         m_sb.AppendLine(writeString);
+        m_bCommandInQueue = true;
         m_communication.writeAsync(writeString, "");
       }
 
@@ -110,6 +111,7 @@ namespace IXRIRIO.TrovisGSM_TV4
       else
       {
         m_sb.AppendLine(SSP_COMMAND_RESULT);
+        m_bCommandInQueue = true;
         m_communication.readAsync(SSP_COMMAND_RESULT);
       }
     }
