@@ -26,8 +26,14 @@ namespace IXRIRIO.SbcSCSClient
     public override void writeBuffer()
     {
       Interlocked.Increment(ref m_nLocked);
-      base.writeBuffer();
-      Interlocked.Decrement(ref m_nLocked);
+      try
+      {
+        base.writeBuffer();
+      }
+      finally
+      {
+        Interlocked.Decrement(ref m_nLocked);
+      }
       m_lastCommunication = System.DateTime.Now;
     }
 
