@@ -73,7 +73,7 @@ namespace IXRIRIO.BaseAlgos
         return int.MaxValue;
       }
 
-      return (Path.GetDirectoryName(a_strRelativPath).Split(Path.DirectorySeparatorChar).Count(s => s != "."));
+      return (Path.GetDirectoryName(a_strRelativPath).Split(Path.DirectorySeparatorChar).Count(s => s.Length > 0 && s != "."));
     }
 
 
