@@ -211,8 +211,8 @@ namespace IXRIRIO.View4.CommonTreeAddOn
             // element can have only one logical parent.
             while (newItemCollection.Count > 0)
             {
-                TreeViewItem newTreeViewItem = newItemCollection.GetItemAt(newItemCollection.Count - 1) as TreeViewItem;
-                newItemCollection.RemoveAt(newItemCollection.Count - 1);
+                TreeViewItem newTreeViewItem = newItemCollection.GetItemAt(0) as TreeViewItem;
+                newItemCollection.RemoveAt(0);
                 m_ctrlTree.Items.Add(newTreeViewItem);
             }
 
