@@ -351,6 +351,13 @@ namespace IXRIRIO.SdcBaseGUI
             }
             catch (Exception)
             {
+                try
+                {
+                    m_ClientConnection.connection = strOldConnection;
+                }
+                catch
+                {
+                }
             }
 
             // nFoundIndex stays -1 when nothing was found, when the search was cancelled or when
