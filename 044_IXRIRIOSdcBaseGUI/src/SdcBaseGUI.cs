@@ -247,6 +247,7 @@ namespace IXRIRIO.SdcBaseGUI
                             {
                                 // Any start failure is replaced by a localized message, so the
                                 // caller sees one text whatever the cause was.
+                                mustart.Close();
                                 throw new Exception(m_rm.getString("strServerStartError"));
                             }
 
