@@ -97,8 +97,8 @@ namespace IXRIRIO.TrovisView4SettingsManager {
 			modules = modulesTable.rows.
 						Where(row => { bool isLocalPath; return File.Exists(CModuleConfig.getModuleConfigPath(name + "\\" + row["ModuleKey"], out isLocalPath)); }).
 						ToDictionary(row => name + "\\" + row["ModuleKey"], row => new CModuleConfig(name + "\\" + row["ModuleKey"]));
-			// Splitting the full key and taking part 0 gives the family name for every entry.
-			moduleKeys = modules.Select(m => m.Key.Split('\\')[0]);
+			// Removing the family prefix from the full key gives the module key for every entry.
+			moduleKeys = modules.Select(m => m.Key.Substring(name.Length + 1));
 		}
 
 		public IEnumerable<string> moduleKeys { get; private set; } = new string[0];
