@@ -476,7 +476,7 @@ namespace IXRIRIO.View4.EmulatorIOCommunicationAddOn
 				m_parametersCommDict.Remove(tnNode.treeItemParameter);
 			}
 			
-			if (devComm != null)
+			if (devComm != null && !m_parametersCommDict.ContainsValue(devComm))
 			{
 				devComm.Dispose();
 			}
@@ -596,6 +596,10 @@ namespace IXRIRIO.View4.EmulatorIOCommunicationAddOn
 		private void updateInternalData()
 		{
 			createdDirectoryTreeNodes.Clear();
+			foreach (var oldComm in m_parametersCommDict.Values.Distinct().ToArray())
+			{
+				oldComm.Dispose();
+			}
 			m_parametersCommDict.Clear();
 
 			var connections = new Dictionary<String, CDeviceCommunication>();
