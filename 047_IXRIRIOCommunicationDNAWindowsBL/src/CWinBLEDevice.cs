@@ -133,13 +133,20 @@ namespace IXRIRIO.CommunicationDNA.WindowsBLE
 				// The handler is attached before readServices(), because the GATT query is what
 				// brings the link up and raises the Connected status that sets m_waitForConnect.
 				m_device.ConnectionStatusChanged += device_ConnectionStatusChanged;
-				readServices();
+				try
+				{
+					readServices();
+				}
+				catch
+				{
+					close();
+					throw;
+				}
 				// Waits up to 5 seconds for the Connected status. On timeout the device is
 				// released and m_device is cleared, so open() can be called again.
 				if (!m_waitForConnect.WaitOne(5000))
 				{
-					m_device.Dispose();
-					m_device = null;
+					close();
 					throw new System.Exception("Unable to connect to BLE Device");
 				}
 			}
@@ -196,10 +203,17 @@ namespace IXRIRIO.CommunicationDNA.WindowsBLE
 				// the rebuild and can be applied to the new characteristic objects.
 				var registered = m_registeredCharacteristicNotifies.ToArray();
 				clearServices();
-				readServices();
-				//recreate all notifies
-				foreach(var d in registered)
-				  registerCharacteristicNotify(d.Key.serviceUUID, d.Key.characteristicUUID, d.Value);
+				try
+				{
+					readServices();
+					//recreate all notifies
+					foreach(var d in registered)
+					  registerCharacteristicNotify(d.Key.serviceUUID, d.Key.characteristicUUID, d.Value);
+				}
+				catch (Exception)
+				{
+					// The device did not answer; leave the services empty instead of throwing on the WinRT thread.
+				}
 			}
 		}
 
