@@ -247,8 +247,8 @@ namespace IXRIRIO.TrovisCommonPositionerSIF.DynamicTestReport
 
         private void updateGraph(CReportData a_report, int a_nActiveReportIndex)
         {
-            // i counts only graphs that got data: on a skip it is not advanced, so the next graph
-            // takes the same course.
+            // i counts the courses read: it is not advanced only when the report has no diagram,
+            // so each graph takes its own course.
             int i = 0;
             foreach (CPointLineGraph graph in m_listOfGraphs[a_nActiveReportIndex])
             {
@@ -267,6 +267,7 @@ namespace IXRIRIO.TrovisCommonPositionerSIF.DynamicTestReport
                 if(diagramParameter == null)
                 {
                     graph.graphName += "---";
+                    ++i;
                     continue;
                 }
 
