@@ -33,8 +33,8 @@ namespace IXRIRIO.TrovisCommonPositionerSIF.DynamicTestReport
         /// <returns></returns>
         public override object getMinPrintSize()
         {
-            // Builds the same layout as print only to find its minimum size; the panel is never
-            // measured, so its MinWidth and MinHeight are unset.
+            // Builds the same layout as print only to find its minimum size; the panel is
+            // measured without limit and its desired size is returned.
             DockPanel printDockPanel = new DockPanel();
 
             //------------------------------------------------
@@ -114,7 +114,8 @@ namespace IXRIRIO.TrovisCommonPositionerSIF.DynamicTestReport
 
             //------------------------------------------------
 
-            return new Size(printDockPanel.MinWidth, printDockPanel.MinHeight);
+            printDockPanel.Measure(new Size(double.PositiveInfinity, double.PositiveInfinity));
+            return printDockPanel.DesiredSize;
         }
 
         /// <summary>
