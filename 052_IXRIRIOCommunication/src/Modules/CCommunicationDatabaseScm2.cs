@@ -1,4 +1,5 @@
 using System.Collections.Generic;
+using System.Linq;
 
 using IXRIRIO.BaseInterfacesAndTypes;
 using IXRIRIO.Common.Diagnostics;
@@ -604,8 +605,8 @@ namespace IXRIRIO.Communication.Modules
                 IList<string> strAddReadParameterIds;
                 IList<CCommunicationCommand<TReadCommand, TWriteCommand>> commandsList = communicationDatabaseManager.getWriteCommands(strNormalParameterIds, out strAddReadParameterIds, forcedCommands);
                 // Extra read IDs from all groups are collected into one list, which may hold
-                // duplicates. readAdditionalParameters adds each one to a dictionary, so a
-                // duplicate would throw there.
+                // duplicates. readAdditionalParameters removes the duplicates before it adds each
+                // one to a dictionary.
                 additionalReadIDs.AddRange(strAddReadParameterIds);
 
                 a_commandsListList.Add(commandsList);
@@ -871,6 +872,7 @@ namespace IXRIRIO.Communication.Modules
 
         private void readAdditionalParameters(ProgressDelegate a_progessDelegate, IList<string> strReadParameterIds, out Dictionary<string, CReadWriteParameter> a_readParametersDict)
         {
+            strReadParameterIds = strReadParameterIds.Distinct().ToList();
             CReadWriteParameter[] parameterArray = new CReadWriteParameter[strReadParameterIds.Count];
             a_readParametersDict = new Dictionary<string, CReadWriteParameter>(strReadParameterIds.Count);
             for (int i = 0; i < parameterArray.Length; i++)
