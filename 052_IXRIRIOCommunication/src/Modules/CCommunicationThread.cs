@@ -71,11 +71,23 @@ namespace IXRIRIO.Communication.Modules
             if (a_bCallUpdate)
                 m_baseSCM2.updateCommunicationThreads();
 
-            while (!m_bAllowRunning && !m_bTerminate)
+            while (true)
             {
-                m_triggerAllowRunningEvent.WaitOne(100);
+                while (!m_bAllowRunning && !m_bTerminate)
+                {
+                    m_triggerAllowRunningEvent.WaitOne(100);
+                }
+                m_bInSafePosition = false;
+                Thread.MemoryBarrier();
+
+                // Running may have been disallowed again before the flag was cleared; park again
+                // so the disallowing caller is never released while this worker is active.
+                if (m_bAllowRunning || m_bTerminate)
+                    break;
+
+                m_bInSafePosition = true;
+                m_triggerSafePositionEvent.Set();
             }
-            m_bInSafePosition = false;
         }
 
         /// <summary>
