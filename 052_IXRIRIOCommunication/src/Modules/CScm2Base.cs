@@ -175,9 +175,12 @@ namespace IXRIRIO.Communication.Modules
                 m_cyclicReadThread.waitForTerminate(); // wait until cyclic read thread terminates
             }
 
-            m_readThread = null;
-            m_writeThread = null;
-            m_cyclicReadThread = null;
+            lock (this)
+            {
+                m_readThread = null;
+                m_writeThread = null;
+                m_cyclicReadThread = null;
+            }
         }
 
         /// <summary>
