@@ -436,6 +436,11 @@ namespace IXRIRIO.TestDeviceAddOn
             {
                 throw new FileFormatException("Result Spalte konnte in IDs Tabelle nicht gefunden werden.");
             }
+            foreach (CTreeNodeTestEntry entry in m_treeNodeList)
+            {
+                entry.PropertyChanged -= entry_PropertyChanged;
+            }
+            errorCount = 0;
             treeNodeList.Clear();
             for (int i = 0; i < idTable.rowCount; i++)
             {
