@@ -260,7 +260,7 @@ namespace IXRIRIO.CommunicationDatabase
         /// </summary>
         internal void saveBinary(BinaryWriter a_binaryWriter)
         {
-            if (m_strName == null)
+            if (m_strName != null)
             {
                 throw new NotImplementedException("Das neue Dateiformat unterstützt das binäre Laden/Speichern nicht mehr.");
             }
