@@ -136,7 +136,7 @@ namespace IXRIRIO.SearchAddOn
 				}
 				else
 				{
-					throw new Exception("Nothing found!");
+					validateText(false);
 				}
 				return;
 			}
