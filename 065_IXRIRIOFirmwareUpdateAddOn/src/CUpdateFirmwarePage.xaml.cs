@@ -114,8 +114,8 @@ namespace IXRIRIO.FirmwareUpdateAddOn {
             m_manager.currentDeviceManager.firmwareUpdateFinishedEvent += currentDeviceManager_firmwareUpdateFinishedEvent;
 
             string logFileName = Path.Combine(getUserFolderPath(), getDefaultFileName());
-            // The log stays open until cleanup; every writeLogLine call needs it open and would
-            // throw once cleanup set it to null.
+            // The log stays open until cleanup; writeLogLine skips writing once cleanup set it
+            // to null.
             m_logWriter = new StreamWriter(logFileName);
             
             m_startTime = DateTime.Now;
@@ -163,6 +163,7 @@ namespace IXRIRIO.FirmwareUpdateAddOn {
         }
 
         private void writeLogLine(String a_strLogEntry) {
+            if (m_logWriter == null) { return; }
             // Each line is prefixed with whole milliseconds since the update started, for example
             // 1532:Update-CurrentAction:FirmwareUpdate.
             m_logWriter.WriteLine(((int)(DateTime.Now - m_startTime).TotalMilliseconds).ToString() + ":" + a_strLogEntry);
@@ -625,9 +626,9 @@ namespace IXRIRIO.FirmwareUpdateAddOn {
                 return;
             }
             m_timer.Interval = TimeSpan.FromSeconds(1);
-            // The same m_timer_Tick handler is added again here after startFirmwareUpdate already
-            // added it, so the tick handler can run more than once per interval during the second
-            // image.
+            // The m_timer_Tick handler added by startFirmwareUpdate is removed before it is added
+            // again, so the tick handler runs once per interval during the second image.
+            m_timer.Tick -= m_timer_Tick;
             m_timer.Tick += m_timer_Tick;
             m_timer.Start();
             m_ctrlProgressBar.IsIndeterminate = false;
