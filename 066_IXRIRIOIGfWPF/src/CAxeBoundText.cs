@@ -175,8 +175,8 @@ namespace IXRIRIO.IGfWPF
                 case "avoidClipping": axeBoundText.m_axeBoundTextData.avoidClipping = (bool)e.NewValue; break;
                 case "ToolTip":
                     {
-                        // A null tooltip would throw here.
-                        axeBoundText.m_axeBoundTextData.toolTip = e.NewValue.ToString();
+                        // A null tooltip is stored as null.
+                        axeBoundText.m_axeBoundTextData.toolTip = e.NewValue != null ? e.NewValue.ToString() : null;
                         if (m_oldToolTipCallback != null)
                             m_oldToolTipCallback(d, e);
                     }
@@ -219,23 +219,25 @@ namespace IXRIRIO.IGfWPF
             double positionX = xAxeCore.convertValueToScreenValue(point.X, ActualWidth);
             double positionY = yAxeCore.convertValueToScreenValue(point.Y, ActualHeight);
 
+            // Angle normalized into the range 0 to 360, so negative angles land in the right sector.
+            double angle = ((rotationAngle % 360) + 360) % 360;
+
             // Apply anchor if desired.
             if (anchorBottom)
             {
                 // Angles are taken modulo 360 into four 90 degree sectors, so the anchor shift is
-                // applied along the rotated text's height direction. A negative angle keeps its
-                // sign under C# %, so -90 gives -90, which is less than 45 and falls in this first
-                // sector.
-                if (rotationAngle % 360 < 45)
+                // applied along the rotated text's height direction. A negative angle is first
+                // normalized, so -90 gives 270 and falls in the last sector.
+                if (angle < 45)
                     positionY -= formatedText.Height;
                 // At 90 degrees the glyphs run downward with their tops facing right, so shifting
                 // X by the height puts the text's bottom edge on the anchor point.
-                if (rotationAngle % 360 >= 45 && rotationAngle % 360 < 135)
+                if (angle >= 45 && angle < 135)
                     positionX += formatedText.Height;
-                if (rotationAngle % 360 >= 135 && rotationAngle % 360 < 225)
+                if (angle >= 135 && angle < 225)
                     positionY += formatedText.Height;
-                // This covers 225 up to 360, since % keeps any positive angle below 360.
-                if (rotationAngle % 360 >= 225)
+                // This covers 225 up to 360, since the normalized angle stays below 360.
+                if (angle >= 225)
                     positionX -= formatedText.Height;
             }
 
@@ -245,7 +247,7 @@ namespace IXRIRIO.IGfWPF
                 // When the text is wider than the panel, the right-edge clamp runs after the left
                 // one and wins, so the text starts at a negative X and its start is cut off by the
                 // clip.
-                if (rotationAngle % 360 < 45)
+                if (angle < 45)
                 {
                     if (positionX < 0)
                         positionX = 0;
@@ -256,7 +258,7 @@ namespace IXRIRIO.IGfWPF
                     if (positionY + formatedText.Height > ActualHeight)
                         positionY = ActualHeight - formatedText.Height;
                 }
-                if (rotationAngle % 360 >= 45 && rotationAngle % 360 < 135)
+                if (angle >= 45 && angle < 135)
                 {
                     // With a width of 200 and a text height of 15, X ends up between 15 and 200.
                     if (positionX < formatedText.Height)
@@ -268,7 +270,7 @@ namespace IXRIRIO.IGfWPF
                     if (positionY > ActualHeight - formatedText.Width)
                         positionY = ActualHeight - formatedText.Width;
                 }
-                if (rotationAngle % 360 >= 135 && rotationAngle % 360 < 225)
+                if (angle >= 135 && angle < 225)
                 {
                     if (positionX < formatedText.Width)
                         positionX = formatedText.Width;
@@ -279,7 +281,7 @@ namespace IXRIRIO.IGfWPF
                     if (positionY > ActualHeight)
                         positionY = ActualHeight;
                 }
-                if (rotationAngle % 360 >= 225)
+                if (angle >= 225)
                 {
                     if (positionX < 0)
                         positionX = 0;
