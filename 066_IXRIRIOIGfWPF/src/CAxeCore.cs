@@ -248,13 +248,10 @@ namespace IXRIRIO.IGfWPF
     }
 
     /// <summary>
-    /// Pure axe to dependency property direction. It returns early when the change started from a
-    /// dependency property, which prevents an endless ping-pong between the two objects.
+    /// Pure axe to dependency property direction. Its writes are flagged so depPropertyChanged does
+    /// not send them back, which prevents an endless ping-pong between the two objects.
     /// </summary>
     private void pureAxeCorePropertyChanged(object sender, System.ComponentModel.PropertyChangedEventArgs e) {
-      if (m_bInDepPropertyChanged)
-        return;
-
       m_bInPureAxeValueChanged = true;
       // Each name the pure axe raises needs a case here, or the default throws. currentMax and
       // absoluteMax have no dependency property and are only forwarded.
@@ -305,10 +302,14 @@ namespace IXRIRIO.IGfWPF
         case "defaultMin": axeCore.m_pureAxeCore.defaultMin = (double)e.NewValue; break;
         case "defaultRange": axeCore.m_pureAxeCore.defaultRange = (double)e.NewValue; break;
         case "minimumRange": axeCore.m_pureAxeCore.minimumRange = (double)e.NewValue; break;
-        // scrollMax and calculatedScales only ever flow from the pure axe, so a change arriving
-        // here is rejected.
+        // scrollMax and calculatedScales only ever flow from the pure axe: a scrollMax change
+        // arriving here is rejected, and calculatedScales is set back to the pure axe's list.
         case "scrollMax": throw new NotSupportedException();
-        case "calculatedScales": throw new NotSupportedException();
+        case "calculatedScales":
+          axeCore.m_bInPureAxeValueChanged = true;
+          axeCore.SetValue(calculatedScalesProperty, axeCore.m_pureAxeCore.calculatedScales);
+          axeCore.m_bInPureAxeValueChanged = false;
+          break;
         case "isAnimated": axeCore.m_pureAxeCore.isAnimated = (bool)e.NewValue; break;
         case "inverseScreenDirection": axeCore.m_pureAxeCore.inverseScreenDirection = (bool)e.NewValue; break;
         case "axeName": axeCore.m_pureAxeCore.axeName = (string)e.NewValue; break;
