@@ -102,9 +102,9 @@ namespace IXRIRIO.IGfWPF
 			switch (e.Property.Name)
 			{
 			case "dashStyle":
-				// This dereferences lineGraphMetaData with no null check, so changing dashStyle
-				// after setting the metadata to null throws.
-				mySelf.lineGraphMetaData.dashStyle = (DashStyle) e.NewValue;
+				// With no metadata attached, changing dashStyle only updates the dependency property.
+				if (mySelf.lineGraphMetaData != null)
+					mySelf.lineGraphMetaData.dashStyle = (DashStyle) e.NewValue;
 				break;
 			}
 			mySelf.m_bInLineGraphDepPropertyValueChanged = false;
