@@ -82,10 +82,13 @@ namespace IXRIRIO.IGfWPF
 			{
 				a_oldGraph.updateLanguageEvent -= new EventHandler(pointLineGraph_updateLanguageEvent);
 			}
-			// This dereferences the new graph and its host chain with no null check, so setting
-			// pointLineGraph to null throws here.
-			pointLineGraph.hostingGraphPanel.hostingIGfWPF.rm.translateControl(this);
-			pointLineGraph.updateLanguageEvent += new EventHandler(pointLineGraph_updateLanguageEvent);
+			// This dereferences the new graph and its host chain, so it is skipped when
+			// pointLineGraph is null.
+			if (pointLineGraph != null)
+			{
+				pointLineGraph.hostingGraphPanel.hostingIGfWPF.rm.translateControl(this);
+				pointLineGraph.updateLanguageEvent += new EventHandler(pointLineGraph_updateLanguageEvent);
+			}
 		}
 
 		private void pointLineGraph_updateLanguageEvent(object sender, EventArgs e)
