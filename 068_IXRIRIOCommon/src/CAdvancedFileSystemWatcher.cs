@@ -39,7 +39,7 @@ namespace IXRIRIO.Common
       // The watcher covers the file's directory, filtered down to the file name.
       this.m_fileSystemWatcher.Filter = new FileInfo(a_fileName).Name;
       this.m_fileSystemWatcher.NotifyFilter = NotifyFilters.CreationTime | NotifyFilters.LastWrite;
-      this.m_fileSystemWatcher.Path = Path.GetDirectoryName(a_fileName);
+      this.m_fileSystemWatcher.Path = Path.GetDirectoryName(Path.GetFullPath(a_fileName));
       this.m_fileSystemWatcher.Changed += new FileSystemEventHandler(m_fileSystemWatcher_FileChanged);
       // A created event counts as a change, so replacing the file by delete and create is reported
       // too.
