@@ -62,14 +62,14 @@ namespace IXRIRIO.Common.Diagnostics
 
             // The check runs after each write, so a file may exceed the limit by the last message.
             // The new file name has a one-second timestamp, so a rollover within the same second
-            // reopens and overwrites a file with the same name.
+            // reopens and appends to a file with the same name.
             if (m_logFileStreamWriter.BaseStream.Length > m_nMaxLogFileSizeInBytes)
             {
                 m_logFileStreamWriter.Flush();
                 m_logFileStreamWriter.Close();
                 // The new file goes into the session directory that is already in use, not into a
                 // new one.
-                m_logFileStreamWriter = new StreamWriter(m_instance.generateNewLogFileName());
+                m_logFileStreamWriter = new StreamWriter(m_instance.generateNewLogFileName(), true);
                 m_logFileStreamWriter.AutoFlush = true;
                 m_logFileStreamWriter.WriteLine(CTracerMessageBuilder.getTracerHeader());
 
@@ -116,7 +116,7 @@ namespace IXRIRIO.Common.Diagnostics
 
                                 // The limit is read on each pass. With the default of 50 MB,
                                 // cleanup continues until the total is at or below 52428800 bytes.
-                                while (nSize > maxLogDirectorySizeInMB * 1024 * 1024)
+                                while (nSize > maxLogDirectorySizeInMB * 1024L * 1024L)
                                 {
                                     // Whole session folders are deleted oldest first by creation
                                     // time while more than one exists. After that, single files
@@ -282,20 +282,17 @@ namespace IXRIRIO.Common.Diagnostics
             get { return m_nMaxLogFileSizeInMB; }
             set
             {
-                // The check reads the current field, not value, so the new value is never
-                // range-checked.
-                if (m_nMaxLogFileSizeInMB < 1)
+                // The new value is range-checked before it is stored.
+                if (value < 1)
                 {
                     throw new ArgumentOutOfRangeException("The maximum log file size must be greater than zero!");
                 }
-                if (m_nMaxLogFileSizeInMB > maxLogDirectorySizeInMB)
+                if (value > maxLogDirectorySizeInMB)
                 {
                     throw new ArgumentException("The maximum log file size may not be greater than the maximum log directory size!");
                 }
                 m_nMaxLogFileSizeInMB = value;
-                // The product is computed in int, so values of 2048 MB or more overflow before
-                // being widened to long.
-                m_nMaxLogFileSizeInBytes = m_nMaxLogFileSizeInMB * 1024 * 1024;
+                m_nMaxLogFileSizeInBytes = m_nMaxLogFileSizeInMB * 1024L * 1024L;
             }
         }
  
