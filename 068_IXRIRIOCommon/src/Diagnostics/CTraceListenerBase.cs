@@ -53,7 +53,7 @@ namespace IXRIRIO.Common.Diagnostics
         {
             // Every Write overload forwards to WriteLine, so each trace call becomes one whole
             // line in the output.
-            WriteLine(a_object.ToString(), string.Empty);
+            WriteLine(Convert.ToString(a_object), string.Empty);
         }
 
         //***********************************************************************
@@ -67,7 +67,7 @@ namespace IXRIRIO.Common.Diagnostics
         public override void Write(object a_object, string a_strCategory)
         //***********************************************************************
         {
-            WriteLine(a_object.ToString(), a_strCategory);
+            WriteLine(Convert.ToString(a_object), a_strCategory);
         }
 
         //***********************************************************************
@@ -81,7 +81,7 @@ namespace IXRIRIO.Common.Diagnostics
         public override void WriteLine(object a_object)
         //***********************************************************************
         {
-            WriteLine(a_object.ToString(), string.Empty);
+            WriteLine(Convert.ToString(a_object), string.Empty);
         }
 
         //***********************************************************************
@@ -95,7 +95,7 @@ namespace IXRIRIO.Common.Diagnostics
         public override void WriteLine(object a_object, string a_strCategory)
         //***********************************************************************
         {
-            WriteLine(a_object.ToString(), a_strCategory);
+            WriteLine(Convert.ToString(a_object), a_strCategory);
         }
 
         //***********************************************************************
