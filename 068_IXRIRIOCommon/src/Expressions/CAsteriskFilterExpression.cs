@@ -14,10 +14,10 @@ namespace IXRIRIO.Common.Expressions
             a_inputString = a_inputString.ToLowerInvariant();
             a_asteriskFilterString = a_asteriskFilterString.ToLowerInvariant();
 
-            if (a_asteriskFilterString.StartsWith("*") && a_asteriskFilterString.EndsWith("*"))
+            if (a_asteriskFilterString.Length > 1 && a_asteriskFilterString.StartsWith("*") && a_asteriskFilterString.EndsWith("*"))
             {
-                // A filter of a single "*" reaches this branch with length 1, and Substring(1, -1)
-                // throws; "**" gives an empty filter, which matches everything.
+                // A filter of a single "*" is handled by the next branch, which matches
+                // everything; "**" gives an empty filter, which matches everything.
                 string strFilter = a_asteriskFilterString.Substring(1, a_asteriskFilterString.Length - 2);
                 return a_inputString.Contains(strFilter);
             }
