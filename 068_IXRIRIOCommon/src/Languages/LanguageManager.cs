@@ -161,14 +161,17 @@ namespace IXRIRIO.Common.Languages
                 BeforeLanguageDictionariesUpdate(null, EventArgs.Empty);
             }
 
-            if (m_languageResourceManagersByLanguageFileName.Values.Count > 0)
+            lock (m_languageLock)
             {
-                // The dictionary is read here without the lock, so this loop can overlap with
-                // GetLanguageResourceManager adding a manager.
-                foreach (CBaseLanguageResourceManager languageResourceManager in
-                    m_languageResourceManagersByLanguageFileName.Values)
+                if (m_languageResourceManagersByLanguageFileName.Values.Count > 0)
                 {
-                    languageResourceManager.setLanguage(CurrentThreeLetterIsoLanguageName);
+                    // The dictionary is read here under the lock, so this loop cannot overlap with
+                    // GetLanguageResourceManager adding a manager.
+                    foreach (CBaseLanguageResourceManager languageResourceManager in
+                        m_languageResourceManagersByLanguageFileName.Values)
+                    {
+                        languageResourceManager.setLanguage(CurrentThreeLetterIsoLanguageName);
+                    }
                 }
             }
 
