@@ -67,7 +67,7 @@ namespace IXRIRIO.Common.Security
             try
             {
                 byte[] cipherbytes = CHexEncoding.getBytes(a_sourceString);
-                return new ASCIIEncoding().GetString(CTripleDesCryptography.decryptByteArray(cipherbytes));
+                return new UTF8Encoding().GetString(CTripleDesCryptography.decryptByteArray(cipherbytes));
             }
             catch (Exception eReason)
             {
@@ -108,7 +108,7 @@ namespace IXRIRIO.Common.Security
         {
             try
             {
-                return CHexEncoding.getString(CTripleDesCryptography.encryptByteArray(new ASCIIEncoding().GetBytes(a_sourceString)));
+                return CHexEncoding.getString(CTripleDesCryptography.encryptByteArray(new UTF8Encoding().GetBytes(a_sourceString)));
             }
             catch (Exception eReason)
             {
