@@ -76,6 +76,8 @@ namespace IXRIRIO.Common.SolutionOrProject
       {
         // load the turbodataset file into the XML document
         base.Load(a_turboDataSet);
+        m_memberFiles.Clear();
+        m_memberListModified = false;
 
         // exract the solution information
         const string FILES_TABLE_NAME = "_Files";
@@ -154,6 +156,7 @@ namespace IXRIRIO.Common.SolutionOrProject
         {
           m_memberFiles.Add(a_memberFile);
           IsModified = true;
+          m_memberListModified = true;
         }
       }
     }
@@ -212,6 +215,7 @@ namespace IXRIRIO.Common.SolutionOrProject
         if (fileRemoved)
         {
           IsModified = true;
+          m_memberListModified = true;
         }
 
         return fileRemoved;
@@ -235,7 +239,7 @@ namespace IXRIRIO.Common.SolutionOrProject
           throw new ArgumentNullException("The member file name may not be null or empty!");
         }
 
-        IExplorerFile memberFile = m_memberFiles.SingleOrDefault(a_memberFile => a_memberFile.FileName.Equals(a_memberFileName, StringComparison.InvariantCultureIgnoreCase));
+        IExplorerFile memberFile = m_memberFiles.FirstOrDefault(a_memberFile => a_memberFile.FileName.Equals(a_memberFileName, StringComparison.InvariantCultureIgnoreCase));
 
         if (memberFile != null)
         {
@@ -243,6 +247,7 @@ namespace IXRIRIO.Common.SolutionOrProject
           if (fileRemoved)
           {
             IsModified = true;
+            m_memberListModified = true;
           }
 
           return fileRemoved;
@@ -252,13 +257,22 @@ namespace IXRIRIO.Common.SolutionOrProject
         return false;
       }
     }
+
+    /// <summary>
+    /// The member list is stored now, so only member files can still mark the project as modified.
+    /// </summary>
+    protected override void OnSaved()
+    {
+      base.OnSaved();
+      m_memberListModified = false;
+    }
     #endregion Methods
 
     #region private helper methods
 
     /// <summary>
     /// Loops over all member files and checks if one of them is modified.
-    /// If so 'IsModified' is set to true, otherwise to false.
+    /// If so 'IsModified' is set to true, otherwise to whether the member list itself has changed.
     /// </summary>
     private void updateModifiedFlag()
     {
@@ -271,7 +285,7 @@ namespace IXRIRIO.Common.SolutionOrProject
         }
       }
 
-      IsModified = false;
+      IsModified = m_memberListModified;
     }
 
     #endregion private helper methods
@@ -291,6 +305,11 @@ namespace IXRIRIO.Common.SolutionOrProject
     /// Caches the member files of the project.
     /// </summary>
     private List<IExplorerFile> m_memberFiles = new List<IExplorerFile>();
+
+    /// <summary>
+    /// Indicates whether member files were added or removed since the last save.
+    /// </summary>
+    private bool m_memberListModified;
     #endregion private helper attributes
   }
 }
