@@ -163,6 +163,7 @@ namespace IXRIRIO.Common.SolutionOrProject
         {
           // load the turbodataset file into the XML document
           base.Load(a_turboDataSet);
+          m_projectFilesByName.Clear();
 
           // exract the solution information
           const string PROJECTS_TABLE_NAME = "_Projects";
