@@ -39,7 +39,7 @@ namespace IXRIRIO.Common.Tools
 					a_bufferedAction(nBufferedDataBytes);
 				}
 			}
-			while (nWriteBufferSize == a_nBufferSize);
+			while (nWriteBufferSize > 0);
 		}
 	}
 }
