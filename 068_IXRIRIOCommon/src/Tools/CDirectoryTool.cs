@@ -31,6 +31,11 @@ namespace IXRIRIO.Common.Tools
       Func<string, string> GetFullTargetFileOrDirectoryName = delegate (string a_fullSourceFileOrDirectoryName)
       {
         string fullSource = Path.GetFullPath(fileFilterExpression.source);
+        // a single file is placed into the target directory under its own name
+        if (fileFilterExpression.expressesSingleFile)
+        {
+          fullSource = Path.GetDirectoryName(fullSource);
+        }
         string relativePath = CFileTool.getRelativePath(a_fullSourceFileOrDirectoryName, fullSource);
         return Path.GetFullPath(System.IO.Path.Combine(a_target, relativePath));
       };
@@ -39,7 +44,9 @@ namespace IXRIRIO.Common.Tools
       string[] sourceFiles = getFilteredFiles(fileFilterExpression, true);
 
       // copy directories
-      string[] sourceDirectories = Directory.GetDirectories(fileFilterExpression.source, fileFilterExpression.searchPattern, fileFilterExpression.searchOption);
+      string[] sourceDirectories = fileFilterExpression.expressesSingleFile
+          ? new string[0]
+          : Directory.GetDirectories(fileFilterExpression.source, fileFilterExpression.searchPattern, fileFilterExpression.searchOption);
 
       foreach (string sourceFullFileName in sourceFiles)
       {
