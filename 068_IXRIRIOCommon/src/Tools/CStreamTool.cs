@@ -105,7 +105,7 @@ namespace IXRIRIO.Common.Tools
         using (FileStream fileStream = File.OpenRead(a_strItemName))
         {
           // add an entry for a file
-          ZipEntry zipEntry = new ZipEntry(a_strItemName);
+          ZipEntry zipEntry = new ZipEntry(ZipEntry.CleanName(a_strItemName));
           zipEntry.DateTime = File.GetLastWriteTime(a_strItemName);
           zipEntry.Size = new FileInfo(a_strItemName).Length;
           a_zipOutputStream.PutNextEntry(zipEntry);
@@ -227,7 +227,8 @@ namespace IXRIRIO.Common.Tools
       TripleDESCryptoServiceProvider tripleDESCryptoServiceProvider = new TripleDESCryptoServiceProvider();
       var cryptoTransform = tripleDESCryptoServiceProvider.CreateEncryptor(ENCRYPTION_KEY, ENCRYPTION_INIT_VECTOR);
 
-      using (CryptoStream cryptoStream = new CryptoStream(a_encryptedStream, cryptoTransform, CryptoStreamMode.Write))
+      // the target stream is left open for the caller
+      using (CryptoStream cryptoStream = new CryptoStream(a_encryptedStream, cryptoTransform, CryptoStreamMode.Write, true))
       {
         copyStreamContentToStream(a_decryptedStream, cryptoStream, false);
         cryptoStream.FlushFinalBlock();
