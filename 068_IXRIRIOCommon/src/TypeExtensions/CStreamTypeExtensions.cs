@@ -276,7 +276,7 @@ namespace IXRIRIO.Common.TypeExtensions
           bool        a_bSeekTargetStreamToBegin
         )
         {
-            using (CryptoStream encryptionStream = new CryptoStream(a_encryptedStream, new TripleDESCryptoServiceProvider().CreateEncryptor(ENCRYPTION_KEY, ENCRYPTION_INIT_VECTOR), CryptoStreamMode.Write))
+            using (CryptoStream encryptionStream = new CryptoStream(a_encryptedStream, new TripleDESCryptoServiceProvider().CreateEncryptor(ENCRYPTION_KEY, ENCRYPTION_INIT_VECTOR), CryptoStreamMode.Write, true))
             {
                 a_decryptedStream.copyTo(encryptionStream, false);
                 encryptionStream.FlushFinalBlock();
@@ -320,12 +320,14 @@ namespace IXRIRIO.Common.TypeExtensions
             List<byte> bytes = new List<byte>();
             byte[] dataChunk = new byte[2048];
             int nNumberOfBytesRead = 0;
+            long nBytesLeft = a_nBytesCount;
             do
             {
-                nNumberOfBytesRead = a_stream.Read(dataChunk, 0, dataChunk.Length);
+                nNumberOfBytesRead = a_stream.Read(dataChunk, 0, (int)Math.Min(dataChunk.Length, nBytesLeft));
                 if (nNumberOfBytesRead > 0)
                 {
                     bytes.AddRange(new ArraySegment<byte>(dataChunk, 0, nNumberOfBytesRead));
+                    nBytesLeft -= nNumberOfBytesRead;
                 }
             }
             while (nNumberOfBytesRead > 0);
