@@ -101,6 +101,10 @@ namespace IXRIRIO.Common.TypeExtensions
                             }
                             nEndIndex = a_sourceText.IndexOf(a_endToken, nEndIndex + a_endToken.Length);
                         }
+                        if (nEndIndex < 0)
+                        {
+                            break;
+                        }
                     }
                     string result = a_sourceText.Substring(nStartIndex, nEndIndex - nStartIndex);
                     if (a_includeStartEndTokensInResult)
