@@ -184,7 +184,11 @@ namespace IXRIRIO.Common.TypeExtensions
             foreach (string columnName in a_turboDataTable.columns)
             {
                 int index1Column = a_turboDataTable.indexOfColumn(columnName);
-                int index2Column = a_turboDataTableForComparisson.indexOfColumn(columnName);
+                int index2Column = a_turboDataTableForComparisson.indexOfColumn(columnName, false);
+                if (index2Column < 0)
+                {
+                    return false;
+                }
 
                 for (int nRow = 0; nRow < a_turboDataTable.rowCount; nRow++)
                 {
