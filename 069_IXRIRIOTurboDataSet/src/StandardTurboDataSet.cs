@@ -412,6 +412,10 @@ namespace IXRIRIO.TurboDataSet
         /// </summary>
         public bool isColumnOfIntegerType(int a_nColumnIndex)
         {
+            if (m_parentLoadDataSet != null)
+            {
+                loadDataFromTemp();
+            }
             foreach (string[] current_row in m_rows)
             {
                 string strVal = "";
@@ -426,6 +430,10 @@ namespace IXRIRIO.TurboDataSet
 
         public bool isColumnOfNumber(int a_nColumnIndex)
         {
+            if (m_parentLoadDataSet != null)
+            {
+                loadDataFromTemp();
+            }
             foreach (string[] current_row in m_rows)
             {
                 string strVal = "";
@@ -441,6 +449,10 @@ namespace IXRIRIO.TurboDataSet
         }
         public bool isColumnOfBool(int a_nColumnIndex)
         {
+            if (m_parentLoadDataSet != null)
+            {
+                loadDataFromTemp();
+            }
             foreach (string[] current_row in m_rows)
             {
                 string strVal = "";
@@ -463,6 +475,10 @@ namespace IXRIRIO.TurboDataSet
 
         public bool isEmptryColumn(int a_nColumnIndex)
         {
+            if (m_parentLoadDataSet != null)
+            {
+                loadDataFromTemp();
+            }
             //prüfen, ob eine Spalte komplett leer ist (für Excel Workaround)
             foreach (string[] row in m_rows)
             {
@@ -590,10 +606,10 @@ namespace IXRIRIO.TurboDataSet
         {
             string strLeft = "";
             if (x.Length > m_nSortIndex)
-                strLeft = x[m_nSortIndex];
+                strLeft = x[m_nSortIndex] ?? "";
             string strRight = "";
             if (y.Length > m_nSortIndex)
-                strRight = y[m_nSortIndex];
+                strRight = y[m_nSortIndex] ?? "";
             if (!m_bNumericSort)
                 return strLeft.CompareTo(strRight);
 
