@@ -18,7 +18,8 @@ namespace IXRIRIO.Common.Controls.Behaviours
                 return;
 
             senderDataGrid.ScrollIntoView(senderDataGrid.SelectedItem);
-            (senderDataGrid.Columns?[0]?.GetCellContent(senderDataGrid.SelectedItem)?.Parent as DataGridCell)?.Focus();    // Focus the selected Row to make DataGridColumn's visible. If it is not set, the DataGridColumn's are hidden.
+            if (senderDataGrid.Columns?.Count > 0)
+                (senderDataGrid.Columns[0]?.GetCellContent(senderDataGrid.SelectedItem)?.Parent as DataGridCell)?.Focus();    // Focus the selected Row to make DataGridColumn's visible. If it is not set, the DataGridColumn's are hidden.
         }
 
         protected override void OnAttached()
