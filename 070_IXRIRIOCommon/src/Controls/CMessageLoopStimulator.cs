@@ -16,6 +16,7 @@ namespace IXRIRIO.Common.Controls
                 // Switches to the calling thread's dispatcher so that the exit callback is queued
                 // on the loop that is being pushed.
                 m_creatorDispatcher = Dispatcher.CurrentDispatcher;
+                m_dispatcherFrame = new DispatcherFrame();
             }
 
             m_creatorDispatcher.BeginInvoke(DispatcherPriority.Background, (DispatcherOperationCallback)delegate(object a_obj) { ((DispatcherFrame)a_obj).Continue = false; return null; }, m_dispatcherFrame);
