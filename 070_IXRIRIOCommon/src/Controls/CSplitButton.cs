@@ -234,15 +234,17 @@ namespace IXRIRIO.Common.Controls
 
         private void splitButton_IsEnabledChanged(Object a_sender, DependencyPropertyChangedEventArgs a_propertyChangedEventArgs)
         {
-            // Assumes the popup part exists; a template without PART_DropDownPopup makes this
-            // handler throw.
-            m_dropDownPopup.IsOpen = false;
+            // The popup part may be absent from the template.
+            if (m_dropDownPopup != null)
+            {
+                m_dropDownPopup.IsOpen = false;
+            }
         }
 
         private void splitButton_PreviewKeyDown(Object a_sender, KeyEventArgs a_keyEventArgs)
         {
             // Return or Space runs the selected entry. Up or Down opens the popup, and Left or
-            // Right closes it. The popup part must exist for the arrow keys.
+            // Right closes it. The arrow keys do nothing when the popup part is absent.
             if (a_keyEventArgs.Key == Key.Return || a_keyEventArgs.Key == Key.Space)
             {
                 if (selectedItem != null)
@@ -250,11 +252,11 @@ namespace IXRIRIO.Common.Controls
                     selectedItem.RaiseEvent(new RoutedEventArgs(MenuItem.ClickEvent));
                 }
             }
-            if (a_keyEventArgs.Key == Key.Up || a_keyEventArgs.Key == Key.Down)
+            if (m_dropDownPopup != null && (a_keyEventArgs.Key == Key.Up || a_keyEventArgs.Key == Key.Down))
             {
                 m_dropDownPopup.IsOpen = true;
             }
-            if (a_keyEventArgs.Key == Key.Right || a_keyEventArgs.Key == Key.Left)
+            if (m_dropDownPopup != null && (a_keyEventArgs.Key == Key.Right || a_keyEventArgs.Key == Key.Left))
             {
                 m_dropDownPopup.IsOpen = false;
             }
