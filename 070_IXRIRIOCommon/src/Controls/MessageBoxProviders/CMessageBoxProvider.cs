@@ -110,7 +110,7 @@ namespace IXRIRIO.Common.Controls.MessageBoxProviders
 
         public void Show(string a_strError, Exception a_exception)
         {
-            Show(a_exception.Message, a_strError, "Error", null, ProviderMessageBoxIcon2.Error, ProviderMessageBoxDefaultButton2.Button1, null, null);
+            Show(a_exception.Message, a_strError, "Error", ProviderMessageBoxButtons2.OK, ProviderMessageBoxIcon2.Error, ProviderMessageBoxDefaultButton2.Button1);
         }
 
         #endregion
