@@ -7,7 +7,7 @@ namespace IXRIRIO.Common.Controls.WidgetsGrid
 
     /// <summary>
     /// Canvas that places CWidgetItem children into columnCount x rowCount cells. The cell array is
-    /// built once in OnInitialized, so later changes to the counts are not reflected there.
+    /// built in OnInitialized and resized in ArrangeOverride when the counts change.
     /// </summary>
     public class CWidgetsGrid : Canvas
     {
@@ -178,6 +178,11 @@ namespace IXRIRIO.Common.Controls.WidgetsGrid
             double heightCell = a_arrangeSize.Width/columnCount;
             actualCellSize = new Size(heightCell, widthCell);
 
+            if (m_widgetGridCells.GetLength(0) != columnCount || m_widgetGridCells.GetLength(1) != rowCount)
+            {
+                resizeWidgetGridCells();
+            }
+
             // Every child must be a CWidgetItem, or the cast throws.
             foreach (UIElement child in InternalChildren)
             {
@@ -316,8 +321,8 @@ namespace IXRIRIO.Common.Controls.WidgetsGrid
             int gridCellLockRow = rowCount - a_widgetItem.rowSpan;
 
             // The search is column-major from the desired cell. Each later column restarts at row
-            // 0, so cells in earlier columns are not revisited.
-            for (int columnIndex = 0; columnIndex < columnCount; columnIndex++)
+            // 0, and the desired column is visited again at the end to cover rows above the desired row.
+            for (int columnIndex = 0; columnIndex <= columnCount; columnIndex++)
             {
                 for (int rowIndex = 0; rowIndex < rowCount; rowIndex++)
                 {
@@ -353,6 +358,24 @@ namespace IXRIRIO.Common.Controls.WidgetsGrid
                 a_nDesiredRow = 0;
             }
             return null;
+        }
+
+        /// <summary>
+        /// Resizes the cell array to the current counts, keeping the existing cells that still fit.
+        /// </summary>
+        private void resizeWidgetGridCells()
+        {
+            CWidgetGridCell[,] cells = new CWidgetGridCell[columnCount, rowCount];
+            for (int row = 0; row < rowCount; row++)
+            {
+                for (int column = 0; column < columnCount; column++)
+                {
+                    cells[column, row] = (column < m_widgetGridCells.GetLength(0) && row < m_widgetGridCells.GetLength(1))
+                        ? m_widgetGridCells[column, row]
+                        : new CWidgetGridCell(this, column, row);
+                }
+            }
+            m_widgetGridCells = cells;
         }
 
     }
