@@ -550,6 +550,11 @@ namespace IXRIRIO.Common.Controls
                     {
                         return;
                     }
+                    else if (isValueOverflowEnabled && this.timeSpan - getActionStepTimeSpan(a_nTextBoxIndex, l_textBoxMetaData.actionStepSize) < minTimeSpan)
+                    {
+                        this.timeSpan = minTimeSpan;
+                        return;
+                    }
                     else
                     {
                         modifyValueOfPreviousTextBox(a_nTextBoxIndex);
@@ -621,6 +626,24 @@ namespace IXRIRIO.Common.Controls
         }
 
         /// <summary>
+        /// Returns the time span that one step of the given field stands for.
+        /// </summary>
+        private static TimeSpan getActionStepTimeSpan(int a_nTextBoxIndex, int a_nActionStepSize)
+        {
+            switch (a_nTextBoxIndex)
+            {
+                case DAYS_TEXT_BOX_INDEX:
+                    return TimeSpan.FromDays(a_nActionStepSize);
+                case HOURS_TEXT_BOX_INDEX:
+                    return TimeSpan.FromHours(a_nActionStepSize);
+                case MINUTES_TEXT_BOX_INDEX:
+                    return TimeSpan.FromMinutes(a_nActionStepSize);
+                default:
+                    return TimeSpan.FromSeconds(a_nActionStepSize);
+            }
+        }
+
+        /// <summary>
         /// The first tick after 350 ms of holding switches on slow repeat. Holding for 2 s switches
         /// on fast repeat, unless the hours field turned fast mode off. Ticks before 350 ms make no
         /// change.
@@ -673,11 +696,14 @@ namespace IXRIRIO.Common.Controls
                 {
                     if ((System.DateTime.Now - m_lastEventRaisingDateTime).TotalMilliseconds < 1000)
                     {
+                        m_bIsTimeSpanChangedEventPending = true;
                         return;
                     }
 
                     m_lastEventRaisingDateTime = System.DateTime.Now;
                 }
+
+                m_bIsTimeSpanChangedEventPending = false;
 
                 TimeSpanChanged(this, System.EventArgs.Empty);
             }
@@ -708,6 +734,11 @@ namespace IXRIRIO.Common.Controls
             m_actionMode         = ActionMode.Unknown;
             m_automaticMode      = AutomaticMode.Off;
             m_bIsFastModeEnabled = true;
+
+            if (m_bIsTimeSpanChangedEventPending)
+            {
+                onTimeSpanChanged();
+            }
         }
         
         /// <summary>
@@ -925,6 +956,7 @@ namespace IXRIRIO.Common.Controls
         private bool m_bIsCursorPressed;
         private bool m_bIsTimeSpanChangedEventEnabled = true;
         private bool m_bIsFastModeEnabled = true;
+        private bool m_bIsTimeSpanChangedEventPending;
         private System.DateTime m_lastEventRaisingDateTime = System.DateTime.MinValue;
         /// <summary>
         /// Default upper limit of 259200000 seconds, which is exactly 3000 days and matches the
