@@ -128,11 +128,13 @@ namespace IXRIRIO.Common.TypeExtensions
 			var windowInfo = CWindowManager.getWindowInfo(a_guid);
 
 			// Actual sizes are stored, because Width and Height may be NaN under automatic sizing.
-			windowInfo.height = a_ctrlWindow.ActualHeight;
-			windowInfo.left = a_ctrlWindow.Left;
+			// A maximized or minimized window stores its restore bounds instead.
+			bool bNormal = a_ctrlWindow.WindowState == WindowState.Normal;
+			windowInfo.height = bNormal ? a_ctrlWindow.ActualHeight : a_ctrlWindow.RestoreBounds.Height;
+			windowInfo.left = bNormal ? a_ctrlWindow.Left : a_ctrlWindow.RestoreBounds.Left;
 			windowInfo.state = a_ctrlWindow.WindowState;
-			windowInfo.top = a_ctrlWindow.Top;
-			windowInfo.width = a_ctrlWindow.ActualWidth;
+			windowInfo.top = bNormal ? a_ctrlWindow.Top : a_ctrlWindow.RestoreBounds.Top;
+			windowInfo.width = bNormal ? a_ctrlWindow.ActualWidth : a_ctrlWindow.RestoreBounds.Width;
 
 			// Persists the entries of every window, not only this one.
 			CWindowManager.save();
