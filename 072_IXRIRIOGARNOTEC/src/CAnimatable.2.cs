@@ -30,9 +30,13 @@ namespace IXRIRIO.GARNOTEC
         /// </summary>
         public void onBindingProperyValueChanged(CBaseDependencyProperty a_property)
         {
-            directParent.bindingPropertyValueChanged?.Invoke(
-                directParent,
-                new CBindingPropertyValueChangedEventArgs(a_property, this));
+            var _parent = directParent;
+            if (_parent != null)
+            {
+                _parent.bindingPropertyValueChanged?.Invoke(
+                    _parent,
+                    new CBindingPropertyValueChangedEventArgs(a_property, this));
+            }
 
             foreach (var child in children)
             {
