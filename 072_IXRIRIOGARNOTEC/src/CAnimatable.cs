@@ -25,7 +25,7 @@ namespace IXRIRIO.GARNOTEC
         {
             {
                 // Stop old animation for this dependency property
-                if (m_animationDepDict.ContainsKey(a_dependencyProperty))
+                if (m_animationDepDict.ContainsKey(a_dependencyProperty) && m_animationDict.ContainsKey(m_animationDepDict[a_dependencyProperty]))
                 {
                     // Removes only this property's entry from the old clock; the old clock keeps
                     // running for any other properties it drives.
