@@ -20,7 +20,7 @@ namespace IXRIRIO.GARNOTEC
         {
             get
             {
-                return getValue(stateProperty);
+                return (CheckState)getValue(stateProperty);
             }
             // Assignments are silently ignored while canEdit is false.
             set
