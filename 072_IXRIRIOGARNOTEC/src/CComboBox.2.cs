@@ -127,8 +127,8 @@ namespace IXRIRIO.GARNOTEC
         }
 
         /// <summary>
-        /// The popup scope events update isOpen directly, which raises a change without touching
-        /// the handler subscriptions.
+        /// Scope entry updates isOpen directly, which raises a change without touching the handler
+        /// subscriptions; scope exit closes the box so the subscriptions are restored.
         /// </summary>
         public void onScopeEntered(object sender)
         {
@@ -138,7 +138,11 @@ namespace IXRIRIO.GARNOTEC
 
         public void onScopeLeft(object sender)
         {
-            isOpen = false;
+            if (isOpen)
+            {
+                close();
+                onPropertyChanged("isOpen");
+            }
             this.onScopeLeft();
         }
 
