@@ -67,10 +67,13 @@ namespace IXRIRIO.GARNOTEC
 
         private void createSelectedUIElement()
         {
-            // The old element goes back to the generator. The property still points at it when
+            // The old element goes back to the generator. The property is empty when
             // selectedIndex is negative.
             if ( selectedUIElement != null )
+            {
                 itemGenerator.releaseUIElement( selectedUIElement );
+                selectedUIElement = null;
+            }
 
             if ( selectedIndex >= 0 )
             {
