@@ -28,6 +28,9 @@ namespace IXRIRIO.GARNOTEC
                 if ( m_content == value )
                     return;
 
+                if ( m_content != null )
+                    m_content.parent = null;
+
                 m_content = value;
 
                 if ( m_content != null )
@@ -37,8 +40,8 @@ namespace IXRIRIO.GARNOTEC
                     if ( m_content.parent != null )
                         throw new InvalidOperationException();
 
-                    // The previous content is not detached here, so its parent still points to
-                    // this control.
+                    // The previous content has been detached above, so only the new content
+                    // points to this control.
                     m_content.parent = this;
                 }
 
@@ -62,17 +65,17 @@ namespace IXRIRIO.GARNOTEC
             if ( content == null )
                 return new TSize( padding.width, padding.height );
 
-            // The content is measured with the full available size; the padding is added only to
-            // the result.
-            content.measure( a_availableSize );
+            // The content is measured with the available size reduced by the padding; the padding
+            // is added back to the result.
+            content.measure( new TSize( Math.Max( 0, a_availableSize.width - padding.width ), Math.Max( 0, a_availableSize.height - padding.height ) ) );
             return new TSize( content.desiredSize.width + padding.width, content.desiredSize.height + padding.height );
         }
 
         public override void arrangeOverride( TSize a_finalSize )
         {
-            // The content is offset by the padding but gets the whole final size, so it reaches
-            // past the right and bottom padding.
-            content?.arrange( new TRectangle( new TPoint( padding.left, padding.top ), a_finalSize ) );
+            // The content is offset by the padding and gets the final size reduced by the
+            // padding, so it stays inside the right and bottom padding.
+            content?.arrange( new TRectangle( new TPoint( padding.left, padding.top ), new TSize( Math.Max( 0, a_finalSize.width - padding.width ), Math.Max( 0, a_finalSize.height - padding.height ) ) ) );
         }
 
         /// <summary>
