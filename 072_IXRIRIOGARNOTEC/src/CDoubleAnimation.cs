@@ -98,7 +98,7 @@ namespace IXRIRIO.GARNOTEC
             }
             set
             {
-                if (m_fAcc < 0.0 || m_fAcc > 1.0)
+                if (value < 0.0 || value > 1.0)
                     throw new ArgumentException();
                 m_fAcc = value;
             }
@@ -112,7 +112,7 @@ namespace IXRIRIO.GARNOTEC
             }
             set
             {
-                if (m_fDec < 0.0 || m_fDec > 1.0)
+                if (value < 0.0 || value > 1.0)
                     throw new ArgumentException();
                 m_fDec = value;
             }
