@@ -114,6 +114,10 @@ namespace IXRIRIO.GARNOTEC
 
       // the scrollMaximum MUST contains the thumbSize, otherwise the thumb can exceed the pixelLength of the scrollBar. 
       // this is why we use scrollMaximum - thumbSize, to realy get the value we can scroll with
+      if ( scrollMaximum - thumbSize <= 0 )
+      {
+        return 0;
+      }
       return ( a_fSize - pxThumb ) * scrollPosition / ( scrollMaximum - thumbSize );
     }
   }
