@@ -139,8 +139,8 @@ namespace IXRIRIO.GARNOTEC
     {
       TSize measuredSize     = internalMeasure( a_availableSize, font );
 
-      // Kept for getBaseLineOffset, which aligns against the height of the last measure.
-      m_fLastMeasuredHight   = measuredSize.height;
+      // Kept for getBaseLineOffset, which aligns against the text height of the last measure.
+      m_fLastMeasuredHight   = measuredSize.height - padding.height;
 
       return measuredSize;
     }
@@ -411,7 +411,7 @@ namespace IXRIRIO.GARNOTEC
 
         if ( textWrapping == TextWrapping.None )
         {
-          string strTrimmedLine = processTrimming( partString, a_font, textTrimming, widthWithoutPadding - padding.width );
+          string strTrimmedLine = processTrimming( partString, a_font, textTrimming, widthWithoutPadding );
           renderLine( strTrimmedLine, a_renderContext, a_brush, a_font, currentRenderTextPosY );
           currentRenderTextPosY = currentRenderTextPosY + lineHeigth;
         }
@@ -421,7 +421,7 @@ namespace IXRIRIO.GARNOTEC
           while ( nCharToMeasure < partString.Length )
           {
             // Clipped when the next line would not fully fit, so this is the last line drawn.
-            bool bIsClipped = currentRenderTextPosY + lineHeigth * 2 > heightWithoutPadding;
+            bool bIsClipped = currentRenderTextPosY - padding.top + lineHeigth * 2 > heightWithoutPadding;
 
             string restText = partString.Substring( nCharToMeasure, partString.Length - nCharToMeasure );
             if ( textTrimming != TextTrimming.None )
@@ -432,9 +432,17 @@ namespace IXRIRIO.GARNOTEC
               {
                 restText = restText.Substring( 0, restText.Length - 1 );
               }
+              if ( restText.Length == 0 )
+              {
+                break;
+              }
             }
             int lastChar;
             a_font.getTextWidth( restText, true, widthWithoutPadding, out lastChar );
+            if ( lastChar < 0 )
+            {
+              lastChar = 0;
+            }
 
             if ( textWrapping == TextWrapping.WordWrap )
             {
