@@ -83,7 +83,7 @@ namespace IXRIRIO.GARNOTEC
       }
       a_renderContext.pushOffset( new TPoint( 2, 2 ) );
       // Each push is popped in finally, two pops for two pushes.
-      a_renderContext.pushClipping( new TRectangle( 2, 2 , renderRect.width - 4, renderRect.height - 4 ) );
+      a_renderContext.pushClipping( new TRectangle( 0, 0 , renderRect.width - 4, renderRect.height - 4 ) );
       try
       {
         a_renderContext.drawText( brush, new TPoint(), new CTextRun( text , font , FlowDirection.LeftToRight) );
