@@ -375,10 +375,20 @@ namespace IXRIRIO.GARNOTEC
         }
 
         /// <summary>
-        /// This is a plain auto-property and is separate from flowDirectionProperty;
+        /// This property wraps flowDirectionProperty;
         /// getEffectiveThickness, getEffectiveHorizontalAlignment and the panels read this one.
         /// </summary>
-        public FlowDirection flowDirection { get; set; }
+        public FlowDirection flowDirection
+        {
+            get
+            {
+                return getValue(flowDirectionProperty);
+            }
+            set
+            {
+                setValue(flowDirectionProperty, value);
+            }
+        }
 
         /// <summary>
         /// Methode wird aufgerufen, wenn sich eine <see cref="CUIDependencyProperty{T}"/> ändert.
