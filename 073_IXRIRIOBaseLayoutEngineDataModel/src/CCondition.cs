@@ -61,8 +61,8 @@ namespace IXRIRIO.BaseLayoutEngine.DataModel
             {
                 if (m_strCondition != value)
                 {
+                    isEmpty = string.IsNullOrEmpty(value);
                     m_strCondition = value;
-                    isEmpty = string.IsNullOrEmpty(m_strCondition);
                     onPropertyChanged(a_strProperty: nameof(condition));
                     checkElse();
                 }
