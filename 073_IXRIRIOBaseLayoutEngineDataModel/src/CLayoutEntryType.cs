@@ -64,7 +64,15 @@ namespace IXRIRIO.BaseLayoutEngine.DataModel
 
         public static bool isDefined(string a_strValue, Type a_type)
         {
-            return parse(a_strValue: a_strValue, a_type: a_type) != null;
+            try
+            {
+                return parse(a_strValue: a_strValue, a_type: a_type) != null;
+            }
+            catch (Exception ex)
+            {
+                if (ex.GetType() != typeof(Exception)) { throw; }
+                return false;
+            }
         }
 
         private string m_strName;
