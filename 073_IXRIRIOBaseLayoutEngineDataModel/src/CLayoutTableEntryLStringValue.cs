@@ -63,6 +63,10 @@ namespace IXRIRIO.BaseLayoutEngine.DataModel
         /// </summary>
         public override string getValueColumnText()
         {
+            if (m_strText == null)
+            {
+                return string.Empty;
+            }
             return m_strText.rawValue;            
         }
     }
