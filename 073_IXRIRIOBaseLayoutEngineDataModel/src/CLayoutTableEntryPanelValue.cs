@@ -83,14 +83,17 @@ namespace IXRIRIO.BaseLayoutEngine.DataModel
             if (m_strLinkedString != a_strValue)
             {
                 m_strLinkedString = a_strValue;
-                if (m_strLinkedString != null)
+                if (m_strLinkedString != null && m_dataModel != null)
                 {
                     entryValue = m_dataModel.getPanelFromName(m_strLinkedString);
                 }
             }
             // Each parse call adds another subscription, so the link is looked up again whenever
             // the set of tables changes.
-            a_parentLayoutTable.dataModel.layoutTables.CollectionChanged += layoutTables_CollectionChanged;
+            if (m_dataModel != null)
+            {
+                a_parentLayoutTable.dataModel.layoutTables.CollectionChanged += layoutTables_CollectionChanged;
+            }
         }
 
         void layoutTables_CollectionChanged(object sender, System.Collections.Specialized.NotifyCollectionChangedEventArgs e)
