@@ -50,7 +50,7 @@ namespace IXRIRIO.CoreDatabaseLogic
             m_database.currentTreeTable.reassignAllValues();
             // This passes a fresh empty list, so anything an override queues here is never run by
             // this caller.
-            globalValidateInternal(new IDelayedOperation[] { });
+            globalValidateInternal(new List<IDelayedOperation>());
         }
 
         [EditorBrowsable(EditorBrowsableState.Never)]
