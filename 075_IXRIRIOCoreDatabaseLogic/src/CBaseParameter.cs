@@ -576,9 +576,12 @@ namespace IXRIRIO.CoreDatabaseLogic
                                 //parameter was invalid, now it is valid
                                 foreach (IBaseTreeNode treeNode in treeNodes)
                                 {
-                                    // Unlike the invalidFlag setter, this loop does not check
+                                    // Like the invalidFlag setter, this loop checks
                                     // parentTreeNode before using parentDirectoryTreeNode.
-                                    treeNode.parentDirectoryTreeNode.removeInvalid();
+                                    if (treeNode.parentTreeNode != null)
+                                    {
+                                        treeNode.parentDirectoryTreeNode.removeInvalid();
+                                    }
                                 }
                             }
                             else
@@ -586,7 +589,10 @@ namespace IXRIRIO.CoreDatabaseLogic
                                 //parameter was valid, now it is invalid
                                 foreach (IBaseTreeNode treeNode in treeNodes)
                                 {
-                                    treeNode.parentDirectoryTreeNode.addInvalid();
+                                    if (treeNode.parentTreeNode != null)
+                                    {
+                                        treeNode.parentDirectoryTreeNode.addInvalid();
+                                    }
                                 }
                             }
                         }
@@ -2284,9 +2290,8 @@ namespace IXRIRIO.CoreDatabaseLogic
 
             public IEnumerable<ITreeItem> getITreeItems(string m_strColumn)
             {
-                // No array index is passed on, so the values come from the underlying parameter's
-                // getValue at index 0, not from this position.
-                return this.m_originalParameter.getITreeItems(m_strColumn);
+                // The values come from the underlying parameter's getValue at this position.
+                return new ITreeItem[] { new TConstStringITreeItem(this.getValue(m_strColumn)) };
             }
 
             #endregion
