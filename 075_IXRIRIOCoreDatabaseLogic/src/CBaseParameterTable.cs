@@ -80,6 +80,24 @@ namespace IXRIRIO.CoreDatabaseLogic
                     }
                 }
             }
+            private void addArrayElements(IBaseParameter a_value)
+            {
+                var p = a_value as CBaseParameter;
+                if (p == null)
+                    return;
+                for (int ai = 1; ai < p.dimension; ++ai)
+                    m_arrayParameters[p.id + ai * p.dimensionIDInc] = p.createArrayLinkParameter(ai);
+            }
+
+            private void removeArrayElements(IBaseParameter a_value)
+            {
+                var p = a_value as CBaseParameter;
+                if (p == null)
+                    return;
+                for (int ai = 1; ai < p.dimension; ++ai)
+                    m_arrayParameters.Remove(p.id + ai * p.dimensionIDInc);
+            }
+
             #region IDictionary<int,IBaseParameter> Members
 
             public IBaseParameter this[int key]
@@ -94,13 +112,14 @@ namespace IXRIRIO.CoreDatabaseLogic
                 }
                 set
                 {
+                    IBaseParameter old;
+                    if (m_parameters.TryGetValue(key, out old))
+                        removeArrayElements(old);
                     if (m_arrayParameters.ContainsKey(key))
                         m_arrayParameters.Remove(key);
                     m_parameters[key] = value;
-                    // This stores the parameter itself under its own ID in the array map, not
-                    // per-element links. Count then includes it twice.
-                    if (value is CBaseParameter && (value as CBaseParameter).dimension > 1)
-                        m_arrayParameters.Add(value.id, value as CBaseParameter);
+                    // This stores one link entry per extra element in the array map.
+                    addArrayElements(value);
                 }
             }
             private class CKeyCollection : ICollection<int>
@@ -278,8 +297,7 @@ namespace IXRIRIO.CoreDatabaseLogic
             public void Add(int a_nKey, IBaseParameter a_value)
             {
                 m_parameters.Add(a_nKey, a_value);
-                if (a_value is CBaseParameter && (a_value as CBaseParameter).dimension > 1)
-                    m_arrayParameters.Add(a_value.id, a_value as CBaseParameter);
+                addArrayElements(a_value);
             }
 
             public void Add(KeyValuePair<int, IBaseParameter> a_item)
@@ -314,9 +332,16 @@ namespace IXRIRIO.CoreDatabaseLogic
 
             public bool Remove(int a_nKey)
             {
-                // Short-circuit: the array map is only touched when the key is not a real
-                // parameter.
-                return m_parameters.Remove(a_nKey) || m_arrayParameters.Remove(a_nKey);
+                // Removing a real parameter also removes its element entries; otherwise the key
+                // is removed from the array map.
+                IBaseParameter old;
+                if (m_parameters.TryGetValue(a_nKey, out old))
+                {
+                    m_parameters.Remove(a_nKey);
+                    removeArrayElements(old);
+                    return true;
+                }
+                return m_arrayParameters.Remove(a_nKey);
             }
 
             public bool Remove(KeyValuePair<int, IBaseParameter> a_item)
@@ -358,10 +383,10 @@ namespace IXRIRIO.CoreDatabaseLogic
                         {
                             int arrayID = p.id + ai * p.dimensionIDInc;
 
-                            // This throws KeyNotFoundException when an element entry was removed,
-                            // or when it never existed because the array was added after
-                            // construction.
-                            yield return new KeyValuePair<int, IBaseParameter>(arrayID, m_arrayParameters[arrayID]);
+                            // Element entries that were removed are skipped.
+                            IBaseParameter element;
+                            if (m_arrayParameters.TryGetValue(arrayID, out element))
+                                yield return new KeyValuePair<int, IBaseParameter>(arrayID, element);
                         }
                     }
                     else
