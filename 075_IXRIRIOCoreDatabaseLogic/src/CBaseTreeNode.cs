@@ -347,8 +347,9 @@ namespace IXRIRIO.CoreDatabaseLogic
 			// to and including 3, "7-" means 7 or more, "2-4" is inclusive. For example,
 			// "1,3-5,9-" matches the levels 1, 3, 4, 5, 9 and above.
 			string[] strArr = a_strRange.Split(new char[] { ',' });
-			foreach (string str in strArr)
+			foreach (string strTerm in strArr)
 			{
+				string str = strTerm.Trim();
 				// Only the first dash is looked at, so a term with a negative number such as
 				// "-2-5" is read as "up to" with a text that cannot be parsed, and int.Parse
 				// throws. Any term that cannot be parsed also throws a FormatException.
