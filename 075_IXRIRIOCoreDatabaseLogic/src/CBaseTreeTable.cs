@@ -146,6 +146,12 @@ namespace IXRIRIO.CoreDatabaseLogic
 					// Hier werden die Flags der Baumknoten gesetzt
 					treeNode.loadDefaultFlags();
 				}
+				foreach (IBaseTreeNode treeNode in m_treeNodeList)
+				{
+					if (treeNode.treeItemType == TTreeItemTypes.Parameter)
+						treeNode.treeItemParameter.loadDefaultFlags();
+				}
+				reassignAllValues();
 			}
 
 			foreach (IBaseTreeNode treeNode in m_treeNodeList)
