@@ -77,14 +77,21 @@ namespace IXRIRIO.CoreObjects
 							iArgIndex++;
 							bPercentFound = false;
 							break;
+						case '%':
+							if (i == iPercentIndex + 1)
+							{
+								strResult += "%";
+								bPercentFound = false;
+							}
+							break;
 						default:
 							break;
 					}
 				}
 				else
 				{
-					// A second '%' seen here only restarts the spec and is never printed as a
-					// literal percent sign.
+					// A '%' seen here starts a new spec; "%%" is handled above as a literal
+					// percent sign.
 					if (c == '%')
 					{
 						iPercentIndex = i;
@@ -385,6 +392,8 @@ namespace IXRIRIO.CoreObjects
 							val = (UInt64)arg;
 						// Always uses the invariant culture, so the decimal separator is '.' on
 						// every machine and the '#' check below can look for it.
+						if (decimalPlaces == "" && typeChar == 'f')
+							decimalPlaces = "6";
 						result = val.ToString(typeChar + decimalPlaces, System.Globalization.NumberFormatInfo.InvariantInfo);
 						if (flags.IndexOf("#") >= 0 && result.IndexOf(".") < 0)
 						{
