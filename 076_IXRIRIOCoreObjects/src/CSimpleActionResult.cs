@@ -38,16 +38,16 @@ namespace IXRIRIO.CoreObjects
 	}
 
 	/// <summary>
-	/// Adds editObject to the result, but the shared instances are also returned from the bool
-	/// conversion, so setting editObject on one changes it for every later caller.
+	/// Adds editObject to the result; the bool conversion returns a new instance each time,
+	/// so setting editObject on one affects only that caller's result.
 	/// </summary>
 	public class CSimpleEditActionResult : CSimpleActionResult, IEditActionResult
 	{
 		public static implicit operator CSimpleEditActionResult(bool a_bool)
 		{
 			if (a_bool == true)
-				return m_true;
-			return m_false;
+				return new CSimpleEditActionResult { result = TResult.OK };
+			return new CSimpleEditActionResult { result = TResult.Abort };
 		}
 
 		public static implicit operator bool(CSimpleEditActionResult a_actionResult)
@@ -56,8 +56,5 @@ namespace IXRIRIO.CoreObjects
 		}
 
 		public object editObject { get; set; }
-
-		private static readonly CSimpleEditActionResult m_true = new CSimpleEditActionResult { result = TResult.OK };
-		private static readonly CSimpleEditActionResult m_false = new CSimpleEditActionResult { result = TResult.Abort };
 	}
 }
