@@ -36,9 +36,9 @@ namespace IXRIRIO.CoreObjects
             decimalPlaces = 0;
 
             // Only one digit after the first dot is read, so "%.12f" reports 1 decimal place, and
-            // "%.f" makes byte.Parse throw.
+            // "%.f" reports 0.
             int iIndex = a_strPrintfFormatString.IndexOf('.');
-            if (iIndex >= 0 && iIndex < (a_strPrintfFormatString.Length - 1))
+            if (iIndex >= 0 && iIndex < (a_strPrintfFormatString.Length - 1) && char.IsDigit(a_strPrintfFormatString[iIndex + 1]))
             {
                 decimalPlaces = byte.Parse(a_strPrintfFormatString[iIndex + 1].ToString());
             }
