@@ -129,7 +129,16 @@ namespace IXRIRIO.CoreSCS
                     // Until the type name is set, the connection and parameter setters only store
                     // their values, because updateDeviceConnection returns early on a null type
                     // name.
-                    updateDeviceConnection();
+                    try
+                    {
+                        updateDeviceConnection();
+                    }
+                    catch (Exception)
+                    {
+                        // Without a device connection the type name is not kept, so the call can be repeated.
+                        if (m_deviceConnection == null) m_strSCMTypeName = null;
+                        throw;
+                    }
                 }
                 addLogLine("setScmTypeName() end.");
             }
