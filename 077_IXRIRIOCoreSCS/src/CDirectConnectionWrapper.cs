@@ -12,6 +12,7 @@ namespace IXRIRIO.CoreSCS
 		/// Static, so constructing another wrapper replaces the core used by all existing wrappers.
 		/// </summary>
 		private static CCoreSCS m_coreSCS; // Use only one core instance
+		private CCoreSCS m_ownerCore; // core that created m_clientConnection
 		private TimeSpan m_pingTime;
 		/// <summary>
 		/// Set to null by Dispose; the forwarding members must not be called afterwards.
@@ -28,7 +29,8 @@ namespace IXRIRIO.CoreSCS
 			m_coreSCS = new CCoreSCS(this);
 			// Each wrapper owns one client connection on the core; Dispose hands it back so the
 			// device link can close once the last client leaves.
-			m_clientConnection = m_coreSCS.createNewClientConnection();
+			m_ownerCore = m_coreSCS;
+			m_clientConnection = m_ownerCore.createNewClientConnection();
 			m_pingTime = TimeSpan.FromMilliseconds(a_nPingTime);
 		}
 
@@ -264,7 +266,7 @@ namespace IXRIRIO.CoreSCS
         {
 			if (m_clientConnection != null)
 			{
-				m_coreSCS.dropClientConnection(m_clientConnection);
+				m_ownerCore.dropClientConnection(m_clientConnection);
 				m_clientConnection = null;
 			}
         }
