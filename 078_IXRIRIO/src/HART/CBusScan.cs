@@ -121,9 +121,11 @@ namespace IXRIRIO.HART
         /// <returns></returns>
         public object Clone()
         {
-            // Shallow copy: the clone shares the same device list with the worker, so callers read
-            // the list only through the devices property, which copies it.
-            return MemberwiseClone();
+            // The clone gets its own copy of the device list, so it stays stable while the worker
+            // keeps adding devices.
+            CBusScanResult clone = (CBusScanResult)MemberwiseClone();
+            clone.m_devices = new List<CDeviceInfo>(m_devices);
+            return clone;
         }
         /// <summary>
         /// This property return the current progress in %.
