@@ -1527,7 +1527,17 @@ namespace IXRIRIO.HART
 
                                 // The request is built once outside the retry loop and resent
                                 // unchanged on each retry.
-                                bRetryOnError = !executeCommand(embededRequest, out responseBytes, command.readTimeout, command);
+                                try
+                                {
+                                    bRetryOnError = !executeCommand(embededRequest, out responseBytes, command.readTimeout, command);
+                                }
+                                catch (Exception ex)
+                                {
+                                    addLogLine("CHART::readParametersFromDevice() exception for Command :" + command.id + " " + ex.Message, 0);
+                                    bRetryOnError = true;
+                                    nTimeStamp = CPerformanceCounter.getAbsoluteMS();
+                                    break;
+                                }
                                 nTimeStamp = CPerformanceCounter.getAbsoluteMS();
                                 if (bRetryOnError)
                                 {
@@ -1844,21 +1854,19 @@ namespace IXRIRIO.HART
                                     bRetryOnError = true;
                                 }
                                 nTimeStamp = CPerformanceCounter.getAbsoluteMS();
-                                // This also runs after executeCommand failed with a null response.
-                                // Its result decides the retry, so it depends on checkChecksum
-                                // tolerating a null.
-                                if (!CHartCommandBase.checkChecksum(responseBytes))
+                                // This only runs when executeCommand returned a response.
+                                if (!bRetryOnError && !CHartCommandBase.checkChecksum(responseBytes))
                                 {
                                     bWriteError = true;
                                     bRetryOnError = true;
                                 }
 
 
-                                if (isBusyResponse(responseBytes))
+                                if (!bRetryOnError && isBusyResponse(responseBytes))
                                 {
                                     bBusyError = true;
                                 }
-                                else if (isErrorResponse(responseBytes))
+                                else if (!bRetryOnError && isErrorResponse(responseBytes))
                                 {
                                     break;
                                 }
