@@ -38,11 +38,34 @@ namespace IXRIRIO.PureBaseTools
 			}
 			// Callbacks run outside the lock so they may post or send further work without
 			// deadlocking.
-			foreach (CInvokeInfo invokeInfo in invokeInfos)
+			for (int i = 0; i < invokeInfos.Length; i++)
 			{
-				invokeInfo.callback(invokeInfo.state);
-				// Releases a sender blocked in send; posted items have no waiter.
-				invokeInfo.waitEvent.Set();
+				CInvokeInfo invokeInfo = invokeInfos[i];
+				try
+				{
+					invokeInfo.callback(invokeInfo.state);
+				}
+				catch
+				{
+					// Items not yet run go back to the front of the queue for the next dispatch.
+					lock (m_queue)
+					{
+						for (int j = invokeInfos.Length - 1; j > i; j--)
+						{
+							m_queue.Insert(0, invokeInfos[j]);
+						}
+						if (m_queue.Count > 0)
+						{
+							m_dispatchEvent.Set();
+						}
+					}
+					throw;
+				}
+				finally
+				{
+					// Releases a sender blocked in send; posted items have no waiter.
+					invokeInfo.waitEvent.Set();
+				}
 			}
 		}
 
