@@ -107,11 +107,12 @@ namespace IXRIRIO.PureBaseTools
 
 		public virtual void waitForTerminate()
 		{
-			if (m_thread == null)
+			Thread thread = m_thread;
+			if (thread == null)
 			{
 				return;
 			}
-			m_thread.Join();
+			thread.Join();
 			m_thread = null;
 		}
 
