@@ -245,7 +245,8 @@ namespace IXRIRIO.TroDatabase
                 if (entry.SIF_Read.parameters.Count > 0) bSaveSIF_Read = true;
                 if (entry.SIF_Write.parameters.Count > 0) bSaveSIF_Write = true;
 
-                if (bSavePreRead && bSavePreEdit && bSavePreWrite && bSavePostRead && bSavePostEdit && bSavePostWrite && bSaveView)
+                if (bSavePreRead && bSavePreEdit && bSavePreWrite && bSavePostRead && bSavePostEdit && bSavePostWrite && bSaveView
+                    && bSaveSIF_DLL && bSaveSIF_Commands && bSaveSIF_Update2SIF && bSaveSIF_UpdateFromSIF && bSaveSIF_Read && bSaveSIF_Write && bSaveCyclicAction)
                     break;
             }
             if (bSaveState)
