@@ -141,9 +141,8 @@ namespace IXRIRIO.TroDatabase
             {
                 index ++;
                 string[] newRow = new string[numColumns];
-                // IDs are renumbered from 1 in key order on save, so stored IDs like 3,7 are
-                // written as 1,2.
-                newRow[0] = index.ToString();
+                // IDs are written as loaded, in key order, so stored IDs like 3,7 stay 3,7.
+                newRow[0] = helpEntry.id.ToString();
                 newRow[1] = helpEntry.file.saveTolken(a_LanguageTable);
                 newRow[2] = a_LanguageTable.saveTolken(helpEntry.name);
                 if(addGroup)
