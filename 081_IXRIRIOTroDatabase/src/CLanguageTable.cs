@@ -45,6 +45,9 @@ namespace IXRIRIO.TroDatabase
     public CTroDatabase parent { get; set; }
 
     internal void addReferenz(lstring a_lstring) {
+      if (!lstrings.ContainsKey(a_lstring.id)) {
+        lstrings.Add(a_lstring.id, new List<lstring>());
+      }
       // A lone placeholder with source 0 is replaced by the first real reference instead of being
       // kept beside it.
       if ((lstrings[a_lstring.id].Count == 1) && (lstrings[a_lstring.id][0].source == 0)) {
@@ -86,8 +89,11 @@ namespace IXRIRIO.TroDatabase
       lstrings.Add(a_lstring.id, references);
     }
     internal void releaseReference(lstring a_lstring) {
-      // The ID entry stays in the table even when its list becomes empty.
+      // The ID entry is removed from the table once its list becomes empty.
       lstrings[a_lstring.id].Remove(a_lstring);
+      if (lstrings[a_lstring.id].Count == 0) {
+        lstrings.Remove(a_lstring.id);
+      }
     }
 
     /// <summary>
