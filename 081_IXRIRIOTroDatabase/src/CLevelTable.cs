@@ -53,6 +53,9 @@ namespace IXRIRIO.TroDatabase
 		{
 			name			= a_TableToCopy.name;
 
+			otherColumns.Clear();
+			otherColumns.AddRange(a_TableToCopy.otherColumns);
+
 			// The source levels are copied one by one, so the two tables share no CLevel objects.
 			levels.Clear();
 
