@@ -113,7 +113,7 @@ namespace IXRIRIO.TroDatabase
 
         /// <summary>
         /// Deep-copies the parameters, each re-parented to this table, and the pass-through column
-        /// names. Controller and mapping column names are not copied here.
+        /// names. Controller and mapping column names are copied as well.
         /// </summary>
         public void copyFrom(CParameterTable a_TableToCopy)
         {
@@ -129,6 +129,10 @@ namespace IXRIRIO.TroDatabase
             {
                 otherColumnNames.Add(columnName);
             }
+            controllerColumnNames.Clear();
+            controllerColumnNames.AddRange(a_TableToCopy.controllerColumnNames);
+            m_mappingColumnNames.Clear();
+            m_mappingColumnNames.AddRange(a_TableToCopy.m_mappingColumnNames);
         }
 
         #endregion
