@@ -67,7 +67,7 @@ namespace IXRIRIO.TroDatabase
         #region CopyConstructor Helper Methods
 
         /// <summary>
-        /// dataSource and hidden are not copied, so a copy keeps their defaults.
+        /// dataSource and hidden are copied along with the other settings.
         /// </summary>
         public void copyFrom(CProtocolTable a_TableToCopy)
         {
@@ -86,6 +86,8 @@ namespace IXRIRIO.TroDatabase
             m_strLibrary = a_TableToCopy.m_strLibrary;
             address = new CLink(a_TableToCopy.address);
             addressInfoBar = a_TableToCopy.addressInfoBar;
+            dataSource = a_TableToCopy.dataSource;
+            hidden = a_TableToCopy.hidden;
         }
 
         #endregion
