@@ -126,8 +126,8 @@ namespace IXRIRIO.TroDatabase
          foreach (CResetEntry file in resetEntriesList.Values)
          {
             string[] data = new string[nColumnCount];
-            // The ID is always written in decimal here, even when saveWithHex is set.
-            data[0] = file.id.ToString();
+            // The ID is written unsigned, in hex when saveWithHex is set, otherwise in decimal.
+            data[0] = parent.saveWithHex ? "0x" + file.id.ToString("x8") : ((uint)file.id).ToString();
             data[1] = file.name;
 
             int nCurrentCol = 2;
