@@ -304,7 +304,7 @@ namespace IXRIRIO.TroDatabase
         [Obsolete]
         public lstring resolveToLString(CVersionTableSet a_vts, CFunctionParameterListLinkedString a_FunctionParameterListLinkedString, IParameter a_Caller, bool a_bThrowException, CTroDatabase.ResolveFocus a_resolveFocus)
         {
-            return resolveToLString(a_vts, a_FunctionParameterListLinkedString, a_Caller, a_bThrowException ? ExceptionSettings.dontThrow : ExceptionSettings.throwAllwaysIfNotResolvable, a_resolveFocus);
+            return resolveToLString(a_vts, a_FunctionParameterListLinkedString, a_Caller, a_bThrowException ? ExceptionSettings.throwAllwaysIfNotResolvable : ExceptionSettings.dontThrow, a_resolveFocus);
         }
 
         /// <summary>
@@ -338,7 +338,7 @@ namespace IXRIRIO.TroDatabase
         [Obsolete]
         public string resolveToString(CVersionTableSet a_vts, CFunctionParameterListLinkedString a_FunctionParameterListLinkedString, IParameter a_Caller, bool a_bThrowException, CTroDatabase.ResolveFocus a_resolveFocus)
         {
-            return resolveToString(a_vts, a_FunctionParameterListLinkedString, a_Caller, a_bThrowException ? ExceptionSettings.dontThrow : ExceptionSettings.throwAllwaysIfNotResolvable, a_resolveFocus);
+            return resolveToString(a_vts, a_FunctionParameterListLinkedString, a_Caller, a_bThrowException ? ExceptionSettings.throwAllwaysIfNotResolvable : ExceptionSettings.dontThrow, a_resolveFocus);
         }
 
 
@@ -379,7 +379,7 @@ namespace IXRIRIO.TroDatabase
         [Obsolete]
         public lstring resolveToLString(CVersionTableSet a_vts, CFunctionLinkedString a_FunctionLinkedString, IParameter a_Caller, bool a_bThrowException, CTroDatabase.ResolveFocus a_resolveFocus)
         {
-            return resolveToLString(a_vts, a_FunctionLinkedString, a_Caller, a_bThrowException ? ExceptionSettings.dontThrow : ExceptionSettings.throwAllwaysIfNotResolvable, a_resolveFocus);
+            return resolveToLString(a_vts, a_FunctionLinkedString, a_Caller, a_bThrowException ? ExceptionSettings.throwAllwaysIfNotResolvable : ExceptionSettings.dontThrow, a_resolveFocus);
         }
 
         public string resolveToString(CVersionTableSet a_vts, CFunctionLinkedString a_FunctionLinkedString, IParameter a_Caller, ExceptionSettings a_throwException, CTroDatabase.ResolveFocus a_resolveFocus)
@@ -412,7 +412,7 @@ namespace IXRIRIO.TroDatabase
         [Obsolete]
         public string resolveToString(CVersionTableSet a_vts, CFunctionLinkedString a_FunctionLinkedString, IParameter a_Caller, bool a_bThrowException, CTroDatabase.ResolveFocus a_resolveFocus)
         {
-            return resolveToString(a_vts, a_FunctionLinkedString, a_Caller, a_bThrowException ? ExceptionSettings.dontThrow : ExceptionSettings.throwAllwaysIfNotResolvable, a_resolveFocus);
+            return resolveToString(a_vts, a_FunctionLinkedString, a_Caller, a_bThrowException ? ExceptionSettings.throwAllwaysIfNotResolvable : ExceptionSettings.dontThrow, a_resolveFocus);
         }
 
 
@@ -434,7 +434,7 @@ namespace IXRIRIO.TroDatabase
         [Obsolete]
         public lstring resolveToLString(CVersionTableSet a_vts, CLinkedString a_LinkedString, IParameter a_Caller, bool a_bThrowException, CTroDatabase.ResolveFocus a_resolveFocus)
         {
-            return resolveToLString(a_vts, a_LinkedString, a_Caller, a_bThrowException ? ExceptionSettings.dontThrow : ExceptionSettings.throwAllwaysIfNotResolvable, a_resolveFocus);
+            return resolveToLString(a_vts, a_LinkedString, a_Caller, a_bThrowException ? ExceptionSettings.throwAllwaysIfNotResolvable : ExceptionSettings.dontThrow, a_resolveFocus);
         }
 
         /// <summary>
@@ -462,7 +462,7 @@ namespace IXRIRIO.TroDatabase
         [Obsolete]
         public string resolveToString(CVersionTableSet a_vts, CLinkedString a_LinkedString, IParameter a_Caller, bool a_bThrowException, CTroDatabase.ResolveFocus a_resolveFocus)
         {
-            return resolveToString(a_vts, a_LinkedString, a_Caller, a_bThrowException ? ExceptionSettings.dontThrow : ExceptionSettings.throwAllwaysIfNotResolvable, a_resolveFocus);
+            return resolveToString(a_vts, a_LinkedString, a_Caller, a_bThrowException ? ExceptionSettings.throwAllwaysIfNotResolvable : ExceptionSettings.dontThrow, a_resolveFocus);
         }
 
 
@@ -499,7 +499,7 @@ namespace IXRIRIO.TroDatabase
         [Obsolete]
         public lstring resolveToLString(CVersionTableSet a_vts, CLink a_Link, IParameter a_Caller, bool a_bThrowException, CTroDatabase.ResolveFocus a_resolveFocus)
         {
-            return resolveToLString(a_vts, a_Link, a_Caller, a_bThrowException ? ExceptionSettings.dontThrow : ExceptionSettings.throwAllwaysIfNotResolvable, a_resolveFocus);
+            return resolveToLString(a_vts, a_Link, a_Caller, a_bThrowException ? ExceptionSettings.throwAllwaysIfNotResolvable : ExceptionSettings.dontThrow, a_resolveFocus);
         }
 
         /// <summary>
@@ -540,7 +540,7 @@ namespace IXRIRIO.TroDatabase
         [Obsolete]
         public string resolveToString(CVersionTableSet a_vts, CLink a_Link, IParameter a_Caller, bool a_bThrowException, CTroDatabase.ResolveFocus a_resolveFocus)
         {
-            return resolveToString(a_vts, a_Link, a_Caller, a_bThrowException ? ExceptionSettings.dontThrow : ExceptionSettings.throwAllwaysIfNotResolvable, a_resolveFocus);
+            return resolveToString(a_vts, a_Link, a_Caller, a_bThrowException ? ExceptionSettings.throwAllwaysIfNotResolvable : ExceptionSettings.dontThrow, a_resolveFocus);
         }
 
 
@@ -548,7 +548,7 @@ namespace IXRIRIO.TroDatabase
         [Obsolete]
         public object resolveStaticLink(CVersionTableSet a_vts, CLink a_Link, IParameter a_Caller, bool a_bThrowException, CTroDatabase.ResolveFocus a_resolveFocus)
         {
-            return resolveStaticLink(a_vts, a_Link, a_Caller, a_bThrowException ? ExceptionSettings.dontThrow : ExceptionSettings.throwAllwaysIfNotResolvable, a_resolveFocus);
+            return resolveStaticLink(a_vts, a_Link, a_Caller, a_bThrowException ? ExceptionSettings.throwAllwaysIfNotResolvable : ExceptionSettings.dontThrow, a_resolveFocus);
         }
 
         /// <summary>
