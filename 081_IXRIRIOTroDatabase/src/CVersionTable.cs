@@ -241,6 +241,14 @@ namespace IXRIRIO.TroDatabase
 
 			m_VERSIONSets.RemoveAt(a_nIndex);
 
+			// Keep the keys equal to the positions 0..n-1.
+			List<CVersionTableSet> remainingSets = new List<CVersionTableSet>(m_VERSIONSets.Values);
+			m_VERSIONSets.Clear();
+			for (int i = 0; i < remainingSets.Count; i++)
+			{
+				m_VERSIONSets.Add(i, remainingSets[i]);
+			}
+
 			// If the current set was removed, the last remaining set becomes current.
 			if (!m_VERSIONSets.ContainsValue(m_currentVersionSet))
 			{
