@@ -319,7 +319,10 @@ namespace IXRIRIO.TroDatabaseCompiler
 				{
 					CFunctionDesc singleDesc=a_functionDesc.getSingleFunctionFromMultiCall(0);
 					m_sb.Append("return ");
-					addFunction(singleDesc,a_strTableName,a_parameter,TFunctionType.Action,null,a_source,"a_delayedOperations");
+					if (!addFunction(singleDesc,a_strTableName,a_parameter,TFunctionType.Action,null,a_source,"a_delayedOperations"))
+					{
+						m_sb.Append("((CSimpleActionResult)true)");
+					}
 					m_sb.AppendLine(";");
 				}
 				else
@@ -356,7 +359,10 @@ namespace IXRIRIO.TroDatabaseCompiler
 			else
 			{
 				m_sb.Append("return ");
-				addFunction(a_functionDesc,a_strTableName,a_parameter,TFunctionType.Action,null,a_source,"a_delayedOperations");
+				if (!addFunction(a_functionDesc,a_strTableName,a_parameter,TFunctionType.Action,null,a_source,"a_delayedOperations"))
+				{
+					m_sb.Append("((CSimpleActionResult)true)");
+				}
 				m_sb.AppendLine(";");
 			}
 			m_sb.AppendLine("}");
@@ -453,6 +459,8 @@ namespace IXRIRIO.TroDatabaseCompiler
 			m_strTargetAssembly="";
 			m_strOwnLogicAssemblyNames=a_strOwnLogicAssemblyNames;
 			this.m_strAssemblies.Clear();
+			// The cache goes too, so each assembly and those beside it are referenced again.
+			this.m_loadedAssemblies.Clear();
 
 			this.parameterCount=0;
 			this.paramterTypeCount=0;
@@ -2229,7 +2237,10 @@ namespace IXRIRIO.TroDatabaseCompiler
 			m_sb.AppendLine("}");
 
 			m_sb.Append("return ");
-			this.addFunction(a_FunctionDesc,a_mtable.name,null,TFunctionType.Action,"implizitParams",(CDependencySource)"GLOBAL_ACTION","a_delayedOperations");
+			if (!this.addFunction(a_FunctionDesc,a_mtable.name,null,TFunctionType.Action,"implizitParams",(CDependencySource)"GLOBAL_ACTION","a_delayedOperations"))
+			{
+				m_sb.Append("((CSimpleActionResult)true)");
+			}
 			m_sb.AppendLine(";");
 
 			m_sb.AppendLine("}");
@@ -2275,12 +2286,12 @@ namespace IXRIRIO.TroDatabaseCompiler
 					// Case labels count every entry, separators included, so an index matches the
 					// position in names. Separator indices fall to the default and throw.
 					m_sb.AppendLine("case "+i+":");
-					if (!me.function.isEmpty)
+					m_sb.Append("return ");
+					if (me.function.isEmpty || !this.addFunction(me.function,a_mtable.name,null,TFunctionType.Action,null,(CDependencySource)"GLOBAL_ACTION","a_delayedOperations"))
 					{
-						m_sb.Append("return ");
-						this.addFunction(me.function,a_mtable.name,null,TFunctionType.Action,null,(CDependencySource)"GLOBAL_ACTION","a_delayedOperations");
-						m_sb.AppendLine(";");
+						m_sb.Append("((CSimpleActionResult)true)");
 					}
+					m_sb.AppendLine(";");
 				}
 				i++;
 			}
