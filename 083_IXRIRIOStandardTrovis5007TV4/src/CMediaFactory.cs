@@ -60,20 +60,21 @@ namespace IXRIRIO.StandardTrovis5007_TV4
     {
       // mutable
       int nOffset = a_initialOffset;
+      isValid = true;
 
       CContainer container = createContainerFromData(a_parameters, ref nOffset, a_knownParametersForBall);
       CCharacteristic characteristic = createCharacteristicFromData(a_parameters, ref nOffset);
 
       container.init(characteristic.gridPoints);
-      // Container problems only replace the message; isValid is reset to true, so an earlier
-      // failure in approximateValue does not stick.
+      // Container problems replace the message and set isValid to false, as does an earlier
+      // failure in approximateValue.
       if (!container.isValid || !isValid)
       {
         eventMessage = !string.IsNullOrEmpty(container.validityMessage) ? container.validityMessage : eventMessage;
-        isValid = true;
+        isValid = false;
       }
 
-      // Only a failing level-to-volume table leaves isValid false after this call; the method
+      // A failing container or level-to-volume table leaves isValid false after this call; the method
       // still returns true.
       characteristic.init(container, 1000);
       if (!characteristic.isValid)
@@ -100,6 +101,7 @@ namespace IXRIRIO.StandardTrovis5007_TV4
       // mutable
       int nOffset = a_initialOffset;
 
+      isValid = true;
       CContainer container = createContainerFromData(a_parameters, ref nOffset);
       CContainerSystem containerSysten = createContainerSystemFromData(a_parameters, ref nOffset);
       CMedium medium = createMediumFromData(a_parameters, ref nOffset, a_mediumFlag);
@@ -110,7 +112,7 @@ namespace IXRIRIO.StandardTrovis5007_TV4
       if (!container.isValid || !isValid)
       {
         eventMessage = !string.IsNullOrEmpty(container.validityMessage) ? container.validityMessage : eventMessage;
-        isValid = true;
+        isValid = false;
       }
 
       medium.init(container, containerSysten);
