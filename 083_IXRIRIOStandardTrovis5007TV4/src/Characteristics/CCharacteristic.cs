@@ -276,8 +276,8 @@ namespace IXRIRIO.StandardTrovis5007_TV4.Characteristics
             else if (numberOfGridPointsToRemove < 0)
             {
                 // When too few points were selected, the fixed fractions are appended in full.
-                // This does not make up the exact shortfall, so the count check below can still
-                // fail.
+                // The points are then sorted by level and any surplus is removed where the curve
+                // is flattest.
                 foreach (var fraction in new List<double>() { 0, 0.023, 0.057, 0.099, 0.149, 0.207, 0.275, 0.360, 0.640, 0.725, 0.793, 0.851, 0.901, 0.943, 0.970, 1 })
                 {
                     gridPoints.Add(new CGridPoint
@@ -285,6 +285,12 @@ namespace IXRIRIO.StandardTrovis5007_TV4.Characteristics
                         level = a_container.height * fraction,
                         volume = a_container.getVolumeForLevel(a_container.height * fraction),
                     });
+                }
+
+                gridPoints.Sort((a, b) => a.level.CompareTo(b.level));
+                for (numberOfGridPointsToRemove = gridPoints.Count - gridPointCount; numberOfGridPointsToRemove > 0; numberOfGridPointsToRemove--)
+                {
+                    gridPoints.Remove(getClosestPoint(gridPoints));
                 }
             }
 
