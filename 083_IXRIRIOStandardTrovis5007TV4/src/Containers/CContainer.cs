@@ -300,6 +300,7 @@ namespace IXRIRIO.StandardTrovis5007_TV4.Containers
     // It will put a new characteristic container part with the calculated grid points
     public void init(List<CGridPoint> a_oldGridPoints, EPermissibleParameter a_permissibleParameter)
     {
+      parts.Clear();
       // Distribute calls to construtors depending on the container type
       switch (type)
       {
