@@ -286,7 +286,7 @@ namespace IXRIRIO.StandardTrovis5007_TV4.Media
                     return a_fValue / (this.m_fRhoStandardGas * 2.2046226);
 
                 case EMediumUnit.PERCENT:
-                    return a_fRelativeVolume;
+                    return a_fValue * a_fRelativeVolume / 100;
 
                 case EMediumUnit.LITER:
                     return a_fValue * this.m_fRhoFluid / (this.m_fRhoStandardGas * 1000);
@@ -344,7 +344,7 @@ namespace IXRIRIO.StandardTrovis5007_TV4.Media
                     // Only recomputed when the nominal-capacity type changed. The hydrostatic
                     // pressure uses g = 9.80665; the division by 100 sets the pressure unit.
                     demandedMaxDifferentialPressure = (fPerpLenght * (rhoFluid - rhoContainer) + a_container.measuringLineHeight *
-                        (rhoFluid - rhoMeasuringLine) + a_container.staticColumn * (rhoContainer - rhoMeasuringLine)) * 9.80665 * shrinkFactor / 100;
+                        (rhoFluid - rhoMeasuringLine) + a_container.staticColumn * (rhoContainer - rhoMeasuringLine)) * 9.80665 / 100;
                 }
 
                 // With pressure data the densities are solved backwards from the demanded range,
