@@ -25,6 +25,7 @@ namespace IXRIRIO.StandardTrovis5007_TV4.Media.DensityCalculation
         private readonly int m_hardwareTemperature;
         private readonly int m_faktorX;
         private readonly int m_liquidDensityFactor;
+        private readonly int m_pipeDensityFactor;
 
         public int LiquidDensity
         {
@@ -46,6 +47,7 @@ namespace IXRIRIO.StandardTrovis5007_TV4.Media.DensityCalculation
             m_isPipeInside           = a_isPipeInside;
             LiquidDensity            = a_liquidDensity;
             m_liquidDensityFactor    = a_liquidDensityFactor;
+            m_pipeDensityFactor      = a_pipeDensityFactor;
             TankDensity              = a_tankDensity;
             MeasuringPipeDensity     = a_measuringPipeDensity;
             m_isDensityCalculationManual = a_isDensityCalculationManual;
@@ -83,9 +85,9 @@ namespace IXRIRIO.StandardTrovis5007_TV4.Media.DensityCalculation
 
                     // Manual mode uses the operating pressure, and automatic mode with a known
                     // medium does too for the manual-correction path, instead of the sensor value.
-                    this.MeasuringPipeDensity = this.calculateDensity(m_manualGasColumnCorrection, m_operatingPressureAbsolute, m_ambientTemperature, () =>
+                    this.MeasuringPipeDensity = this.calculateDensity(m_manualGasColumnCorrection, manualOperatingPressureRelative, m_ambientTemperature, () =>
                     {
-                        return CPipeDensity.Instance.CalculateDensity(manualOperatingPressureRelative, this.m_liquidDensityFactor, this.m_densityMedium, this.m_ambientTemperature * 10, xFactor);
+                        return CPipeDensity.Instance.CalculateDensity(manualOperatingPressureRelative, this.m_pipeDensityFactor, this.m_densityMedium, this.m_ambientTemperature * 10, xFactor);
                     });
                 }
                 else
@@ -107,7 +109,7 @@ namespace IXRIRIO.StandardTrovis5007_TV4.Media.DensityCalculation
 
                     MeasuringPipeDensity = this.calculateDensity(m_manualGasColumnCorrection, m_operatingPressureAbsolute, m_ambientTemperature, () =>
                     {
-                        return CPipeDensity.Instance.CalculateDensity(manualOperatingPressureRelative, this.m_liquidDensityFactor, this.m_densityMedium, this.m_ambientTemperature * 10, xFactor);
+                        return CPipeDensity.Instance.CalculateDensity(manualOperatingPressureRelative, this.m_pipeDensityFactor, this.m_densityMedium, this.m_ambientTemperature * 10, xFactor);
                     });
                 }
                 else
@@ -135,7 +137,7 @@ namespace IXRIRIO.StandardTrovis5007_TV4.Media.DensityCalculation
                 case EGasColumnCorrection.Automatic:
                     if (m_densityMedium != EDensityMedium.Unknown)
                     {
-                        return CPipeDensity.Instance.CalculateDensity(a_pressure, this.m_liquidDensityFactor, this.m_densityMedium, a_temperature * 10, m_faktorX);
+                        return CPipeDensity.Instance.CalculateDensity(a_pressure, this.m_pipeDensityFactor, this.m_densityMedium, a_temperature * 10, m_isPipeInside ? m_faktorX : 100);
                     }
                     break;
                 default:
