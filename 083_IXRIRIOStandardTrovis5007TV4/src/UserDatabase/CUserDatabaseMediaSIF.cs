@@ -52,8 +52,8 @@ namespace IXRIRIO.StandardTrovis5007_TV4.UserDatabase
 		{
 			CTrovisTreeItemsQueue queue = new CTrovisTreeItemsQueue(a_params);
 			
-			// Skip counts must match onUpdateToSIF, which reads 1 unit string and 1 medium id in
-			// place of these 18. Changing either side shifts every following value.
+			// The list starts with the 13 container and 5 vehicle items that updateMediumData reads
+			// below; onUpdateToSIF's list has 1 unit string in their place.
 			queue.skipParams(18);
 			queue.applyStringValue(m_nextTV4MediumInfo.gas);
 			queue.skipParams(1);
@@ -75,13 +75,10 @@ namespace IXRIRIO.StandardTrovis5007_TV4.UserDatabase
 			{
 				queue.applyIntValue((int)m_nextTV4MediumInfo.densityCalculation);
 				
-				// Unknown is skipped instead of written. The reader adds 1 to the stored value, so
+				// Unknown is skipped instead of written: the device value is the enum value, 0..6, so
 				// Unknown has no device value of its own.
 				if (m_nextTV4MediumInfo.mediumForDensityCorrection != EDensityMedium.Unknown)
 				{
-					// The raw enum value is written here without subtracting 1, while
-					// onUpdateToSIF adds 1 on read. A round trip therefore does not return the
-					// same value.
 					queue.applyIntValue((int)m_nextTV4MediumInfo.mediumForDensityCorrection);
 				}
 				else
@@ -132,9 +129,8 @@ namespace IXRIRIO.StandardTrovis5007_TV4.UserDatabase
 			if(queue.count >= 3)
 			{
 				densityCalculation = (EDensityCalculation)queue.dequeueIntValue();
-				// The stored value is zero-based, while the enum reserves the value below 1 for
-				// Unknown.
-				mediumForDensityCorrection = (EDensityMedium)(queue.dequeueIntValue() + 1);
+				// The stored value is the enum value itself, e.g. 0 is AR, as written above.
+				mediumForDensityCorrection = (EDensityMedium)queue.dequeueIntValue();
 				// Stored as an integer in ten-thousandths, e.g. 9500 gives 0.95.
 				operatingFillingLimit =  queue.dequeueIntValue() * 0.0001;
 			}
