@@ -858,7 +858,7 @@ namespace IXRIRIO.StandardTrovisCommonSIF.EventLogging
 
             // The read always starts from counter 0, so the whole ring up to the current total is
             // requested, capped at parameterCount entries.
-            var communicationItems = new List<TEventLoggingCommunicationItem>(getCommunicationItems(m_eventLoggingConfiguration.eventLoggingFields, nTotalCounter.Value, 0));
+            var communicationItems = new List<TEventLoggingCommunicationItem>(getCommunicationItems(m_eventLoggingConfiguration.eventLoggingFields, nTotalCounter.Value, 0) ?? Enumerable.Empty<TEventLoggingCommunicationItem>());
             // No communication items means the counter yielded no entries, or
             // getCommunicationItems returned null because of a chunk size of 0. Either way the
             // data is treated as consistent and empty.
