@@ -82,16 +82,22 @@ public class CConvert
       return (string) null;
     int iconIndex = iconItem.iconIndex;
     string text = value;
-    double rawValue = (double) (float) ((double) float.Parse(text) / factor);
+    double rawValue = 0.0;
+    bool mapped = false;
     for (int index = 0; index < mappingCount; ++index)
     {
       double mappedValue = a_data[5 + index * 2].doubleValue;
       string mappedText = a_data[6 + index * 2].Value;
       if (text == mappedText)
+      {
         rawValue = (double) (float) mappedValue;
+        mapped = true;
+      }
     }
+    if (!mapped)
+      rawValue = (double) (float) ((double) float.Parse(text) / factor);
     // The cast to byte keeps only a byte-sized raw value, e.g. 25.0 becomes "19". A mapped text
-    // found below replaces the scaled value before this step.
+    // found above is used in place of the scaled value.
     value = ((byte) rawValue).ToString("X2");
     // With neither an icon match nor a blank entry, the status byte stays "00".
     string status = "00";
@@ -208,14 +214,20 @@ public class CConvert
       return (string) null;
     string text = value;
     int iconIndex = iconItem.iconIndex;
-    float rawValue = (float) ((double) float.Parse(text) / factor);
+    float rawValue = 0.0f;
+    bool mapped = false;
     for (int index = 0; index < mappingCount; ++index)
     {
       double mappedValue = a_data[5 + index * 2].doubleValue;
       string mappedText = a_data[6 + index * 2].Value;
       if (text == mappedText)
+      {
         rawValue = (float) mappedValue;
+        mapped = true;
+      }
     }
+    if (!mapped)
+      rawValue = (float) ((double) float.Parse(text) / factor);
     value = "";
     // GetBuffer returns the whole internal array, but only its first four bytes, the written
     // float, are read.
@@ -688,7 +700,7 @@ public class CConvert
   {
     if (a_data[0].Value == "")
       return "";
-    return (DateTime.Parse(a_data[0].Value, (IFormatProvider) CultureInfo.InvariantCulture) - new DateTime(1970, 1, 1, 0, 0, 0, 0)).TotalSeconds.ToString();
+    return (DateTime.Parse(a_data[0].Value, (IFormatProvider) CultureInfo.InvariantCulture).ToUniversalTime() - new DateTime(1970, 1, 1, 0, 0, 0, 0)).TotalSeconds.ToString();
   }
 
   public static TConvertInResult ConvertValueExFieldIconToProcessed(
