@@ -4,6 +4,7 @@ using IXRIRIO.PureBaseTools;
 using IXRIRIO.TrovisView4SettingsManager;
 using IXRIRIO.TV4Interfaces;
 using System;
+using System.Runtime.ExceptionServices;
 using System.Threading;
 using System.Threading.Tasks;
 
@@ -58,7 +59,22 @@ namespace IXRIRIO.TrovisView4Logic
                     return;
                 }
                 m_bLoadStarted = true;
-                m_loadTask = Task.Run(() => loadInternal());
+                m_loadTask = Task.Run(() =>
+                {
+                    try
+                    {
+                        loadInternal();
+                    }
+                    catch (Exception ex)
+                    {
+                        if (!m_bLoadCompledted)
+                        {
+                            m_loadException = ex;
+                            m_loadCompleted.Set();
+                        }
+                        throw;
+                    }
+                });
             }
         }
 
@@ -73,6 +89,10 @@ namespace IXRIRIO.TrovisView4Logic
         {
             // Waits forever if beginLoad is never called.
             m_loadCompleted.WaitOne();
+            if (m_loadException != null)
+            {
+                ExceptionDispatchInfo.Capture(m_loadException).Throw();
+            }
         }
 
         private void loadInternal()
@@ -187,6 +207,7 @@ namespace IXRIRIO.TrovisView4Logic
 
         private volatile bool m_bLoadCompledted;
         private volatile bool m_bLoadStarted;
+        private volatile Exception m_loadException;
         private Task m_loadTask;
         private ManualResetEvent m_loadCompleted = new ManualResetEvent(false);
         protected Thread m_logicThread;
