@@ -47,11 +47,11 @@ namespace IXRIRIO.TrovisView4Logic {
                 return false;
             }
 
-            // Removes the first equal value, which may belong to another key when values repeat
-            // and so leaves the value list out of step with the key list.
-            m_values.Remove(m_dict[key]);
+            // Removes the value at the key's position so the value list stays in step with the key list.
+            int i = m_keys.IndexOf(key);
+            m_values.RemoveAt(i);
             m_dict.Remove(key);
-            m_keys.Remove(key);
+            m_keys.RemoveAt(i);
 
             return true;
         }
@@ -72,11 +72,15 @@ namespace IXRIRIO.TrovisView4Logic {
         public TValue this[TKey key] {
             get { return m_dict[key]; }
             set {
-                // Setting a new key this way adds it to the dictionary, but IndexOf returns -1 and
-                // the list assignment then throws.
+                // Setting a new key this way appends it to the lists as well.
                 m_dict[key] = value;
                 int i = m_keys.IndexOf(key);
-                m_values[i] = value;
+                if (i < 0) {
+                    m_keys.Add(key);
+                    m_values.Add(value);
+                } else {
+                    m_values[i] = value;
+                }
             }
         }
 
