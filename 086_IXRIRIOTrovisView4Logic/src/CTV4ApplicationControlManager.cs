@@ -234,7 +234,7 @@ namespace IXRIRIO.TrovisView4Logic
             ITV4DirectoryTreeNode dirToOpen = getNextVisibleParentDirectory(m_currentDirectory);
             while (dirToOpen != null && !openDirectory(dirToOpen))
             {
-                dirToOpen = getNextVisibleParentDirectory(dirToOpen);
+                dirToOpen = dirToOpen.parentDirectoryTreeNode == null ? null : getNextVisibleParentDirectory((ITV4DirectoryTreeNode)dirToOpen.parentDirectoryTreeNode);
             }
 
             if (dirToOpen == null)
