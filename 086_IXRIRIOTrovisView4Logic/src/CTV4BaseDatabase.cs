@@ -699,7 +699,7 @@ namespace IXRIRIO.TrovisView4Logic
             if(bInvokeEvent)
             {
                 // This runs on a timer thread and not on the UI thread.
-                xmlFileChangedEvent.Invoke(this, EventArgs.Empty);
+                xmlFileChangedEvent?.Invoke(this, EventArgs.Empty);
             }
         }
 
