@@ -782,14 +782,14 @@ namespace IXRIRIO.TrovisView4Logic
             }
         }
         /// <summary>
-        /// Reads slot 0 from the current directory and expects it to be non-null. The timer fires
-        /// at once only when cyclicTime is greater than 0. The command receives a copy of the list,
+        /// Reads slot 0 from the current directory, which may be null. The timer fires at once
+        /// only when slot 0 is set and its cyclicTime is greater than 0. The command receives a copy of the list,
         /// so later changes to the list do not affect a command already queued.
         /// </summary>
         private void startOnlineMode(bool a_bInsertAtTopOfQueue)
         {
             m_OnlineDirectoriesList[0] = applicationControlManager.currentDirectory;
-            if (m_OnlineDirectoriesList[0].treeItemDirectory.cyclicTime > 0)
+            if (m_OnlineDirectoriesList[0] != null && m_OnlineDirectoriesList[0].treeItemDirectory.cyclicTime > 0)
             {
                 m_onlineCycleTimer.Change(0, Timeout.Infinite);
             }
