@@ -370,6 +370,7 @@ namespace IXRIRIO.TrovisView4Logic
             // Pauses nest: each call must be matched by one resumeDatabaseProcessing, and
             // processing stays blocked until the count is back to zero.
             m_nPauseDatabaseProcessing++;
+            Thread.MemoryBarrier();
 
             // Spins until the worker leaves database processing. Pumping invokes is needed because
             // the worker marshals work to the invoke thread during processing; without it both
@@ -387,10 +388,15 @@ namespace IXRIRIO.TrovisView4Logic
         /// </summary>
         internal bool beginDatabaseProcessing()
         {
-            if (m_nPauseDatabaseProcessing > 0)
-                return false;
-
             m_bInDatabaseProcessing = true;
+            Thread.MemoryBarrier();
+
+            if (m_nPauseDatabaseProcessing > 0)
+            {
+                m_bInDatabaseProcessing = false;
+                return false;
+            }
+
             return true;
         }
 
@@ -1076,14 +1082,19 @@ namespace IXRIRIO.TrovisView4Logic
                 m_onlineReadedParametersList.Clear();
             }
 
-            // While a pause is pending, the values collected this round are already cleared and
-            // are lost, not deferred.
-            if (m_nPauseDatabaseProcessing > 0)
-                return;
-
             // This flag makes pauseDatabaseProcessing wait until the current round has finished
             // writing to the database.
             m_bInDatabaseProcessing = true;
+            Thread.MemoryBarrier();
+
+            // While a pause is pending, the values collected this round are already cleared and
+            // are lost, not deferred.
+            if (m_nPauseDatabaseProcessing > 0)
+            {
+                m_bInDatabaseProcessing = false;
+                return;
+            }
+
             try
             {
                 List<CTV4CommunicationParameter> newCommParameters = new List<CTV4CommunicationParameter>(parameterList.Count);
