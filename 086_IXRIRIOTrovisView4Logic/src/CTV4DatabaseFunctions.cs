@@ -266,7 +266,7 @@ namespace IXRIRIO.TrovisView4Logic
       IList<IBaseTreeNode> nodes = m_Database.currentTreeTable.getParameterTreeNodes(a_Parameter);
       // A parameter counts as visible only if its own flag is set and at least one of its tree
       // nodes is visible. Having no nodes means not visible.
-      if (!a_Parameter.visibleFlag)
+      if (!a_Parameter.visibleFlag || nodes == null)
       {
         return false;
       }
