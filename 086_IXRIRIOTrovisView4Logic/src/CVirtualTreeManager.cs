@@ -955,7 +955,8 @@ namespace IXRIRIO.TrovisView4Logic
                 else
                     continue; //could happen if order in tree is wrong
 
-                int nLinkedID = int.Parse(treeTable.getItem("LinkedID", i));
+                int nLinkedID;
+                int.TryParse(treeTable.getItem("LinkedID", i), out nLinkedID);
                 string strLinkedType = treeTable.getItem("LinkedType", i);
 
                 // The strings must match the runtime type names written by saveTreeNode. Renaming
