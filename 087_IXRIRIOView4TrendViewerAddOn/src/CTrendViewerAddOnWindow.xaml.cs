@@ -507,11 +507,17 @@ namespace IXRIRIO.View4.TrendViewerAddOn
         // updates the title.
         this.samplingTime = TTrendViewerSamplingTimes.INVALID;
       }
+      else if ((this.onlineModeType == TTrendViewOnlineModeType.INDIVIDUAL_ONLINE_MODE) &&
+        (this.samplingTime == TTrendViewerSamplingTimes.INVALID))
+      {
+        this.samplingTime = TTrendViewerSamplingTimes.MAX;
+      }
       if ((this.internalOnlineModeType == TTrendViewOnlineModeType.ONLINE_WITH_MAINAPP) &&
         (this.applicationRemoteControl.isOnlineMode == true))
       {
         this.isTrendViewerOnline = true;
       }
+      this.checkOnlineModeType();
       this.updateWindowTitle();
     }
 
