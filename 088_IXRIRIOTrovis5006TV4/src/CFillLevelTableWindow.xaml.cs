@@ -81,7 +81,7 @@ namespace IXRIRIO.Trovis5006_TV4
             // g in m/s², divided by 100.
             item.dp100 = this.m_medium.GetDP(a_fHeight, this.m_container.GetH()) + this.containerHs * (this.m_medium.RRho_FL - this.m_medium.RRho_GL) * 9.80665 * this.m_medium.getSFactor() / 100.0;
 
-            double fillingMlcncapacity = this.m_container.GetFilling(this.referenceHeight) * this.m_medium.getSFactor() * this.m_medium.getSFactor() * this.m_medium.getSFactor();
+            double fillingMlcncapacity = this.m_container.GetFilling(this.referenceHeight);
             // An MCN container uses the volume of the last stored point as full scale, otherwise
             // the volume at the reference height.
             double fillingMlcncapacityRef = this.m_container.IsMCN() ? this.m_container.Line[15, 1] : fillingMlcncapacity;
@@ -224,7 +224,7 @@ namespace IXRIRIO.Trovis5006_TV4
                 // adds none.
                 if (!this.m_container.IsMCN() && i > 0 && this.m_container.Line[i - 1, 0] < this.referenceHeight && this.referenceHeight < this.m_container.Line[i, 0])
                 {
-                    this.addItem("SCN", this.referenceHeight, fillingMlcncapacity, currentMf);
+                    this.addItem("SCN", this.referenceHeight, this.m_container.GetFilling(this.referenceHeight), currentMf);
                 }
                 this.addItem(strID, this.m_container.Line[i, 0], this.m_container.Line[i, 1], currentMf);
             }
