@@ -224,7 +224,7 @@ namespace IXRIRIO.Trovis5006_TV4
 		/// </summary>
 		private void loadDataRow(int a_nRowIndex)
 		{
-			if (dataTable.getRowCount() < a_nRowIndex)
+			if (a_nRowIndex < 0 || dataTable.getRowCount() <= a_nRowIndex)
 			{
 				return;
 			}
@@ -248,6 +248,10 @@ namespace IXRIRIO.Trovis5006_TV4
 				lineGasDensity = convertStringToDouble(row[dataTable.indexOfColumn(STR_DB_COL_DICHTEGL)]);
 			}
 			catch (IOException ex)
+			{
+				((IMessageBoxProvider)m_applicationInfo.getAdditionalValue("MessageBoxProvider")).Show(ex.Message, m_applicationInfo.applicationTitle, ProviderMessageBoxButtons.OK, ProviderMessageBoxIcon.Information);
+			}
+			catch (FormatException ex)
 			{
 				((IMessageBoxProvider)m_applicationInfo.getAdditionalValue("MessageBoxProvider")).Show(ex.Message, m_applicationInfo.applicationTitle, ProviderMessageBoxButtons.OK, ProviderMessageBoxIcon.Information);
 			}
