@@ -213,7 +213,7 @@ namespace IXRIRIO.Trovis5006_TV4
                 // converted so that the limit of 2 applies on a common scale.
                 if (this.getMedium(1).NUnit < TMediumNUnits.NUNIT_N_M3_MIN)
                 {
-                    dFillingTime /= 3600;
+                    dFillingTime /= 1; // hourly rates already give the time in hours
                 }
                 else
                 {
