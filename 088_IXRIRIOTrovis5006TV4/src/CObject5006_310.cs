@@ -89,9 +89,9 @@ namespace IXRIRIO.Trovis5006_TV4
             }
             else
             {
-                // Scales the ratio by the container limit over the effective limit; for example a
-                // container limit of 80, an effective limit of 40 and a ratio of 0.3 gives 60.
-                var dLimitN = (int)((100 * this.container.limitVolumeInPercent * medium.RRho_FL_mix) / dMaxOperating / medium.RRho_FL + 0.01);
+                // Scales the ratio by the container limit over the medium limit; for example a
+                // container limit of 80, a medium limit of 40 and a ratio of 0.3 gives 60.
+                var dLimitN = (int)((100 * this.container.limitVolumeInPercent * medium.RRho_FL_mix) / medium.limitInPercent / medium.RRho_FL + 0.01);
                 var dLimit_Operating = 100.0;
                 if (dLimitN < 100.0)
                     dLimit_Operating = (double)dLimitN;
