@@ -231,8 +231,8 @@ namespace IXRIRIO.Trovis5006_TV4
         /// <param name="a_nRowIndex">Curren row</param>
         private void loadDataRow(int a_nRowIndex)
         {
-            // exit if the row index is beyond the table
-            if (dataTable.getRowCount() < a_nRowIndex)
+            // exit if the row index lies outside the table
+            if (a_nRowIndex < 0 || dataTable.getRowCount() <= a_nRowIndex)
             {
                 return;
             }
@@ -263,7 +263,15 @@ namespace IXRIRIO.Trovis5006_TV4
 
                 // The bottom shape is stored as an integer code; it is parsed here and written
                 // back with ToString when saving.
-                bottom = int.Parse(rowItem[dataTable.indexOfColumn(STR_DB_COL_BODENFORM)]);
+                int nBottom;
+                if (int.TryParse(rowItem[dataTable.indexOfColumn(STR_DB_COL_BODENFORM)], out nBottom))
+                {
+                    bottom = nBottom;
+                }
+                else
+                {
+                    ClearValue(bottomProperty);
+                }
 
                 bottomRadius = rowItem[dataTable.indexOfColumn(STR_DB_COL_RADIUS_R)];
 
