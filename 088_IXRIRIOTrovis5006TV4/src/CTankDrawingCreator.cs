@@ -277,7 +277,7 @@ namespace IXRIRIO.Trovis5006_TV4
             {
                 fMaxSize = L;
             }
-            if (D > H)
+            if (D > fMaxSize)
             {
                 fMaxSize = D;
             }
