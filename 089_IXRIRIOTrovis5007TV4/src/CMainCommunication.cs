@@ -99,7 +99,7 @@ namespace IXRIRIO.Trovis5007_TV4
             try
             {
                 // Unlike the pre-write, the adapter is obtained only when there is data to write,
-                // and the outcome is always reported as true.
+                // and the outcome is reported as true when nothing is written.
                 int nDataSize = a_data.Count - 2;
                 if (nDataSize > 0)
                 {
@@ -115,6 +115,7 @@ namespace IXRIRIO.Trovis5007_TV4
                     m_commEvent.WaitOne();
                     communication.errorResultEvent -= new TV4Interfaces.ErrorEventHandler(communication_errorResultEvent);
                     communication.writeAsyncResultEvent -= new TV4Interfaces.WriteResultEventHandler(communication_writeAsyncResultEvent);
+                    return m_bCommResult;
                 }
             }
             finally
