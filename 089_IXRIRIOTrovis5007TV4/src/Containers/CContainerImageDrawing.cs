@@ -32,9 +32,9 @@ namespace IXRIRIO.Trovis5007_TV4.Containers
             // shortened by it so that the ends fit inside the total length.
             Double lTrapeze = lFlangingRadius - System.Math.Sqrt((lFlangingEdgeRadius + (lCylindricRadiusMinusFlangingRadius) - lFlangingRadius) * (lFlangingEdgeRadius - (lCylindricRadiusMinusFlangingRadius) - lFlangingRadius));
             Double lHalfLength = (lLength / 2) - (lTrapeze);
-            // The angle at which the corner arc meets the dished-end arc; it is undefined when
-            // both radii are equal.
-            Double lPhi = System.Math.Asin((lWidth / 2 - lFlangingEdgeRadius) / (lFlangingRadius - lFlangingEdgeRadius));
+            // The angle at which the corner arc meets the dished-end arc; when both radii are
+            // equal the ends are hemispherical and the angle is a right angle.
+            Double lPhi = (lFlangingRadius == lFlangingEdgeRadius) ? System.Math.PI / 2 : System.Math.Asin((lWidth / 2 - lFlangingEdgeRadius) / (lFlangingRadius - lFlangingEdgeRadius));
             Double lRadiiIntersectionPointX = lLength / 2 - lFlangingRadius + (lFlangingRadius - lFlangingEdgeRadius) * System.Math.Cos(lPhi) + lFlangingEdgeRadius * System.Math.Cos(lPhi);
             Double lRadiiIntersectionPointY = lFlangingRadius * System.Math.Sin(lPhi);
 
