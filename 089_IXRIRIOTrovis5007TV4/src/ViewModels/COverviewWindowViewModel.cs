@@ -285,6 +285,7 @@ namespace IXRIRIO.Trovis5007_TV4.ViewModels
             m_communication.errorResultEvent += Communication_errorResultEvent;
 
             // Handlers are subscribed before the read is started so that no result can be missed.
+            IsReadCommandInQueue = true;
             m_communication.readAsync(m_cellRangeSspID);
         }
 
