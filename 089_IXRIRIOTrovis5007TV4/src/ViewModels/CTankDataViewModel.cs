@@ -74,10 +74,10 @@ namespace IXRIRIO.Trovis5007_TV4.ViewModels
             m_medium.init(m_container, m_containerSystem);
             m_medium.IsMinDP100Valid = a_measuringCellInfo.UpperLimit >= m_medium.minDifferentialPressure;
             m_medium.IsMaxDP100Valid = (a_measuringCellInfo.LowerLimit <= m_medium.maxDifferentialPressure) && (a_measuringCellInfo.UpperLimit >= m_medium.maxDifferentialPressure);
-            // Here the rounding is to whole numbers, unlike the two decimals used in the
+            // Here the rounding is to two decimals, the same as in the
             // constructor.
-            MinDifferentialPressure = Math.Round(m_medium.minDifferentialPressure);
-            MaxDifferentialPressure = Math.Round(m_medium.maxDifferentialPressure);
+            MinDifferentialPressure = Math.Round(m_medium.minDifferentialPressure, 2);
+            MaxDifferentialPressure = Math.Round(m_medium.maxDifferentialPressure, 2);
             IsValid = m_medium.IsMinDP100Valid && m_medium.IsMaxDP100Valid;
         }
     }
