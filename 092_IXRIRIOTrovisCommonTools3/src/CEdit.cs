@@ -394,9 +394,9 @@ namespace IXRIRIO.TrovisCommonTools3
 				dlg.isMinutesAvailable = a_data[4].Value.Contains("M");
 				dlg.isSecondsAvailable = a_data[4].Value.Contains("S");
 
-				// Unlike EditLineXY, there is no check that the application exists before its main
-				// window is used.
-				dlg.Owner = Application.Current.MainWindow;
+				// As in EditLineXY, the owner is set only when an application exists.
+				if (Application.Current != null)
+					dlg.Owner = Application.Current.MainWindow;
 
 				bool? result = dlg.ShowDialog();
 				if (result != true)
