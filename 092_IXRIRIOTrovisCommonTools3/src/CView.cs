@@ -137,7 +137,7 @@ namespace IXRIRIO.TrovisCommonTools3
 				{
 					pan.RowDefinitions.Add(new RowDefinition { MinHeight = 65 });
 					pan.Children.Add(bar);
-					bar.SetValue(Grid.RowProperty, i);
+					bar.SetValue(Grid.RowProperty, pan.RowDefinitions.Count - 1);
 					bar.MinWidth = 600;
 					bar.MinHeight = 65;
 					bar.MaxHeight = 150;
@@ -706,7 +706,7 @@ namespace IXRIRIO.TrovisCommonTools3
 					ShadowDepth = 0
 				};
 			}
-			a_applicationInfo.getDatabase().setAdditionalValue("guiElement", ctrlIconPanel);
+			a_applicationInfo.setAdditionalValue("guiElement", ctrlIconPanel);
 		}
 	}
 }
