@@ -114,7 +114,12 @@ namespace IXRIRIO.TV4DatabasePrinter
                     MessageBoxButton.OK,
                     MessageBoxImage.Hand
                 );
+                // PrintDialog_Activated may be waiting for this method; with no preview left to
+                // build it stops waiting instead of building one for the closed dialog.
+                m_bPreviewRequested = false;
+                m_bPreviewFinished = true;
                 Close();
+                return;
             }
 
 
@@ -125,6 +130,7 @@ namespace IXRIRIO.TV4DatabasePrinter
                 iSelPrinter = 0;
                 comboBox1.SelectedIndex = iSelPrinter;
                 string sDefaultPrinter = (string)comboBox1.SelectedValue;
+                m_pageSet.PrinterSettings.PrinterName = sDefaultPrinter;
             }
             else
                 comboBox1.SelectedIndex = iSelPrinter;
@@ -150,7 +156,7 @@ namespace IXRIRIO.TV4DatabasePrinter
             // Waits for Loaded to finish before building the preview, pumping events meanwhile.
             // After 5 seconds the preview is built anyway. Once a preview is built
             // m_bPreviewRequested is false, so later activations skip this loop.
-            while( m_bPreviewRequested )
+            while( m_bPreviewRequested && !m_bCalcRunning )
             {
                 SubstDoEvents();
 
@@ -555,7 +561,10 @@ namespace IXRIRIO.TV4DatabasePrinter
             }
             catch( SystemException ex )
             {
-                ex.Message.ToString();
+                m_bPrintActive = false;
+                EnableDialog( true );
+                progressHide();
+                MessageBox.Show( ex.Message, PrintData.Translate( "TV4Print.Setup_DlgTitle" ), MessageBoxButton.OK, MessageBoxImage.Hand );
             }
         }
 
@@ -665,7 +674,7 @@ namespace IXRIRIO.TV4DatabasePrinter
 
         public bool Stop
         {
-            get { return !m_bCalcRunning; }
+            get { return !m_bCalcRunning || StopRequested; }
         }
         #endregion
 
@@ -727,12 +736,10 @@ namespace IXRIRIO.TV4DatabasePrinter
             }
             set
             {
-                // While a stop is requested, progress updates are ignored and m_bCalcRunning is
-                // cleared; the pump still runs so the UI keeps responding while the build winds
-                // down.
+                // While a stop is requested, progress updates are ignored; the pump still runs so
+                // the UI keeps responding while the build winds down.
                 if( StopRequested )
                 {
-                    m_bCalcRunning = false;
                     SubstDoEvents();
                     return;
                 }
