@@ -112,13 +112,16 @@ namespace IXRIRIO.TWizard
                 if (m_bAutoOnlineModeChange &&
                     m_AutoOnlineModeCondition.currentValue)
                 {
-                    // Goes online when the current mode differs from the target, otherwise
-                    // offline; moving on is then allowed without checking the resulting mode.
+                    // Switches to the target mode when the current mode differs from it; moving
+                    // on is then allowed only once the target mode is reached.
                     if (m_bTargetOnlineMode != m_applicationRemoteControl.isOnlineMode)
-                        m_applicationRemoteControl.goOnline();
-                    else
-                        m_applicationRemoteControl.goOffline();
-                    l_tmpPage.allowMoveNext = true;
+                    {
+                        if (m_bTargetOnlineMode)
+                            m_applicationRemoteControl.goOnline();
+                        else
+                            m_applicationRemoteControl.goOffline();
+                    }
+                    l_tmpPage.allowMoveNext = m_applicationRemoteControl.isOnlineMode == m_bTargetOnlineMode;
                 }
                 else
                 {
