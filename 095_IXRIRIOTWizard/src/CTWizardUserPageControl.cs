@@ -73,7 +73,7 @@ namespace IXRIRIO.TWizard
             {
                 string path = m_valueResolver.parseText(((CLString)a_entry.Value.entryValue).rawValue, true);
                 
-                if(path.ToLower().StartsWith("http://") == false)
+                if(path.ToLower().StartsWith("http://") == false && path.ToLower().StartsWith("https://") == false)
                     path = Path.Combine(m_strImageDirectory, path);
 
                 ((CMediaPlayer)a_frameworkElement).openFile(path);
