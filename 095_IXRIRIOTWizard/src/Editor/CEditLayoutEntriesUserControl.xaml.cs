@@ -365,9 +365,9 @@ namespace IXRIRIO.TWizard.Editor
 
 			--newIndex;
 
-			if (newIndex >= 0)
+			ListViewItem itemBottom = (newIndex >= 0) ? m_ctrlLayoutEntriesListView.ItemContainerGenerator.ContainerFromIndex(newIndex) as ListViewItem : null;
+			if (itemBottom != null)
 			{
-				ListViewItem itemBottom = m_ctrlLayoutEntriesListView.ItemContainerGenerator.ContainerFromIndex(newIndex) as ListViewItem;
 				LinearGradientBrush brush = (itemBottom.Background as LinearGradientBrush).Clone();
 				brush.GradientStops[2].Color = Colors.DarkGray;
 				itemBottom.Background = brush;
@@ -415,6 +415,11 @@ namespace IXRIRIO.TWizard.Editor
 			foreach (CLayoutTableEntry item in currentLayoutTable.layoutEntries)
 			{
 				ListViewItem elem = m_ctrlLayoutEntriesListView.ItemContainerGenerator.ContainerFromItem(item) as ListViewItem;
+				if (elem == null)
+				{
+					++i;
+					continue;
+				}
 
 				Point location = elem.TransformToVisual(m_ctrlLayoutEntriesListView).Transform(new Point(0, elem.ActualHeight));
 				if (location.Y > point.Y)
@@ -433,7 +438,7 @@ namespace IXRIRIO.TWizard.Editor
 
 			// A drag only counts if it began on a row of this list; a mouse-up or a fresh press
 			// clears the flag.
-			CLayoutTableEntry item = e.Data.GetData(typeof(CTWizardLayoutTableEntry)) as CLayoutTableEntry;
+			CLayoutTableEntry item = (e.Data.GetData(typeof(CTWizardLayoutTableEntry)) ?? e.Data.GetData(typeof(CLayoutTableEntry))) as CLayoutTableEntry;
 
 			int startIndex = currentLayoutTable.layoutEntries.IndexOf(item);
 			int endIndex = getTargetIndex(e);
