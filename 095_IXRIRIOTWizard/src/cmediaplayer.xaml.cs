@@ -81,8 +81,10 @@ namespace IXRIRIO.TWizard
         private void m_ctrlMediaElement_MediaOpened(object sender, RoutedEventArgs e)
         {
             // The slider range is in seconds, e.g. a 90.5 s clip gives Maximum 90.5.
+            m_bInTimerTick = true;
             m_ctrlSlider.Maximum = m_ctrlMediaElement.NaturalDuration.TimeSpan.TotalSeconds;
             m_ctrlSlider.Value = 0;
+            m_bInTimerTick = false;
         }
 
         private void m_ctrlSlider_ValueChanged(object sender, RoutedPropertyChangedEventArgs<double> e)
@@ -106,7 +108,7 @@ namespace IXRIRIO.TWizard
         private void m_ctrlPlayButton_Click(object sender, RoutedEventArgs e)
         {
             // At the end, restart from zero instead of playing from the end.
-            if (m_ctrlMediaElement.Position == m_ctrlMediaElement.NaturalDuration.TimeSpan)
+            if (m_ctrlMediaElement.NaturalDuration.HasTimeSpan && m_ctrlMediaElement.Position == m_ctrlMediaElement.NaturalDuration.TimeSpan)
                 m_ctrlMediaElement.Position = new TimeSpan(0, 0, 0);
 
             m_ctrlMediaElement.Play();
