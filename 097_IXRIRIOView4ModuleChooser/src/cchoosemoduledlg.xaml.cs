@@ -717,7 +717,7 @@ namespace IXRIRIO.View4ModuleChooser
                         selectedModuleVersion = moduleItem;
                         foreach (TreeViewItem versionItem in moduleItem.Items)
                         {
-                            if (((CVersionInfo)versionItem.Header).version == selectedDevice.version)
+                            if (((CVersionInfo)versionItem.Header).version == selectedDevice.version && versionItem.IsEnabled)
                             {
                                 selectedModuleVersion = versionItem;
                                 break;
