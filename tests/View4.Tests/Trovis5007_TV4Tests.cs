@@ -1,4 +1,6 @@
 using System;
+using System.Collections.Generic;
+using IXRIRIO.CoreObjects;
 using IXRIRIO.StandardTrovis5007_TV4.Containers;
 using IXRIRIO.Trovis5007_TV4;
 using Xunit;
@@ -51,6 +53,27 @@ namespace View4.Tests
 			Assert.Equal(5 * Math.PI, data[8].doubleValue, 6);
 			Assert.Equal(500000, data[17].doubleValue, 3);
 			Assert.Equal(5 * Math.PI * 1e5, data[18].doubleValue, 3);
+		}
+
+		[Fact]
+		public void postWriteReportsAFailedWrite()
+		{
+			IXRIRIO.TV4Interfaces.ErrorEventHandler onError = null;
+			var adapter = CStub<IXRIRIO.TV4Interfaces.IEasyCommunicationAdapter>.create(new Dictionary<string, Func<object[], object>>
+			{
+				{ "add_errorResultEvent", a => onError = (IXRIRIO.TV4Interfaces.ErrorEventHandler)a[0] },
+				{ "writeAsync", a => { onError(null, null); return null; } },
+			});
+			var protocol = CStub<IBaseSdcTable>.create(new Dictionary<string, Func<object[], object>> { { "get_library", a => "SdcSSP5GUI" } });
+			var mainTable = CStub<IBaseMainTable>.create(new Dictionary<string, Func<object[], object>> { { "get_currentSdcProtocolTable", a => protocol } });
+			var database = CStub<IBaseDatabase>.create(new Dictionary<string, Func<object[], object>> { { "get_currentMainTable", a => mainTable } });
+			var info = CStub<IApplicationInfo>.create(new Dictionary<string, Func<object[], object>>
+			{
+				{ "getDatabase", a => database },
+				{ "getAdditionalValue", a => adapter },
+			});
+
+			Assert.False(CMainCommunication.globalPostWrite(CTestTreeItem.list(0, "address", "1"), info, null));
 		}
 	}
 }
