@@ -399,7 +399,7 @@ namespace IXRIRIO.TrovisView4Logic {
                     }
                 }
                 foreach (IBaseParameter autoDepParameter in autoDepParameters) {
-                    foreach (IBaseTreeNode autoDepNode in databaseFunctions.database.currentTreeTable.getParameterTreeNodes (autoDepParameter)) {
+                    foreach (IBaseTreeNode autoDepNode in databaseFunctions.database.currentTreeTable.getParameterTreeNodes (autoDepParameter) ?? new IBaseTreeNode[0]) {
                         // a_autoDepNodes accumulates across calls. The Contains check keeps a node
                         // that is reached from several parameters in the set only once.
                         if (!a_autoDepNodes.Contains (autoDepNode)) {

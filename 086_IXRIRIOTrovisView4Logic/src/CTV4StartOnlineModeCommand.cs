@@ -41,7 +41,7 @@ namespace IXRIRIO.TrovisView4Logic
                 // retrieve all auto dependend nodes and add them
                 foreach (IBaseParameter parameter in communicationThread.communicationManager.registerAutoReadOnlineTreeParameters(m_NodeList))
                 {
-                    addTreeNodesToList(databaseFunctions.database.currentTreeTable.getParameterTreeNodes(parameter), transferList);
+                    addTreeNodesToList(databaseFunctions.database.currentTreeTable.getParameterTreeNodes(parameter) ?? new IBaseTreeNode[0], transferList);
                 }
             }
             // transfer parameters with APs and PMs
