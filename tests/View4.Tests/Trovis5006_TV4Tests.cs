@@ -162,6 +162,18 @@ namespace View4.Tests
 		}
 
 		[Fact]
+		public void mediumLimitAboveTheContainersGivesUsableContentsAtTheStoredOperatingLimit()
+		{
+			// the medium may be filled to 100 %, above the container's 90 %: SCN on 90 %, operating limit 100 * 90 * 200 / 100 / 500 = 36 % of it
+			var data = parameters(1, true, 200, 1, 100);
+
+			update(new CObject5006_310(), data);
+
+			double[] result = mediumResults(data, 47);
+			Assert.Equal(new[] { 18000.0, 6480, 36 }, new[] { result[1], result[2], result[3] }, new CTolerance());
+		}
+
+		[Fact]
 		public void solidsFactorIsShownAsRawFactorOrInSolidsAndBack()
 		{
 			Assert.Equal("1000", CMain.ConvertSFactorToProcessed(CTestTreeItem.list(0.99, 1), null));
