@@ -61,7 +61,7 @@ namespace View4.Tests
 			ITrovisView4DatabaseLoader loader = (ITrovisView4DatabaseLoader)Activator.CreateInstance(
 				typeof(CTestDatabaseLoader<>).MakeGenericType(s_databaseType.Value), "KernelModule", "eng", -1, 0, 0);
 			loader.beginLoad();
-			// A failed load would leave applicationControlManager waiting; the task carries its exception.
+			// A failed load faults the task; applicationControlManager then throws the same exception.
 			Assert.True(loader.waitForLoadCompletedAsync().Wait(30000));
 			m_acm = loader.applicationControlManager;
 		}
