@@ -125,9 +125,9 @@ namespace IXRIRIO.LittleTools
             // half-updated target.
             this.m_watcher.EnableRaisingEvents = false;
 
-            // The file name is split into directory and filter; a bare file name with no directory
-            // part yields an empty Path, which FileSystemWatcher rejects.
-            this.m_watcher.Path = Path.GetDirectoryName(a_strFullFileName);
+            // The file name is split into directory and filter; a bare file name is taken from the
+            // current directory.
+            this.m_watcher.Path = Path.GetDirectoryName(Path.GetFullPath(a_strFullFileName));
             this.m_watcher.Filter = new FileInfo(a_strFullFileName).Name;
 
             this.watchedFullFileName = a_strFullFileName;
