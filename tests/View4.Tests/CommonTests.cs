@@ -138,6 +138,22 @@ namespace View4.Tests
         }
 
         [Fact]
+        public void directoryTool_CopiesASingleFileIntoTheTargetDirectory()
+        {
+            string strFile = writeFile("device.xml", "device");
+            string strTarget = Path.Combine(m_strDir, "target");
+            CDirectoryTool.copy(strFile, strTarget);
+            Assert.Equal("device", File.ReadAllText(Path.Combine(strTarget, "device.xml")));
+        }
+
+        [Fact]
+        public void tripleDesCryptography_RoundTripsNonAsciiText()
+        {
+            string strText = "Passwort für Müller";
+            Assert.Equal(strText, CTripleDesCryptography.decryptString(CTripleDesCryptography.encryptString(strText)));
+        }
+
+        [Fact]
         public void stateMachine_SetsAndRemovesStatesOnItsEvents()
         {
             CStateMachine stateMachine = new CStateMachine();
