@@ -56,6 +56,29 @@ namespace View4.Tests
 		}
 
 		[Fact]
+		public void unknownItemInAsyncWriteIsMarkedAndTheNextIsWritten()
+		{
+			CDemoSCM2 scm = new CDemoSCM2();
+			try
+			{
+				List<CReadWriteParameter> write = new List<CReadWriteParameter>
+				{
+					new CReadWriteParameter { id = "999", data = "1" },
+					new CReadWriteParameter { id = "101", data = "8" },
+				};
+				run(true, scm, write);
+				Assert.True(write[0].error.hasError);
+				List<CReadWriteParameter> read = new List<CReadWriteParameter> { new CReadWriteParameter { id = "101" } };
+				run(false, scm, read);
+				Assert.Equal("8", read[0].data);
+			}
+			finally
+			{
+				scm.Dispose();
+			}
+		}
+
+		[Fact]
 		public void cancelInFirstProgressLeavesListUnread()
 		{
 			CDemoSCM2 scm = new CDemoSCM2();

@@ -67,6 +67,22 @@ namespace View4.Tests
 			Assert.ThrowsAny<Exception>(() => formatter(a_strFormatter).read(damaged));
 		}
 
+		[Fact]
+		public void droppingAfterAFullyReadBlockDropsTheNextBlock()
+		{
+			CSELFFormatter formatter = new CSELFFormatter();
+			CInputBuffer buffer = new CInputBuffer(null, 0);
+			for (int i = 0; i < 3; i++)
+			{
+				CDataNode node = formatter.createNode();
+				node.objectInt32 = i;
+				buffer.addCollection(new CDataNodeCollection { node });
+			}
+			Assert.Equal(0, buffer.readNode().objectInt32);
+			buffer.dropCurrentBlock();
+			Assert.Equal(2, buffer.readNode().objectInt32);
+		}
+
 		internal static int freePort()
 		{
 			TcpListener l = new TcpListener(IPAddress.Loopback, 0);

@@ -61,6 +61,12 @@ namespace View4.Tests
 		}
 
 		[Fact]
+		public void floatReportValueIsReadFromItsHexBytes()
+		{
+			Assert.Equal("-2", new CDataDescriptor(0, CDataDescriptor.ReportDataType.FLOAT32).extractData("000000C0"));
+		}
+
+		[Fact]
 		public void histogramSifReadsEverySetAndExportsSingleAndMultipleHistograms()
 		{
 			CSifHost host = histogramDevice();
