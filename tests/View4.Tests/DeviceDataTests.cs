@@ -342,6 +342,20 @@ namespace View4.Tests
 			Assert.Equal(5000, parameter(16).doubleValue, 6);
 		}
 
+		/// <summary>The media database's SIF reads the medium for density correction (56) of an automatic density calculation (55) as the device holds it: 0 is argon.</summary>
+		[Fact]
+		public void trovis5007_mediaDatabaseReadsTheMediumForDensityCorrection()
+		{
+			open("Trovis5007Database", "Trovis5007", "SdcSSP5GUI");
+			parameter(55).Value = "1";
+			parameter(56).Value = "0";
+			CTV4Directory media = m_acm.database.directoryTable.directories.Values.Cast<CTV4Directory>().Single(d => d.hasSIF && d.SIFClassName.StartsWith("CUserDatabaseMediaSIF;"));
+			media.sif.updateToSIF();
+
+			var info = ((IXRIRIO.StandardTrovis5007_TV4.UserDatabase.Services.IUserDatabaseMediaInfoTrovisViewService)sifDataCore(media)).GetCurrentMediumInfo();
+			Assert.Equal(IXRIRIO.StandardTrovis5007_TV4.Media.EDensityMedium.AR, info.mediumForDensityCorrection);
+		}
+
 		/// <summary>The manual input's range (CRange.RangeInputManual) offers the outputs that serve controller 1.</summary>
 		[Fact]
 		public void trovis6495_manualInputRangeFollowsTheOutputAssignments()

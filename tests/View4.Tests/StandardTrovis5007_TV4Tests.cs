@@ -63,6 +63,12 @@ namespace View4.Tests
 			Assert.Equal(1.0, container.getLevelForVolume(container.volume / 2), 5);
 		}
 
+		[Fact]
+		public void valueInPercentIsThatShareOfTheRelativeVolume()
+		{
+			Assert.Equal(10.0, new IXRIRIO.StandardTrovis5007_TV4.Media.CMedium().convertFromUnitToCubicMeters(50, IXRIRIO.StandardTrovis5007_TV4.Media.EMediumUnit.PERCENT, 20), 6);
+		}
+
 		// The cylinder, a vehicle (40 t allowed, 30 t own weight, 10 t payload, nominal capacity
 		// MAX), and a medium of shrink factor 1 with the given fluid density (kg/m³).
 		static System.Collections.Generic.IList<ITreeItem> mediumParameters(int a_fluidDensity)

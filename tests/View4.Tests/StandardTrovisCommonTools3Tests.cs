@@ -27,6 +27,12 @@ namespace View4.Tests
 		}
 
 		[Fact]
+		public void ba2MappedTextIsWrittenAsItsRawValue()
+		{
+			Assert.Equal("C800", CConvert.ConvertBA2ToValueIconToRaw(ba2Args("off", -1), null));
+		}
+
+		[Fact]
 		public void ba2RefusesTooFewIconEntries()
 		{
 			var data = CTestTreeItem.list("3201", "", "%.1f", 0.5, 0, 2, 1, "7");

@@ -48,5 +48,20 @@ namespace View4.Tests
             Assert.Equal(7, version.TREE.TREENodes.Count);
             Assert.Equal(3, reloaded._VERSION.UserTables.Single(t => t.name == "Modes").rows.Count);
         }
+
+        [Fact]
+        public void textMadeLanguageDependentAndFixedAgain_isSavedWithoutItsEntry()
+        {
+            CTroDatabase db = new CTroDatabase();
+            db.loadFrom(DEFINITION);
+            lstring text = new lstring(db._LANGUAGE, lstring.Source.HelpName);
+            text.makeVariant();
+            int nID = text.id;
+            text.makeInvariant();
+
+            db.saveTo(Path.Combine(m_strDir, "saved.xml"), false);
+
+            Assert.False(db._LANGUAGE.lstrings.ContainsKey(nID));
+        }
     }
 }
