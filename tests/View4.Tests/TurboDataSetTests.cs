@@ -73,6 +73,40 @@ namespace View4.Tests
         }
 
         [Fact]
+        public void columnCheckLoadsDelayedTableFromCache()
+        {
+            CTurboDataSet ds = new CTurboDataSet("Set");
+            CTurboDataTable big = new CTurboDataTable("_PARAMETER");
+            big.addColumn("Text");
+            for (int i = 0; i < 1000; i++)
+                big.addRow(new string[] { "Parameter " + i });
+            ds.addTable(big);
+            string strFile = Path.Combine(m_strDir, "set.xml");
+            ds.saveXml(strFile);
+            File.SetLastWriteTime(strFile, new DateTime(2020, 1, 1, 12, 0, 0));
+            new CTurboDataSet().readXml(strFile);
+
+            // The second read takes the cache, where the table waits to be loaded.
+            CTurboDataSet read = new CTurboDataSet();
+            read.readXml(strFile);
+            Assert.False(read.getTable(0).isEmptryColumn(0));
+        }
+
+        [Fact]
+        public void textColumnWithNullCellSortsItFirst()
+        {
+            CTurboDataTable table = new CTurboDataTable("T");
+            table.addColumn("Name");
+            table.addRow(new string[] { "b" });
+            table.addRow(new string[] { "c" });
+            table.addRow(new string[] { "a" });
+            table.setItem(0, 1, null);
+            table.sort(0);
+            Assert.Equal("", table.getItem(0, 0));
+            Assert.Equal("a", table.getItem(0, 1));
+        }
+
+        [Fact]
         public void missingFileIsNotAvailable()
         {
             string strFile = Path.Combine(m_strDir, "missing.xml");
