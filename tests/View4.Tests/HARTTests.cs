@@ -3,6 +3,7 @@ using System.IO;
 using System.Linq;
 using System.Windows.Forms;
 using IXRIRIO.BaseInterfacesAndTypes;
+using IXRIRIO.BasicSerialComm;
 using IXRIRIO.HART;
 using IXRIRIO.HARTMonitor;
 using IXRIRIO.HARTSCM2;
@@ -73,6 +74,50 @@ namespace View4.Tests
                     Assert.Equal(new byte[] { 0x02, 0x00 }, device.getCommandData(130));
 
                     scm.disconnectFromDevice();
+                }
+            }
+            finally
+            {
+                File.Delete(strDatabase);
+            }
+        }
+
+        /// <summary>
+        /// A line on which the answers to command 140 arrive with a damaged delimiter.
+        /// </summary>
+        private class CNoisyLink : CHARTDeviceConnection
+        {
+            public CNoisyLink(ISerialProtocol a_protocol) : base(a_protocol) { }
+
+            protected override byte[] answer(byte[] a_frame)
+            {
+                byte[] answer = base.answer(a_frame);
+                if (answer != null && answer[11] == 140)
+                    answer[5] = 0x7E;
+                return answer;
+            }
+        }
+
+        [Fact]
+        public void lineNoiseOnOneCommandFailsOnlyItsOwnParameters()
+        {
+            CHARTDevice device = new CHARTDevice();
+            device.setCommandData(130, new byte[] { 0x01, 0x2C });
+            string strDatabase = CDeviceTestTools.writeDatabase("130", "140");
+            try
+            {
+                using (CHARTSCM2 scm = connect(device, strDatabase))
+                {
+                    CHART.provider = new CDeviceLinkProvider(p => new CNoisyLink(p));
+                    scm.connectToDevice();
+
+                    CReadWriteParameter setpoint = new CReadWriteParameter { id = "SETPOINT" };
+                    CReadWriteParameter noisy = new CReadWriteParameter { id = "UNKNOWN" };
+                    scm.readParametersFromDeviceAsync("read", new[] { noisy, setpoint }, null);
+                    CDeviceTestTools.waitFor(setpoint, noisy);
+                    Assert.False(setpoint.error.hasError, setpoint.error.errorText);
+                    Assert.Equal("300", setpoint.data);
+                    Assert.True(noisy.error.hasError);
                 }
             }
             finally

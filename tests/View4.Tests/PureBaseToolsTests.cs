@@ -93,6 +93,21 @@ namespace View4.Tests
 		}
 
 		[Fact]
+		public void itemsAfterAThrowingCallbackRunOnTheNextDispatch()
+		{
+			CDispatcher dispatcher = new CDispatcher();
+			int nRan = 0;
+			dispatcher.post(s => { throw new InvalidOperationException(); }, null);
+			dispatcher.post(s => nRan++, null);
+
+			Assert.Throws<InvalidOperationException>(() => dispatcher.dispatch());
+			dispatcher.dispatch();
+
+			Assert.Equal(1, nRan);
+			Assert.True(dispatcher.isDispatcherEmpty);
+		}
+
+		[Fact]
 		public void stopThreadEndsWorkerLoop()
 		{
 			CLoopWorker worker = new CLoopWorker(new CDirectExecuteInvokeWrapper());

@@ -39,6 +39,12 @@ namespace View4.Tests
 		}
 
 		[Fact]
+		public void doubledPercentIsLiteralAndPlainFloatHasSixDecimals()
+		{
+			Assert.Equal("50% of 1.500000", CAnsiCFormatter.formatString("%d%% of %f", 50, 1.5));
+		}
+
+		[Fact]
 		public void hexConversionsUsePrefixAndZeroFill()
 		{
 			Assert.Equal("FF", format("%X", 255));
