@@ -32,7 +32,7 @@ using Xunit;
 namespace View4.Tests
 {
 	/// <summary>
-	/// The device data the program ships (096_IXRIRIO/Databases and Settings): each module's definition
+	/// The device data the program ships (IXRIRIO.View4/Databases and Settings): each module's definition
 	/// compiled as the build does, the kernel created on it for the module the settings install (as in
 	/// KernelTests), with DemoSCM2 as the device in place of the module's connection GUI, or connected
 	/// as that GUI connects (CMonoTrovisView4LogicProvider).
