@@ -171,12 +171,11 @@ namespace IXRIRIO.Common.Controls.WidgetsGrid
         /// </summary>
         protected override Size ArrangeOverride(Size a_arrangeSize)
         {
-            // The names are swapped: widthCell holds the row height and heightCell the column
-            // width. The Size passed below is (width, height). Example: an 800x400 area with 4x4
+            // The Size passed below is (width, height). Example: an 800x400 area with 4x4
             // cells gives 200x100 cells.
-            double widthCell = a_arrangeSize.Height/rowCount;
-            double heightCell = a_arrangeSize.Width/columnCount;
-            actualCellSize = new Size(heightCell, widthCell);
+            double heightCell = a_arrangeSize.Height/rowCount;
+            double widthCell = a_arrangeSize.Width/columnCount;
+            actualCellSize = new Size(widthCell, heightCell);
 
             if (m_widgetGridCells.GetLength(0) != columnCount || m_widgetGridCells.GetLength(1) != rowCount)
             {
