@@ -150,19 +150,19 @@ namespace IXRIRIO.GARNOTEC
     /// </summary>
     private static bool isCJKChar( char a_char )
     {
-      if ( ( a_char >= (char) 0x3400 ) && ( a_char <= (char) 0x4DBF ) )
+      if ( ( a_char >= 0x3400 ) && ( a_char <= 0x4DBF ) )
         return true;
 
-      if ( ( a_char >= (char) 0x4E00 ) && ( a_char <= (char) 0x62FF ) )
+      if ( ( a_char >= 0x4E00 ) && ( a_char <= 0x62FF ) )
         return true;
 
-      if ( ( a_char >= (char) 0x6300 ) && ( a_char <= (char) 0x77FF ) )
+      if ( ( a_char >= 0x6300 ) && ( a_char <= 0x77FF ) )
         return true;
 
-      if ( ( a_char >= (char) 0x7800 ) && ( a_char <= (char) 0x8CFF ) )
+      if ( ( a_char >= 0x7800 ) && ( a_char <= 0x8CFF ) )
         return true;
 
-      if ( ( a_char >= (char) 0x8D00 ) && ( a_char <= (char) 0x9FFF ) )
+      if ( ( a_char >= 0x8D00 ) && ( a_char <= 0x9FFF ) )
         return true;
       return false;
     }

@@ -29,7 +29,7 @@ namespace IXRIRIO.IGfWPF
 			// labels go.
 			rangeStringsProperty = DependencyProperty.Register("rangeStrings", typeof(bool),
 				typeof(CFixedYAxe),
-				new FrameworkPropertyMetadata((bool)false,
+				new FrameworkPropertyMetadata(false,
 					FrameworkPropertyMetadataOptions.AffectsMeasure | FrameworkPropertyMetadataOptions.AffectsArrange | FrameworkPropertyMetadataOptions.AffectsRender));
 
 		}

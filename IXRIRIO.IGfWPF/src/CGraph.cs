@@ -77,7 +77,7 @@ namespace IXRIRIO.IGfWPF
 			// OnRender.
 			toggleRenderProperty = DependencyProperty.Register("toggleRender", typeof(bool),
 				typeof(CGraph),
-				new FrameworkPropertyMetadata((bool)false, 
+				new FrameworkPropertyMetadata(false, 
 					FrameworkPropertyMetadataOptions.AffectsRender));
 			
 			foregroundProperty = DependencyProperty.Register("foreground", typeof(System.Windows.Media.Brush),

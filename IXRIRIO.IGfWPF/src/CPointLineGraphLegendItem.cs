@@ -22,7 +22,7 @@ namespace IXRIRIO.IGfWPF
 			new FrameworkPropertyMetadata(null, /* property metadata */ FrameworkPropertyMetadataOptions.AffectsRender, new PropertyChangedCallback(pointLineGraphChanged)));
 
 		public static readonly DependencyProperty isAlwaysExpandedProperty = DependencyProperty.Register("isAlwaysExpanded", typeof(bool), /* owner class type */ typeof(CPointLineGraphLegendItem),
-			new FrameworkPropertyMetadata((bool)false));
+			new FrameworkPropertyMetadata(false));
 
 		public CPointLineGraphLegendItem()
 		{

@@ -13,12 +13,12 @@ namespace IXRIRIO.Common.Security
         /// <summary>
         ///     The reversed CRC16 polynomial.
         /// </summary>
-        private const ushort POLYNOMIAL = (ushort)0xA001;
+        private const ushort POLYNOMIAL = 0xA001;
 
         /// <summary>
         ///     The initialization value where the checksum counter starts.
         /// </summary>
-        private const ushort START_VALUE = (ushort)0xFFFF;
+        private const ushort START_VALUE = 0xFFFF;
 
         /// <summary>
         ///     Calculates the checksum over an array of bytes.
@@ -31,7 +31,7 @@ namespace IXRIRIO.Common.Security
         /// </returns>
         public static ushort calculateCrc(byte[] a_nDataBytes)
         {
-            uint nChecksum = (uint)CCrc16.START_VALUE;
+            uint nChecksum = CCrc16.START_VALUE;
             CCrc16.calculateCrc(ref nChecksum, a_nDataBytes);
             return (ushort)nChecksum;
         }
@@ -79,7 +79,7 @@ namespace IXRIRIO.Common.Security
         {
             using (FileStream fileStream = new FileStream(a_strPath, FileMode.Open, FileAccess.Read))
             {
-                uint nChecksum = (uint)CCrc16.START_VALUE;
+                uint nChecksum = CCrc16.START_VALUE;
 
                 CBufferTool.performBufferedAction(fileStream.Read, 256, delegate (byte[] a_nBuffer)
                 {
