@@ -45,8 +45,7 @@ namespace IXRIRIO.GARNOTEC
             if (brush == null)
                 return;
 
-            // A pen width of 2 matches BORDER_SIZE.
-            IPen pen = a_renderContext.factory.createPen(brush, 2);
+            IPen pen = a_renderContext.factory.createPen(brush, BORDER_SIZE);
             // The frame covers the full local render area starting at the origin.
             a_renderContext.drawRectangle(pen, new TRectangle(renderRect.size));
         }

@@ -33,7 +33,7 @@ namespace IXRIRIO.GARNOTEC
             if (brush == null)
                 return;
 
-            IPen pen = a_renderContext.factory.createPen(brush, 2);
+            IPen pen = a_renderContext.factory.createPen(brush, BORDER_SIZE);
             a_renderContext.drawRectangle(pen, new TRectangle(renderRect.size));
         }
     }

@@ -85,7 +85,7 @@ namespace IXRIRIO.GARNOTEC
          TThickness rtPad = getEffectiveThickness(padding);
 
          // The content is inset by the 2-pixel border on each side, on top of the padding.
-         content?.arrange(new TRectangle(new TPoint(rtPad.left + 2, rtPad.top + 2), new TSize(a_finalSize.width - rtPad.width - 4, a_finalSize.height - rtPad.height - 4)));
+         content?.arrange(new TRectangle(new TPoint(rtPad.left + BORDER_SIZE, rtPad.top + BORDER_SIZE), new TSize(a_finalSize.width - rtPad.width - 2 * BORDER_SIZE, a_finalSize.height - rtPad.height - 2 * BORDER_SIZE)));
       } 
 
       protected override void renderOverride(IRenderContext a_renderContext)
@@ -98,7 +98,7 @@ namespace IXRIRIO.GARNOTEC
          // Unchecked draws a 2-wide outline; any other state fills the whole area.
          if(this.checkState == CheckState.Unchecked)
          {
-            IPen borderPen = a_renderContext.factory.createPen(borderBrush, 2);
+            IPen borderPen = a_renderContext.factory.createPen(borderBrush, BORDER_SIZE);
             a_renderContext.drawRectangle(borderPen, new TRectangle(renderRect.size));
          }
          else
