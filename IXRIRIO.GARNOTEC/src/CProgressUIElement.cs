@@ -49,8 +49,7 @@ namespace IXRIRIO.GARNOTEC
         /// </summary>
         protected double getScaledValue( double a_fRange )
         {
-            double fMiddle = minValue;
-            double diff = maxValue - fMiddle;
+            double diff = maxValue - minValue;
 
             // A linear mapping: (current - min) / (max - min) × range. Example: min 0, max 200,
             // current 50, range 100 gives 25. Equal min and max divide by zero and give infinity
