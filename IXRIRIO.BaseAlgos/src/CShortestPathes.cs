@@ -15,8 +15,8 @@ namespace IXRIRIO.BaseAlgos
     public static Dictionary<TNodes, IList<TNodes>> getShortestPathes(CEdgeWeightedGraph<TNodes> a_graph, TNodes a_startNode)
     {
       Dictionary<TNodes, IList<TWeightedEdge<TNodes>>> dict = a_graph.generateConnectionDict();
-      // Holds the nodes already settled, despite the name; a settled node is never queued again.
-      Dictionary<TNodes, TNodes> dictUnsettled = new Dictionary<TNodes, TNodes>(dict.Count);
+      // Holds the nodes already settled; a settled node is never queued again.
+      Dictionary<TNodes, TNodes> dictSettled = new Dictionary<TNodes, TNodes>(dict.Count);
       CHashedPriorityQueue<double, TWayPoint> queue = new CHashedPriorityQueue<double, TWayPoint>(dict.Count);
       Dictionary<TNodes, KeyValuePair<TWayPoint, double>> resultDict = new Dictionary<TNodes, KeyValuePair<TWayPoint, double>>(dict.Count);
 
@@ -25,13 +25,13 @@ namespace IXRIRIO.BaseAlgos
 
       while (true)
       {
-        dictUnsettled.Add(current, current);
+        dictSettled.Add(current, current);
         if (dict.ContainsKey(current))
         {
           foreach (TWeightedEdge<TNodes> edge in dict[current])
           {
             TNodes target = edge.nodeB;
-            if (!dictUnsettled.ContainsKey(target))
+            if (!dictSettled.ContainsKey(target))
             {
               double fNewDist = fCurrentDist + edge.weight;
               // TWayPoint hashes and compares by node only, so a target reached again from

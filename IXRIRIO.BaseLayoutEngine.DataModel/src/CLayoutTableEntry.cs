@@ -117,7 +117,7 @@ namespace IXRIRIO.BaseLayoutEngine.DataModel
         {
             m_propertiesList.Clear();
 
-            string strElewTermType;
+            string strEntryType;
 
             if (a_strType.StartsWith("if"))
             {
@@ -132,36 +132,36 @@ namespace IXRIRIO.BaseLayoutEngine.DataModel
                 // The condition is the text between the first '(' and its matching ')', so nested
                 // brackets are kept.
                 m_condition.condition = a_strType.Substring(nStart + 1, nClosingBracketPos - nStart - 1);
-                strElewTermType = a_strType.Substring(nClosingBracketPos + 1).Trim(new char[] { ' ', '\t', '\r', '\n' });
+                strEntryType = a_strType.Substring(nClosingBracketPos + 1).Trim(new char[] { ' ', '\t', '\r', '\n' });
 
                 m_condition.elseType = ElseType.None;
-                if (strElewTermType.EndsWith(" else Hide"))
+                if (strEntryType.EndsWith(" else Hide"))
                 {
                     m_condition.elseType = ElseType.Hide;
                     // The numbers 10 and 14 are the lengths of " else Hide" and " else Collapse".
-                    strElewTermType = strElewTermType.Substring(0, strElewTermType.Length - 10);
+                    strEntryType = strEntryType.Substring(0, strEntryType.Length - 10);
                 }
-                if (strElewTermType.EndsWith(" else Collapse"))
+                if (strEntryType.EndsWith(" else Collapse"))
                 {
                     m_condition.elseType = ElseType.Collapse;
-                    strElewTermType = strElewTermType.Substring(0, strElewTermType.Length - 14);
+                    strEntryType = strEntryType.Substring(0, strEntryType.Length - 14);
                 }
             }
             else
             {
-                strElewTermType = a_strType;
+                strEntryType = a_strType;
             }
 
-            if (strElewTermType.Contains('{'))
+            if (strEntryType.Contains('{'))
             {
-                int nopen = strElewTermType.IndexOf('{');
+                int nopen = strEntryType.IndexOf('{');
                 // Properties run from the first '{' to the last '}', so braces nested inside
                 // values stay in the property text.
-                int nclos = strElewTermType.LastIndexOf('}');
+                int nclos = strEntryType.LastIndexOf('}');
 
-                string strProperties = strElewTermType.Substring(nopen + 1, nclos - nopen - 1);
+                string strProperties = strEntryType.Substring(nopen + 1, nclos - nopen - 1);
                 
-                strElewTermType = strElewTermType.Substring(0, nopen);
+                strEntryType = strEntryType.Substring(0, nopen);
 
                 foreach (string propertyText in splitProperties(strProperties))
                 {
@@ -185,17 +185,17 @@ namespace IXRIRIO.BaseLayoutEngine.DataModel
                 }
             }                        
 
-            strElewTermType = strElewTermType.Trim(new char[] { ' ', '\t', '\r', '\n' });
+            strEntryType = strEntryType.Trim(new char[] { ' ', '\t', '\r', '\n' });
 
-            if (!CLayoutEntryType.isDefined(strElewTermType, typeOfLayoutEntryType))
+            if (!CLayoutEntryType.isDefined(strEntryType, typeOfLayoutEntryType))
             {
-                throw new Exception("Unknown type:" + strElewTermType);
+                throw new Exception("Unknown type:" + strEntryType);
             }
 
             // Setting the type resets the condition type and builds a fresh value, and it drops
             // properties the type doesn't support; the checks below then test the parsed condition
             // against the rules of that type.
-            layoutEntryType = CLayoutEntryType.parse(strElewTermType, typeOfLayoutEntryType);
+            layoutEntryType = CLayoutEntryType.parse(strEntryType, typeOfLayoutEntryType);
 
             if (!string.IsNullOrEmpty(m_condition.condition) && m_condition.conditionType == ConditionType.None)
             {
@@ -274,8 +274,8 @@ namespace IXRIRIO.BaseLayoutEngine.DataModel
             bool inQuotes = false;
             int tokenStart = 0;
 
-            int openN = 0;
-            int openN2 = 0;
+            int nOpenBraces = 0;
+            int nOpenBrackets = 0;
 
             for (int i = 0; i < a_strProperties.Length; i++)
             {
@@ -287,22 +287,22 @@ namespace IXRIRIO.BaseLayoutEngine.DataModel
                 }
                 if (ch == '{')
                 {
-                    openN++;
+                    nOpenBraces++;
                 }
                 if (ch == '}')
                 {
-                    openN--;
+                    nOpenBraces--;
                 }
                 if (ch == '[')
                 {
-                    openN2++;
+                    nOpenBrackets++;
                 }
                 if (ch == ']')
                 {
-                    openN2--;
+                    nOpenBrackets--;
                 }
 
-                if (ch == ';' && !inQuotes && openN == 0 && openN2 == 0)
+                if (ch == ';' && !inQuotes && nOpenBraces == 0 && nOpenBrackets == 0)
                 {
                     tokens.Add(a_strProperties.Substring(tokenStart, i - tokenStart));
                     tokenStart = i + 1;

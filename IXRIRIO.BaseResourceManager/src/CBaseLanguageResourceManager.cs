@@ -593,14 +593,14 @@ namespace IXRIRIO.BaseResourceManager
 			//typ vom object
 			Type tp = a_object.GetType();
 
-			string[] strPropellies = a_strPropertyPath.Split('.');
+			string[] strProperties = a_strPropertyPath.Split('.');
 
 			MemberInfo mi = null;
 
 			Type tCurrentType = tp;
 			object currentObj = a_object;
 			object[] objIndex = null;
-			foreach (string s in strPropellies)
+			foreach (string s in strProperties)
 			{
 				string strProp = s;
 				if (mi != null) // wenn eine property gessetzt wurde, dann können wir das nächste rausholen:
