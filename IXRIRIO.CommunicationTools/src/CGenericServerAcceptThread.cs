@@ -43,7 +43,7 @@ namespace IXRIRIO.CommunicationTools
                 byte[] sample = null;
                 try
                 {
-                    sample = client.peekBytes(4, true, 5000, false);
+                    sample = client.peekBytes(4, true, START_TIMEOUT, false);
                 }
                 catch { }
 
@@ -70,7 +70,7 @@ namespace IXRIRIO.CommunicationTools
                         sample = null;
                         try
                         {
-                            sample = client.peekBytes(i + 1, true, 5000, false);
+                            sample = client.peekBytes(i + 1, true, START_TIMEOUT, false);
                         }
                         catch { }
                         if (sample == null)

@@ -19,10 +19,10 @@ namespace IXRIRIO.allSbcModules
 
     
 
-    private volatile bool[] m_bCanSend = new bool[3];
-    private volatile bool[] m_bOpend = new bool[3];
+    private volatile bool[] m_bCanSend = new bool[CFramer.MAX_STREAMS];
+    private volatile bool[] m_bOpend = new bool[CFramer.MAX_STREAMS];
 
-    private AutoResetEvent[] m_CanSendEvent = new AutoResetEvent[3];
+    private AutoResetEvent[] m_CanSendEvent = new AutoResetEvent[CFramer.MAX_STREAMS];
     private AutoResetEvent m_SendingEvent = new AutoResetEvent(false);
 
     private ArrayList m_waitingStreams = new ArrayList();
@@ -45,7 +45,7 @@ namespace IXRIRIO.allSbcModules
     }
 
     public CQoSManager(){
-      for (int i = 0; i < 3; i++){
+      for (int i = 0; i < CFramer.MAX_STREAMS; i++){
         m_CanSendEvent[i] = new AutoResetEvent(false);
 
         m_bCanSend[i] = false;
@@ -145,7 +145,7 @@ namespace IXRIRIO.allSbcModules
 
     private int[] makeStatistic(){
       
-      int[] l_ret = new int[3];
+      int[] l_ret = new int[CFramer.MAX_STREAMS];
       for (int i = 0; i < l_ret.Length; i++){
         l_ret[i] = 0;
       }
