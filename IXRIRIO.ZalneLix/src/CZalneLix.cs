@@ -144,8 +144,7 @@ namespace IXRIRIO.ZalneLix
             if (strCmds.Length > 2)
                 Int32.TryParse(strCmds[2], out a_nBytePosition);
 
-            byte[] rrcmd = Encoding.ASCII.GetBytes(a_strCommand);
-            return rrcmd;
+            return Encoding.ASCII.GetBytes(a_strCommand);
         }
 
         /// <summary>
@@ -194,9 +193,7 @@ namespace IXRIRIO.ZalneLix
 
                     if (rcommands.ContainsKey(strCommand))
                     {                        
-                        byte[] res = new byte[strCommand.Length + 2];
-                        // The preallocated array is discarded, because TryGetValue always
-                        // overwrites res.
+                        byte[] res;
                         rcommands.TryGetValue(strCommand, out res);
                         // debug string
                         string strRes = new string(Encoding.ASCII.GetChars(res));
@@ -437,9 +434,7 @@ namespace IXRIRIO.ZalneLix
                                       
                     // build command
                     string strData = readWriteParameter.data;
-                    // This allocation is discarded, because GetBytes returns a new array.
-                    byte[] rcmd0 = new byte[strCommand.Length + strData.Length];
-                    rcmd0 = Encoding.ASCII.GetBytes(strCommand + strData);
+                    byte[] rcmd0 = Encoding.ASCII.GetBytes(strCommand + strData);
                     byte[] rcmd = new byte[strCommand.Length + strData.Length + 2];
                     Array.Copy(rcmd0, 0, rcmd, 0, rcmd0.Length);
                     rcmd[rcmd.Length - 2] = (byte)'\r';
