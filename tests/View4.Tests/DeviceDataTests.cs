@@ -323,7 +323,7 @@ namespace View4.Tests
 			}
 		}
 
-		// The database functions the shipped definitions link (issue 23): one linked function per
+		// The database functions the shipped definitions link: one linked function per
 		// module family evaluated through its link, and every listed function called by a link.
 
 		/// <summary>The permissible height's post-edit (CMain.updateContainerDataByPermissibleHeight) gives the permissible volume and filling limit of the tank.</summary>

@@ -12,7 +12,7 @@ namespace View4.Tests
     public class View4AddOnSettingsTests
     {
         /// <summary>
-        /// The add-ons of issue 13 stand in the program's View4Config.xml, each with an assembly and
+        /// The add-ons stand in the program's View4Config.xml, each with an assembly and
         /// a type implementing ITV4AddOn, found the way the kernel loads them (Assembly.Load,
         /// GetType); creating one needs WPF.
         /// </summary>
