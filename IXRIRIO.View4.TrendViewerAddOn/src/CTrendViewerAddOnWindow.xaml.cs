@@ -72,19 +72,19 @@ namespace IXRIRIO.View4.TrendViewerAddOn
       {
         if (treeNode.treeItemType == TTreeItemTypes.Directory)
         {
-          ITV4DirectoryTreeNode torrendViewerDirTreeNode = treeNode as ITV4DirectoryTreeNode;
-          if (torrendViewerDirTreeNode.directoryType == CTrendViewerDirectoryType.singelton)
+          ITV4DirectoryTreeNode trendViewerDirTreeNode = treeNode as ITV4DirectoryTreeNode;
+          if (trendViewerDirTreeNode.directoryType == CTrendViewerDirectoryType.singelton)
           {
-            CTabHeaderItem tabHeaderItem = this.getTabHeaderItem(torrendViewerDirTreeNode);
+            CTabHeaderItem tabHeaderItem = this.getTabHeaderItem(trendViewerDirTreeNode);
             if ((tabHeaderItem.isFrozen == false) || (tabHeaderItem.isFreezableChangeable == true))
             {
-              CTrendViewerControl ctrl = this.getTrendViewerControl(torrendViewerDirTreeNode);
+              CTrendViewerControl ctrl = this.getTrendViewerControl(trendViewerDirTreeNode);
               // Only tabs that are not log-file tabs get a TabHeaderIndex, so the numbers stay
               // dense (0, 1, 2, ...) even when log tabs sit between them. The "isForzen" column
               // name must match the one loadTrendViewer reads.
               tabItem.addRow(tabHeaderIndex.ToString(), tabHeaderItem.isFrozen.ToString());
               int index = 0;
-              foreach (IBaseTreeNode childTreeNode in torrendViewerDirTreeNode.childNodes)
+              foreach (IBaseTreeNode childTreeNode in trendViewerDirTreeNode.childNodes)
               {
                 CTrendViewerGraphProperties graphProp = ctrl.getGraphSettings(childTreeNode);
                 Color c = (graphProp.foreground as SolidColorBrush).Color;
@@ -1442,11 +1442,11 @@ namespace IXRIRIO.View4.TrendViewerAddOn
 
           if (axes != null)
           {
-            int asxesRow = axes.findRowIndex("ID", main.getItem("YAxeID", j));
-            yAxisAbsMin = double.Parse(axes.getItem("absoluteMin", asxesRow), CultureInfo.InvariantCulture);
-            yAxisAbsRange = double.Parse(axes.getItem("absoluteRange", asxesRow), CultureInfo.InvariantCulture);
-            yAxisCurrentMin = double.Parse(axes.getItem("currentMin", asxesRow), CultureInfo.InvariantCulture);
-            yAxisCurrentRange = double.Parse(axes.getItem("currentRange", asxesRow), CultureInfo.InvariantCulture);
+            int axesRow = axes.findRowIndex("ID", main.getItem("YAxeID", j));
+            yAxisAbsMin = double.Parse(axes.getItem("absoluteMin", axesRow), CultureInfo.InvariantCulture);
+            yAxisAbsRange = double.Parse(axes.getItem("absoluteRange", axesRow), CultureInfo.InvariantCulture);
+            yAxisCurrentMin = double.Parse(axes.getItem("currentMin", axesRow), CultureInfo.InvariantCulture);
+            yAxisCurrentRange = double.Parse(axes.getItem("currentRange", axesRow), CultureInfo.InvariantCulture);
           }
 
           String strFixedFormatString = "";
