@@ -1258,7 +1258,7 @@ namespace IXRIRIO.View4.TrendViewerAddOn
         }
         else if (DateTime.Now - m_LastClickTime > EDIT_CLICK_TIME)
         {
-          (((FrameworkElement)(sender as CEditableTextBlock)).DataContext as CTabHeaderItem).isInEditMode = true;
+          ((sender as CEditableTextBlock).DataContext as CTabHeaderItem).isInEditMode = true;
           m_LastClickTime = DateTime.MinValue;
           m_lastClickEditTextBlock = null;
         }

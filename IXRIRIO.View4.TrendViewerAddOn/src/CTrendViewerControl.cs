@@ -90,7 +90,7 @@ namespace IXRIRIO.View4.TrendViewerAddOn
           graphProp.foreground = new SolidColorBrush(color);
           graphProp.drawPointColor = color;
           graphProp.drawPointStyle = trendViewerAddOnWindow != null ? trendViewerAddOnWindow.defaultDrawPointStyle : TDrawPointStyles.Cross;
-          graphProp.graph.graphName = (node.treeItemParameter as ITreeItem).name;
+          graphProp.graph.graphName = node.treeItemParameter.name;
           graphProp.dataCore.isOptimizationEnabled = trendViewerAddOnWindow != null && trendViewerAddOnWindow.isOptimizationEnabled;
           m_graphs.Add(node, graphProp);
           addGraph(graphProp);
