@@ -244,7 +244,7 @@ namespace IXRIRIO.CoreDatabaseLogic
 			foreach (IBaseTreeNode treeNode in m_treeNodeList)
 			{
 				if (treeNode.treeItemType == TTreeItemTypes.Parameter)
-					((ITreeItem) treeNode.treeItemParameter).Value = ((ITreeItem)treeNode.treeItemParameter).Value;
+					treeNode.treeItemParameter.Value = treeNode.treeItemParameter.Value;
 			}
 		}
 

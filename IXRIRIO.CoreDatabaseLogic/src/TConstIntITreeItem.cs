@@ -109,7 +109,7 @@ namespace IXRIRIO.CoreDatabaseLogic
         /// </summary>
         public int intValue
         {
-            get { return (int)m_nValue; }
+            get { return m_nValue; }
             set { }
         }
 

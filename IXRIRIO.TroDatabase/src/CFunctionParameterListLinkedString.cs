@@ -84,7 +84,7 @@ namespace IXRIRIO.TroDatabase
             // separators.
             if(database._STATIC.isVersion42OrNewer)
             {
-                functionLinkedString = new CFunctionLinkedString(a_strToken, a_LanguageTable, a_source, (string) null, a_bInVersionTable);
+                functionLinkedString = new CFunctionLinkedString(a_strToken, a_LanguageTable, a_source, null, a_bInVersionTable);
                 return;
             }
 

@@ -273,7 +273,7 @@ namespace IXRIRIO.TroDatabase
             foreach (CParameter parameter in a_AddedParameter)
             {
                 var objectParameterEntries = objectParameters.Values
-                                                             .Where(ope => (object)ope._PARAMETER == (object)parameter.parent);
+                                                             .Where(ope => ope._PARAMETER == parameter.parent);
 
                 foreach (CObjectParameterEntry entry in objectParameterEntries)
                 {

@@ -731,7 +731,7 @@ namespace IXRIRIO.TroDatabase
             {
                 if (a_throwException == ExceptionSettings.throwAllwaysIfNotResolvable)
                 {
-                    throw new Exception("Konnte Verweis auf Parameter &0x" + ((int)(a_Link.linkedID)).ToString("X8") + " nicht finden.");
+                    throw new Exception("Konnte Verweis auf Parameter &0x" + a_Link.linkedID.ToString("X8") + " nicht finden.");
                 }
 
                 return null;
@@ -745,7 +745,7 @@ namespace IXRIRIO.TroDatabase
             {
                 if (a_throwException != ExceptionSettings.dontThrow)
                 {
-                    throw new Exception("Konnte Verweis auf Parameter &0x" + ((int)(a_Link.linkedID)).ToString("X8") + " nicht finden.");
+                    throw new Exception("Konnte Verweis auf Parameter &0x" + a_Link.linkedID.ToString("X8") + " nicht finden.");
                 }
 
                 return null;
@@ -761,7 +761,7 @@ namespace IXRIRIO.TroDatabase
                 case "ID":
                     // The ID is cast to int, so IDs with the top bit set appear as negative
                     // numbers.
-                    return ((int)(paramStored.id)).ToString();
+                    return paramStored.id.ToString();
 
                 case "Name":
                     // With Device focus, a non-empty device name replaces the normal name.

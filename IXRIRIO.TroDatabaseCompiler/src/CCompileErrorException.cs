@@ -24,7 +24,7 @@ namespace IXRIRIO.TroDatabaseCompiler
       // lines the same way as Roslyn's line numbers.
       string[] lines = a_strSourceCode.Replace("\r", "").Split('\n');
 
-      r = ((IEnumerable<Diagnostic>) a_failures).Count().ToString() + " Error(s) during Compilation. Showing first one:" + Environment.NewLine + Environment.NewLine;
+      r = a_failures.Count().ToString() + " Error(s) during Compilation. Showing first one:" + Environment.NewLine + Environment.NewLine;
       r += "" + failure.ToString();
       if (failure.Location != Location.None && failure.Location.IsInSource)
         if (failure.Location.GetLineSpan().IsValid)

@@ -2073,7 +2073,7 @@ namespace IXRIRIO.TroDatabaseCompiler
 			{
 				m_sb.Append("m_database.currentParameterTable.parameters["+link.linkedID+"],");
 			}
-			if (((List<CLink>)a_mtable.setFilenames).Count>0)
+			if (a_mtable.setFilenames.Count>0)
 			{
 				m_sb.Length-=1;  //das überflüssige "," wieder entfernen
 			}
@@ -3163,7 +3163,7 @@ namespace IXRIRIO.TroDatabaseCompiler
 					{
 						// From 4.2 links are resolved relative to the parameter. Before that, only
 						// direct parameter links are accepted.
-						CAbsolutObjectParameter link=(lk as CLink).resolveParameterLink((CAbsolutObjectParameter)a_parameter,true);
+						CAbsolutObjectParameter link=lk.resolveParameterLink((CAbsolutObjectParameter)a_parameter,true);
 						CommParamLinks.Add(link.id);
 					}
 					else
@@ -3884,7 +3884,7 @@ namespace IXRIRIO.TroDatabaseCompiler
 					// First pass: each link becomes a parsed double f0, f1… Second pass: the
 					// expression is rebuilt, with links replaced by those variables in the same
 					// order.
-					foreach(object an in (object[])permission.booleanExpression.getParts())
+					foreach(object an in permission.booleanExpression.getParts())
 					{
 						if (an is CLink)
 						{
@@ -3897,7 +3897,7 @@ namespace IXRIRIO.TroDatabaseCompiler
 					}
 					i=0;
 					m_sb.Append("return ");
-					foreach(object an in (object[])permission.booleanExpression.getParts())
+					foreach(object an in permission.booleanExpression.getParts())
 					{
 						if (an is string)
 						{

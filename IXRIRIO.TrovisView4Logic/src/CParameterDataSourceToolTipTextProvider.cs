@@ -18,7 +18,7 @@ namespace IXRIRIO.TrovisView4Logic {
             }
 
             // Only parameter nodes reach this point, so the parameter cast applies only to them.
-            switch (((CoreObjects.IBaseParameter)((TV4Interfaces.ITV4Parameter)a_treeNode.treeItemParameter)).parameterSource) {
+            switch (((TV4Interfaces.ITV4Parameter)a_treeNode.treeItemParameter).parameterSource) {
                 case CoreObjects.TParameterDataSource.None:
                     return "";
                 case CoreObjects.TParameterDataSource.Device:

@@ -292,7 +292,7 @@ namespace IXRIRIO.TrovisView4Logic
                         #endregion
                         // The data set is marked consistent only after an error-free, complete
                         // read of the root node alone.
-                        if (m_NodeList.Count == 1 && (Object)m_NodeList[0] == (Object)databaseFunctions.database.currentTreeTable.rootNode)
+                        if (m_NodeList.Count == 1 && m_NodeList[0] == databaseFunctions.database.currentTreeTable.rootNode)
                         {
                             if (nErrorCount == 0 && !m_bTerminatedByUser)
                             {

@@ -131,7 +131,7 @@ internal class CTV4WriteCommunicationCommand : CTV4BaseCommunicationCommand
                     return true;
                 }
             }
-            if (((CBaseDatabase)this.databaseFunctions.database).currentMainTable.autoTreeDep)
+            if (this.databaseFunctions.database.currentMainTable.autoTreeDep)
             {
                 // Auto dependencies are read before the write. If that read fails, nothing is
                 // written.

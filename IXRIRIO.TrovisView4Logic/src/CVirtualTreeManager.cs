@@ -154,7 +154,7 @@ namespace IXRIRIO.TrovisView4Logic
 
             // The link wraps the directory of the original node. It gets its own directory ID and
             // its own tree node, so removing the link leaves the original untouched.
-            CVirtualLinkedDirectory linkedDirectory = new CVirtualLinkedDirectory(m_database, (CTV4Directory)((IBaseTreeNode)a_OrgDirectoryTreeNode).treeItemDirectory);
+            CVirtualLinkedDirectory linkedDirectory = new CVirtualLinkedDirectory(m_database, (CTV4Directory)a_OrgDirectoryTreeNode.treeItemDirectory);
             int nvirDirID = m_nNextVirDirectoryID;
             m_nNextVirDirectoryID++;
             m_virtualDirectoryDict.Add(linkedDirectory, nvirDirID);
@@ -281,7 +281,7 @@ namespace IXRIRIO.TrovisView4Logic
                 a_nDesiredParameterID++;
 
             CVirtualValueParameter valParameter = new CVirtualValueParameter(a_nDesiredParameterID,
-                (CBaseParameterTable)m_database.currentParameterTable, a_strName, a_strShortName,
+                m_database.currentParameterTable, a_strName, a_strShortName,
                 a_strComment, a_strEdit, a_strUnit, a_fMinValue, a_fMaxValue, a_fDefaultValue, a_strCommunicationID);
 
             // The parameter is keyed by its final ID, after the collision search above, so later
@@ -310,7 +310,7 @@ namespace IXRIRIO.TrovisView4Logic
         /// </summary>
         public void rebuildTreeFlags()
         {
-            ((CBaseTreeTable)m_database.currentTreeTable).rebuildParameterLookupDictionary(m_database.currentParameterTable);
+            m_database.currentTreeTable.rebuildParameterLookupDictionary(m_database.currentParameterTable);
             ((CDirectoryTreeNode)m_database.currentTreeTable.nodeDictionary[0]).rebuildInvalidCounter();
             ((CDirectoryTreeNode)m_database.currentTreeTable.nodeDictionary[0]).rebuildErrorMessageCounter();
 
@@ -724,9 +724,9 @@ namespace IXRIRIO.TrovisView4Logic
                     saveTreeNodeIncludingChildren(a_dirType, treeNode, treeTable, directoryLanguageTable, separatorLanguageTable, valueParameterTable, ref nSortID);
 
             // The column index 1 is SortID. The language tables are sorted by their ID column.
-            treeTable.sort((int)1); //sort by SortID
-            directoryLanguageTable.sort((int)0);
-            separatorLanguageTable.sort((int)0);
+            treeTable.sort(1); //sort by SortID
+            directoryLanguageTable.sort(0);
+            separatorLanguageTable.sort(0);
 
             a_dataset.addTable(treeTable);
             a_dataset.addTable(directoryLanguageTable);

@@ -100,7 +100,7 @@ namespace IXRIRIO.TrovisView4SettingsManager
         private List<CVersionInfo> getVersionInfos(CTurboDataTable a_VersionTable, CTurboDataTable a_LanguageTable)
         {
             var list = new List<CVersionInfo>();
-            for (int i = 0, count = (int)a_VersionTable.rowCount; i < count; ++i)
+            for (int i = 0, count = a_VersionTable.rowCount; i < count; ++i)
             {
                 int version = 0;
                 CMathHelper.tryParseInt(a_VersionTable.getItem("VER", i), out version);

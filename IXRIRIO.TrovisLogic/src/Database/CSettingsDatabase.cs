@@ -239,7 +239,7 @@ namespace IXRIRIO.TrovisLogic.Database
                 Byte b = COLORS_DICT[colorStr.ToLowerInvariant()][2];
                 // Packs opaque ARGB, e.g. "red" (255,0,0) gives 0xFFFF0000, which is negative as
                 // an Int32.
-                parsedColor = (Int32)((255 << 24) | (r1 << 16) | (g1 << 8) | b);
+                parsedColor = (255 << 24) | (r1 << 16) | (g1 << 8) | b;
               }
 
               // Add throws on a duplicate ID within one table.
