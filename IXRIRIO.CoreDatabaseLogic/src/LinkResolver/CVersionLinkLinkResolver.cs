@@ -72,8 +72,7 @@ namespace IXRIRIO.CoreDatabaseLogic.LinkResolver
         /// </summary>
         internal override CBaseLinkResolver getResolveTarget(int a_nCallerParameterID)
         {
-            var linkResolver = m_database.versionTableInternal.getUserValueLink(a_nCallerParameterID, m_strColumn);
-            return linkResolver;
+            return m_database.versionTableInternal.getUserValueLink(a_nCallerParameterID, m_strColumn);
         }
     }
 }
