@@ -2452,7 +2452,7 @@ namespace IXRIRIO.TroDatabaseCompiler
 			// One initParametersN method per 100 parameters, which keeps each generated method
 			// small. Example: 250 parameters give (250+99)/100 = 3 methods, initParameters0 to
 			// initParameters2.
-			int nNumMethods=((a_ptable.parameters.Values.Count+99)/100);
+			int nNumMethods=((a_ptable.parameters.Values.Count+PARAMETERS_INITS_PER_FUNCTION-1)/PARAMETERS_INITS_PER_FUNCTION);
 			for (int j=0;j<nNumMethods;j++)
 			{
 				m_sb.AppendLine("initParameters"+j+"();");
@@ -2470,14 +2470,14 @@ namespace IXRIRIO.TroDatabaseCompiler
 			{
 				// Closes the current init method and opens the next one every 100 parameters. This
 				// must match the method count emitted in the constructor above.
-				if ((x%100)==0)
+				if ((x%PARAMETERS_INITS_PER_FUNCTION)==0)
 				{
 					if (x>0)
 					{
 						m_sb.AppendLine("}");
 						m_sb.AppendLine();
 					}
-					m_sb.AppendLine("private void initParameters"+(x/100)+"()");
+					m_sb.AppendLine("private void initParameters"+(x/PARAMETERS_INITS_PER_FUNCTION)+"()");
 					m_sb.AppendLine("{");
 				}
 				m_sb.AppendLine("m_parameters.Add("+getParameterID(p)+",new "+getParameterTypeName(p)+"(this){");
@@ -3944,10 +3944,10 @@ namespace IXRIRIO.TroDatabaseCompiler
 			        nNodeIndex++;
 			        // The method is split when the counter reaches a multiple of 100. The first
 			        // method therefore holds 99 nodes and later ones 100.
-			        if ((nNodeIndex%100)==0)
+			        if ((nNodeIndex%MAX_TREE_ITEMS_PER_METHOD)==0)
 			        {
 			            m_sb.AppendLine("}");
-			            m_sb.AppendLine("private static void initTree"+(nNodeIndex/100)+"(CBaseDatabase m_database,CListDict<IBaseTreeNode> a_list,C"+a_ttable.name+" a_treeTable){");
+			            m_sb.AppendLine("private static void initTree"+(nNodeIndex/MAX_TREE_ITEMS_PER_METHOD)+"(CBaseDatabase m_database,CListDict<IBaseTreeNode> a_list,C"+a_ttable.name+" a_treeTable){");
 			            m_sb.AppendLine("CBaseTreeNode node;");
 			            nCurrentPartialInitMethodIndex++;
 			        }
