@@ -181,7 +181,7 @@ namespace IXRIRIO.TrovisView4Logic
             m_viewChangeManager.allChangedEvent += viewChangeManager_allChangedEvent;
             // The view change manager is told about the database version before any events are
             // fired.
-            m_viewChangeManager.isDatabaseVersion41OrNewer = m_Database.isVersion42OrNewer;
+            m_viewChangeManager.isDatabaseVersion42OrNewer = m_Database.isVersion42OrNewer;
             database.currentMainTable.sdcCurrentProtocolIndexChanged += currentMainTable_currentProtocolIndexChanged;
 
             // Defaults and SIF creation run inside a partlyInitialize action. Each push must be

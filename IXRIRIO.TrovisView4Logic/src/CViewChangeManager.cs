@@ -13,7 +13,7 @@ namespace IXRIRIO.TrovisView4Logic
    public class CViewChangeManager
    {
 
-      public bool isDatabaseVersion41OrNewer
+      public bool isDatabaseVersion42OrNewer
       {
          get;
          set;
@@ -131,8 +131,8 @@ namespace IXRIRIO.TrovisView4Logic
 
       internal void signalParameterUpdate()
       {
-         // Databases from version 4.1 on rebuild everything on any parameter change.
-         if (isDatabaseVersion41OrNewer)
+         // Databases from version 4.2 on rebuild everything on any parameter change.
+         if (isDatabaseVersion42OrNewer)
          {
             m_RebuildView = TRebuildView.RebuildAll;
          }
