@@ -112,17 +112,17 @@ namespace IXRIRIO.TrovisView4Logic
 
 
         /// <summary>
-        /// Unpacks the int byte by byte from the top down into the order alpha, green, blue, red.
-        /// For example, 0x11223344 gives "0x11223344": alpha 11, green 22, blue 33, red 44.
+        /// Unpacks the ARGB int byte by byte from the top down: alpha, red, green, blue.
+        /// For example, 0x11223344 gives "0x11223344": alpha 11, red 22, green 33, blue 44.
         /// </summary>
         internal static string getColorString(int a_Color)
         {
             byte alpha = (byte)((a_Color >> 24) & 0xff);
-            byte green = (byte)((a_Color >> 16) & 0xff);
-            byte blue = (byte)((a_Color >> 8) & 0xff);
-            byte red = (byte)((a_Color) & 0xff);
+            byte red = (byte)((a_Color >> 16) & 0xff);
+            byte green = (byte)((a_Color >> 8) & 0xff);
+            byte blue = (byte)((a_Color) & 0xff);
 
-            return "0x" + alpha.ToString("x2") + green.ToString("x2") + blue.ToString("x2") + red.ToString("x2");
+            return "0x" + alpha.ToString("x2") + red.ToString("x2") + green.ToString("x2") + blue.ToString("x2");
         }
 
 
