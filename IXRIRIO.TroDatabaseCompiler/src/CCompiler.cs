@@ -2073,7 +2073,7 @@ namespace IXRIRIO.TroDatabaseCompiler
 			{
 				m_sb.Append("m_database.currentParameterTable.parameters["+link.linkedID+"],");
 			}
-			if (((List<CLink>)a_mtable.setFilenames).Count>0)
+			if (a_mtable.setFilenames.Count>0)
 			{
 				m_sb.Length-=1;  //das überflüssige "," wieder entfernen
 			}
@@ -2452,7 +2452,7 @@ namespace IXRIRIO.TroDatabaseCompiler
 			// One initParametersN method per 100 parameters, which keeps each generated method
 			// small. Example: 250 parameters give (250+99)/100 = 3 methods, initParameters0 to
 			// initParameters2.
-			int nNumMethods=((a_ptable.parameters.Values.Count+99)/100);
+			int nNumMethods=((a_ptable.parameters.Values.Count+PARAMETERS_INITS_PER_FUNCTION-1)/PARAMETERS_INITS_PER_FUNCTION);
 			for (int j=0;j<nNumMethods;j++)
 			{
 				m_sb.AppendLine("initParameters"+j+"();");
@@ -2470,14 +2470,14 @@ namespace IXRIRIO.TroDatabaseCompiler
 			{
 				// Closes the current init method and opens the next one every 100 parameters. This
 				// must match the method count emitted in the constructor above.
-				if ((x%100)==0)
+				if ((x%PARAMETERS_INITS_PER_FUNCTION)==0)
 				{
 					if (x>0)
 					{
 						m_sb.AppendLine("}");
 						m_sb.AppendLine();
 					}
-					m_sb.AppendLine("private void initParameters"+(x/100)+"()");
+					m_sb.AppendLine("private void initParameters"+(x/PARAMETERS_INITS_PER_FUNCTION)+"()");
 					m_sb.AppendLine("{");
 				}
 				m_sb.AppendLine("m_parameters.Add("+getParameterID(p)+",new "+getParameterTypeName(p)+"(this){");
@@ -3163,7 +3163,7 @@ namespace IXRIRIO.TroDatabaseCompiler
 					{
 						// From 4.2 links are resolved relative to the parameter. Before that, only
 						// direct parameter links are accepted.
-						CAbsolutObjectParameter link=(lk as CLink).resolveParameterLink((CAbsolutObjectParameter)a_parameter,true);
+						CAbsolutObjectParameter link=lk.resolveParameterLink((CAbsolutObjectParameter)a_parameter,true);
 						CommParamLinks.Add(link.id);
 					}
 					else
@@ -3884,7 +3884,7 @@ namespace IXRIRIO.TroDatabaseCompiler
 					// First pass: each link becomes a parsed double f0, f1… Second pass: the
 					// expression is rebuilt, with links replaced by those variables in the same
 					// order.
-					foreach(object an in (object[])permission.booleanExpression.getParts())
+					foreach(object an in permission.booleanExpression.getParts())
 					{
 						if (an is CLink)
 						{
@@ -3897,7 +3897,7 @@ namespace IXRIRIO.TroDatabaseCompiler
 					}
 					i=0;
 					m_sb.Append("return ");
-					foreach(object an in (object[])permission.booleanExpression.getParts())
+					foreach(object an in permission.booleanExpression.getParts())
 					{
 						if (an is string)
 						{
@@ -3944,10 +3944,10 @@ namespace IXRIRIO.TroDatabaseCompiler
 			        nNodeIndex++;
 			        // The method is split when the counter reaches a multiple of 100. The first
 			        // method therefore holds 99 nodes and later ones 100.
-			        if ((nNodeIndex%100)==0)
+			        if ((nNodeIndex%MAX_TREE_ITEMS_PER_METHOD)==0)
 			        {
 			            m_sb.AppendLine("}");
-			            m_sb.AppendLine("private static void initTree"+(nNodeIndex/100)+"(CBaseDatabase m_database,CListDict<IBaseTreeNode> a_list,C"+a_ttable.name+" a_treeTable){");
+			            m_sb.AppendLine("private static void initTree"+(nNodeIndex/MAX_TREE_ITEMS_PER_METHOD)+"(CBaseDatabase m_database,CListDict<IBaseTreeNode> a_list,C"+a_ttable.name+" a_treeTable){");
 			            m_sb.AppendLine("CBaseTreeNode node;");
 			            nCurrentPartialInitMethodIndex++;
 			        }
