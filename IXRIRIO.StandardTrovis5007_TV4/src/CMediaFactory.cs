@@ -212,8 +212,8 @@ namespace IXRIRIO.StandardTrovis5007_TV4
     public static CContainer createContainerFromData(IList<ITreeItem> a_parameters, ref int a_nOffset, EKnownParameters a_knownParametersForBall)
     {
 
-      // Fixed read order: known parameters, type, bottom shape, diameter, height, volume,
-      // measuring height, measuring volume, one skipped item, then the permissible values and
+      // Fixed read order: known parameters, type, bottom shape, radius, flanging radius, diameter,
+      // height, volume, one skipped item, then the permissible values and
       // measuring line height. The extract methods must keep the same order.
       EKnownParameters knownParameters = (EKnownParameters)a_parameters[a_nOffset].intValue;
       a_nOffset++;
@@ -223,25 +223,25 @@ namespace IXRIRIO.StandardTrovis5007_TV4
       a_nOffset++;
 
 
+      double radius = a_parameters[a_nOffset].doubleValue * CTrovis5007Constants.SCALING_FACTOR_THOUSANDTH; // m
+      a_nOffset++;
+
+      double flangingRadius = a_parameters[a_nOffset].doubleValue * CTrovis5007Constants.SCALING_FACTOR_THOUSANDTH; // m
+      a_nOffset++;
+
       double diameter = a_parameters[a_nOffset].doubleValue * CTrovis5007Constants.SCALING_FACTOR_THOUSANDTH; // m
+      // The upper limit comes from the item's maxValue, scaled and rounded to a whole number.
+      double maxDiameter = Math.Round(a_parameters[a_nOffset].maxValue * CTrovis5007Constants.SCALING_FACTOR_THOUSANDTH); // m
       a_nOffset++;
 
       double height = a_parameters[a_nOffset].doubleValue * CTrovis5007Constants.SCALING_FACTOR_THOUSANDTH; // m
       a_nOffset++;
 
-      double volume = a_parameters[a_nOffset].doubleValue * CTrovis5007Constants.SCALING_FACTOR_THOUSANDTH; // m³
-      // The upper limit comes from the item's maxValue, scaled and rounded to a whole number.
-      double maxVolume = Math.Round(a_parameters[a_nOffset].maxValue * CTrovis5007Constants.SCALING_FACTOR_THOUSANDTH); // m³
+      // Unlike the lengths, the volume is not scaled.
+      double volume = a_parameters[a_nOffset].doubleValue; // m³
       a_nOffset++;
 
-      double measureHeight = a_parameters[a_nOffset].doubleValue * CTrovis5007Constants.SCALING_FACTOR_THOUSANDTH; // m
-      a_nOffset++;
-
-      // Unlike the other lengths and volumes, the measuring volume is not scaled.
-      double measureVolume = a_parameters[a_nOffset].doubleValue; // m³
-      a_nOffset++;
-
-      // A ball has only two meaningful modes. Height and measuring height are made equal, or
+      // A ball has only two meaningful modes. Height and flanging radius are made equal, or
       // volume alone is used, whatever the stored mode was.
       if (containerType == EContainerType.BALL)
       {
@@ -249,11 +249,11 @@ namespace IXRIRIO.StandardTrovis5007_TV4
         {
           case EKnownParameters.DIAMETER_VOLUME:
           case EKnownParameters.DIAMETER_HEIGHT:
-            measureHeight = height; // Measuring Height := Container Height
+            height = flangingRadius; // Container Height := Flanging Radius
             knownParameters = EKnownParameters.DIAMETER_HEIGHT;
             break;
           case EKnownParameters.HEIGHT:
-            height = measureHeight;// Container Height := Measuring Height
+            flangingRadius = height;// Flanging Radius := Container Height
             knownParameters = EKnownParameters.DIAMETER_HEIGHT;
             break;
           case EKnownParameters.VOLUME:
@@ -266,8 +266,8 @@ namespace IXRIRIO.StandardTrovis5007_TV4
         }
       }
 
-      CContainer container = new CContainer(containerType, knownParameters, diameter, height, volume, maxVolume, measureHeight, measureVolume, bottomShape);
-      // Skips one item between the measuring volume and the permissible height.
+      CContainer container = new CContainer(containerType, knownParameters, radius, flangingRadius, diameter, maxDiameter, height, volume, bottomShape);
+      // Skips one item between the volume and the permissible height.
       a_nOffset++;
 
       container.permissibleHeight = a_parameters[a_nOffset].doubleValue;
