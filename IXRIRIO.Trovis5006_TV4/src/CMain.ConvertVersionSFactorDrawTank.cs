@@ -18,7 +18,7 @@ namespace IXRIRIO.Trovis5006_TV4
         {
             ((CBaseLanguageResourceManager)CStaticLanguage.rm).setLanguage(a_applicationInfo.language);
 
-            // Parameters are read by position, and the write-back from line 271 onward must use
+            // Parameters are read by position, and the write-back at the end must use
             // exactly the same order and count. Inserting or removing one entry shifts every later
             // value.
             int i = 0;
