@@ -150,7 +150,7 @@ namespace IXRIRIO.TrovisCommonPositionerSIF.Histogram
         {
             CStaticLanguage.rm.setLanguage(a_language);
             // The parent document is notified before the title text is rebuilt.
-            WM_UpdateEvent?.Invoke(EventArgs.Empty, this);  // Update title in parent document, #23827
+            WM_UpdateEvent?.Invoke(EventArgs.Empty, this);  // Update title in parent document
             updateTitle();
             gui?.onLanguageChanged();
         }
