@@ -33,7 +33,7 @@ public class CConvert
     {
       int rawValue = Convert.ToByte(value.Substring(0, 2), 16);
       int statusValue = Convert.ToByte(value.Substring(2, 2), 16);
-      value = string.Format((IFormatProvider) new CAnsiCFormatProvider(), "{0:" + format + "}", (object) (factor * (double) rawValue));
+      value = string.Format(new CAnsiCFormatProvider(), "{0:" + format + "}", factor * rawValue);
       for (int index = 0; index < mappingCount; ++index)
       {
         double mappedValue = a_data[5 + index * 2].doubleValue;
@@ -79,7 +79,7 @@ public class CConvert
     if (a_data.Count < 5 + 2 * mappingCount)
       throw new ArgumentException("Nicht genug Parameter!");
     if (factor == 0.0)
-      return (string) null;
+      return null;
     int iconIndex = iconItem.iconIndex;
     string text = value;
     double rawValue = 0.0;
@@ -164,10 +164,10 @@ public class CConvert
         Convert.ToByte(value.Substring(0, 2), 16)
       };
       int statusValue = Convert.ToByte(value.Substring(8, 2), 16);
-      BinaryReader binaryReader = new BinaryReader((Stream) new MemoryStream(buffer));
+      BinaryReader binaryReader = new BinaryReader(new MemoryStream(buffer));
       float rawValue = binaryReader.ReadSingle();
       binaryReader.Close();
-      value = string.Format((IFormatProvider) new CAnsiCFormatProvider(), "{0:" + format + "}", (object) (factor * (double) rawValue));
+      value = string.Format(new CAnsiCFormatProvider(), "{0:" + format + "}", factor * (double) rawValue);
       for (int index = 0; index < mappingCount; ++index)
       {
         double mappedValue = a_data[5 + index * 2].doubleValue;
@@ -211,7 +211,7 @@ public class CConvert
     if (a_data.Count < 5 + 2 * mappingCount)
       throw new ArgumentException("Nicht genug Parameter!");
     if (factor == 0.0)
-      return (string) null;
+      return null;
     string text = value;
     int iconIndex = iconItem.iconIndex;
     float rawValue = 0.0f;
@@ -232,7 +232,7 @@ public class CConvert
     // GetBuffer returns the whole internal array, but only its first four bytes, the written
     // float, are read.
     MemoryStream memoryStream = new MemoryStream(4);
-    BinaryWriter binaryWriter = new BinaryWriter((Stream) memoryStream);
+    BinaryWriter binaryWriter = new BinaryWriter(memoryStream);
     binaryWriter.Write(rawValue);
     binaryWriter.Flush();
     memoryStream.Flush();
@@ -355,7 +355,7 @@ public class CConvert
     double slope = a_data[2].doubleValue;
     double offset = a_data[3].doubleValue;
     double result = slope * value + offset;
-    return string.Format((IFormatProvider) new CAnsiCFormatProvider(), "{0:" + a_data[1].Value + "}", (object) result);
+    return string.Format(new CAnsiCFormatProvider(), "{0:" + a_data[1].Value + "}", result);
   }
 
   public static string ConvertLinearFunctionToRaw(
@@ -367,10 +367,10 @@ public class CConvert
     double offset = a_data[3].doubleValue;
     // A zero slope cannot be inverted, so no raw value is produced.
     if (slope == 0.0)
-      return (string) null;
+      return null;
     double result = (value - offset) / slope;
     // The "r" format with invariant culture gives text that parses back to the same double.
-    return result.ToString("r", (IFormatProvider) NumberFormatInfo.InvariantInfo);
+    return result.ToString("r", NumberFormatInfo.InvariantInfo);
   }
 
   public static string convertLinearFunctionDevToProcessed(
@@ -423,7 +423,7 @@ public class CConvert
     // Linear map from [rawMin, rawMax] onto [scaledMin, scaledMax], e.g. 0..4095 onto 0..100 turns
     // 2048 into about 50.01. With an empty raw range the text is returned unchanged.
     double result = (rawValue - rawMin) * (scaledMax - scaledMin) / (rawMax - rawMin) + scaledMin;
-    return string.Format((IFormatProvider) new CAnsiCFormatProvider(), "{0:" + format + "}", (object) result);
+    return string.Format(new CAnsiCFormatProvider(), "{0:" + format + "}", result);
   }
 
   public static string ConvertScaleToRaw(
@@ -441,7 +441,7 @@ public class CConvert
     if (scaledMax == scaledMin)
       return a_data[0].Value;
     double result = (scaledValue - scaledMin) * (rawMax - rawMin) / (scaledMax - scaledMin) + rawMin;
-    return result.ToString("r", (IFormatProvider) CultureInfo.InvariantCulture);
+    return result.ToString("r", CultureInfo.InvariantCulture);
   }
 
   public static string convertScaleDevToProcessed(
@@ -647,12 +647,12 @@ public class CConvert
     if (lowerBase - lowerOffset <= value && value <= lowerBase)
     {
       double extended = -value - lowerOffset;
-      result = string.Format((IFormatProvider) new CAnsiCFormatProvider(), "{0:" + format + "}", (object) (extended * factor));
+      result = string.Format(new CAnsiCFormatProvider(), "{0:" + format + "}", extended * factor);
     }
     if (upperBase < value && value < upperBase + upperOffset)
     {
       double extended = value - upperOffset;
-      result = string.Format((IFormatProvider) new CAnsiCFormatProvider(), "{0:" + format + "}", (object) (extended * factor));
+      result = string.Format(new CAnsiCFormatProvider(), "{0:" + format + "}", extended * factor);
     }
     return result;
   }
@@ -676,9 +676,9 @@ public class CConvert
     // Only values past the limits are converted back. Anything in between keeps its text
     // unchanged.
     if (value < lowerLimit)
-      result = ((-value - lowerOffset) / factor).ToString("r", (IFormatProvider) CultureInfo.InvariantCulture);
+      result = ((-value - lowerOffset) / factor).ToString("r", CultureInfo.InvariantCulture);
     if (value > upperLimit)
-      result = ((value + upperOffset) / factor).ToString("r", (IFormatProvider) CultureInfo.InvariantCulture);
+      result = ((value + upperOffset) / factor).ToString("r", CultureInfo.InvariantCulture);
     return result;
   }
 
@@ -691,7 +691,7 @@ public class CConvert
     // Seconds count from the Unix epoch and are shown in local time using the invariant format.
     DateTime dateTime = new DateTime(1970, 1, 1, 0, 0, 0, 0).AddSeconds((double) a_data[0].intValue);
     DateTime localTime = dateTime.ToLocalTime();
-    return localTime.ToString((IFormatProvider) CultureInfo.InvariantCulture);
+    return localTime.ToString(CultureInfo.InvariantCulture);
   }
 
   public static string ConvertUnixTimeToTimeToRaw(
@@ -700,7 +700,7 @@ public class CConvert
   {
     if (a_data[0].Value == "")
       return "";
-    return (DateTime.Parse(a_data[0].Value, (IFormatProvider) CultureInfo.InvariantCulture).ToUniversalTime() - new DateTime(1970, 1, 1, 0, 0, 0, 0)).TotalSeconds.ToString();
+    return (DateTime.Parse(a_data[0].Value, CultureInfo.InvariantCulture).ToUniversalTime() - new DateTime(1970, 1, 1, 0, 0, 0, 0)).TotalSeconds.ToString();
   }
 
   public static TConvertInResult ConvertValueExFieldIconToProcessed(
@@ -713,7 +713,7 @@ public class CConvert
     double factor = a_data[2].doubleValue;
     int fieldCount = a_data[3].intValue;
     double value = a_data[0].doubleValue;
-    result = string.Format((IFormatProvider) new CAnsiCFormatProvider(), "{0:" + format + "}", (object) (value * factor));
+    result = string.Format(new CAnsiCFormatProvider(), "{0:" + format + "}", value * factor);
     int position = 4;
     for (int field = 1; field <= fieldCount; ++field)
     {
@@ -751,7 +751,7 @@ public class CConvert
     double factor = a_data[2].doubleValue;
     int fieldCount = a_data[3].intValue;
     if (factor == 0.0)
-      return (string) null;
+      return null;
     double rawValue = a_data[0].doubleValue / factor;
     int position = 4;
     for (int field = 1; field <= fieldCount; ++field)
@@ -767,7 +767,7 @@ public class CConvert
       if (text.Length != 0 && value == text)
         rawValue = (lower + upper) / 2.0;
     }
-    value = rawValue.ToString("r", (IFormatProvider) CultureInfo.InvariantCulture);
+    value = rawValue.ToString("r", CultureInfo.InvariantCulture);
     return value;
   }
 
@@ -862,7 +862,7 @@ public class CConvert
     double factor = a_data[2].doubleValue;
     int mappingCount = a_data[3].intValue;
     if (factor == 0.0)
-      return (string) null;
+      return null;
     double rawValue = a_data[0].doubleValue / factor;
     for (int index = 0; index < mappingCount; ++index)
     {
@@ -871,7 +871,7 @@ public class CConvert
       if (text == mappedText)
         rawValue = mappedValue;
     }
-    return rawValue.ToString("r", (IFormatProvider) CultureInfo.InvariantCulture);
+    return rawValue.ToString("r", CultureInfo.InvariantCulture);
   }
 
   public static TConvertInResult ConvertValueExIconCondToProcessed(
@@ -992,7 +992,7 @@ public class CConvert
     double result;
     // A comma is accepted as the decimal separator by turning it into a point before the invariant
     // parse.
-    if (!double.TryParse(text.Replace(',', '.'), NumberStyles.Float, (IFormatProvider) CultureInfo.InvariantCulture, out result))
+    if (!double.TryParse(text.Replace(',', '.'), NumberStyles.Float, CultureInfo.InvariantCulture, out result))
       throw new FormatException();
     double factor = 1.0;
     int decimals = a_data[position].intValue;
@@ -1000,7 +1000,7 @@ public class CConvert
     for (int index = 0; index < decimals; ++index)
       factor /= 10.0;
     double rawValue = result / factor;
-    return rawValue.ToString("r", (IFormatProvider) CultureInfo.InvariantCulture);
+    return rawValue.ToString("r", CultureInfo.InvariantCulture);
   }
 
   public static string ConvertValueExToProcessed(
@@ -1012,7 +1012,7 @@ public class CConvert
     double factor = a_data[2].doubleValue;
     int mappingCount = a_data[3].intValue;
     double value = a_data[0].doubleValue;
-    result = string.Format((IFormatProvider) new CAnsiCFormatProvider(), "{0:" + format + "}", (object) (factor * value));
+    result = string.Format(new CAnsiCFormatProvider(), "{0:" + format + "}", factor * value);
     for (int index = 0; index < mappingCount; ++index)
     {
       double mappedValue = a_data[4 + index * 2].doubleValue;
@@ -1032,7 +1032,7 @@ public class CConvert
     double factor = a_data[2].doubleValue;
     int mappingCount = a_data[3].intValue;
     if (factor == 0.0)
-      return (string) null;
+      return null;
     double rawValue = a_data[0].doubleValue / factor;
     for (int index = 0; index < mappingCount; ++index)
     {
@@ -1041,7 +1041,7 @@ public class CConvert
       if (value == mappedText)
         rawValue = mappedValue;
     }
-    value = rawValue.ToString("r", (IFormatProvider) CultureInfo.InvariantCulture);
+    value = rawValue.ToString("r", CultureInfo.InvariantCulture);
     return value;
   }
 
