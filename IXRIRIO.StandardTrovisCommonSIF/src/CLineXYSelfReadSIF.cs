@@ -470,7 +470,7 @@ namespace IXRIRIO.StandardTrovisCommonSIF
             clientConnection.clearGroup(strGuid);
 
             // On error the raw data is left as it was and listeners are not notified.
-            if (rwParameters.Any(p => ((CReadWriteParameter)p).error.hasError))
+            if (rwParameters.Any(p => p.error.hasError))
             {
                 return getParametersErrorInfo(rwParameters.Cast<CReadWriteParameter>());
             }

@@ -174,7 +174,7 @@ namespace IXRIRIO.Trovis5006_TV4
             m_communication.writeAsyncResultEvent -= new WriteResultEventHandler(m_communication_writeAsyncResultEvent);
             m_communication.errorResultEvent -= new IXRIRIO.TV4Interfaces.ErrorEventHandler(m_communication_errorResultEvent);
             m_communication.invokeObject = null;
-            ((IDisposable)m_communication).Dispose();
+            m_communication.Dispose();
         }
 
 
@@ -229,7 +229,7 @@ namespace IXRIRIO.Trovis5006_TV4
         /// completes.
         /// </summary>
         public static DependencyProperty dp100ValueProperty = DependencyProperty.Register("dp100Value",
-        typeof(double), typeof(CAdjustmentDlg), new FrameworkPropertyMetadata((double)(0.0)));
+        typeof(double), typeof(CAdjustmentDlg), new FrameworkPropertyMetadata(0.0));
 
         #endregion
     }

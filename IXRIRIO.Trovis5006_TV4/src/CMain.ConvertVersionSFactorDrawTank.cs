@@ -16,7 +16,7 @@ namespace IXRIRIO.Trovis5006_TV4
 
         public static CSimpleActionResult ConvertVersion(IList<ITreeItem> a_params, IApplicationInfo a_applicationInfo, IList<IDelayedOperation> a_delayedOperations)
         {
-            ((CBaseLanguageResourceManager)CStaticLanguage.rm).setLanguage(a_applicationInfo.language);
+            CStaticLanguage.rm.setLanguage(a_applicationInfo.language);
 
             // Parameters are read by position, and the write-back at the end must use
             // exactly the same order and count. Inserting or removing one entry shifts every later
@@ -382,7 +382,7 @@ namespace IXRIRIO.Trovis5006_TV4
 
         public static CSimpleEditActionResult EditSFactor(IList<ITreeItem> a_params, IApplicationInfo a_applicationInfo, IList<IDelayedOperation> a_delayedOperations)
         {
-            ((CBaseLanguageResourceManager)CStaticLanguage.rm).setLanguage(a_applicationInfo.language);
+            CStaticLanguage.rm.setLanguage(a_applicationInfo.language);
             var l_dlg = new CSFactorWindow();
             l_dlg.sf1 = a_params[0].doubleValue;
             // Any scaling value other than 0 opens the dialog in the percentage view.

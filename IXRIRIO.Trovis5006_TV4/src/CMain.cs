@@ -35,9 +35,9 @@ namespace IXRIRIO.Trovis5006_TV4
                 return (CSimpleActionResult)((((IMessageBoxProvider)a_applicationInfo.getAdditionalValue("MessageBoxProvider")).Show(
                     CStaticLanguage.rm.getString("STR_OVERVIEW_ADJUSTMENT"),
                     a_applicationInfo.applicationTitle,
-                    (ProviderMessageBoxButtons)ProviderMessageBoxButtons.MBBUTTON_OKCANCEL,
-                    (ProviderMessageBoxIcon)ProviderMessageBoxIcon.MBICON_INFORMATION,
-                    (ProviderMessageBoxDefaultButton)ProviderMessageBoxDefaultButton.MBDEFBUTTON_BUTTON1)
+                    ProviderMessageBoxButtons.MBBUTTON_OKCANCEL,
+                    ProviderMessageBoxIcon.MBICON_INFORMATION,
+                    ProviderMessageBoxDefaultButton.MBDEFBUTTON_BUTTON1)
                     == ProviderMessageBoxResultEx.MBRESULTEX_OK));
             }
 
@@ -207,8 +207,8 @@ namespace IXRIRIO.Trovis5006_TV4
                         // the medium.
                         var dp100 = (double)a_params[index].doubleValue; index++;
                         var mcn = (double)a_params[index].doubleValue; index++;
-                        var mcnUnit = (string)a_params[index].Value; index++;
-                        var pTankUnit = (string)a_params[index].Value; index++;
+                        var mcnUnit = a_params[index].Value; index++;
+                        var pTankUnit = a_params[index].Value; index++;
 
 
                         // Medium
@@ -253,9 +253,9 @@ namespace IXRIRIO.Trovis5006_TV4
                     ((IMessageBoxProvider)a_applicationInfo.getAdditionalValue("MessageBoxProvider")).Show(
                    CStaticLanguage.rm.getString("STR_MSG_6"),
                    a_applicationInfo.applicationTitle,
-                   (ProviderMessageBoxButtons)ProviderMessageBoxButtons.MBBUTTON_OK,
-                   (ProviderMessageBoxIcon)ProviderMessageBoxIcon.MBICON_INFORMATION,
-                   (ProviderMessageBoxDefaultButton)ProviderMessageBoxDefaultButton.MBDEFBUTTON_BUTTON1);
+                   ProviderMessageBoxButtons.MBBUTTON_OK,
+                   ProviderMessageBoxIcon.MBICON_INFORMATION,
+                   ProviderMessageBoxDefaultButton.MBDEFBUTTON_BUTTON1);
                     break;
             }
 
@@ -281,9 +281,9 @@ namespace IXRIRIO.Trovis5006_TV4
                 return (CSimpleActionResult)((((IMessageBoxProvider)a_applicationInfo.getAdditionalValue("MessageBoxProvider")).Show(
                     CStaticLanguage.rm.getString("STR_OVERVIEW_ADJUSTMENT"),
                     a_applicationInfo.applicationTitle,
-                    (ProviderMessageBoxButtons)ProviderMessageBoxButtons.MBBUTTON_OKCANCEL,
-                    (ProviderMessageBoxIcon)ProviderMessageBoxIcon.MBICON_INFORMATION,
-                    (ProviderMessageBoxDefaultButton)ProviderMessageBoxDefaultButton.MBDEFBUTTON_BUTTON1)
+                    ProviderMessageBoxButtons.MBBUTTON_OKCANCEL,
+                    ProviderMessageBoxIcon.MBICON_INFORMATION,
+                    ProviderMessageBoxDefaultButton.MBDEFBUTTON_BUTTON1)
                     == ProviderMessageBoxResultEx.MBRESULTEX_OK));
             }
 
@@ -437,10 +437,10 @@ namespace IXRIRIO.Trovis5006_TV4
 
                         var dp100 = (double)a_params[index].doubleValue; index++;
                         var mcn = (double)a_params[index].doubleValue; index++;
-                        var mcnUnit = (string)a_params[index].Value; index++;
+                        var mcnUnit = a_params[index].Value; index++;
                         // From 300 on, the tank pressure unit takes two entries, which are joined
                         // with a space.
-                        var pTankUnit = (string)a_params[index].Value + " " + a_params[index + 1].Value; index += 2;
+                        var pTankUnit = a_params[index].Value + " " + a_params[index + 1].Value; index += 2;
 
                         // Medium
                         //
@@ -492,13 +492,13 @@ namespace IXRIRIO.Trovis5006_TV4
 
                         var dp100 = (double)a_params[index].doubleValue; index++;
                         var mcn = (double)a_params[index].doubleValue; index++;
-                        var mcnUnit = (string)a_params[index].Value; index++;
-                        var pTankUnit = (string)a_params[index].Value + " " + a_params[index + 1].Value; index += 2;
+                        var mcnUnit = a_params[index].Value; index++;
+                        var pTankUnit = a_params[index].Value + " " + a_params[index + 1].Value; index += 2;
 
                         w.legendText2 = CStaticLanguage.rm.getString("strOverviewFlowCounter");
                         // The counter value and its unit come as two text entries and are shown as
                         // plain text.
-                        w.legendValue2 = (string)a_params[index].Value + " " + (string)a_params[index + 1].Value; index += 2;
+                        w.legendValue2 = a_params[index].Value + " " + a_params[index + 1].Value; index += 2;
 
                         // Medium
                         //
@@ -557,8 +557,8 @@ namespace IXRIRIO.Trovis5006_TV4
                         // DP100 is converted before it is formatted and before it is used as both
                         // the minimum and the maximum of the range.
                         dp100 = dp100 * CMedium300.getDimensionFactor(intUnit);
-                        var medUnit = (string)a_params[index].Value; index++;
-                        var pTankUnit = (string)a_params[index].Value + " " + a_params[index + 1].Value; index += 2;
+                        var medUnit = a_params[index].Value; index++;
+                        var pTankUnit = a_params[index].Value + " " + a_params[index + 1].Value; index += 2;
 
                         // Medium
                         //
@@ -598,9 +598,9 @@ namespace IXRIRIO.Trovis5006_TV4
                     ((IMessageBoxProvider)a_applicationInfo.getAdditionalValue("MessageBoxProvider")).Show(
                    CStaticLanguage.rm.getString("STR_MSG_6"),
                    a_applicationInfo.applicationTitle,
-                   (ProviderMessageBoxButtons)ProviderMessageBoxButtons.MBBUTTON_OK,
-                   (ProviderMessageBoxIcon)ProviderMessageBoxIcon.MBICON_INFORMATION,
-                   (ProviderMessageBoxDefaultButton)ProviderMessageBoxDefaultButton.MBDEFBUTTON_BUTTON1);
+                   ProviderMessageBoxButtons.MBBUTTON_OK,
+                   ProviderMessageBoxIcon.MBICON_INFORMATION,
+                   ProviderMessageBoxDefaultButton.MBDEFBUTTON_BUTTON1);
                     break;
             }
 

@@ -48,7 +48,7 @@ namespace IXRIRIO.Trovis5006_TV4
 
 		public static DependencyProperty nameIDProperty = DependencyProperty.Register(
 			"nameID", typeof(string), typeof(CMediumDataWindow),
-			new FrameworkPropertyMetadata((string)"MYNAME"));
+			new FrameworkPropertyMetadata("MYNAME"));
 		public string nameID
 		{
 			get { return (string)GetValue(nameIDProperty); }
@@ -57,7 +57,7 @@ namespace IXRIRIO.Trovis5006_TV4
 
 		public static DependencyProperty manufacturerIDProperty = DependencyProperty.Register(
 			"manufacturerID", typeof(string), typeof(CMediumDataWindow),
-			new FrameworkPropertyMetadata((string)"MYNAME"));
+			new FrameworkPropertyMetadata("MYNAME"));
 		public string manufacturerID
 		{
 			get { return (string)GetValue(manufacturerIDProperty); }
@@ -66,7 +66,7 @@ namespace IXRIRIO.Trovis5006_TV4
 
 		public static DependencyProperty displayNameProperty = DependencyProperty.Register(
 			"displayName", typeof(string), typeof(CMediumDataWindow),
-			new FrameworkPropertyMetadata((string)"MYNAME"));
+			new FrameworkPropertyMetadata("MYNAME"));
 		public string displayName
 		{
 			get { return (string)GetValue(displayNameProperty); }
@@ -75,7 +75,7 @@ namespace IXRIRIO.Trovis5006_TV4
 
 		public static DependencyProperty tankPressureProperty = DependencyProperty.Register(
 			"tankPressure", typeof(double), typeof(CMediumDataWindow),
-			new FrameworkPropertyMetadata((double)0.0));
+			new FrameworkPropertyMetadata(0.0));
 		public double tankPressure
 		{
 			get { return (double)GetValue(tankPressureProperty); }
@@ -84,7 +84,7 @@ namespace IXRIRIO.Trovis5006_TV4
 
 		public static DependencyProperty liquidDensityProperty = DependencyProperty.Register(
 			"liquidDensity", typeof(double), typeof(CMediumDataWindow),
-			new FrameworkPropertyMetadata((double)0.0));
+			new FrameworkPropertyMetadata(0.0));
 		public double liquidDensity
 		{
 			get { return (double)GetValue(liquidDensityProperty); }
@@ -93,7 +93,7 @@ namespace IXRIRIO.Trovis5006_TV4
 
 		public static DependencyProperty mixingDensityProperty = DependencyProperty.Register(
 			"mixingDensity", typeof(double), typeof(CMediumDataWindow),
-			new FrameworkPropertyMetadata((double)0.0));
+			new FrameworkPropertyMetadata(0.0));
 		public double mixingDensity
 		{
 			get { return (double)GetValue(mixingDensityProperty); }
@@ -102,7 +102,7 @@ namespace IXRIRIO.Trovis5006_TV4
 
 		public static DependencyProperty gasDensityProperty = DependencyProperty.Register(
 			"gasDensity", typeof(double), typeof(CMediumDataWindow),
-			new FrameworkPropertyMetadata((double)0.0));
+			new FrameworkPropertyMetadata(0.0));
 		public double gasDensity
 		{
 			get { return (double)GetValue(gasDensityProperty); }
@@ -111,7 +111,7 @@ namespace IXRIRIO.Trovis5006_TV4
 
 		public static DependencyProperty tankGasDensityProperty = DependencyProperty.Register(
 			"tankGasDensity", typeof(double), typeof(CMediumDataWindow),
-			new FrameworkPropertyMetadata((double)0.0));
+			new FrameworkPropertyMetadata(0.0));
 		public double tankGasDensity
 		{
 			get { return (double)GetValue(tankGasDensityProperty); }
@@ -120,7 +120,7 @@ namespace IXRIRIO.Trovis5006_TV4
 
 		public static DependencyProperty lineGasDensityProperty = DependencyProperty.Register(
 			"lineGasDensity", typeof(double), typeof(CMediumDataWindow),
-			new FrameworkPropertyMetadata((double)0.0));
+			new FrameworkPropertyMetadata(0.0));
 		public double lineGasDensity
 		{
 			get { return (double)GetValue(lineGasDensityProperty); }

@@ -84,7 +84,7 @@ namespace IXRIRIO.Trovis5006_TV4
                 var dLimitN = (int)(this.container.limitVolumeInPercent * medium.RRho_FL_mix / medium.RRho_FL + 0.01);
                 var dLimit_Operating = dMaxOperating;
                 if (dLimitN < dMaxOperating)
-                    dLimit_Operating = (double)dLimitN;
+                    dLimit_Operating = dLimitN;
                 dResult = this.GetMCN(a_nMediumID) * dLimit_Operating / 100.0;
             }
             else
@@ -94,7 +94,7 @@ namespace IXRIRIO.Trovis5006_TV4
                 var dLimitN = (int)((100 * this.container.limitVolumeInPercent * medium.RRho_FL_mix) / medium.limitInPercent / medium.RRho_FL + 0.01);
                 var dLimit_Operating = 100.0;
                 if (dLimitN < 100.0)
-                    dLimit_Operating = (double)dLimitN;
+                    dLimit_Operating = dLimitN;
                 dResult = this.GetSCN(a_nMediumID) * dLimit_Operating / 100.0;
             }
             return dResult;

@@ -531,7 +531,7 @@ namespace IXRIRIO.Trovis5006_TV4
 
             // The value the device reports becomes the cell range, and fillMeasuringRange then
             // checks it directly as the range in mbar.
-            cellRange = (Int32)a_ReadEventArgs.intValue;
+            cellRange = a_ReadEventArgs.intValue;
 
             fillMeasuringRange(cellRange);
 
@@ -557,7 +557,7 @@ namespace IXRIRIO.Trovis5006_TV4
             m_communication.errorResultEvent -= new ErrorEventHandler(this.m_communication_errorResultEvent);
 
             m_communication.invokeObject = null;
-            ((IDisposable)m_communication).Dispose();	// needed to unload no longer used pipeProxy
+            m_communication.Dispose();	// needed to unload no longer used pipeProxy
         }
 
         private void m_ctrlRangeComboBox_SelectionChanged(object sender, SelectionChangedEventArgs e)

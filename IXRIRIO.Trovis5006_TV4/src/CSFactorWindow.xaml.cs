@@ -15,7 +15,7 @@ namespace IXRIRIO.Trovis5006_TV4
         /// </summary>
         public static DependencyProperty sf1Property =
             DependencyProperty.Register("sf1", typeof(double), typeof(CSFactorWindow), new
-                FrameworkPropertyMetadata((Double)1.0));
+                FrameworkPropertyMetadata(1.0));
 
         public double sf1
         {

@@ -564,7 +564,7 @@ namespace IXRIRIO.TrovisCommonTools3
 			{
 				// return object which the index points to. But it must be a Directory node!
 				var nLinkIndex = Int32.Parse(a_strCommand);
-				if (!(((object)a_database.currentTreeTable.nodeDictionary[nLinkIndex]) is ITV4DirectoryTreeNode))
+				if (!(a_database.currentTreeTable.nodeDictionary[nLinkIndex] is ITV4DirectoryTreeNode))
 				{
 					throw new Exception("Link must point to a directory tree node!");
 				}

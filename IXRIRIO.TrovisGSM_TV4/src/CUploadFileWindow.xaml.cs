@@ -59,7 +59,7 @@ namespace IXRIRIO.TrovisGSM_TV4
     private void Window_Loaded(object sender, RoutedEventArgs e)
     {
       // passing WPF invoke object to interface
-      m_communication.invokeObject = (CWPFInvokeWrapper)(System.Windows.Threading.DispatcherObject)(this);
+      m_communication.invokeObject = (CWPFInvokeWrapper)this;
 
       // connect event handler to communication adapter
       m_communication.readAsyncResultEvent += new ReadResultEventHandler(m_communication_readAsyncResultEvent);
@@ -190,7 +190,7 @@ namespace IXRIRIO.TrovisGSM_TV4
       m_communication.invokeObject = null;
 
       // dispose communication adapter
-      ((IDisposable)m_communication).Dispose();
+      m_communication.Dispose();
     }
 
     private void m_ctrlUploadFileBrowseButton_Click(object sender, RoutedEventArgs e)

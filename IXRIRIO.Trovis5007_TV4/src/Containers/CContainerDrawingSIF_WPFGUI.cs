@@ -56,7 +56,7 @@ namespace IXRIRIO.Trovis5007_TV4.Containers
             {
                 // Data updates can arrive off the UI thread, so the redraw is marshalled through
                 // invokeObject.
-                invokeObject.invoke((System.Delegate)new Action(updateContainerImage));
+                invokeObject.invoke(new Action(updateContainerImage));
             };
             updateContainerImage();
             return m_contentControl;

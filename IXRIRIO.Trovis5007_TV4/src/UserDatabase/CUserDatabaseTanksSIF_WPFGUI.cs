@@ -18,7 +18,7 @@ namespace IXRIRIO.Trovis5007_TV4.UserDatabase
     {
         protected override FrameworkElement createGuiObject()
         {
-            CUserDatabaseService service = CUserDatabaseService.GetInstance(((CBaseSIFDataCore)dataCore).applicationInfo, true);
+            CUserDatabaseService service = CUserDatabaseService.GetInstance(dataCore.applicationInfo, true);
             CUserDatabaseTanksViewModel viewModel = new CUserDatabaseTanksViewModel(service, dataCore);
 
             CUserDatabaseTanksView userDatabaseView = new CUserDatabaseTanksView
@@ -35,12 +35,12 @@ namespace IXRIRIO.Trovis5007_TV4.UserDatabase
 
             // Translated once now and again on every language change; the handler keeps the view
             // alive for as long as the data core lives.
-            CMediaResources.languageResourceManager.setLanguage(((CBaseSIFDataCore)dataCore).language);
+            CMediaResources.languageResourceManager.setLanguage(dataCore.language);
             CMediaResources.languageResourceManager.translateObject(userDatabaseView);
 
-            ((CBaseSIFDataCore)dataCore).LanguageChanged += (sender, e) =>
+            dataCore.LanguageChanged += (sender, e) =>
             {
-                CMediaResources.languageResourceManager.setLanguage(((CBaseSIFDataCore)dataCore).language);
+                CMediaResources.languageResourceManager.setLanguage(dataCore.language);
                 CMediaResources.languageResourceManager.translateObject(userDatabaseView);
             };
 

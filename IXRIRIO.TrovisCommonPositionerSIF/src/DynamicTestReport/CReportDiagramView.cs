@@ -283,14 +283,14 @@ namespace IXRIRIO.TrovisCommonPositionerSIF.DynamicTestReport
                 graph.dashStyle = m_dataCore.ActiveReportsDashStyle[a_nActiveReportIndex];
                 graph.drawPointStyle = m_dataCore.ActiveReportsDrawPointStyle[a_nActiveReportIndex];
 
-                int samplingRate = (int)a_report.diagram.getSamplingRate();
+                int samplingRate = a_report.diagram.getSamplingRate();
                 for (int sampleIndex = 0; sampleIndex < a_report.diagram.courseSize; sampleIndex++)
                 {
                     double value = getParameter(diagramParameter.descriptor.parameterStartID).getProcessedFromRaw(a_report.diagram.courses[i].getRawData(sampleIndex).ToString()).convertedValue;
                     // x is in seconds: the sample index times the sampling rate in ms, divided by
                     // 1000. For example, sample 25 at 40 ms gives 1.0 s. Samples that fail the
                     // validity check stay in the list but are hidden.
-                    graph.dataCore.graphPoints.Add(new TGraphPoint() { x = ((double)(sampleIndex * samplingRate)) / 1000.0, y = value, isVisible = m_dataCore.isDiagramViewValueValid(a_report.diagram.courses[i].getRawData(sampleIndex)) });
+                    graph.dataCore.graphPoints.Add(new TGraphPoint() { x = (sampleIndex * samplingRate) / 1000.0, y = value, isVisible = m_dataCore.isDiagramViewValueValid(a_report.diagram.courses[i].getRawData(sampleIndex)) });
                     
                 }
                 ++i;
@@ -298,7 +298,7 @@ namespace IXRIRIO.TrovisCommonPositionerSIF.DynamicTestReport
         }
         private IBaseParameter getParameter(int a_nParameterID)
         {
-            return m_dataCore.applicationInfo.getDatabase().currentParameterTable.parameters[(int)a_nParameterID];
+            return m_dataCore.applicationInfo.getDatabase().currentParameterTable.parameters[a_nParameterID];
         }
 
         /// <summary>

@@ -55,7 +55,7 @@ namespace IXRIRIO.TrovisCommonPositionerSIF.DynamicTestReport
 
             //create overview control
             CReportOverview ReportOverview = new CReportOverview(dataCore, dataCore.ModuleDirectory);
-            overviewControlBorder.Child = (UIElement)ReportOverview.createView();
+            overviewControlBorder.Child = ReportOverview.createView();
             //update the data
             ReportOverview.updateOverview(dataCore.reports);
 
@@ -146,7 +146,7 @@ namespace IXRIRIO.TrovisCommonPositionerSIF.DynamicTestReport
 
             //create overview control
             CReportOverview ReportOverview = new CReportOverview(dataCore, dataCore.ModuleDirectory);
-            overviewControlBorder.Child = (UIElement)ReportOverview.createView();
+            overviewControlBorder.Child = ReportOverview.createView();
             //update the data
             ReportOverview.updateOverview(dataCore.reports);
 
@@ -338,7 +338,7 @@ namespace IXRIRIO.TrovisCommonPositionerSIF.DynamicTestReport
                 // new labels.
                 m_ReportDiagramView.DiagramViewCtrl.language =
                     a_strLanguage;
-                ((IXRIRIO.StandardTrovisCommonSIF.CBaseSIFDataCore)dataCore).WM_UpdateEvent.Invoke(EventArgs.Empty, dataCore);
+                dataCore.WM_UpdateEvent.Invoke(EventArgs.Empty, dataCore);
             }
         }
 
@@ -417,7 +417,7 @@ namespace IXRIRIO.TrovisCommonPositionerSIF.DynamicTestReport
                 MinWidth = 600.0,
                 MinHeight = 30.0
             };
-            overviewControlBorder.Child = (UIElement)m_ReportOverview.createView();
+            overviewControlBorder.Child = m_ReportOverview.createView();
 
             DockPanel.SetDock(overviewControlBorder, Dock.Top);
 
