@@ -213,19 +213,19 @@ namespace IXRIRIO.Trovis5006_TV4
             //---create old gas-dependent objects
             //---extract and assign old data
 
-            CObject5006_200 moe = new CObject5006_200();
+            CObject5006_200 objectData = new CObject5006_200();
 
             int j = 0;
             // extractData advances j past the container values. The next slot must be the medium
             // index, followed by that medium's values.
-            moe.container.extractData( a_params, ref j);
+            objectData.container.extractData( a_params, ref j);
 
             int idx = a_params[j].intValue;
 
            ++j;
-            // idx comes from a_params and selects which medium object of moe receives the
+            // idx comes from a_params and selects which medium object of objectData receives the
             // extracted and later updated values.
-            CMedium gas = moe.getMedium(idx);
+            CMedium gas = objectData.getMedium(idx);
             gas.ExtractData(a_params, ref j);
 
             //---
@@ -271,8 +271,8 @@ namespace IXRIRIO.Trovis5006_TV4
                         // updateMediumData. RRho_GN is written once more into the slot that
                         // follows.
                         j = 0;
-                        moe.container.updateData(a_params, ref j);
-                        moe.updateMediumData(a_params, ref j);
+                        objectData.container.updateData(a_params, ref j);
+                        objectData.updateMediumData(a_params, ref j);
                                        // This extra slot after the medium data receives the chosen
                                        // gas density on its own.
                                        a_params[j].doubleValue  =  gas.RRho_GN  ; ++j;
@@ -312,13 +312,13 @@ namespace IXRIRIO.Trovis5006_TV4
             //---create and extract current gas-dependent objects
             //---assign current data
 
-            CObject5006_200 moe = new CObject5006_200();
+            CObject5006_200 objectData = new CObject5006_200();
 
             int j = 0;
-            moe.container.extractData(a_params, ref j);
+            objectData.container.extractData(a_params, ref j);
             int idx = a_params[j].intValue;
             ++j;
-            CMedium gas = moe.getMedium(idx);
+            CMedium gas = objectData.getMedium(idx);
             gas.ExtractData( a_params, ref j);
             
             // The record name starts from the current gas name. The user can change displayName in
@@ -391,15 +391,15 @@ namespace IXRIRIO.Trovis5006_TV4
             //---create old gas-dependent objects
             //---extract and assign old data
 
-            CObject5006_300 moe = new CObject5006_300();
+            CObject5006_300 objectData = new CObject5006_300();
 
             int j = 0;
-            moe.container.extractData(a_params, ref j);
+            objectData.container.extractData(a_params, ref j);
 
             int idx = a_params[j].intValue;
 
             ++j;
-            CMedium300 gas = moe.getMedium300(idx);
+            CMedium300 gas = objectData.getMedium300(idx);
             gas.ExtractData(a_params, ref j);
 
             //---
@@ -439,8 +439,8 @@ namespace IXRIRIO.Trovis5006_TV4
                         gas.RRho_GL         = l_dlg.lineGasDensity;
 
                         j = 0;
-                        moe.container.updateData(a_params, ref j);
-                        moe.updateMediumData(a_params, ref j);
+                        objectData.container.updateData(a_params, ref j);
+                        objectData.updateMediumData(a_params, ref j);
                         // As in DB_Gas_Load, the gas density also goes into the slot directly
                         // after the medium data.
                         a_params[j].doubleValue = gas.RRho_GN; ++j;
@@ -480,13 +480,13 @@ namespace IXRIRIO.Trovis5006_TV4
             //---create and extract current gas-dependent objects
             //---assign current data
 
-            CObject5006_300 moe = new CObject5006_300();
+            CObject5006_300 objectData = new CObject5006_300();
 
             int j = 0;
-            moe.container.extractData(a_params, ref j);
+            objectData.container.extractData(a_params, ref j);
             int idx = a_params[j].intValue;
             ++j;
-            CMedium300 gas = moe.getMedium300(idx);
+            CMedium300 gas = objectData.getMedium300(idx);
             gas.ExtractData(a_params, ref j);
 
             l_dlg.nameID = gas.gasName;
@@ -552,15 +552,15 @@ namespace IXRIRIO.Trovis5006_TV4
             //---create old gas-dependent objects
             //---extract and assign old data
 
-            CObject5006_310 moe = new CObject5006_310();
+            CObject5006_310 objectData = new CObject5006_310();
 
             int j = 0;
-            moe.container.extractData(a_params, ref j);
+            objectData.container.extractData(a_params, ref j);
 
             int idx = a_params[j].intValue;
 
             ++j;
-            CMedium310 gas = moe.getMedium310(idx);
+            CMedium310 gas = objectData.getMedium310(idx);
             gas.ExtractData(a_params, ref j);
 
             //---
@@ -598,8 +598,8 @@ namespace IXRIRIO.Trovis5006_TV4
                         gas.RRho_GL = l_dlg.lineGasDensity;
 
                         j = 0;
-                        moe.container.updateData(a_params, ref j);
-                        moe.updateMediumData(a_params, ref j);
+                        objectData.container.updateData(a_params, ref j);
+                        objectData.updateMediumData(a_params, ref j);
                         a_params[j].doubleValue = gas.RRho_GN; ++j;
                     }
                 }
@@ -628,18 +628,18 @@ namespace IXRIRIO.Trovis5006_TV4
             //---create current gas-dependent objects
             //---assign current data
 
-            CObject5006_200 moe = new CObject5006_200();
+            CObject5006_200 objectData = new CObject5006_200();
 
             int j = 0;
-            moe.container.extractData(a_params, ref j);
+            objectData.container.extractData(a_params, ref j);
             int idx = a_params[j].intValue;
             ++j;
 
-            CMedium gas = moe.getMedium(idx);
+            CMedium gas = objectData.getMedium(idx);
             gas.ExtractData(a_params, ref j);
 
             // The container's Hmark is passed as the reference height for the table.
-            CFillLevelTableWindow l_dlg = new CFillLevelTableWindow(moe.container, gas, moe.container.Hmark);
+            CFillLevelTableWindow l_dlg = new CFillLevelTableWindow(objectData.container, gas, objectData.container.Hmark);
             l_dlg.Owner = System.Windows.Application.Current.MainWindow;
             // The dialog result is discarded. This window only displays values and never writes
             // back to a_params.
@@ -660,23 +660,23 @@ namespace IXRIRIO.Trovis5006_TV4
             //---create current gas-dependent objects
             //---assign current data
 
-            CObject5006_300 moe = new CObject5006_300();
+            CObject5006_300 objectData = new CObject5006_300();
 
             int j = 0;
-            moe.container.extractData(a_params, ref j);
+            objectData.container.extractData(a_params, ref j);
             int idx = a_params[j].intValue;
             ++j;
 
             // This uses getMedium and casts the result to CMedium300, unlike DB_Gas_Load_300,
             // which calls getMedium300.
-            CMedium300 gas = (CMedium300) moe.getMedium(idx);
+            CMedium300 gas = (CMedium300) objectData.getMedium(idx);
             gas.ExtractData(a_params, ref j);
 
             // container300 supplies the table geometry, while Hmark is still read from container.
-            CFillLevelTableWindow l_dlg = new CFillLevelTableWindow(moe.container300, gas, moe.container.Hmark);
+            CFillLevelTableWindow l_dlg = new CFillLevelTableWindow(objectData.container300, gas, objectData.container.Hmark);
             l_dlg.Owner = System.Windows.Application.Current.MainWindow;
             // Hs is passed separately because the window constructor does not take it.
-            l_dlg.containerHs = moe.container300.Hs;
+            l_dlg.containerHs = objectData.container300.Hs;
             _ = l_dlg.ShowDialog().Value;
 
 
@@ -693,29 +693,29 @@ namespace IXRIRIO.Trovis5006_TV4
             //---create current gas-dependent objects
             //---assign current data
 
-            CObject5006_310 moe = new CObject5006_310();
+            CObject5006_310 objectData = new CObject5006_310();
 
             int j = 0;
-            moe.container.extractData(a_params, ref j);
+            objectData.container.extractData(a_params, ref j);
             int idx = a_params[j].intValue;
             ++j;
 
-            CMedium300 gas = (CMedium300) moe.getMedium(idx);
+            CMedium300 gas = (CMedium300) objectData.getMedium(idx);
             gas.ExtractData(a_params, ref j);
 
             // The default reference height is the container's Hmark.
-            double Hmark = moe.container.Hmark;
+            double Hmark = objectData.container.Hmark;
 
             // Unless the container reports IsMCN, the reference height is taken per medium from
             // getReferenceHeight(idx) instead.
-            if (!moe.container.IsMCN())
+            if (!objectData.container.IsMCN())
             {
-                Hmark = moe.getReferenceHeight(idx);
+                Hmark = objectData.getReferenceHeight(idx);
             }
 
-            CFillLevelTableWindow l_dlg = new CFillLevelTableWindow(moe.container300, gas, Hmark);
+            CFillLevelTableWindow l_dlg = new CFillLevelTableWindow(objectData.container300, gas, Hmark);
             l_dlg.Owner = System.Windows.Application.Current.MainWindow;
-            l_dlg.containerHs = moe.container300.Hs;
+            l_dlg.containerHs = objectData.container300.Hs;
             _ = l_dlg.ShowDialog().Value;
 
 

@@ -149,16 +149,16 @@ namespace View4.Tests
 		{
 			// the medium may be filled to 50 %, below the container's 90 %; safe contents are the reference
 			var data = parameters(1, true, 200, 1, 50);
-			CObject5006_310 moe = new CObject5006_310();
+			CObject5006_310 objectData = new CObject5006_310();
 
-			update(moe, data);
+			update(objectData, data);
 
 			// SCN on 50 %; operating limit 100 * 90 * 200 / 50 / 500 = 72 % of it; DP100 at the height of 20 m³
 			double[] result = mediumResults(data, 47);
 			Assert.Equal(new[] { 20000, 10000, 7200, 72, 4 * 10 * G + 0.5 * 490 * G, (2 * 480 + 4 * 10) * G + 0.5 * 490 * G, 200 }, result, new CTolerance());
 			Assert.Equal(50.0, data[47 + 16].doubleValue);
-			Assert.Equal(2.0, moe.getReferenceHeight(1), 9);
-			Assert.Equal(180.0, moe.getRate(1), 9);
+			Assert.Equal(2.0, objectData.getReferenceHeight(1), 9);
+			Assert.Equal(180.0, objectData.getRate(1), 9);
 		}
 
 		[Fact]
