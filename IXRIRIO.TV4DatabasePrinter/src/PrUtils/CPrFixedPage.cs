@@ -656,7 +656,7 @@ namespace IXRIRIO.PrUtils
             }
             catch (SystemException ex)
             {
-                string EssageText3 = ex.Message;
+                string strError = ex.Message;
             }
         }
         public void DrawRawRect(double x1, double y1, double x2, double y2, System.Windows.Media.Brush stroke, double thickness)
@@ -677,7 +677,7 @@ namespace IXRIRIO.PrUtils
             }
             catch (SystemException ex)
             {
-                string EssageText3 = ex.Message;
+                string strError = ex.Message;
             }
         }
 
