@@ -153,30 +153,30 @@ namespace IXRIRIO.Trovis5006_TV4
             Size sizeStrOverviewMCN = getTextSize(CStaticLanguage.rm.getString("strOverviewMCN") + "/R");
             // Half a text height, used to offset labels so they sit beside the level lines rather
             // than on them.
-            double fMagicNumberY = sizeStrOverviewMCN.Height / 2.0;
+            double fHalfLabelHeight = sizeStrOverviewMCN.Height / 2.0;
             // Starts the left labels beyond the tank's left edge, leaving room for "20 mA =", the
             // MCN label and two 5-unit gaps.
-            double fMagicNumberX = -width / 2.0 - size20mA.Width - 5.0 - sizeStrOverviewMCN.Width - 5.0;
+            double fLabelLeftX = -width / 2.0 - size20mA.Width - 5.0 - sizeStrOverviewMCN.Width - 5.0;
             // bMCN chooses which label carries the "/R" suffix and where "20 mA =" sits. If true,
             // it sits at the top; otherwise it sits at the mark level.
             if (bMCN == true)
             {
-                drawingGroup.Children.Add(textDrawing("20 mA =", new Point(fMagicNumberX, -fHmax - fMagicNumberY), TextAlignment.Left));
-                drawingGroup.Children.Add(textDrawing(CStaticLanguage.rm.getString("strOverviewMCN") + "/R", new Point(fMagicNumberX + 5.0 + size20mA.Width, -fHmax - fMagicNumberY), TextAlignment.Left));
-                drawingGroup.Children.Add(textDrawing(CStaticLanguage.rm.getString("strOverviewSCN"), new Point(fMagicNumberX + 5.0 + size20mA.Width, fHmin + fMagicNumberY), TextAlignment.Left));
+                drawingGroup.Children.Add(textDrawing("20 mA =", new Point(fLabelLeftX, -fHmax - fHalfLabelHeight), TextAlignment.Left));
+                drawingGroup.Children.Add(textDrawing(CStaticLanguage.rm.getString("strOverviewMCN") + "/R", new Point(fLabelLeftX + 5.0 + size20mA.Width, -fHmax - fHalfLabelHeight), TextAlignment.Left));
+                drawingGroup.Children.Add(textDrawing(CStaticLanguage.rm.getString("strOverviewSCN"), new Point(fLabelLeftX + 5.0 + size20mA.Width, fHmin + fHalfLabelHeight), TextAlignment.Left));
             }
             else
             {
                 // display text for switch point on left side
-                drawingGroup.Children.Add(textDrawing("20 mA =", new Point(fMagicNumberX, fHmin + fMagicNumberY), TextAlignment.Left));
-                drawingGroup.Children.Add(textDrawing(CStaticLanguage.rm.getString("strOverviewMCN"), new Point(fMagicNumberX + 5.0 + size20mA.Width, -fHmax - fMagicNumberY), TextAlignment.Left));
-                drawingGroup.Children.Add(textDrawing(CStaticLanguage.rm.getString("strOverviewSCN") + "/R", new Point(fMagicNumberX + 5.0 + size20mA.Width, fHmin + fMagicNumberY), TextAlignment.Left));
+                drawingGroup.Children.Add(textDrawing("20 mA =", new Point(fLabelLeftX, fHmin + fHalfLabelHeight), TextAlignment.Left));
+                drawingGroup.Children.Add(textDrawing(CStaticLanguage.rm.getString("strOverviewMCN"), new Point(fLabelLeftX + 5.0 + size20mA.Width, -fHmax - fHalfLabelHeight), TextAlignment.Left));
+                drawingGroup.Children.Add(textDrawing(CStaticLanguage.rm.getString("strOverviewSCN") + "/R", new Point(fLabelLeftX + 5.0 + size20mA.Width, fHmin + fHalfLabelHeight), TextAlignment.Left));
             }
 
             // the sensor
             drawingGroup.Children.Add(lineDrawing(new Point(-width / 2.0, -fHmax)));
             drawingGroup.Children.Add(lineDrawing(new Point(-width / 2.0, fHmin)));
-            drawingGroup.Children.Add(textDrawing("4 mA", new Point(fMagicNumberX, fHmax), TextAlignment.Left));
+            drawingGroup.Children.Add(textDrawing("4 mA", new Point(fLabelLeftX, fHmax), TextAlignment.Left));
             drawingGroup.Children.Add(lineDrawing(new Point(-width / 2.0, fHmax)));
 
             if (isOverview == true)
