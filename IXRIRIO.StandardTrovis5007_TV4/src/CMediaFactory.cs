@@ -147,7 +147,7 @@ namespace IXRIRIO.StandardTrovis5007_TV4
       container.init(null, a_permissibleParameter);
 
       // Writing back always starts at index 1, whatever a_nOffset was when reading.
-      a_nOffset = 1;
+      a_nOffset = CGuiSapDataTreeConstants.ELEMENT_NUMBER_BEFORE_DATA_START;
       extractDataFromContainer(container, a_parameters, ref a_nOffset);
       return true;
     }
