@@ -355,7 +355,7 @@ namespace IXRIRIO.CommunicationDatabase
         {
             // The count comes from the property, which returns the same list that the loop below
             // iterates.
-            a_binaryWriter.Write((int)responseCodeTables.Count);
+            a_binaryWriter.Write(responseCodeTables.Count);
             foreach (CResponseCodeTable tbl in m_responseCodeTables)
             {
                 tbl.saveBinary(a_binaryWriter);
@@ -375,7 +375,7 @@ namespace IXRIRIO.CommunicationDatabase
                 }
             }
 
-            a_binaryWriter.Write((int)cnt);
+            a_binaryWriter.Write(cnt);
             foreach (CCommunicationCommand<TReadCommand, TWriteCommand> cmd in this.commandsDict.Values)
             {
                 if (!cmd.isGenerated)
@@ -410,7 +410,7 @@ namespace IXRIRIO.CommunicationDatabase
                     a_binaryWriter.Write(cstruct.name);
 
                     // write number of parameters to binary
-                    a_binaryWriter.Write((int)cstruct.parameters.Count);
+                    a_binaryWriter.Write(cstruct.parameters.Count);
 
                     foreach (CParameter<TReadCommand, TWriteCommand> param in cstruct.parameters)
                     {

@@ -243,7 +243,7 @@ namespace IXRIRIO.CommunicationDatabase
                     {
                         if (currentOverallDuration[a_parameters.Length] < bestOverallDuration)
                         {
-                            bestOverallDuration = (int)currentOverallDuration[a_parameters.Length];
+                            bestOverallDuration = currentOverallDuration[a_parameters.Length];
                             bestSelectArray = (int[]) currentSelectArray.Clone();
                         }
                         structSelected = true;

@@ -211,7 +211,7 @@ namespace IXRIRIO.RenrozoScm2
                             }
                             break;
                         case MessageByte.DATA_LENGTH1:
-                            lengthByte = (int)oneByte;
+                            lengthByte = oneByte;
                             messageByte = MessageByte.DATA_LENGTH2;
                             break;
                         case MessageByte.DATA_LENGTH2:
@@ -365,7 +365,7 @@ namespace IXRIRIO.RenrozoScm2
             // a timeout.
             while (retryNumber < this.m_maxErrorRetries)
             {
-                if (((CSerialConnection)this.serialConnection).receiveData(m_receiveBuffer, 1))
+                if (this.serialConnection.receiveData(m_receiveBuffer, 1))
                 {
                     a_result = m_receiveBuffer[0];
                     return true;
@@ -395,12 +395,12 @@ namespace IXRIRIO.RenrozoScm2
                 }
 
                 this.updateTimeout(a_command.writeTimeout);
-                ((CSerialConnection)this.serialConnection).clearCommunication();
+                this.serialConnection.clearCommunication();
 
                 byte[] telegramm = a_command.writeCommand.convertToByteArray();
                 try
                 {
-                    ((CSerialConnection)this.serialConnection).sendData(telegramm);
+                    this.serialConnection.sendData(telegramm);
                 }
                 catch (TimeoutException)
                 {
@@ -430,7 +430,7 @@ namespace IXRIRIO.RenrozoScm2
         {
             if (a_newTimeout != this.m_lastTimeout)
             {
-                ((CSerialConnection)this.serialConnection).setTimeout(a_newTimeout);
+                this.serialConnection.setTimeout(a_newTimeout);
                 this.m_lastTimeout = a_newTimeout;
             }
         }

@@ -85,7 +85,7 @@ namespace IXRIRIO.SdcBaseGUI
                     int nPort = int.Parse(ipData.Substring(nColonPos + 1));
 
                     m_ctrlIPTextBlock.Text = ipData.Substring(0, nColonPos);
-                    m_ctrlIPPortSlider.Value = (double)nPort;
+                    m_ctrlIPPortSlider.Value = nPort;
                 }
                 else m_ctrlCOMComboBox.Text = getDisplayName(m_ClientConnection.connection);
             }

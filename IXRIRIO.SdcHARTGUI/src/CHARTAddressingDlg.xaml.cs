@@ -94,7 +94,7 @@ namespace IXRIRIO.SdcHARTGUI
 
             // The target type, the device type the HART link is locked to, is read the same way,
             // with a two-character prefix before the hex digits.
-            UInt16 deviceType = UInt16.Parse(((IClientConnection)m_remoteClientConnection).getCommunicationParameter("LockedExpandedDeviceType").Substring(2), System.Globalization.NumberStyles.HexNumber);
+            UInt16 deviceType = UInt16.Parse(m_remoteClientConnection.getCommunicationParameter("LockedExpandedDeviceType").Substring(2), System.Globalization.NumberStyles.HexNumber);
             m_nTargetDeviceType = deviceType;
 
             if (string.IsNullOrEmpty(address))

@@ -33,7 +33,7 @@ namespace IXRIRIO.SdcHARTGUI
         {
             if (remoteClientConnection == null)
                 throw new InvalidOperationException("It is not allowed to call the connectionDialog when there is no connection.");
-            var connectionInfos = ((IClientConnection)remoteClientConnection).getPossibleConnections();
+            var connectionInfos = remoteClientConnection.getPossibleConnections();
             // The IP option uses port 5094, the usual HART-IP port, and connection strings start
             // with "HART-IP:".
             showCOMConnectionDialog( connectionInfos.Select(ci => { return ci.connectionString; }).ToArray(), 
@@ -42,7 +42,7 @@ namespace IXRIRIO.SdcHARTGUI
                                      false, null, 0, new CIPSettings() { defaultPort = 5094, ipHeader = "HART-IP:", name="HART-IP" });
             // Saves the chosen connection so setupConnection can restore it next time, falling
             // back to COM1.
-            saveStringParam("SdcHARTGUI", "Connection", ((IClientConnection)remoteClientConnection).connection);
+            saveStringParam("SdcHARTGUI", "Connection", remoteClientConnection.connection);
         }
 
         public override string language 

@@ -183,7 +183,7 @@ namespace IXRIRIO.FLoad2SspLib.BootloaderCommands
                         lastRebootRequest = DateTime.Now;
                     }
                     // The elapsed time is checked only after a poll with no answer.
-                    bScanTimeElapsed = (scanTimeInMs > 0 && (DateTime.Now - scanStart).TotalMilliseconds > (double)scanTimeInMs);
+                    bScanTimeElapsed = (scanTimeInMs > 0 && (DateTime.Now - scanStart).TotalMilliseconds > scanTimeInMs);
                     Thread.Sleep(100);
                 }
             }

@@ -1295,7 +1295,7 @@ namespace IXRIRIO.HART
                 {
                     m_hardwareHART.closeConnection(); 
                 }
-                m_hardwareHART = (CSerialConnection)(provider.createNewConnectionInstance(this));
+                m_hardwareHART = provider.createNewConnectionInstance(this);
                 if (m_hardwareHART == null)
                 {
                     throw new Exception(m_rm.getString("strNotConnectedToDeviceException"));
@@ -2172,7 +2172,7 @@ namespace IXRIRIO.HART
         /// </summary>
         private void correctUniqueID(byte[] a_embeddedRequest)
         {
-            if ((a_embeddedRequest[preambles] & (byte)(0x80)) == 0x80)
+            if ((a_embeddedRequest[preambles] & 0x80) == 0x80)
             {
                 a_embeddedRequest[preambles + 1] =
                     (byte)((expandedDeviceType >> 8) & 0xFF);

@@ -338,7 +338,7 @@ namespace IXRIRIO.SSPMonitor
                 // For a write or exec, the payload starts after the 8 header bytes and the write
                 // command's own bytes. Example: a write command of size 2 starts parameter
                 // decoding at bit (8 + 2) * 8 = 80.
-                if (command != null) iCommandPos = (8 + ((CSSPCommand)(command.writeCommand)).size) * 8;
+                if (command != null) iCommandPos = (8 + command.writeCommand.size) * 8;
             }
 
             if (command == null)
