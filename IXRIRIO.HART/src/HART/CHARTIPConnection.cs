@@ -468,7 +468,7 @@ namespace IXRIRIO.HART
 
             // A valid reply echoes the 5-byte body: master type plus the server's granted
             // inactivity timeout.
-            if (responseMessage.Length != 5)
+            if (responseMessage.Length != SESSION_INIT_MESSAGE_SIZE)
                 throw new InvalidOperationException("Wrong number of bytes received.");
 
             if (responseMessage[0] != PRIMARY_MASTER)
@@ -505,7 +505,7 @@ namespace IXRIRIO.HART
                         }
 
                         // now add some fake data for the real response
-                        m_lastResponse = Enumerable.Repeat((byte)0xFF, 5).Concat(response).ToArray();
+                        m_lastResponse = Enumerable.Repeat((byte)0xFF, PREAMBLE_COUNT).Concat(response).ToArray();
 
 
                         // and reset the flag
