@@ -67,7 +67,7 @@ namespace IXRIRIO.BasicSerialComm
 			m_SerialProtocol = a_SerialProtocol;
 			if (m_SerialProtocol != null)
 			{
-				(m_SerialProtocol as ISerialProtocol).baudChanged += (s, e) =>
+				m_SerialProtocol.baudChanged += (s, e) =>
 				{
 					// The reopen does not take the lock used by openConnection and
 					// closeConnection.

@@ -102,7 +102,7 @@ namespace IXRIRIO.SbcSELF
 			l_Result.add((byte)l_Name.Length);
 			l_Result.add(l_Name);
 			// Data
-			l_Object = (byte[])base.getBytes();
+			l_Object = base.getBytes();
 			l_Result.add(l_Object);
 			return l_Result.getData();
 		}

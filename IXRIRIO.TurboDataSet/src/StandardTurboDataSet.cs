@@ -362,7 +362,7 @@ namespace IXRIRIO.TurboDataSet
                 // The loop can end on i without a match, so the text is compared once more before
                 // returning.
                 if (a_strSearchItem == temp)
-                    return (string[])m_rows[i];
+                    return m_rows[i];
             }
             else
             {
@@ -370,7 +370,7 @@ namespace IXRIRIO.TurboDataSet
                 {
                     if (row.Length > a_nColumnIndex && row[a_nColumnIndex] == a_strSearchItem)
                     {
-                        return (string[])row;
+                        return row;
                     }
                 }
             }

@@ -97,7 +97,7 @@ namespace IXRIRIO.Common.Collections
 			// queue at a time.
 			lock(m_invokeLock)
 			{
-				var	actionResult = (IAsyncResult)enqueueAction(a_method, a_args);
+				var	actionResult = enqueueAction(a_method, a_args);
 				// A non-pumping wait, so messages on the calling thread are not processed while it
 				// blocks.
 				actionResult.AsyncWaitHandle.waitNonPumping(Timeout.Infinite);

@@ -13,7 +13,7 @@ namespace IXRIRIO.SbcSCS.TCPCommands
 			string groupName = this.m_tcpConnection.sbc.readStringFromInputBuffer("groupName");
 
 			// The core checks the group: it knows it once the client has read or written it.
-			((IClientDeviceCommunication)this.m_tcpConnection.clientConnnection).abortAsyncGroupAction(groupName);
+			this.m_tcpConnection.clientConnnection.abortAsyncGroupAction(groupName);
 		}
 	}
 }

@@ -24,7 +24,7 @@ namespace IXRIRIO.SbcSCS.TCPCommands
 			// the device refused that call; a group the core never got is only dropped here.
 			try
 			{
-				((IClientDeviceCommunication)this.m_tcpConnection.clientConnnection).clearGroup(groupName);
+				this.m_tcpConnection.clientConnnection.clearGroup(groupName);
 			}
 			catch (ArgumentException) when (this.m_tcpConnection.groupsDict[groupName].groupAction == GroupAction.NOTHING)
 			{

@@ -24,7 +24,7 @@ namespace IXRIRIO.SbcSCS.TCPCommands
 			}
 
 			CTCPGroup group = this.m_tcpConnection.groupsDict[groupName];
-			((IClientDeviceCommunication)this.m_tcpConnection.clientConnnection).readGroupCyclicRegister(group.groupName, group.parameters);
+			this.m_tcpConnection.clientConnnection.readGroupCyclicRegister(group.groupName, group.parameters);
 			group.groupAction = GroupAction.CYCLIC;
 		}
 	}

@@ -32,7 +32,7 @@ namespace IXRIRIO.SbcSCS.TCPCommands
 			}
 
 			CTCPGroup group = this.m_tcpConnection.groupsDict[groupName];
-			((IClientDeviceCommunication)this.m_tcpConnection.clientConnnection).writeGroupAsync(group.groupName, group.parameters);
+			this.m_tcpConnection.clientConnnection.writeGroupAsync(group.groupName, group.parameters);
 			// Marked only after the write was started, so a failing write leaves the previous
 			// action in place.
 			group.groupAction = GroupAction.WRITE_ASYNC;

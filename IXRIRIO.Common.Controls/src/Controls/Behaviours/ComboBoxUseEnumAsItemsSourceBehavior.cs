@@ -80,7 +80,7 @@ namespace IXRIRIO.Common.Controls.Behaviours
             // The item list is every value of the enum type. It is fixed at attach time and does
             // not change if a value of another enum type is assigned later.
             AssociatedObject.ItemsSource =
-                Enum.GetValues(currentEnumType) as IEnumerable;
+                Enum.GetValues(currentEnumType);
 
             // The initial selection is applied before subscribing, so it is not written back to
             // CurrentEnumValue.

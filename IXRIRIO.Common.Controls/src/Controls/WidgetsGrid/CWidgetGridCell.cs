@@ -221,8 +221,8 @@ namespace IXRIRIO.Common.Controls.WidgetsGrid
             double xPos = (column * m_parentWidgetsGrid.actualCellSize.Width) + m_parentWidgetsGrid.cellPadding.Left;
             double yPos = (row * m_parentWidgetsGrid.actualCellSize.Height) + m_parentWidgetsGrid.cellPadding.Top;
 
-            Canvas.SetLeft((UIElement)widgetItem, xPos);
-            Canvas.SetTop((UIElement)widgetItem, yPos);
+            Canvas.SetLeft(widgetItem, xPos);
+            Canvas.SetTop(widgetItem, yPos);
 
         }
 
