@@ -218,10 +218,6 @@ namespace IXRIRIO.TrovisView4Logic
             }
          }
 
-         // Defaults are loaded first, so parameters missing from the file keep default values
-         // instead of values from the last file.
-         a_applicationControlManager.database.currentTreeTable.loadDefaults(true);
-
          if (startLoadingFileEvent != null)
          {
             CFileOperationEventArgs eventArgs = new CFileOperationEventArgs(a_TroFile);
@@ -231,6 +227,10 @@ namespace IXRIRIO.TrovisView4Logic
                return false;
             }
          }
+
+         // Defaults are loaded first, so parameters missing from the file keep default values
+         // instead of values from the last file.
+         a_applicationControlManager.database.currentTreeTable.loadDefaults(true);
 
 
          for (int i = 0; i < a_TroFile.parameterData.count; i++)

@@ -139,6 +139,21 @@ namespace View4.Tests
 			Assert.Equal("7.0", node(1).treeItemParameter.getProcessed());
 		}
 
+		/// <summary>An add-on's start-loading handler cancels the load: the open values stay.</summary>
+		[Fact]
+		public void loadCancelledAtStart_keepsTheCurrentValues()
+		{
+			string strFile = Path.Combine(m_strDir, "cancelled.tro");
+			m_acm.saveFileAs(strFile, (IBaseDirectoryTreeNode)m_acm.database.currentTreeTable.rootNode);
+			node(1).treeItemParameter.setProcessed("9.0");
+			m_acm.checkSaveRequiredCallback = () => true;
+			m_acm.checkReloadCallback = () => true;
+			m_acm.startLoadingFileEvent += (a_sender, a_args) => a_args.cancel = true;
+
+			Assert.False(m_acm.loadFile(strFile));
+			Assert.Equal("9.0", node(1).treeItemParameter.getProcessed());
+		}
+
 		[Fact]
 		public void fileOfTheOtherVersion_isLoadedInItsVersion()
 		{
