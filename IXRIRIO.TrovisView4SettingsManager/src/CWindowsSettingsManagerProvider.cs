@@ -197,11 +197,6 @@ namespace IXRIRIO.TrovisView4SettingsManager
         {
             string strPassword = m_CurrentUserTrovisRegistry.readUserLevelPassword( a_strModuleFullKey, a_nUserLevel );
 
-            // The configuration default is looked up before the stored password is checked, so the
-            // family and module must exist in the installed configuration even when the user has a
-            // stored password. Otherwise the dictionary lookup throws.
-            string strConfigDefaultPassword = CFamilyConfig.families[ a_strModuleFullKey.Split( '\\' )[ 0 ] ].modules[ a_strModuleFullKey ].getUserLevelPassword( a_nUserLevel );
-
             if( strPassword != null )
             {
                 // Only null counts as "not set" here. A stored empty password is returned as it is
@@ -209,7 +204,7 @@ namespace IXRIRIO.TrovisView4SettingsManager
                 return strPassword;
             }
 
-            return strConfigDefaultPassword;
+            return CFamilyConfig.families[ a_strModuleFullKey.Split( '\\' )[ 0 ] ].modules[ a_strModuleFullKey ].getUserLevelPassword( a_nUserLevel );
         }
 
         public string getModuleDirectory( string a_strModuleFullKey, bool a_bSearchCurrentUserAlso )

@@ -1,5 +1,6 @@
 using System.Linq;
 using IXRIRIO.TrovisView4SettingsManager;
+using Microsoft.Win32;
 using Xunit;
 
 namespace View4.Tests
@@ -26,6 +27,21 @@ namespace View4.Tests
             Assert.Equal("IXRIRIO.View4.SearchAddOn.CSearchAddOn", search.type);
             Assert.Equal("100", search.versionFilter);
             Assert.Equal("Right", search.otherSettings["Dock"]);
+        }
+
+        /// <summary>A module that only the registry installs, with the user's password stored for a level.</summary>
+        [Fact]
+        public void storedPassword_ofAModuleOutsideTheFamilyConfig_isReturned()
+        {
+            CWindowsSettingsManagerProvider.setUserLevelPassword("RegistryFamily\\RegistryModule", 1, "service");
+            try
+            {
+                Assert.Equal("service", CWindowsSettingsManagerProvider.getUserLevelPassword("RegistryFamily\\RegistryModule", 1));
+            }
+            finally
+            {
+                Registry.CurrentUser.DeleteSubKeyTree(@"Software\IXRIRIO AG\Trovis 6661 TROVIS-VIEW 4\Modules\RegistryFamily");
+            }
         }
     }
 }
