@@ -45,7 +45,7 @@ namespace IXRIRIO.TrovisView4Logic
 
         /// <summary>
         /// The checks run in order and do not stop at the first match, so a later match wins. With
-        /// both upload and download bits set, the source ends up as eTrovis.
+        /// the upload or the download bit set, the source ends up as Device.
         /// </summary>
         internal static void setParameterSourceAccordingToCurrentAction(CTV4BaseDatabase a_database, ITV4Parameter a_tv4Parameter)
         {
@@ -64,7 +64,7 @@ namespace IXRIRIO.TrovisView4Logic
             }
             if ((a_database.tv4Action & TTV4Action.eUploadToTrovis) == TTV4Action.eUploadToTrovis)
             {
-                a_tv4Parameter.parameterSource = TParameterDataSource.eError;
+                a_tv4Parameter.parameterSource = TParameterDataSource.Device;
             }
             if ((a_database.tv4Action & TTV4Action.eDownloadFromTrovis) == TTV4Action.eDownloadFromTrovis)
             {

@@ -276,6 +276,17 @@ namespace View4.Tests
 			Assert.Equal(AsyncCommResult.Succeeded, run(cb => m_acm.beginDisconnectFromDevice(guid, cb, null)));
 		}
 
+		/// <summary>A value that changes while the device is written (as a pre-write function sets it) is the device's.</summary>
+		[Fact]
+		public void valueChangedWhileWriting_isFromTheDevice()
+		{
+			m_acm.database.pushTV4Action(TTV4Action.WRITE);
+			node(1).treeItemParameter.setProcessed("7.0");
+			m_acm.database.popTV4Action();
+
+			Assert.Equal(TParameterDataSource.Device, ((ITV4Parameter)node(1).treeItemParameter).parameterSource);
+		}
+
 		[Fact]
 		public void addOnsOfTheModule_getSettingsAndDatabase()
 		{
