@@ -139,6 +139,21 @@ namespace View4.Tests
 			Assert.Equal("7.0", node(1).treeItemParameter.getProcessed());
 		}
 
+		/// <summary>An add-on's start-loading handler cancels the load: the open values stay.</summary>
+		[Fact]
+		public void loadCancelledAtStart_keepsTheCurrentValues()
+		{
+			string strFile = Path.Combine(m_strDir, "cancelled.tro");
+			m_acm.saveFileAs(strFile, (IBaseDirectoryTreeNode)m_acm.database.currentTreeTable.rootNode);
+			node(1).treeItemParameter.setProcessed("9.0");
+			m_acm.checkSaveRequiredCallback = () => true;
+			m_acm.checkReloadCallback = () => true;
+			m_acm.startLoadingFileEvent += (a_sender, a_args) => a_args.cancel = true;
+
+			Assert.False(m_acm.loadFile(strFile));
+			Assert.Equal("9.0", node(1).treeItemParameter.getProcessed());
+		}
+
 		[Fact]
 		public void fileOfTheOtherVersion_isLoadedInItsVersion()
 		{
@@ -259,6 +274,17 @@ namespace View4.Tests
 			Assert.Equal(AsyncCommResult.Succeeded, run(cb => m_acm.beginReadCompleteDevice(cb, null)));
 			Assert.Equal("10.0", node(1).treeItemParameter.getProcessed());
 			Assert.Equal(AsyncCommResult.Succeeded, run(cb => m_acm.beginDisconnectFromDevice(guid, cb, null)));
+		}
+
+		/// <summary>A value that changes while the device is written (as a pre-write function sets it) is the device's.</summary>
+		[Fact]
+		public void valueChangedWhileWriting_isFromTheDevice()
+		{
+			m_acm.database.pushTV4Action(TTV4Action.WRITE);
+			node(1).treeItemParameter.setProcessed("7.0");
+			m_acm.database.popTV4Action();
+
+			Assert.Equal(TParameterDataSource.Device, ((ITV4Parameter)node(1).treeItemParameter).parameterSource);
 		}
 
 		[Fact]
