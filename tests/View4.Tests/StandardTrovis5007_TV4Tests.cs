@@ -69,6 +69,21 @@ namespace View4.Tests
 			Assert.Equal(10.0, new IXRIRIO.StandardTrovis5007_TV4.Media.CMedium().convertFromUnitToCubicMeters(50, IXRIRIO.StandardTrovis5007_TV4.Media.EMediumUnit.PERCENT, 20), 6);
 		}
 
+		[Fact]
+		public void tankDensityFollowsTheTankDensityFactorAlone()
+		{
+			// manual calculation for argon at 2000 mbar above atmosphere, gas column correction off
+			Func<int, int, int> tankDensity = (a_liquidFactor, a_tankFactor) =>
+			{
+				var calculation = new IXRIRIO.StandardTrovis5007_TV4.Media.DensityCalculation.CDensityCalculation(false, 0, a_liquidFactor, 0, a_tankFactor, 0, 1000, true, IXRIRIO.StandardTrovis5007_TV4.Media.EDensityMedium.AR, 3013, 0, 20, IXRIRIO.StandardTrovis5007_TV4.Media.EGasColumnCorrection.Off, IXRIRIO.StandardTrovis5007_TV4.Media.EGasColumnCorrection.Off, 20, 100);
+				calculation.CalculateDensities();
+				return calculation.TankDensity;
+			};
+
+			Assert.NotEqual(0, tankDensity(500, 500));
+			Assert.Equal(tankDensity(500, 500), tankDensity(1000, 500));
+		}
+
 		// The cylinder, a vehicle (40 t allowed, 30 t own weight, 10 t payload, nominal capacity
 		// MAX), and a medium of shrink factor 1 with the given fluid density (kg/m³).
 		static System.Collections.Generic.IList<ITreeItem> mediumParameters(int a_fluidDensity)

@@ -25,6 +25,7 @@ namespace IXRIRIO.StandardTrovis5007_TV4.Media.DensityCalculation
         private readonly int m_hardwareTemperature;
         private readonly int m_faktorX;
         private readonly int m_liquidDensityFactor;
+        private readonly int m_tankDensityFactor;
         private readonly int m_pipeDensityFactor;
 
         public int LiquidDensity
@@ -47,6 +48,7 @@ namespace IXRIRIO.StandardTrovis5007_TV4.Media.DensityCalculation
             m_isPipeInside           = a_isPipeInside;
             LiquidDensity            = a_liquidDensity;
             m_liquidDensityFactor    = a_liquidDensityFactor;
+            m_tankDensityFactor      = a_tankDensityFactor;
             m_pipeDensityFactor      = a_pipeDensityFactor;
             TankDensity              = a_tankDensity;
             MeasuringPipeDensity     = a_measuringPipeDensity;
@@ -78,10 +80,10 @@ namespace IXRIRIO.StandardTrovis5007_TV4.Media.DensityCalculation
             {
                 if (this.m_densityMedium != EDensityMedium.Unknown)
                 {
-                    // Both the liquid and the tank density are scaled by the liquid density
-                    // factor.
+                    // The liquid density is scaled by the liquid density factor and the tank
+                    // density by the tank density factor.
                     this.LiquidDensity = CLiquidDensityCharacteristic.Instance.CalculatePressuredDependendValue(manualOperatingPressureRelative, this.m_liquidDensityFactor, this.m_densityMedium);
-                    this.TankDensity = CGasDensityCharacteristic.Instance.CalculatePressuredDependendValue(manualOperatingPressureRelative, this.m_liquidDensityFactor, this.m_densityMedium);
+                    this.TankDensity = CGasDensityCharacteristic.Instance.CalculatePressuredDependendValue(manualOperatingPressureRelative, this.m_tankDensityFactor, this.m_densityMedium);
 
                     // Manual mode uses the operating pressure, and automatic mode with a known
                     // medium does too for the manual-correction path, instead of the sensor value.
@@ -105,7 +107,7 @@ namespace IXRIRIO.StandardTrovis5007_TV4.Media.DensityCalculation
                 if (this.m_densityMedium != EDensityMedium.Unknown)
                 {
                     this.LiquidDensity = CLiquidDensityCharacteristic.Instance.CalculatePressuredDependendValue(m_pressureSensorRelativValue, m_liquidDensityFactor, m_densityMedium);
-                    this.TankDensity = CGasDensityCharacteristic.Instance.CalculatePressuredDependendValue(m_pressureSensorRelativValue, m_liquidDensityFactor, m_densityMedium);
+                    this.TankDensity = CGasDensityCharacteristic.Instance.CalculatePressuredDependendValue(m_pressureSensorRelativValue, m_tankDensityFactor, m_densityMedium);
 
                     MeasuringPipeDensity = this.calculateDensity(m_manualGasColumnCorrection, m_operatingPressureAbsolute, m_ambientTemperature, () =>
                     {
