@@ -356,8 +356,9 @@ namespace IXRIRIO.Trovis5006_TV4
 					a_table.sort(STR_DB_COL_ID);
 					// The new ID is the ID of the last row after sorting on the ID column, plus
 					// one. For example, if the last sorted row holds "12", the new row gets "13".
-					// This relies on the sort leaving the highest ID at the end.
-					string nNameID = (int.Parse(
+					// This relies on the sort leaving the highest ID at the end. An empty table
+					// starts at "1".
+					string nNameID = (0 == a_table.getRowCount() ? 1 : int.Parse(
 						a_table.getRow(a_table.getRowCount() - 1)[a_table.indexOfColumn(STR_DB_COL_ID)], NumberStyles.Integer, CultureInfo.InvariantCulture) + 1).ToString();
 					// Every setItem targets getRowCount() - 1, so each one must follow addRow and
 					// address the row it just appended.
