@@ -325,14 +325,14 @@ namespace IXRIRIO.Trovis5006_TV4
                     m_nCommand = TCommunicationCommand.CMD_MIN_LIMIT;
                     m_bCommandInQueue = true;
                     // The limit states are written in the same inverted form as they are read: on
-                    // sends 1 and off sends 0.
+                    // sends 0 and off sends 1.
                     if (isMinLimitOn == true)
                     {
-                        m_communication.writeAsync(commandMinLimit, LIMIT_STATE_ON);
+                        m_communication.writeAsync(commandMinLimit, LIMIT_STATE_OFF);
                     }
                     else
                     {
-                        m_communication.writeAsync(commandMinLimit, LIMIT_STATE_OFF);
+                        m_communication.writeAsync(commandMinLimit, LIMIT_STATE_ON);
                     }
                     break;
                 case TCommunicationCommand.CMD_MIN_LIMIT:
@@ -340,11 +340,11 @@ namespace IXRIRIO.Trovis5006_TV4
                     m_bCommandInQueue = true;
                     if (isMaxLimitOn == true)
                     {
-                        m_communication.writeAsync(commandMaxLimit, LIMIT_STATE_ON);
+                        m_communication.writeAsync(commandMaxLimit, LIMIT_STATE_OFF);
                     }
                     else
                     {
-                        m_communication.writeAsync(commandMaxLimit, LIMIT_STATE_OFF);
+                        m_communication.writeAsync(commandMaxLimit, LIMIT_STATE_ON);
                     }
                     break;
                 case TCommunicationCommand.CMD_MAX_LIMIT:
