@@ -39,12 +39,12 @@ namespace IXRIRIO.TroDatabase
         #region CopyConstructor Helper Methods
 
         /// <summary>
-        /// Copies the id and aspects, but the name is always reset to empty rather than copied.
+        /// Copies the id, the name and the aspects.
         /// </summary>
         public void copyFrom(CResetEntry a_ItemToCopy)
         {
             id = a_ItemToCopy.id;
-            name = "";
+            name = a_ItemToCopy.name;
             m_strAllTargetAspects = a_ItemToCopy.m_strAllTargetAspects;
             anyTargetAspects = a_ItemToCopy.anyTargetAspects;
         }

@@ -63,5 +63,16 @@ namespace View4.Tests
 
             Assert.False(db._LANGUAGE.lstrings.ContainsKey(nID));
         }
+
+        [Fact]
+        public void resetEntryCopied_keepsItsName()
+        {
+            CTroDatabase db = new CTroDatabase();
+            CResetEntry entry = new CResetEntry(db._RESET) { id = 1, name = "Factory settings" };
+            CResetEntry copy = new CResetEntry(db._RESET);
+            copy.copyFrom(entry);
+
+            Assert.Equal("Factory settings", copy.name);
+        }
     }
 }
