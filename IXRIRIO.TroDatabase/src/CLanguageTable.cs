@@ -119,10 +119,11 @@ namespace IXRIRIO.TroDatabase
 
     /// <summary>
     /// A token of the form "$&lt;id&gt;" refers to an existing entry; any other token becomes a new
-    /// string in column 0.
+    /// string in column 0. A token beginning with "$$" is a text beginning with "$", written so by
+    /// saveTolken.
     /// </summary>
     public lstring getLString(string a_strToken, lstring.Source a_source) {
-      if (a_strToken.StartsWith("$")) {
+      if (a_strToken.StartsWith("$") && !a_strToken.StartsWith("$$")) {
         int nID = int.Parse(a_strToken.Substring(1));
         if (!lstrings.ContainsKey(nID)) {
           throw new Exception("_LANGUAGE Tabelle enthält keine ID:" + a_strToken);
@@ -132,7 +133,7 @@ namespace IXRIRIO.TroDatabase
       }
       else {
         lstring retVal = new lstring(this, a_source);
-        retVal.setString(a_strToken, 0);
+        retVal.setString(a_strToken.StartsWith("$$") ? a_strToken.Substring(1) : a_strToken, 0);
         return retVal;
       }
     }
@@ -199,12 +200,13 @@ namespace IXRIRIO.TroDatabase
     }
 
 		/// <summary>
-		/// Invariant strings are written literally; all others are written as "$&lt;id&gt;" and
-		/// counted as referenced for removeNotReferencedStrings.
+		/// Invariant strings are written literally, with a second "$" in front when they begin with
+		/// "$"; all others are written as "$&lt;id&gt;" and counted as referenced for
+		/// removeNotReferencedStrings.
 		/// </summary>
 		public string saveTolken(lstring a_strLString) {
       if (a_strLString.isInvariant) {
-        return a_strLString.ToString();
+        return (a_strLString.ToString().StartsWith("$") ? "$" : "") + a_strLString.ToString();
       }
       else
       {

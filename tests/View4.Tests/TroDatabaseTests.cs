@@ -65,6 +65,21 @@ namespace View4.Tests
         }
 
         [Fact]
+        public void fixedTextBeginningWithDollar_isLoadedAgainAsSaved()
+        {
+            CTroDatabase db = new CTroDatabase();
+            db.loadFrom(DEFINITION);
+            db._SEPARATOR.separatorEntries[1].name.setString("$1 limits", 0);
+            string strSaved = Path.Combine(m_strDir, "saved.xml");
+            db.saveTo(strSaved, false);
+
+            CTroDatabase reloaded = new CTroDatabase();
+            reloaded.loadFrom(strSaved);
+
+            Assert.Equal("$1 limits", reloaded._SEPARATOR.separatorEntries[1].name.ToString());
+        }
+
+        [Fact]
         public void resetEntryCopied_keepsItsName()
         {
             CTroDatabase db = new CTroDatabase();
