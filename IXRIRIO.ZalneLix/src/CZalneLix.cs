@@ -148,13 +148,14 @@ namespace IXRIRIO.ZalneLix
         }
 
         /// <summary>
-        /// The catch below swallows every exception. Parameters after a failure then keep their old
-        /// data, error and time stamp.
+        /// An exception, for example when the link is not open, marks the parameter being read and
+        /// all after it with OTHER_ERROR and the exception's message, and gives them a time stamp.
         /// </summary>
         public void readParametersFromDevice(IList<CReadWriteParameter> a_ParameterList, bool a_bLoop, ProgressDelegate a_progessDelegate)
         {
             addLogLine("CZalneLix::readParametersFromDevice() Count:" + a_ParameterList.Count.ToString() + " Loop:" + a_bLoop.ToString(), 1);
 
+            int nDone = 0;
             try
             {
                 // generate dictionary with all commands
@@ -240,12 +241,18 @@ namespace IXRIRIO.ZalneLix
                     // Every parameter gets a time stamp, including ones that failed. Duplicate
                     // commands reuse the cached reply, so they share one device exchange.
                     readWriteParameter.timeStamp = CPerformanceCounter.getAbsoluteMS();
+                    nDone++;
                 }
                 
             }
-            catch
+            catch (Exception ex)
             {
-                // nothing
+                // Every parameter not yet done gets the exception as its error and a time stamp.
+                for (int i = nDone; i < a_ParameterList.Count; i++)
+                {
+                    a_ParameterList[i].error = new TParameterErrorInfo() { errorEnum = RWParameterErrorEnum.OTHER_ERROR, errorText = ex.Message };
+                    a_ParameterList[i].timeStamp = CPerformanceCounter.getAbsoluteMS();
+                }
             }
            
         }
@@ -262,6 +269,7 @@ namespace IXRIRIO.ZalneLix
             // When the link is closed, nothing is written and no parameter gets an error or a time
             // stamp.
             if (this.m_bOpen == false) return;
+            int nDone = 0;
             try
             {
                 // generate dictionary with all commands
@@ -402,12 +410,18 @@ namespace IXRIRIO.ZalneLix
                     }
 
                     readWriteParameter.timeStamp = CPerformanceCounter.getAbsoluteMS();
+                    nDone++;
                 }
                 
             }
-            catch
+            catch (Exception ex)
             {
-                //nothing
+                // Every parameter not yet done gets the exception as its error and a time stamp.
+                for (int i = nDone; i < a_ParameterList.Count; i++)
+                {
+                    a_ParameterList[i].error = new TParameterErrorInfo() { errorEnum = RWParameterErrorEnum.OTHER_ERROR, errorText = ex.Message };
+                    a_ParameterList[i].timeStamp = CPerformanceCounter.getAbsoluteMS();
+                }
             }
         }
 
@@ -418,6 +432,7 @@ namespace IXRIRIO.ZalneLix
         public void writeParametersToDevice(IList<CReadWriteParameter> a_ParameterList, ProgressDelegate a_progessDelegate)
         {
             if (this.m_bOpen == false) return;
+            int nDone = 0;
             try
             {
                 // writing parameters one by one
@@ -454,11 +469,17 @@ namespace IXRIRIO.ZalneLix
                     }
 
                     readWriteParameter.timeStamp = CPerformanceCounter.getAbsoluteMS();
+                    nDone++;
                 }
             }
-            catch
+            catch (Exception ex)
             {
-                //nothing
+                // Every parameter not yet done gets the exception as its error and a time stamp.
+                for (int i = nDone; i < a_ParameterList.Count; i++)
+                {
+                    a_ParameterList[i].error = new TParameterErrorInfo() { errorEnum = RWParameterErrorEnum.OTHER_ERROR, errorText = ex.Message };
+                    a_ParameterList[i].timeStamp = CPerformanceCounter.getAbsoluteMS();
+                }
             }
         }
 
