@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.Text;
 using System.Collections;
 using System.Diagnostics;
+using System.Linq;
 using System.Windows.Forms;
 
 using IXRIRIO.GenericSCM2;
@@ -601,9 +602,7 @@ namespace IXRIRIO.ZalneLix
             // debug string
             string test = new string(Encoding.ASCII.GetChars(a_Command));
 
-            // Indexes a_Command[0..3], so a reply shorter than four bytes throws here. The
-            // callers' catch blocks then swallow that exception.
-            string strReturn = " executeCommand(), i = " + i.ToString() + ", answer: [" + a_Command[0].ToString() + a_Command[1].ToString() + a_Command[2].ToString() + a_Command[3].ToString() + "...] " + test;
+            string strReturn = " executeCommand(), i = " + i.ToString() + ", answer: [" + string.Concat(a_Command.Take(4)) + "...] " + test;
             Trace.WriteLine(strReturn);  
 
             // read successful if command is in answer, for command XCONFIG and SSPMSG=RESULT
