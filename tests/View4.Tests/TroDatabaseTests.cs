@@ -63,5 +63,31 @@ namespace View4.Tests
 
             Assert.False(db._LANGUAGE.lstrings.ContainsKey(nID));
         }
+
+        [Fact]
+        public void fixedTextBeginningWithDollar_isLoadedAgainAsSaved()
+        {
+            CTroDatabase db = new CTroDatabase();
+            db.loadFrom(DEFINITION);
+            db._SEPARATOR.separatorEntries[1].name.setString("$1 limits", 0);
+            string strSaved = Path.Combine(m_strDir, "saved.xml");
+            db.saveTo(strSaved, false);
+
+            CTroDatabase reloaded = new CTroDatabase();
+            reloaded.loadFrom(strSaved);
+
+            Assert.Equal("$1 limits", reloaded._SEPARATOR.separatorEntries[1].name.ToString());
+        }
+
+        [Fact]
+        public void resetEntryCopied_keepsItsName()
+        {
+            CTroDatabase db = new CTroDatabase();
+            CResetEntry entry = new CResetEntry(db._RESET) { id = 1, name = "Factory settings" };
+            CResetEntry copy = new CResetEntry(db._RESET);
+            copy.copyFrom(entry);
+
+            Assert.Equal("Factory settings", copy.name);
+        }
     }
 }
