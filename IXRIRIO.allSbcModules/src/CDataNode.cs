@@ -56,8 +56,8 @@ namespace IXRIRIO.allSbcModules
                     }
                 case "String":
                     {
-                        // Counts characters, not UTF-8 bytes. It also differs from getBytes for
-                        // non-ASCII text and for arrays wider than one byte.
+                        // Counts characters, not UTF-8 bytes, so it differs from getBytes for
+                        // non-ASCII text.
                         nSize = ((string)m_object).Length;
                         break;
                     }
@@ -68,12 +68,12 @@ namespace IXRIRIO.allSbcModules
                     }
                 case "Int16[]":
                     {
-                        nSize = ((short[])m_object).Length;
+                        nSize = ((short[])m_object).Length * 2;
                         break;
                     }
                 case "Int32[]":
                     {
-                        nSize = ((int[])m_object).Length;
+                        nSize = ((int[])m_object).Length * 4;
                         break;
                     }
                 // Null entries count as zero. The 4-byte length prefixes written by getBytes are

@@ -39,7 +39,7 @@ namespace IXRIRIO.allSbcModules
         }
 
         /// <summary>
-        /// Sum of getSize over all nodes; it inherits getSize's character and element counts rather
+        /// Sum of getSize over all nodes; it inherits getSize's character counts for strings rather
         /// than byte counts.
         /// </summary>
         public int getCompleteSize()

@@ -83,6 +83,16 @@ namespace View4.Tests
 			Assert.Equal(2, buffer.readNode().objectInt32);
 		}
 
+		[Fact]
+		public void sizeOfAnIntegerArrayNodeIsItsByteCount()
+		{
+			CDataNode node = new CSELFFormatter().createNode();
+			node.objectInt16Array = new short[] { 1, 2, 3 };
+			Assert.Equal(node.getBytes().Length, node.getSize());
+			node.objectInt32Array = new[] { 1, 2 };
+			Assert.Equal(node.getBytes().Length, node.getSize());
+		}
+
 		internal static int freePort()
 		{
 			TcpListener l = new TcpListener(IPAddress.Loopback, 0);
