@@ -90,6 +90,22 @@ namespace View4.Tests
         }
 
         [Fact]
+        public void identificationOfTheKnownBootloaderEndsAfterTheScanTime()
+        {
+            m_device.isInBootloader = true;
+            new CSspBootloaderIdentificationCommand(m_manager).process();
+            Assert.True(m_manager.isBootloaderDataAvailable);
+
+            CSspBootloaderIdentificationCommand identification = new CSspBootloaderIdentificationCommand(m_manager) { scanTimeInMs = 300 };
+            Thread run = new Thread(identification.process);
+            run.Start();
+            bool bEnded = run.Join(5000);
+            identification.isCancelled = true;
+            run.Join();
+            Assert.True(bEnded);
+        }
+
+        [Fact]
         public void deviceThatStopsAnsweringFailsTheUpdateWithTimeout()
         {
             m_device.remainingAnswers = 40;

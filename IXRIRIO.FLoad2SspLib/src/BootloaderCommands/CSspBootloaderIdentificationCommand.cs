@@ -83,9 +83,10 @@ namespace IXRIRIO.FLoad2SspLib.BootloaderCommands
                     if (cSspBootloaderInfoReadingCommand.bootloaderInfo != null)
                     {
                         // The same bootloader is already known, so the loop keeps polling without
-                        // re-reading it and without the elapsed-time check.
+                        // re-reading it until the scan time has elapsed.
                         if (cSspBootloaderInfoReadingCommand.bootloaderInfo.Equals(m_lastMainBootloaderInfo))
                         {
+                            bScanTimeElapsed = (scanTimeInMs > 0 && (DateTime.Now - scanStart).TotalMilliseconds > scanTimeInMs);
                             Thread.Sleep(100);
                             continue;
                         }
@@ -182,7 +183,7 @@ namespace IXRIRIO.FLoad2SspLib.BootloaderCommands
                         });
                         lastRebootRequest = DateTime.Now;
                     }
-                    // The elapsed time is checked only after a poll with no answer.
+                    // The elapsed time is also checked after a poll with no answer.
                     bScanTimeElapsed = (scanTimeInMs > 0 && (DateTime.Now - scanStart).TotalMilliseconds > scanTimeInMs);
                     Thread.Sleep(100);
                 }
