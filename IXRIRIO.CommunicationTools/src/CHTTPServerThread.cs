@@ -85,6 +85,8 @@ namespace IXRIRIO.CommunicationTools
             catch (Exception e)
             {
                 Trace.WriteLine(e.ToString());
+                // the framer takes the closed connection as lost communication
+                m_ixririoConnection.close();
             }
             return 0;
         }

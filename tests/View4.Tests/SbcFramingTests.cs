@@ -1,6 +1,7 @@
 using System;
 using System.Net;
 using System.Net.Sockets;
+using System.Text;
 using System.Threading;
 using System.Threading.Tasks;
 using IXRIRIO.allSbcModules;
@@ -8,6 +9,7 @@ using IXRIRIO.BaseInterfaces;
 using IXRIRIO.CommunicationTools;
 using IXRIRIO.SbcSELF;
 using IXRIRIO.SbcXML;
+using IXRIRIO.sbcTcp;
 using Xunit;
 
 namespace View4.Tests
@@ -153,6 +155,45 @@ namespace View4.Tests
 				if (served != null)
 					served.closeAll();
 				server.stopServer();
+			}
+		}
+
+		/// <summary>
+		/// A request header that stops before its end makes the HTTP server thread give up; the framer
+		/// must then report the connection as lost.
+		/// </summary>
+		[Fact]
+		public void httpServerFramerReportsTheLossWhenARequestHeaderStalls()
+		{
+			int nPort = freePort();
+			CScTCP listener = new CScTCP();
+			listener.server("127.0.0.1:" + nPort);
+			CScTCP client = new CScTCP();
+			client.client("127.0.0.1:" + nPort);
+			CHTTPFramer framer = null;
+			try
+			{
+				IfSc connection = null;
+				DateTime end = DateTime.Now.AddSeconds(5);
+				while ((connection == null || !client.isConnected) && DateTime.Now < end)
+				{
+					if (connection == null)
+						connection = listener.getServerConnection();
+					Thread.Sleep(20);
+				}
+				client.writeBytes(Encoding.ASCII.GetBytes("POST /" + Guid.NewGuid().ToString("N") + "0 HTTP/1.1\r\n"));
+				framer = new CHTTPFramer(new CXmlFormatter(), connection, "", 0, "test server");
+				end = DateTime.Now.AddSeconds(45);
+				while (framer.isConnected && DateTime.Now < end)
+					Thread.Sleep(100);
+				Assert.False(framer.isConnected);
+			}
+			finally
+			{
+				if (framer != null)
+					framer.closeAll();
+				client.close();
+				listener.close();
 			}
 		}
 	}
