@@ -89,6 +89,7 @@ namespace View4.Tests
         [InlineData("3<5 && (true || false)", true)]
         [InlineData("(2>=3) || false", false)]
         [InlineData("true && false == false", true)]
+        [InlineData("(1<2) && false || true", true)]
         public void booleanExpression_ResolvesLiteralsAndComparisons(string a_strExpression, bool a_bExpected)
         {
             CBooleanExpression expression = CBooleanExpression.parse(a_strExpression);

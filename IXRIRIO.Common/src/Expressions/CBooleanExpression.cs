@@ -544,7 +544,7 @@ namespace IXRIRIO.Common.Expressions
                         {
                             if (!string.IsNullOrEmpty(operandString[j]))
                             {
-                                if (!string.IsNullOrEmpty(leftStringExpression))
+                                if (j > 0 && !string.IsNullOrEmpty(leftStringExpression))
                                 {
                                     leftStringExpression = leftStringExpression + a_operand;
                                 }
