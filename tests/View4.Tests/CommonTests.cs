@@ -114,6 +114,23 @@ namespace View4.Tests
         }
 
         [Fact]
+        public void booleanExpression_ComparesDecimalsWithADotInACommaCulture()
+        {
+            System.Globalization.CultureInfo culture = Thread.CurrentThread.CurrentCulture;
+            try
+            {
+                Thread.CurrentThread.CurrentCulture = new System.Globalization.CultureInfo("de-DE");
+                CBooleanExpression expression = CBooleanExpression.parse("2.5<3");
+                expression.resolve();
+                Assert.True(expression.boolValue);
+            }
+            finally
+            {
+                Thread.CurrentThread.CurrentCulture = culture;
+            }
+        }
+
+        [Fact]
         public void fileFilterExpression_SelectsTheMatchingFiles()
         {
             writeFile("a.txt", "a");

@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.Diagnostics;
+using System.Globalization;
 using System.Linq;
 
 namespace IXRIRIO.Common.Expressions
@@ -386,13 +387,14 @@ namespace IXRIRIO.Common.Expressions
                     }
                 }
 
-                // The fallback compares only operands that parse as floats, using current culture.
+                // The fallback compares only operands that parse as floats, using the invariant culture.
                 // For example, "3<5" gives true, while "x<5" stays unresolved.
                 if (this.boolValue == null)
                 {
                     float leftFloat;
                     float rightFloat;
-                    if (float.TryParse(this.leftExpression.stringValue, out leftFloat) && float.TryParse(this.rightExpression.stringValue, out rightFloat))
+                    if (float.TryParse(this.leftExpression.stringValue, NumberStyles.Float | NumberStyles.AllowThousands, CultureInfo.InvariantCulture, out leftFloat) &&
+                        float.TryParse(this.rightExpression.stringValue, NumberStyles.Float | NumberStyles.AllowThousands, CultureInfo.InvariantCulture, out rightFloat))
                     {
                         this.boolValue = resolveMathematicalExpression(leftFloat, rightFloat, this.expressionOperator);
                         this.resolvedStringValue = this.boolValue.Value.ToString();
