@@ -114,6 +114,14 @@ namespace View4.Tests
         }
 
         [Fact]
+        public void booleanExpression_MergeLeavesTheReceiverAsItWas()
+        {
+            CBooleanExpression first = CBooleanExpression.parse("a");
+            Assert.Equal("(a||b)", first.merge(CBooleanExpression.parse("b")).stringValue);
+            Assert.Equal("a", first.stringValue);
+        }
+
+        [Fact]
         public void booleanExpression_ComparesDecimalsWithADotInACommaCulture()
         {
             System.Globalization.CultureInfo culture = Thread.CurrentThread.CurrentCulture;

@@ -174,10 +174,7 @@ namespace IXRIRIO.Common.Expressions
             {
                 return this;
             }
-            // This instance's stringValue is overwritten before the reparse, so the receiver's
-            // text no longer matches its own tree afterwards.
-            this.stringValue = string.Format("({0})||({1})", this.stringValue, a_booleanExpression.stringValue);
-            return CBooleanExpression.parse(this.stringValue);
+            return CBooleanExpression.parse(string.Format("({0})||({1})", this.stringValue, a_booleanExpression.stringValue));
         }
 
         /// <summary>
