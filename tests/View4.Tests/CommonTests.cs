@@ -114,6 +114,12 @@ namespace View4.Tests
         }
 
         [Fact]
+        public void booleanExpression_MergeKeepsTheExpressionThatHoldsTheOther()
+        {
+            Assert.Equal("(a||b)", CBooleanExpression.parse("a||b").merge(CBooleanExpression.parse("a")).stringValue);
+        }
+
+        [Fact]
         public void booleanExpression_MergeLeavesTheReceiverAsItWas()
         {
             CBooleanExpression first = CBooleanExpression.parse("a");

@@ -164,15 +164,15 @@ namespace IXRIRIO.Common.Expressions
             {
                 return this;
             }
-            // Containment is a plain substring test. Merging "a" into "(a||b)" returns the
-            // argument "a", and text already present is never added twice.
+            // Containment is a plain substring test. Merging "a" into "(a||b)" returns
+            // "(a||b)", and text already present is never added twice.
             if (this.stringValue.Contains(a_booleanExpression.stringValue))
             {
-                return a_booleanExpression;
+                return this;
             }
             if (a_booleanExpression.stringValue.Contains(this.stringValue))
             {
-                return this;
+                return a_booleanExpression;
             }
             return CBooleanExpression.parse(string.Format("({0})||({1})", this.stringValue, a_booleanExpression.stringValue));
         }
