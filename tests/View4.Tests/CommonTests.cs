@@ -114,6 +114,14 @@ namespace View4.Tests
         }
 
         [Fact]
+        public void booleanExpression_RightToLeftKeepsTheOperatorBeforeABracedOperand()
+        {
+            CBooleanExpression expression = CBooleanExpression.parse("false || false || (true)", CBooleanExpression.EEvaluationDirection.RightToLeft);
+            expression.resolve();
+            Assert.True(expression.boolValue);
+        }
+
+        [Fact]
         public void booleanExpression_MergeKeepsTheExpressionThatHoldsTheOther()
         {
             Assert.Equal("(a||b)", CBooleanExpression.parse("a||b").merge(CBooleanExpression.parse("a")).stringValue);

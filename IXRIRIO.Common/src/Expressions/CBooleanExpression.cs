@@ -559,7 +559,7 @@ namespace IXRIRIO.Common.Expressions
                         leftStringExpression += operandString[0];
                         for (int j = 1; j < operandString.Length; j++)
                         {
-                            if (!string.IsNullOrEmpty(operandString[j]))
+                            if (!string.IsNullOrEmpty(operandString[j]) || j == operandString.Length - 1)
                             {
                                 if (!string.IsNullOrEmpty(rightStringExpression))
                                 {
