@@ -179,7 +179,6 @@ namespace IXRIRIO.Common.Controls.WidgetsGrid
                         CWidgetGridCell currentSlaveCell = m_parentWidgetsGrid.widgetGridCells[currentColumn, currentRow];
 
                         m_slaveCells[currentSpanningColumn, currentSpanningRow] = currentSlaveCell;
-                        currentSlaveCell.masterCell = this;
                     }
                 }
             }
@@ -249,10 +248,11 @@ namespace IXRIRIO.Common.Controls.WidgetsGrid
             if (m_slaveCells != null)
             {
                 // The item is also written into the covered grid cells, so later searches see them
-                // as occupied.
+                // as occupied, and they get this cell as master.
                 foreach (CWidgetGridCell slaveCell in m_slaveCells)
                 {
                     slaveCell.widgetItem = a_widgetItem;
+                    slaveCell.masterCell = this;
                 }
             }
 

@@ -342,8 +342,8 @@ namespace IXRIRIO.Common.Controls.WidgetsGrid
                     }
                     else
                     {
-                        // Spanning candidates are built as new cells. Creating one sets masterCell
-                        // on the covered cells even when the candidate is rejected.
+                        // Spanning candidates are built as new cells; only the one a widget is set
+                        // into becomes the master of the covered cells.
                         cell = new CWidgetGridCell(this, a_nDesiredColumn, a_nDesiredRow, a_widgetItem.columnSpan, a_widgetItem.rowSpan);
                     }
 
