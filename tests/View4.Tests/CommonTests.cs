@@ -89,6 +89,7 @@ namespace View4.Tests
         [InlineData("3<5 && (true || false)", true)]
         [InlineData("(2>=3) || false", false)]
         [InlineData("true && false == false", true)]
+        [InlineData("(1<2) && false || true", true)]
         public void booleanExpression_ResolvesLiteralsAndComparisons(string a_strExpression, bool a_bExpected)
         {
             CBooleanExpression expression = CBooleanExpression.parse(a_strExpression);
@@ -110,6 +111,45 @@ namespace View4.Tests
             Assert.False(expression.boolValue);
 
             Assert.Throws<ArgumentException>(() => CBooleanExpression.parse("a&&()"));
+        }
+
+        [Fact]
+        public void booleanExpression_RightToLeftKeepsTheOperatorBeforeABracedOperand()
+        {
+            CBooleanExpression expression = CBooleanExpression.parse("false || false || (true)", CBooleanExpression.EEvaluationDirection.RightToLeft);
+            expression.resolve();
+            Assert.True(expression.boolValue);
+        }
+
+        [Fact]
+        public void booleanExpression_MergeKeepsTheExpressionThatHoldsTheOther()
+        {
+            Assert.Equal("(a||b)", CBooleanExpression.parse("a||b").merge(CBooleanExpression.parse("a")).stringValue);
+        }
+
+        [Fact]
+        public void booleanExpression_MergeLeavesTheReceiverAsItWas()
+        {
+            CBooleanExpression first = CBooleanExpression.parse("a");
+            Assert.Equal("(a||b)", first.merge(CBooleanExpression.parse("b")).stringValue);
+            Assert.Equal("a", first.stringValue);
+        }
+
+        [Fact]
+        public void booleanExpression_ComparesDecimalsWithADotInACommaCulture()
+        {
+            System.Globalization.CultureInfo culture = Thread.CurrentThread.CurrentCulture;
+            try
+            {
+                Thread.CurrentThread.CurrentCulture = new System.Globalization.CultureInfo("de-DE");
+                CBooleanExpression expression = CBooleanExpression.parse("2.5<3");
+                expression.resolve();
+                Assert.True(expression.boolValue);
+            }
+            finally
+            {
+                Thread.CurrentThread.CurrentCulture = culture;
+            }
         }
 
         [Fact]

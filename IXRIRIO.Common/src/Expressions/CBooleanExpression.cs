@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.Diagnostics;
+using System.Globalization;
 using System.Linq;
 
 namespace IXRIRIO.Common.Expressions
@@ -163,20 +164,17 @@ namespace IXRIRIO.Common.Expressions
             {
                 return this;
             }
-            // Containment is a plain substring test. Merging "a" into "(a||b)" returns the
-            // argument "a", and text already present is never added twice.
+            // Containment is a plain substring test. Merging "a" into "(a||b)" returns
+            // "(a||b)", and text already present is never added twice.
             if (this.stringValue.Contains(a_booleanExpression.stringValue))
-            {
-                return a_booleanExpression;
-            }
-            if (a_booleanExpression.stringValue.Contains(this.stringValue))
             {
                 return this;
             }
-            // This instance's stringValue is overwritten before the reparse, so the receiver's
-            // text no longer matches its own tree afterwards.
-            this.stringValue = string.Format("({0})||({1})", this.stringValue, a_booleanExpression.stringValue);
-            return CBooleanExpression.parse(this.stringValue);
+            if (a_booleanExpression.stringValue.Contains(this.stringValue))
+            {
+                return a_booleanExpression;
+            }
+            return CBooleanExpression.parse(string.Format("({0})||({1})", this.stringValue, a_booleanExpression.stringValue));
         }
 
         /// <summary>
@@ -386,13 +384,14 @@ namespace IXRIRIO.Common.Expressions
                     }
                 }
 
-                // The fallback compares only operands that parse as floats, using current culture.
+                // The fallback compares only operands that parse as floats, using the invariant culture.
                 // For example, "3<5" gives true, while "x<5" stays unresolved.
                 if (this.boolValue == null)
                 {
                     float leftFloat;
                     float rightFloat;
-                    if (float.TryParse(this.leftExpression.stringValue, out leftFloat) && float.TryParse(this.rightExpression.stringValue, out rightFloat))
+                    if (float.TryParse(this.leftExpression.stringValue, NumberStyles.Float | NumberStyles.AllowThousands, CultureInfo.InvariantCulture, out leftFloat) &&
+                        float.TryParse(this.rightExpression.stringValue, NumberStyles.Float | NumberStyles.AllowThousands, CultureInfo.InvariantCulture, out rightFloat))
                     {
                         this.boolValue = resolveMathematicalExpression(leftFloat, rightFloat, this.expressionOperator);
                         this.resolvedStringValue = this.boolValue.Value.ToString();
@@ -544,7 +543,7 @@ namespace IXRIRIO.Common.Expressions
                         {
                             if (!string.IsNullOrEmpty(operandString[j]))
                             {
-                                if (!string.IsNullOrEmpty(leftStringExpression))
+                                if (j > 0 && !string.IsNullOrEmpty(leftStringExpression))
                                 {
                                     leftStringExpression = leftStringExpression + a_operand;
                                 }
@@ -560,7 +559,7 @@ namespace IXRIRIO.Common.Expressions
                         leftStringExpression += operandString[0];
                         for (int j = 1; j < operandString.Length; j++)
                         {
-                            if (!string.IsNullOrEmpty(operandString[j]))
+                            if (!string.IsNullOrEmpty(operandString[j]) || j == operandString.Length - 1)
                             {
                                 if (!string.IsNullOrEmpty(rightStringExpression))
                                 {
