@@ -248,12 +248,7 @@ namespace IXRIRIO.ZalneLix
             }
             catch (Exception ex)
             {
-                // Every parameter not yet done gets the exception as its error and a time stamp.
-                for (int i = nDone; i < a_ParameterList.Count; i++)
-                {
-                    a_ParameterList[i].error = new TParameterErrorInfo() { errorEnum = RWParameterErrorEnum.OTHER_ERROR, errorText = ex.Message };
-                    a_ParameterList[i].timeStamp = CPerformanceCounter.getAbsoluteMS();
-                }
+                setExceptionError(a_ParameterList, nDone, ex);
             }
            
         }
@@ -417,12 +412,7 @@ namespace IXRIRIO.ZalneLix
             }
             catch (Exception ex)
             {
-                // Every parameter not yet done gets the exception as its error and a time stamp.
-                for (int i = nDone; i < a_ParameterList.Count; i++)
-                {
-                    a_ParameterList[i].error = new TParameterErrorInfo() { errorEnum = RWParameterErrorEnum.OTHER_ERROR, errorText = ex.Message };
-                    a_ParameterList[i].timeStamp = CPerformanceCounter.getAbsoluteMS();
-                }
+                setExceptionError(a_ParameterList, nDone, ex);
             }
         }
 
@@ -475,12 +465,20 @@ namespace IXRIRIO.ZalneLix
             }
             catch (Exception ex)
             {
-                // Every parameter not yet done gets the exception as its error and a time stamp.
-                for (int i = nDone; i < a_ParameterList.Count; i++)
-                {
-                    a_ParameterList[i].error = new TParameterErrorInfo() { errorEnum = RWParameterErrorEnum.OTHER_ERROR, errorText = ex.Message };
-                    a_ParameterList[i].timeStamp = CPerformanceCounter.getAbsoluteMS();
-                }
+                setExceptionError(a_ParameterList, nDone, ex);
+            }
+        }
+
+        /// <summary>
+        /// Every parameter from a_nFirst on, those not yet done, gets the exception as its error and a
+        /// time stamp.
+        /// </summary>
+        private static void setExceptionError(IList<CReadWriteParameter> a_ParameterList, int a_nFirst, Exception a_exception)
+        {
+            for (int i = a_nFirst; i < a_ParameterList.Count; i++)
+            {
+                a_ParameterList[i].error = new TParameterErrorInfo() { errorEnum = RWParameterErrorEnum.OTHER_ERROR, errorText = a_exception.Message };
+                a_ParameterList[i].timeStamp = CPerformanceCounter.getAbsoluteMS();
             }
         }
 
