@@ -55,7 +55,7 @@ namespace IXRIRIO.Trovis5006_TV4
         // Define internal TrovisCommunicationVariables
         private IEasyCommunicationAdapter m_communication;
         /// <summary>
-        /// Set once in Window_Closing; after that every result or error closes the window instead
+        /// Set in Window_Closing; after that every result or error closes the window instead
         /// of continuing.
         /// </summary>
         private bool m_bClosing;
@@ -384,14 +384,15 @@ namespace IXRIRIO.Trovis5006_TV4
         {
             // Stop cyclic communication
             m_timer.Stop();
-            // Closing is entered twice: first from the user, and again through Close() in a result
-            // handler once the trigger-off write has returned.
-            if (m_bClosing == false)
+            // Closing is entered first from the user, and again through Close() in a result
+            // handler: once for a command still pending at the user's close, and once the
+            // trigger-off write has returned.
+            if (m_nCommand != TCommunicationCommand.CMD_TRIGGER_OFF)
             {
                 m_bClosing = true;
                 // After a communication error no further command is sent and the window closes at
-                // once.
-                if (m_bCommunicationError == false)
+                // once. While another command is pending, the trigger-off write waits for its result.
+                if (m_bCommunicationError == false && m_bCommandInQueue == false)
                 {
                     // Trigger medium level device and set to measure mode
                     m_bCommandInQueue = true;
