@@ -197,6 +197,7 @@ namespace IXRIRIO.ZalneLix
                     {                        
                         byte[] res;
                         rcommands.TryGetValue(strCommand, out res);
+                        readWriteParameter.error = TParameterErrorInfo.NO_ERROR;
                         // debug string
                         string strRes = new string(Encoding.ASCII.GetChars(res));
 
@@ -208,8 +209,8 @@ namespace IXRIRIO.ZalneLix
                         // if specific data
                         if (nDataPosition >= 0)
                         {
-                            // If the reply has too few fields, data is left unchanged but the
-                            // parameter is still reported as NO_ERROR.
+                            // If the reply has too few fields, data is left unchanged and the
+                            // parameter gets OTHER_ERROR.
                             if (resSplit.Length > nDataPosition + 1)
                             {
                                 // if specific byte
@@ -222,6 +223,10 @@ namespace IXRIRIO.ZalneLix
                                     readWriteParameter.data = resSplit[nDataPosition + 1];
                                 }
                             }
+                            else
+                            {
+                                readWriteParameter.error = new TParameterErrorInfo() { errorEnum = RWParameterErrorEnum.OTHER_ERROR, errorText = "OTHER_ERROR" };
+                            }
                         }
                         else
                         {
@@ -230,9 +235,6 @@ namespace IXRIRIO.ZalneLix
                             // echo.
                             readWriteParameter.data = strRes.Substring(strCommand.Length);
                         }
-                        
-
-                        readWriteParameter.error = TParameterErrorInfo.NO_ERROR;
                     }
                     else
                     {
@@ -256,7 +258,9 @@ namespace IXRIRIO.ZalneLix
         /// <summary>
         /// Runs in two passes. The first pass reads each distinct command once and merges every
         /// parameter's new value into that single reply. The second pass sends each merged command
-        /// once. Parameters that share a command are therefore written in one exchange.
+        /// once. Parameters that share a command are therefore written in one exchange. A parameter
+        /// whose command could not be read, or whose reply has too few fields for its data position,
+        /// is not merged and gets OTHER_ERROR.
         /// </summary>
         public void writeParametersToDeviceWithOptimization(IList<CReadWriteParameter> a_ParameterList, ProgressDelegate a_progessDelegate)
         {
@@ -270,6 +274,8 @@ namespace IXRIRIO.ZalneLix
             {
                 // generate dictionary with all commands
                 Dictionary<string, byte[]> rcommands = new Dictionary<string, byte[]>();
+                // parameters whose value was not merged into their command
+                HashSet<CReadWriteParameter> notMerged = new HashSet<CReadWriteParameter>();
                 
                 foreach (CReadWriteParameter readWriteParameter in a_ParameterList)
                 {
@@ -314,6 +320,11 @@ namespace IXRIRIO.ZalneLix
                         string strNew = "";
                         if (nDataPosition >= 0)
                         {
+                            if (resSplit.Length <= nDataPosition + 1)
+                            {
+                                notMerged.Add(readWriteParameter);
+                                continue;
+                            }
                             // if specific byte
                             if (nBytePosition >= 0 && resSplit[nDataPosition + 1].Length > nBytePosition)
                             {
@@ -331,9 +342,10 @@ namespace IXRIRIO.ZalneLix
                             // Rebuilds the parameter string from the split fields. If field 1 is
                             // part of the command name (for example the reply "SSPMSG=RESULT,..."
                             // for the command "SSPMSG=RESULT"), it is skipped and a leading comma
-                            // is kept instead. The '=' removed by Split is not restored, so the
+                            // is kept instead. At data position 0 field 1 holds the new data, so it
+                            // is never skipped. The '=' removed by Split is not restored, so the
                             // command text must itself end in '=' if the device needs one.
-                            if (strCommand.Contains(resSplit[1]))
+                            if (nDataPosition > 0 && strCommand.Contains(resSplit[1]))
                             {
                                 strNew = ",";
                                 i++;
@@ -363,6 +375,10 @@ namespace IXRIRIO.ZalneLix
                         // already merged values on their pass, so their edits accumulate.
                         rcommands.Add(strCommand, cii);
                     }
+                    else
+                    {
+                        notMerged.Add(readWriteParameter);
+                    }
                 }
 
 
@@ -373,7 +389,9 @@ namespace IXRIRIO.ZalneLix
                     int nDataPosition, nBytePosition;
                     this.extractCommand(readWriteParameter, true, out strCommand, out nDataPosition, out nBytePosition);
 
-                    if (rcommands.ContainsKey(strCommand))
+                    // A parameter that was not merged sends nothing; a merged parameter of the same
+                    // command sends the entry.
+                    if (rcommands.ContainsKey(strCommand) && !notMerged.Contains(readWriteParameter))
                     {
                         byte[] rc = rcommands[strCommand];
                         // execute command
@@ -389,14 +407,16 @@ namespace IXRIRIO.ZalneLix
                         }
                     }
 
-                    // An entry that is still present marks a failed send. The parameter's data is
-                    // then set to the text left in the buffer, which may be the reply or the
-                    // unsent command.
-                    if (rcommands.ContainsKey(strCommand))
+                    // A parameter that was not merged was not written. Otherwise an entry that is
+                    // still present marks a failed send. The parameter's data is then set to the
+                    // text left in the buffer, which may be the reply or the unsent command.
+                    if (notMerged.Contains(readWriteParameter))
+                    {
+                        readWriteParameter.error = new TParameterErrorInfo() { errorEnum = RWParameterErrorEnum.OTHER_ERROR, errorText = "OTHER_ERROR" };
+                    }
+                    else if (rcommands.ContainsKey(strCommand))
                     {
                         byte[] rc = rcommands[strCommand];
-                        // Commands whose initial read failed never enter the dictionary, so their
-                        // parameters are reported as NO_ERROR without any write.
                         readWriteParameter.data = new string(Encoding.ASCII.GetChars(rc));
                         readWriteParameter.error = new TParameterErrorInfo() { errorEnum = RWParameterErrorEnum.OTHER_ERROR, errorText = "OTHER_ERROR" };
                     }
