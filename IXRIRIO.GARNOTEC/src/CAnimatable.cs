@@ -36,8 +36,9 @@ namespace IXRIRIO.GARNOTEC
                 // Associate animation info with new clock
                 if (!m_animationDict.ContainsKey(a_clock))
                 {
-                    // Handlers are attached only the first time a clock is seen, so applying the
-                    // same clock to several properties does not add duplicate handlers.
+                    // Handlers are attached only while the clock is not registered (new, or detached
+                    // when it stopped), so applying the same clock to several properties does not
+                    // add duplicate handlers.
                     m_animationDict.Add(a_clock, new List<CAnimationInfo>());
                     a_clock.currentTimeInvalidated += animationClock_currentTimeInvalidated;
                     a_clock.currentStateInvalidated += animationClock_currentStateInvalidated;
@@ -72,8 +73,8 @@ namespace IXRIRIO.GARNOTEC
         }
 
         /// <summary>
-        /// On Stopped the clock's entries are always dropped; animated values are cleared only
-        /// under FillBehavior.Stop, otherwise the last value stays in place.
+        /// On Stopped the clock's entries are always dropped and its handlers detached; animated
+        /// values are cleared only under FillBehavior.Stop, otherwise the last value stays in place.
         /// </summary>
         private void animationClock_currentStateInvalidated<T>(CAnimationClock<T> a_clock, EventArgs e)
         {
@@ -92,6 +93,8 @@ namespace IXRIRIO.GARNOTEC
                         }
                     }
                     m_animationDict.Remove(a_clock);
+                    a_clock.currentTimeInvalidated -= animationClock_currentTimeInvalidated;
+                    a_clock.currentStateInvalidated -= animationClock_currentStateInvalidated;
                     break;
                 case ClockState.Active:
                 case ClockState.Filling:

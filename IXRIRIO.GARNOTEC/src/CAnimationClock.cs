@@ -23,8 +23,8 @@ namespace IXRIRIO.GARNOTEC
         }
 
         /// <summary>
-        /// Restarting resets the start time and elapsed time and clears any stop request, then
-        /// hooks the given timer.
+        /// Restarting resets the start time and elapsed time, clears any stop request and releases
+        /// the timer the clock held, then hooks the given timer.
         /// </summary>
         internal void start(IDispatcherTimer a_timer)
         {
@@ -33,6 +33,11 @@ namespace IXRIRIO.GARNOTEC
             m_currentTime = new TimeSpan();
             currentState = ClockState.Active;
 
+            if (m_timer != null)
+            {
+                m_timer.tick -= tick;
+                m_timer.stop();
+            }
             m_timer = a_timer;
             m_timer.tick += tick;
             m_timer.startAnimationTick();
@@ -118,6 +123,9 @@ namespace IXRIRIO.GARNOTEC
                 // start value.
                 if (timeline.duration == CDuration.forever)
                     return 0.0;
+                // A zero duration (also the default) has nothing to run through, so it is at its end.
+                if (timeline.duration.timeSpan == TimeSpan.Zero)
+                    return 1.0;
                 // For example, 250 ms elapsed of a 1 s duration gives 0.25.
                 return m_currentTime.TotalMilliseconds / timeline.duration.timeSpan.TotalMilliseconds;
             }

@@ -58,13 +58,14 @@ namespace View4.Tests
 		[Theory]
 		[InlineData(FillBehavior.HoldEnd, 10.0)]
 		[InlineData(FillBehavior.Stop, 5.0)]
-		public void animationRunsOnTheClockAndEndsByFillBehavior(FillBehavior a_fill, double a_fEndValue)
+		[InlineData(FillBehavior.HoldEnd, 10.0, 0)]
+		public void animationRunsOnTheClockAndEndsByFillBehavior(FillBehavior a_fill, double a_fEndValue, int a_nDurationMs = 30)
 		{
 			CManualTimer timer = new CManualTimer();
 			CAnimatable animatable = new CAnimatable();
 			animatable.guiFactoryProvider = new CFactoryProvider(timer);
 
-			CDoubleAnimation animation = new CDoubleAnimation { from = 0.0, to = 10.0, duration = new CDuration(TimeSpan.FromMilliseconds(30)), fillBehavior = a_fill };
+			CDoubleAnimation animation = new CDoubleAnimation { from = 0.0, to = 10.0, duration = new CDuration(TimeSpan.FromMilliseconds(a_nDurationMs)), fillBehavior = a_fill };
 			animatable.beginAnimation(s_plainProperty, animation);
 			Assert.True(timer.isActive);
 			Assert.Equal(0.0, animatable.getValue(s_plainProperty));
@@ -74,6 +75,41 @@ namespace View4.Tests
 			timer.fire();
 			Assert.False(timer.isActive);
 			Assert.Equal(a_fEndValue, animatable.getValue(s_plainProperty));
+		}
+
+		[Fact]
+		public void clockAppliedToTwoPropertiesRunsOnOneTimer()
+		{
+			CManualTimer first = new CManualTimer(), second = new CManualTimer();
+			CAnimatable animatable = new CAnimatable();
+			animatable.guiFactoryProvider = new CFactoryProvider(first, second);
+
+			CAnimationClock<double> clock = new CDoubleAnimation { to = 10.0, duration = new CDuration(TimeSpan.FromMilliseconds(30)) }.createClock();
+			animatable.applyAnimationClock(s_plainProperty, clock);
+			animatable.applyAnimationClock(s_inheritedProperty, clock);
+			Assert.False(first.isActive);
+
+			Thread.Sleep(60);
+			second.fire();
+			Assert.False(second.isActive);
+			Assert.Equal(10.0, animatable.getValue(s_inheritedProperty));
+		}
+
+		[Fact]
+		public void stoppedClockAppliedAgainRunsToItsEndAgain()
+		{
+			CManualTimer timer = new CManualTimer();
+			CAnimatable animatable = new CAnimatable();
+			animatable.guiFactoryProvider = new CFactoryProvider(timer, timer);
+
+			CAnimationClock<double> clock = new CDoubleAnimation { from = 0.0, to = 10.0, duration = new CDuration(TimeSpan.FromMilliseconds(30)), fillBehavior = FillBehavior.Stop }.createClock();
+			for (int i = 0; i < 2; i++)
+			{
+				animatable.applyAnimationClock(s_plainProperty, clock);
+				Thread.Sleep(60);
+				timer.fire();
+				Assert.Equal(5.0, animatable.getValue(s_plainProperty));
+			}
 		}
 
 		private class CManualTimer : IDispatcherTimer
@@ -88,11 +124,11 @@ namespace View4.Tests
 
 		private class CFactoryProvider : IGUIElementFactoryProvider, IGUIElementFactory
 		{
-			private readonly IDispatcherTimer m_timer;
-			public CFactoryProvider(IDispatcherTimer a_timer) { m_timer = a_timer; }
+			private readonly Queue<IDispatcherTimer> m_timers;
+			public CFactoryProvider(params IDispatcherTimer[] a_timers) { m_timers = new Queue<IDispatcherTimer>(a_timers); }
 			public IGUIElementFactory guiFactory => this;
 			public event EventHandler guiFactoryAvailable;
-			public IDispatcherTimer createDispatcherTimer() => m_timer;
+			public IDispatcherTimer createDispatcherTimer() => m_timers.Dequeue();
 			public CScrollBar createHorizontalScrollBar() => throw new NotSupportedException();
 			public CScrollBar createVerticalScrollBar() => throw new NotSupportedException();
 			public CCheckBox createCheckBox() => throw new NotSupportedException();
