@@ -72,7 +72,7 @@ namespace View4.Tests
 
         private class CSensorResolver : CBooleanExpressionResolver
         {
-            public bool m_bValue;
+            public bool? m_bValue;
 
             public override string key
             {
@@ -81,7 +81,10 @@ namespace View4.Tests
 
             public override void resolve(CBooleanExpression a_booleanExpression)
             {
-                setBoolValue(a_booleanExpression, m_bValue);
+                if (m_bValue != null)
+                {
+                    setBoolValue(a_booleanExpression, m_bValue.Value);
+                }
             }
         }
 
@@ -111,6 +114,34 @@ namespace View4.Tests
             Assert.False(expression.boolValue);
 
             Assert.Throws<ArgumentException>(() => CBooleanExpression.parse("a&&()"));
+        }
+
+        [Theory]
+        [InlineData("sensor.ok && x", false, "(sensor.ok&&x)")]
+        [InlineData("sensor.ok || x", true, "(sensor.ok||x)")]
+        public void booleanExpression_ResolvedAgainWithTheValueGoneRebuildsTheText(string a_strExpression, bool a_bFirstValue, string a_strExpected)
+        {
+            CSensorResolver resolver = new CSensorResolver { m_bValue = a_bFirstValue };
+            List<IBooleanExpressionResolver> resolvers = new List<IBooleanExpressionResolver> { resolver };
+            CBooleanExpression expression = CBooleanExpression.parse(a_strExpression);
+            expression.resolve(resolvers);
+            Assert.Equal(a_bFirstValue, expression.boolValue);
+
+            resolver.m_bValue = null;
+            expression.resolve(resolvers);
+            Assert.Null(expression.boolValue);
+            Assert.Equal(a_strExpected, expression.resolvedStringValue);
+        }
+
+        [Fact]
+        public void booleanExpression_ResolvedTwiceGivesTheSameResult()
+        {
+            List<IBooleanExpressionResolver> resolvers = new List<IBooleanExpressionResolver> { new CSensorResolver { m_bValue = true } };
+            CBooleanExpression expression = CBooleanExpression.parse("sensor.ok && x");
+            expression.resolve(resolvers);
+            expression.resolve(resolvers);
+            Assert.Null(expression.boolValue);
+            Assert.Equal("x", expression.stringValue);
         }
 
         [Fact]

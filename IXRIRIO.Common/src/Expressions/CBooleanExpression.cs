@@ -274,6 +274,7 @@ namespace IXRIRIO.Common.Expressions
                     var resolver = a_expressionResolvers.FirstOrDefault(expressionResolver => this.stringValue.Contains(expressionResolver.key));
                     if(resolver != null)
                     { 
+                        this.resolvedStringValue = this.stringValue;
                         resolver.resolve(this);
                         return;
                     }
@@ -321,12 +322,12 @@ namespace IXRIRIO.Common.Expressions
             {
                 this.boolValue = false;
                 this.resolvedStringValue = this.boolValue.Value.ToString();
-                this.isSingleExpression = true;
             }
             else if ((this.leftExpression.boolValue != null && this.leftExpression.boolValue.Value &&
                 this.rightExpression.boolValue == null) && this.expressionOperator == "&&")
             {
                 this.resolvedStringValue = this.rightExpression.resolvedStringValue;
+                this.stringValue = this.rightExpression.stringValue;
                 this.leftExpression = this.rightExpression.leftExpression;
                 this.expressionOperator = this.rightExpression.expressionOperator;
                 this.isSingleExpression = this.rightExpression.isSingleExpression;
@@ -337,6 +338,7 @@ namespace IXRIRIO.Common.Expressions
                 this.leftExpression.boolValue == null) && this.expressionOperator == "&&")
             {
                 this.resolvedStringValue = this.leftExpression.resolvedStringValue;
+                this.stringValue = this.leftExpression.stringValue;
                 this.rightExpression = this.leftExpression.rightExpression;
                 this.expressionOperator = this.leftExpression.expressionOperator;
                 this.isSingleExpression = this.leftExpression.isSingleExpression;
@@ -347,6 +349,7 @@ namespace IXRIRIO.Common.Expressions
                 this.rightExpression.boolValue == null) && this.expressionOperator == "||")
             {
                 this.resolvedStringValue = this.rightExpression.resolvedStringValue;
+                this.stringValue = this.rightExpression.stringValue;
                 this.leftExpression = this.rightExpression.leftExpression;
                 this.expressionOperator = this.rightExpression.expressionOperator;
                 this.isSingleExpression = this.rightExpression.isSingleExpression;
@@ -357,6 +360,7 @@ namespace IXRIRIO.Common.Expressions
                 this.leftExpression.boolValue == null) && this.expressionOperator == "||")
             {
                 this.resolvedStringValue = this.leftExpression.resolvedStringValue;
+                this.stringValue = this.leftExpression.stringValue;
                 this.rightExpression = this.leftExpression.rightExpression;
                 this.expressionOperator = this.leftExpression.expressionOperator;
                 this.isSingleExpression = this.leftExpression.isSingleExpression;
@@ -369,7 +373,6 @@ namespace IXRIRIO.Common.Expressions
             {
                 this.boolValue = true;
                 this.resolvedStringValue =  this.boolValue.Value.ToString();
-                this.isSingleExpression = true;
             }
             else if (m_mathematicOperators.Contains(this.expressionOperator))
             {
