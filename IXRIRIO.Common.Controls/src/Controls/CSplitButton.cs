@@ -70,14 +70,17 @@ namespace IXRIRIO.Common.Controls
 
         /// <summary>
         /// Indexes Items directly, so a new value outside 0..Count-1 throws. An entry that is not a
-        /// MenuItem is wrapped in a new MenuItem whose Header is the raw entry, so selectedItem is
-        /// never set to null here.
+        /// MenuItem is represented by the MenuItem container generated for it in the drop-down, so
+        /// clicking the main button runs what choosing the entry there runs. Until that container
+        /// is generated (the drop-down has not been shown yet) a new MenuItem whose Header is the
+        /// raw entry stands in, with no handlers; PrepareContainerForItemOverride replaces it with
+        /// the container. selectedItem is never set to null here.
         /// </summary>
         private static void selectedIndex_Changed(DependencyObject a_dependencyObject, DependencyPropertyChangedEventArgs a_changedEventArgs)
         {
             CSplitButton splitButton = (CSplitButton)a_dependencyObject;
             Object item = splitButton.Items[(Int32)a_changedEventArgs.NewValue];
-            splitButton.selectedItem = item as MenuItem;
+            splitButton.selectedItem = item as MenuItem ?? splitButton.ItemContainerGenerator.ContainerFromIndex((Int32)a_changedEventArgs.NewValue) as MenuItem;
             if (splitButton.selectedItem == null)
             {
                 splitButton.selectedItem = new MenuItem { Header = item };
@@ -182,11 +185,16 @@ namespace IXRIRIO.Common.Controls
             MenuItem menuItem = a_dependencyObject as MenuItem;
             // Only generated containers get a Header and the enabled handler here; items that are
             // their own container were hooked in IsItemItsOwnContainerOverride. Generated
-            // containers get no Click handler, so clicking them does not uncheck the toggle.
+            // containers get no Click handler, so clicking them does not uncheck the toggle. The
+            // container of the selected entry replaces the stand-in made by selectedIndex_Changed.
             if (!ReferenceEquals(a_dependencyObject, a_item) && menuItem != null)
             {
                 menuItem.Header = a_item;
                 menuItem.IsEnabledChanged += splitButtonMenuItems_IsEnabledChanged;
+                if (ItemContainerGenerator.IndexFromContainer(menuItem) == selectedIndex)
+                {
+                    selectedItem = menuItem;
+                }
             }
         }
 
